@@ -1,0 +1,61 @@
+/// <summary>
+/// Values before none are numbered by position, so inserting or reordering an entry shifts every
+/// later value. bundle_tier entries are not in numeric order.
+/// </summary>
+public enum eIAP
+{
+	gold_pack_1,
+	gold_pack_2,
+	gold_pack_3,
+	gold_pack_4,
+	coin_pack_1,
+	coin_pack_2,
+	coin_pack_3,
+	coin_pack_4,
+	noAds,
+	offer_mix_pack_1,
+	offer_mix_pack_2,
+	offer_mix_pack_3,	
+	offer_vehicle_pack_mustang,
+	offer_vehicle_pack_hotrod,
+	offer_vehicle_pack_pickup,
+	offer_vehicle_pack_camaro,	
+	offer_vehicle_pack_pickup_early,	
+	doubleCash_timer_1,
+	doubleCash_timer_2,
+	permanent_pack,
+	bundle_tier_10,
+	bundle_tier_20,
+	bundle_tier_25,
+	bundle_tier_35,
+	bundle_tier_50,
+	bundle_tier_100,
+	unlimitedStoryEnergy,
+	unlimitedTurretEnergy,
+	unlimitedChallengeEnergy,
+	unlimitedEnduranceEnergy,
+	unlimitedPVPEnergy,
+	bundle_tier_1,
+	bundle_tier_2,
+	bundle_tier_3,
+	bundle_tier_4,
+	bundle_tier_5,
+	bundle_tier_6,
+	bundle_tier_7,
+	bundle_tier_8,
+	bundle_tier_9,	
+	bundle_tier_15,
+	bundle_tier_30,
+	bundle_tier_40,
+	bundle_tier_45,
+	bundle_tier_60,
+	bundle_tier_75,
+	bundle_tier_80,
+	bundle_tier_90	,
+	/// <summary>
+	/// Pinned to 100, so the two video entries after it are 101 and 102.
+	/// </summary>
+	none = 100,
+	watch_video_coin,
+	watch_video_gold
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using Dbg = Brirario.Debugging.Dbg;
+
+/// <summary>
+/// Component with no members.
+/// </summary>
+public class GUI_TopBar2 : MonoBehaviour
+{
+
+}

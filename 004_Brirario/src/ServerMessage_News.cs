@@ -1,0 +1,11 @@
+using System.Collections;
+
+/// <summary>
+/// Adds nothing to the base; the type lets GetMessages&lt;T&gt; callers tell it apart.
+/// </summary>
+public class ServerMessage_News : ServerMessage
+{
+	public ServerMessage_News(Hashtable ht, ZZSpriteData.eZZSprite sprite, bool isShowable = false) : base(ht, sprite, isShowable)
+	{
+	}
+}
