@@ -19,12 +19,15 @@ public class ServerCommunication
     public bool IsLoggedIn = false;
     public bool IsGameplayEnabled;
 
-    public static string URL_ws = "http://203.0.113.18:8080/test/";
+    // The server's address is a setting (environment variable BRIRARIO_SERVER), this machine by default.
+    public static string SERVER = (Environment.GetEnvironmentVariable("BRIRARIO_SERVER") ?? "http://127.0.0.1:5080").TrimEnd('/');
 
-    public static string URL_game = "https://game.example/live/game.php"; 
-    public static string URL_GAME = "https://cs.example/GameServer/";
-    public static string URL_GW = "https://cs.example/GWServer/";
-    public static string URL_GUILD = "https://cs.example/GuildServer/";
+    public static string URL_ws = SERVER + "/test/";
+
+    public static string URL_game = SERVER + "/live/game.php"; 
+    public static string URL_GAME = SERVER + "/GameServer/";
+    public static string URL_GW = SERVER + "/GWServer/";
+    public static string URL_GUILD = SERVER + "/GuildServer/";
 
     public static int BALANCE_VERSION_ID = 16;
     private bool balanceArrived = false;
@@ -51,6 +54,31 @@ public class ServerCommunication
     public static string _errorCode = string.Empty;
 
     ListAvg latencyHistory = new ListAvg(10);
+
+    // Commands named only here; the numbers are those of DradeLix.Enums.eServerCommands where the
+    // names match (the server stand-in answers the same numbers).
+    public enum eCommands
+    {
+        ChallengeCompleted = 1007, // GAME_AddChallengeCount
+        AddGuildMessage = 3025, // GUILD_ChatSendMessage
+        GetGuildMessages = 3026, // GUILD_ChatGetMessages
+    }
+
+    public enum GuildWarEvent_Commands
+    {
+        Get_GuildInfo = 5001, // GUILDWAR_EVENT_GetGuildWarEventGuildInfo
+        Get_GuildWarStatus = 5002,
+        Get_ActualEventInfo = 5003,
+        Get_LastEventInfo = 5004,
+        Get_NextEventInfo = 5005,
+        Get_AllEventInfo = 5006,
+        GetResults = 5009,
+        GetLeaderboard = 5010,
+        // No eServerCommands name matches these three: numbers picked free of every other command.
+        GetWarReport = 5011,
+        DeclareWar = 5012,
+        CancelDeclareWar = 5013,
+    }
 
     public ServerCommunication()
     {
@@ -885,7 +913,7 @@ public class ServerCommunication
         else if (User.Me.ID != -1)
         {
             ClearParams();
-            AddParams("cmd", String.Empty + (int)eServerCommands.TEST_RespondForConnection);
+            AddParams("cmd", String.Empty + (int)eServerCommands.GAME_Checkconnection);
             StartGameRequest(new RequestFinished(OnServerConnectionChecked), new Action<string>(OnServerConnectionCheckedFailed));
         }
     }

@@ -365,7 +365,7 @@ public class SocketConnection
         
         Brirario.Json.JObject connectMsg = new Brirario.Json.JObject();
 
-        connectMsg["cmd"] = (int)eServerSocketCommands.CS_UserConnect;
+        connectMsg["cmd"] = (int)eServerSocketCommands.CS_Connect;
         connectMsg["u"] = User.Me.ID;
 
         _socket.SendMessage(connectMsg.ToJson());
@@ -455,9 +455,16 @@ public class ServerSocketCommunication
 
     private int GWNeedListen; //||1==eventListen||2=GWListen
 
-    string GW_SocketServerAddress = "gw.game-server.example";
-    int GW_SocketServerPort = 80;
+    string GW_SocketServerAddress = new Uri(ServerCommunication.SERVER).Host;
+    int GW_SocketServerPort = new Uri(ServerCommunication.SERVER).Port;
     string GW_SocketServerService = "/GuildWar";
+
+    // The pushes the guild-war managers register for (AddAction), by their socket command.
+    public static class ActionType
+    {
+        public const int GuildWar_Command = (int)eServerSocketCommands.SC_GuildWarUpdate;
+        public const int GuildWarEvent_Command = (int)eServerSocketCommands.SC_GuildWarEventUpdate;
+    }
 
     public ServerSocketCommunication()
     {
@@ -503,6 +510,9 @@ public class ServerSocketCommunication
 
     public void GuildWarEventListenOn()
     {
+        if (GW_Connection == null)
+            ConnectToGW();
+
         if (User.Me.GuildID != -1 && User.Me.GuildID != 0 && !GWEventListening)
         {
             GWNeedListen |= 1;
@@ -529,6 +539,9 @@ public class ServerSocketCommunication
 
     public void GuildWarListenOn()
     {
+        if (GW_Connection == null)
+            ConnectToGW();
+
         if (User.Me.GuildID != -1 && User.Me.GuildID != 0 && !GWListening)
         {
             GWNeedListen |= 2;

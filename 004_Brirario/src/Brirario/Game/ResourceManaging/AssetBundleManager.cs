@@ -322,6 +322,9 @@ namespace Brirario.Game.ResourceManaging
                     }
                 }
             }
+            // No bundle to load is a finished load.
+            if (_assetBundleMetaDatas.Count == 0)
+                initied = true;
         }
 
         private static void OnAssetBundleDataFailed(string error)
