@@ -10,6 +10,7 @@ using UnityEngine.Networking;
 using UnityEngine;
 using Rewards;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 public class ServerCommunication
 {
@@ -931,3 +932,6 @@ public class ServerCommunication
         }
     }
 }
+
+// Named by a using above; it holds no type.
+namespace Rewards { }

@@ -259,6 +259,14 @@ namespace GameServer
                     return Donate(me, form);
                 case 1045: // Game_SellItem
                     return Sell(me, form);
+                case 3047: // GUILD_CONSUME_ITEM (SendOperations): rows of the guild's store
+                    return Consume(Guild(form["guildID"]), form["items"], out _);
+                case 3042: // GUILD_AddItem
+                    return new JsonObject { ["git"] = Add(Guild(form["guildID"]), form["it"]) };
+                case 3044: // GUILD_BuyGuildItem: the guild pays the price, then gets the items.
+                    bool paid;
+                    JsonArray price = Consume(Guild(form["guildID"]), form["price"], out paid);
+                    return new JsonObject { ["git"] = paid ? Add(Guild(form["guildID"]), form["items"]) : price };
                 case 4001: // IAP_StartPurchase
                     string trid = Guid.NewGuid().ToString("N");
                     _state.Transactions[trid] = new Transaction { UserID = me.ID, IapID = Int(form["iapID"]), BundleID = Int(form["bundleID"]) };
@@ -456,19 +464,28 @@ namespace GameServer
             JsonArray it = Consume(me.Items, form["items"], out paid);
             if (!paid)
                 return new JsonObject { ["error"] = ErrCannotUpdate };
-            int gid = Int(form["gid"]);
-            if (!_state.Guilds.ContainsKey(gid))
-                _state.Guilds[gid] = new Dictionary<string, Row>();
-            JsonArray git = new JsonArray();
-            foreach (string entry in form["items"].Split(';', StringSplitOptions.RemoveEmptyEntries))
+            return new JsonObject { ["it"] = it, ["git"] = Add(Guild(form["gid"]), form["items"]) };
+        }
+
+        Dictionary<string, Row> Guild(string gid)
+        {
+            if (!_state.Guilds.ContainsKey(Int(gid)))
+                _state.Guilds[Int(gid)] = new Dictionary<string, Row>();
+            return _state.Guilds[Int(gid)];
+        }
+
+        static JsonArray Add(Dictionary<string, Row> items, string list)
+        {
+            JsonArray rows = new JsonArray();
+            foreach (string entry in (list ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
             {
                 int itemID, amount;
                 int[] ep = Fields(entry, out itemID, out amount);
-                Row r = Get(_state.Guilds[gid], itemID, ep);
+                Row r = Get(items, itemID, ep);
                 r.Amount += Math.Abs(amount);
-                git.Add(r.ToJson());
+                rows.Add(r.ToJson());
             }
-            return new JsonObject { ["it"] = it, ["git"] = git };
+            return rows;
         }
 
         JsonNode Sell(Player me, NameValueCollection form)
