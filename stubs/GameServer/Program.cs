@@ -10,6 +10,7 @@ using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
@@ -232,7 +233,8 @@ namespace GameServer
                         int i = kv.IndexOf(',');
                         if (i > 0) me.Record[kv.Substring(0, i)] = kv.Substring(i + 1);
                     }
-                    foreach (string kv in (form["otherData"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+                    // Values are JSON: a ';' splits entries only where a "key#" follows.
+                    foreach (string kv in Regex.Split(form["otherData"] ?? "", ";(?=[A-Za-z0-9_]+#)"))
                     {
                         int i = kv.IndexOf('#');
                         if (i > 0) me.Record[kv.Substring(0, i)] = kv.Substring(i + 1);
