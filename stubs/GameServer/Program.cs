@@ -108,18 +108,38 @@ namespace GameServer
                 if (args[i] == "--data") data = args[i + 1];
             }
 
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Server server = new Server(data);
+            Server server = Listen(port, data);
             Console.WriteLine("Game server stand-in listening on http://127.0.0.1:" + port + "/" + (server._balance == null ? " (no Data/balance.txt)" : ""));
-
-            while (listener.IsListening)
-            {
-                HttpListenerContext ctx = listener.GetContext();
-                Task.Run(() => server.Handle(ctx));
-            }
+            Thread.Sleep(Timeout.Infinite);
             return 0;
+        }
+
+        HttpListener _listener;
+
+        /// <summary>Starts answering on 127.0.0.1:port (also for a test that starts the stand-in); Stop ends it.</summary>
+        public static Server Listen(string port, string dataFolder)
+        {
+            Server server = new Server(dataFolder) { _listener = new HttpListener() };
+            server._listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server._listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (server._listener.IsListening)
+                    {
+                        HttpListenerContext ctx = server._listener.GetContext();
+                        Task.Run(() => server.Handle(ctx));
+                    }
+                }
+                catch (Exception) { } // stopped
+            }) { IsBackground = true }.Start();
+            return server;
+        }
+
+        public void Stop()
+        {
+            _listener.Close();
         }
 
         async Task Handle(HttpListenerContext ctx)
