@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -66,7 +65,6 @@ namespace GameServer
         readonly string _saveFile;
         readonly string _balance;
         readonly Dictionary<string, int> _sellPrices = new Dictionary<string, int>();
-        readonly Dictionary<WebSocket, int[]> _sockets = new Dictionary<WebSocket, int[]>();
         State _state = new State();
 
         public Server(string dataFolder)
@@ -183,12 +181,6 @@ namespace GameServer
                 gz.Write(b, 0, b.Length);
             }
             return ms.ToArray();
-        }
-
-        static int Num(JsonNode n)
-        {
-            double v;
-            return n != null && double.TryParse(n.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? (int)v : 0;
         }
 
         static int Int(string s)
@@ -525,36 +517,24 @@ namespace GameServer
             return new JsonObject { ["it"] = it };
         }
 
-        /// <summary>The guild-war channel: a player connects (cmd 1) and listens on or off per guild
-        /// (2/3 events, 7/8 war); keep-alive is 5. The stand-in holds no war, so it has nothing to push.</summary>
-        async Task GuildWarSocket(WebSocket ws)
+        /// <summary>The guild-war channel: the client connects (cmd 1), listens on or off per guild (2/3 events,
+        /// 7/8 war) and keeps alive (5). The stand-in holds no war, so it reads them and has nothing to push.</summary>
+        static async Task GuildWarSocket(WebSocket ws)
         {
             byte[] buffer = new byte[8192];
-            lock (_lock) _sockets[ws] = new int[3];
             try
             {
                 while (ws.State == WebSocketState.Open)
                 {
                     WebSocketReceiveResult res = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
                     if (res.MessageType == WebSocketMessageType.Close)
-                        break;
-                    JsonNode msg = JsonNode.Parse(Encoding.UTF8.GetString(buffer, 0, res.Count));
-                    int cmd = Num(msg["cmd"]);
-                    lock (_lock)
-                    {
-                        int[] s = _sockets[ws]; // user, guild listened for events, guild listened for war
-                        if (cmd == 1) s[0] = Num(msg["u"]);
-                        if (cmd == 2 || cmd == 3) s[1] = cmd == 2 ? Num(msg["g"]) : 0;
-                        if (cmd == 7 || cmd == 8) s[2] = cmd == 7 ? Num(msg["g"]) : 0;
-                    }
+                        await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
                 }
-                await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
             }
             catch (Exception e)
             {
                 Console.WriteLine("Guild-war socket: " + e.Message);
             }
-            lock (_lock) _sockets.Remove(ws);
         }
     }
 }
