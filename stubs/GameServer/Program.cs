@@ -206,7 +206,8 @@ namespace GameServer
             {
                 if (me == null)
                 {
-                    me = new Player { ID = _state.NextID++ };
+                    me = new Player { ID = userID > 0 ? userID : _state.NextID };
+                    _state.NextID = Math.Max(_state.NextID, me.ID + 1);
                     _state.Players.Add(me.ID, me);
                 }
                 me.Token = Guid.NewGuid().ToString("N");
