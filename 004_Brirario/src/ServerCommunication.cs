@@ -914,7 +914,7 @@ public class ServerCommunication
         else if (User.Me.ID != -1)
         {
             ClearParams();
-            AddParams("cmd", String.Empty + (int)eServerCommands.GAME_Checkconnection);
+            AddParams("cmd", String.Empty + (int)eServerCommands.TEST_RespondForConnection);
             StartGameRequest(new RequestFinished(OnServerConnectionChecked), new Action<string>(OnServerConnectionCheckedFailed));
         }
     }
