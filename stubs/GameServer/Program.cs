@@ -58,8 +58,8 @@ namespace GameServer
     {
         // The client's numbers (003 DradeLix.Enums.eServerCommands and the 004 command enums).
         const int ItemVehicle = 2, ItemWeapon = 3, ItemCoin = 0, ItemVehiclePart = 401;
-        // eErrorCodes: userNotFound (top-level errorCode), gameDataCannotUpdate (a command's data.error).
-        const int ErrUserNotFound = 12, ErrCannotUpdate = 19;
+        // eErrorCodes: userNotFound (top-level errorCode); gameDataCannotUpdate and InsufficientResources (a command's data.error).
+        const int ErrUserNotFound = 12, ErrCannotUpdate = 19, ErrInsufficientResources = 109;
 
         readonly object _lock = new object();
         readonly string _saveFile;
@@ -478,7 +478,7 @@ namespace GameServer
             bool paid;
             JsonArray it = Consume(me.Items, form["items"], out paid);
             if (!paid)
-                return new JsonObject { ["error"] = ErrCannotUpdate };
+                return new JsonObject { ["error"] = ErrInsufficientResources };
             return new JsonObject { ["it"] = it, ["git"] = Add(Guild(form["gid"]), form["items"]) };
         }
 
