@@ -6,7 +6,7 @@ namespace DradeLio
     public interface IAppContext
     {
         /// <summary>
-        /// This is called on the Run thread before the Scheduler is looked up.
+        /// This is called once, at the end of Framework.Initialize, when the runner is built.
         /// </summary>
         void OnStartup();
 
@@ -61,8 +61,7 @@ namespace DradeLio
             
             Scheduler scheduler;
 
-            // Start the app.
-            _instance.OnStartup();
+            // The app was started by Framework.Initialize.
             // A null is returned if no Scheduler is bound, and the loop below then throws.
             scheduler = ServiceLocator.Find<Scheduler>();
 

@@ -69,10 +69,12 @@ namespace DradeLio
         }
 
         /// <summary>
-        /// Raising again calls all listeners again, because base.Raise is not guarded.
+        /// Raising again has no effect.
         /// </summary>
         public override void Raise()
         {
+            if (_raised)
+                return;
             base.Raise();
             _raised = true;
         }

@@ -14,7 +14,7 @@ namespace DradeLio
         
         public Scheduler()
         {
-            // Calls before Initialize, or after Dispose, fail with a null updater.
+            // Calls before Initialize, or after Dispose, do nothing.
             _updater = null;
         }
 
@@ -30,6 +30,8 @@ namespace DradeLio
 
         internal void Update(float dt)
         {
+            if (_updater == null)
+                return;
             // The order in each tick is fixed, then regular, then late, then interval.
             _updater.FixedUpdate(dt);
             _updater.Update(dt);
@@ -39,42 +41,50 @@ namespace DradeLio
 
         public void Schedule(IUpdatable updatable)
         {
-            _updater.Schedule(updatable);
+            if (_updater != null)
+                _updater.Schedule(updatable);
         }
 
         public void Unschedule(IUpdatable updatable)
         {
-            _updater.Unschedule(updatable);
+            if (_updater != null)
+                _updater.Unschedule(updatable);
         }
 
         public void ScheduleLate(ILateUpdatable updatable)
         {
-            _updater.ScheduleLate(updatable);
+            if (_updater != null)
+                _updater.ScheduleLate(updatable);
         }
 
         public void UnscheduleLate(ILateUpdatable updatable)
         {
-            _updater.UnscheduleLate(updatable);
+            if (_updater != null)
+                _updater.UnscheduleLate(updatable);
         }
 
         public void ScheduleFixed(IFixedUpdatable updatable)
         {
-            _updater.ScheduleFixed(updatable);
+            if (_updater != null)
+                _updater.ScheduleFixed(updatable);
         }
 
         public void UnscheduleFixed(IFixedUpdatable updatable)
         {
-            _updater.UnscheduleFixed(updatable);
+            if (_updater != null)
+                _updater.UnscheduleFixed(updatable);
         }
 
         public void ScheduleInterval(float time, IIntervalUpdatable updatable)
         {
-            _updater.ScheduleInterval(time, updatable);
+            if (_updater != null)
+                _updater.ScheduleInterval(time, updatable);
         }
 
         public void UnscheduleInterval(IIntervalUpdatable updatable)
         {
-            _updater.UnscheduleInterval(updatable);
+            if (_updater != null)
+                _updater.UnscheduleInterval(updatable);
         }
 
         class ScheduleUpdater

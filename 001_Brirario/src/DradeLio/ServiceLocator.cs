@@ -183,10 +183,9 @@ namespace DradeLio
             if (instance == null)
                 throw new ApplicationException("Cannot bind null instance");
 
-            // Validate type.
-            var type = typeof(ServiceType);
-            // Explicit instances are keyed by the static type ServiceType, not by
-            // instance.GetType(). Framework binds the context as IService, which is rejected here.
+            // Validate type. Explicit instances are keyed by their runtime type, so an instance
+            // passed as IService (the Framework's context) binds under its own type and interfaces.
+            var type = instance.GetType();
             if (!IsTypeAllowed(type))
                 throw new ApplicationException("Cannot bind type: " + type.Name);
 

@@ -52,10 +52,11 @@ namespace DradeLio
                 return;
             }
 
-            // A null or empty name falls back to the default resource name.
+            // A null or empty name falls back to the default resource name (no extension, as
+            // Resources.Load expects).
             if (string.IsNullOrEmpty(configFilename))
             {
-                configFilename = "brirario.json";
+                configFilename = "brirario";
             }
 
             // A missing resource leaves the text empty, and that empty text is what gets parsed.
@@ -88,6 +89,9 @@ namespace DradeLio
             }
 
             Config = config;
+            // Known before services bind, so debug-only services and appenders see it.
+            _productName = Application.productName;
+            _isDebug = Debug.isDebugBuild;
 
             // Logging starts before services, so services can log while they initialize.
             LogSystem.Initialize(config["logging"].AsObject());
@@ -100,8 +104,6 @@ namespace DradeLio
                 ServiceLocator.Bind(service);
             }
 
-            _productName = Application.productName;
-            _isDebug = Debug.isDebugBuild;
             // Its destruction, normally at application exit, triggers shutdown, and
             // DontDestroyOnLoad keeps it alive across scene loads.
             _reference = new GameObject("Framework Reference");

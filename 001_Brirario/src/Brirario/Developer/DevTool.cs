@@ -8,130 +8,6 @@ using Brirario.Logging;
 namespace Brirario.Developer
 {
 	/// <summary>
-	/// A container for a single dev command. This item holds both the
-	/// associated method and the sort information.
-	/// </summary>
-	class CommandItem
-	{
-		//This item can be a custom-added command, or a method that was
-		//tagged with a DevCommandAttribute
-		public CommandItem( string name, int order, MethodInfo methodInfo, object target )
-		{
-			Name = name;
-			Order = order;
-			MethodInfo = methodInfo;
-			Target = target;
-		}
-		
-		public string Name { get; private set; }
-		public int Order { get; private set; }
-		public MethodInfo MethodInfo { get; private set; }
-		public object Target { get; private set; }
-		public string HelpText { get; set; }
-		//optional list of parameters for variable console commands
-		internal object[] Parameters { get; set; }
-	}
-
-	/// <summary>
-	/// A node of the menu tree. The dictionaries give lookup by name, and the lists are sorted
-	/// lazily. Each getter sorts on first read after an Add and returns the internal list itself.
-	/// </summary>
-	class CommandGroup
-	{
-		public CommandGroup( string name )
-		{
-			Name = name;
-		}
-
-		public string Name { get; private set; }
-		public List<CommandGroup> Groups { get { RefreshSortedLists(); return _sortedGroups; } }
-		public List<CommandItem> Items { get { RefreshSortedLists(); return _sortedItems; } }
-		public List<PropertyItem> Properties { get { RefreshSortedLists(); return _sortedProps; } }
-
-		/// <summary>
-		/// Looks only at command items. Properties and groups are kept in separate tables.
-		/// </summary>
-		public bool HasItem( string name )
-		{
-			return _itemsByName.ContainsKey( name );
-		}
-
-		public void Add( CommandItem item )
-		{
-			if( item == null ) return;
-
-			_itemsByName[ item.Name ] = item;
-			_sortedItems.Add( item );
-			_dirty = true;
-		}
-
-		public void Add( PropertyItem property )
-		{
-			if( property == null ) return;
-
-			_propsByName[ property.Name ] = property;
-			_sortedProps.Add( property );
-			_dirty = true;
-		}
-
-		public CommandGroup GetOrCreateGroup( string name )
-		{
-			CommandGroup values = null;
-			if(!_groupsByName.TryGetValue( name, out values ) )
-			{
-				values = new CommandGroup( name );
-				_groupsByName[ name ] = values;
-
-				//Flag as dirty so the lists are resorted on next access
-				_sortedGroups.Add( values );
-				_dirty = true;
-			}
-			return values;
-		}
-		
-		readonly Dictionary<string, CommandGroup> _groupsByName = new Dictionary<string, CommandGroup>();
-		readonly Dictionary<string, CommandItem> _itemsByName = new Dictionary<string, CommandItem>();
-		readonly Dictionary<string, PropertyItem> _propsByName = new Dictionary<string, PropertyItem>();
-		readonly List<CommandGroup> _sortedGroups = new List<CommandGroup>();
-		readonly List<CommandItem> _sortedItems = new List<CommandItem>();
-		readonly List<PropertyItem> _sortedProps = new List<PropertyItem>();
-		bool _dirty = true;
-
-		/// <summary>
-		/// Items and properties sort by Order, then by name, and groups by name alone. For example,
-		/// orders and names 0 "b", 0 "a", -1 "z" sort as z, a, b.
-		/// </summary>
-		void RefreshSortedLists()
-		{
-			if( !_dirty )
-				return; //Not dirty, no need to sort
-
-			_dirty = false; //reset dirty flag
-
-			_sortedItems.Sort( ( a, b ) =>
-			                   {
-								   if( a.Order == b.Order )
-									   return a.Name.CompareTo( b.Name );
-			                   		
-								   return a.Order.CompareTo( b.Order );
-							   } );
-
-			_sortedProps.Sort( ( a, b ) =>
-							   {
-								   if( a.Order == b.Order )
-									   return a.Name.CompareTo( b.Name );
-
-								   return a.Order.CompareTo( b.Order );
-							   } );
-
-			_sortedGroups.Sort( ( a, b ) =>
-							   {
-								   return a.Name.CompareTo( b.Name );
-							   } );
-		}
-	}
-
-	/// <summary>
 	/// This attribute allows a static function to appear in the DevTool's Console or Menu.
 	/// Path specification must NOT begin with space or slash.
 	/// </summary>
@@ -163,8 +39,9 @@ namespace Brirario.Developer
 
 		readonly CommandGroup _rootGroup = new CommandGroup( "root" );
 
-		readonly Dictionary<string, CommandItem> _commands = new Dictionary<string, CommandItem>();
-		readonly Dictionary<string, PropertyItem> _properties = new Dictionary<string, PropertyItem>();
+		readonly Dictionary<string, BaseCommandItem> _commands = new Dictionary<string, BaseCommandItem>();
+		readonly Dictionary<string, BasePropertyItem> _properties = new Dictionary<string, BasePropertyItem>();
+		CommandConsole _console;
 		readonly Dictionary<string, string> _values = new Dictionary<string, string>();
 
 		public IEnumerable<string> ConsoleCommandNames
@@ -199,6 +76,7 @@ namespace Brirario.Developer
 			// Custom dynamic commands need to be added manually via the AddCommand functions
 			CollectCommands();
 			CollectProperties();
+			_console = CommandConsole.Construct();
 		}
 
 		/// <summary>
@@ -238,17 +116,19 @@ namespace Brirario.Developer
 				{
 					//We are at the end
 					//Item names are not lowercased in the menu
-					if( visibility != CommandVisibility.Neither && commandGroup.HasItem( fullPath[ i ] ) ) // if we try to add something with the same name twice
+					if( visibility != CommandVisibility.Console && commandGroup.HasItem( fullPath[ i ] ) ) // if we try to add something with the same name twice
 					{
 						log.Warn( "DevCommand specifies command path that already exists: " + path );
 						return;
 					}
 
-					var item = new CommandItem( fullPath[ i ], order, methodInfo, target );
+					// A static method runs by reflection; a delegate with a target runs as an Action.
+					BaseCommandItem item = null == target ? (BaseCommandItem) new ReflectedCommandItem( methodInfo, fullPath[ i ], order )
+						: new CommandItem( (Action) Delegate.CreateDelegate( typeof( Action ), target, methodInfo ), fullPath[ i ], order );
 					item.HelpText = helpText;
 
 					//Menu visibility
-					if( visibility != CommandVisibility.Neither )
+					if( visibility != CommandVisibility.Console )
 						commandGroup.Add( item );
 
 					//Console visibility
@@ -257,7 +137,7 @@ namespace Brirario.Developer
 				}
 				else
 				{
-					if( visibility != CommandVisibility.Neither )
+					if( visibility != CommandVisibility.Console )
 					{
 						//Not at the end yet
 						commandGroup = commandGroup.GetOrCreateGroup( fullPath[ i ] );
@@ -287,16 +167,17 @@ namespace Brirario.Developer
 				{
 					//We are at the end
 					//Item names are not lowercased in the menu
-					if( visibility != CommandVisibility.Neither && commandGroup.HasItem( fullPath[ i ] ) ) // if we try to add something with the same name twice
+					if( visibility != CommandVisibility.Console && commandGroup.HasItem( fullPath[ i ] ) ) // if we try to add something with the same name twice
 					{
 						log.Warn( "DevCommand specifies command path that already exists: " + path );
 						return;
 					}
 
-					var item = new PropertyItem( fullPath[ i ], order, propInfo, target );
+					var item = new ReflectedPropertyItem( propInfo, target, fullPath[ i ], order );
+					item.HelpText = helpText;
 					
 					//Menu visibility
-					if( visibility != CommandVisibility.Neither )
+					if( visibility != CommandVisibility.Console )
 						commandGroup.Add( item );
 
 					//Console visibility
@@ -305,7 +186,7 @@ namespace Brirario.Developer
 				}
 				else
 				{
-					if( visibility != CommandVisibility.Neither )
+					if( visibility != CommandVisibility.Console )
 					{
 						//Not at the end yet
 						commandGroup = commandGroup.GetOrCreateGroup( fullPath[ i ] );
@@ -318,16 +199,16 @@ namespace Brirario.Developer
 		/// The name must be in console form, lowercase with underscores. Returns null when it is
 		/// missing.
 		/// </summary>
-		internal CommandItem GetCommand( string name )
+		internal BaseCommandItem GetCommand( string name )
 		{
-			CommandItem result;
+			BaseCommandItem result;
 			_commands.TryGetValue( name, out result );
 			return result;
 		}
 
-		internal PropertyItem GetProperty( string name )
+		internal BasePropertyItem GetProperty( string name )
 		{
-			PropertyItem result;
+			BasePropertyItem result;
 			_properties.TryGetValue( name, out result );
 			return result;
 		}
@@ -405,6 +286,8 @@ namespace Brirario.Developer
 
 		public void WriteLine( string text )
 		{
+			if( null != _console )
+				_console.WriteLine( text );
 		}
 
 		/// <summary>

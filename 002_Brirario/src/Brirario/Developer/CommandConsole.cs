@@ -771,10 +771,9 @@ namespace Brirario.Developer
 		{
 			for (var i = 0; i < _paramInfos.Length; ++i)
 			{
-				// Missing trailing arguments are filled with the converted null value of their
-				// type.
+				// Missing trailing arguments are filled with the default value of their type.
 				if (parameters.Count <= i)
-					parameters.Add(Convert.ChangeType(null, _paramInfos[i].ParameterType));
+					parameters.Add(_paramInfos[i].ParameterType.IsValueType ? Activator.CreateInstance(_paramInfos[i].ParameterType) : null);
 			}
 			// A null target means only static methods can be invoked.
 			return _methodInfo.Invoke(null, parameters.ToArray());

@@ -40,10 +40,11 @@ namespace Brirario.Interprocess
 
         public override EndPoint Create(SocketAddress socketAddress)
         {
-            // Size 2 is the family field alone, with no path.
-            if (socketAddress.Size == 2)
+            // Size 2 is the family field alone, with no path: a client that did not bind a
+            // file. It is named by this end point's path.
+            if (socketAddress.Size <= 2)
             {
-                throw new NotSupportedException("No");
+                return new IPCEndPoint(_filename);
             }
 
             // Bytes after the two-byte family are read up to the first zero. Example: size 9 with

@@ -128,13 +128,21 @@ namespace Brirario.Interprocess
 		{
 			// One accept is outstanding at a time; the event blocks this pool thread until
 			// OnAccept signals.
-			while (_socket != null)
+			Socket listener;
+			while ((listener = _socket) != null)
 			{
 				// Must be reset before BeginAccept, otherwise a fast accept could set it and the
 				// reset would then lose that signal.
 				_listenLock.Reset();
 				log.Debug("Waiting for an IPC connection...");
-				_socket.BeginAccept(OnAccept, null);
+				try
+				{
+					listener.BeginAccept(OnAccept, listener);
+				}
+				catch (ObjectDisposedException)
+				{
+					return;
+				}
 				_listenLock.WaitOne();
 			}
 		}
@@ -144,8 +152,16 @@ namespace Brirario.Interprocess
 			// Signalled first so the listener can post the next accept while this connection is
 			// being set up.
 			_listenLock.Set();
-			byte[] buffer; int bufferLen;
-			Socket socket = _socket.EndAccept(out buffer, out bufferLen, ar);
+			Socket socket;
+			try
+			{
+				socket = ((Socket)ar.AsyncState).EndAccept(ar);
+			}
+			catch (ObjectDisposedException)
+			{
+				// Stop closed the listening socket while this accept was pending.
+				return;
+			}
 
 			// Create the state object.
 			StateObject state = new StateObject();
@@ -175,15 +191,16 @@ namespace Brirario.Interprocess
 				// Check for end-of-line. If it is not there, read 
 				// more data.
 				var content = state.StringBuilder.ToString();
-				// Everything buffered up to this point, newline included and possibly several
-				// lines, is delivered as one message.
-				if (content.IndexOf('\n') != -1)
+				// Each line, newline included, is delivered as one message; the rest waits for more.
+				int end;
+				while ((end = content.IndexOf('\n')) != -1)
 				{
-					state.StringBuilder.Length = 0;
+					state.StringBuilder.Remove(0, end + 1);
 
 					// A full message has arrived; hand it to the behaviour.
 					if (state.Behaviour != null)
-						state.Behaviour.OnMessage(content);
+						state.Behaviour.OnMessage(content.Substring(0, end + 1));
+					content = content.Substring(end + 1);
 				}
 
 				// Keep receiving.

@@ -103,11 +103,21 @@ namespace Brirario.Json
 
 		public override void ToJson(StringBuilder builder)
 		{
-			// Quotes are escaped first, so each added backslash is followed by a quote and the
-			// second pass leaves it alone. Example: a"b becomes a\"b, and a\b becomes a\\b.
-			var output = _quoteExport.Replace(_value, @"\""");
-			output = _slashExport.Replace(output, @"\\");
-			builder.Append("\"" + output + "\"");
+			// Quotes, backslashes and control characters are escaped. Example: a"b becomes a\"b,
+			// a\b becomes a\\b, and a newline becomes \n.
+			builder.Append('"');
+			foreach (var c in _value)
+			{
+				if (c == '"' || c == '\\')
+					builder.Append('\\').Append(c);
+				else if (c == '\n')
+					builder.Append("\\n");
+				else if (c < ' ')
+					builder.Append("\\u").Append(((int)c).ToString("x4"));
+				else
+					builder.Append(c);
+			}
+			builder.Append('"');
 		}
 
 		public override string ToString()

@@ -238,15 +238,15 @@ namespace Brirario.Json
 				reader.Read();
 
 				builder.Append(c);
-				if (c == '.')
+				if (c == '.' || c == 'e' || c == 'E')
 					isDouble = true;
 
 				text = reader.Peek();
 				c = (char)text;
 			}
 
-			// Only a '.' selects double: "2.5" gives 2.5. "1e5", or a value beyond the int range,
-			// fails the int parse and throws.
+			// A '.' or an exponent selects double: "2.5" gives 2.5 and "1e5" 100000. A whole number
+			// beyond the int range is read as a long.
 			if (isDouble)
 			{
 				double dval;
@@ -256,9 +256,12 @@ namespace Brirario.Json
 			}
 
 			int ival;
-			if (!int.TryParse(builder.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out ival))
+			if (int.TryParse(builder.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out ival))
+				return new JNumber(ival);
+			long lval;
+			if (!long.TryParse(builder.ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out lval))
 				throw new JsonParseException("Could not parse number");
-			return new JNumber(ival);
+			return new JNumber(lval);
 		}
 
 		private static void ReadWord(string word, TextReader reader)

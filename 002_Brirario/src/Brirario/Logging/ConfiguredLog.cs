@@ -45,14 +45,14 @@ internal class ConfiguredLog : ILog
 
 	private void DoLog( LogLevel level, string format, params object[] values )
 	{
-		// Level None is dropped, and DebugOnly loggers drop everything in non-debug builds.
-		if( ( LogLevel.None == level ) || ( _config.DebugOnly && !Framework.IsDebugBuild ) )
+		// Level Off is dropped, and DebugOnly loggers drop everything in non-debug builds.
+		if( ( LogLevel.Off == level ) || ( _config.DebugOnly && !Framework.IsDebugBuild ) )
 		{
 			return;
 		}
 
-		// Only levels below the configured Level get through.
-		if( level >= _config.Level )
+		// Only levels up to the configured Level get through.
+		if( level > _config.Level )
 		{
 			return;
 		}
@@ -66,7 +66,7 @@ internal class ConfiguredLog : ILog
 		for( int index = 0; index < _config.Appenders.Count; index++ )
 		{
 			// One LogData is shared across appenders, so Message is reset before each one.
-			ld.Message = string.Format( format, values );
+			ld.Message = values.Length == 0 ? format : string.Format( format, values );
 			_config.Appenders[index].Process( ld );
 
 			// The context receives the text as formatted by the first appender only.

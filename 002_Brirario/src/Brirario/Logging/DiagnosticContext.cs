@@ -54,7 +54,10 @@ namespace Brirario.Logging
 
 		public void AddMessage( string message )
 		{
-			// Only raises Updated; History is not appended here.
+			// History keeps the last MaxHistory messages.
+			_history.AddLast( message );
+			while( _history.Count > _maxHistory )
+				_history.RemoveFirst();
 			_updated.Raise( this, message );
 		}
 

@@ -38,7 +38,7 @@ namespace Brirario.UI
 			// and Close cannot be used.
 			if(Application.isPlaying)
 			{
-				_uiService = Core.ServiceLocator.Find<UIService>();
+				_uiService = DradeLio.ServiceLocator.Find<UIService>();
 			}
 		}
 

@@ -95,15 +95,14 @@ namespace Brirario.UI {
         }
 
         /// <summary>
-        /// A HUD push hides everything already in the layer. The op's Layer keeps its default of
-        /// "panel", so HUDs share the panel stack.
+        /// A HUD push hides everything already in the "hud" layer.
         /// </summary>
         public void PushHUD<PanelType>(string name, Action<PanelType> init = null) where PanelType : class, IUIHUD {
             _ops.Enqueue(new PushPanelOp<PanelType>() { PanelName = name, InitAction = (a) => {
                 if(init != null) {
                     init(a as PanelType);
                 }
-            }, AllowMultiple = false
+            }, AllowMultiple = false, Layer = "hud"
             });
         }
 
@@ -112,15 +111,15 @@ namespace Brirario.UI {
                 if(init != null) {
                     init(a as IUIHUD);
                 }
-            }, AllowMultiple = false
+            }, AllowMultiple = false, Layer = "hud"
             });
         }
 
         /// <summary>
-        /// Enqueues the same op as PopPanel and removes the top of the panel layer.
+        /// Removes the top of the hud layer.
         /// </summary>
         public void PopHUD() {
-            _ops.Enqueue(new PopPanelOp());
+            _ops.Enqueue(new PopPanelOp() { Layer = "hud" });
         }
 
         internal void Close(UILayerObject panel) {
@@ -214,7 +213,7 @@ namespace Brirario.UI {
 				// Hides every panel below the new one and marks the new one so that later pops
 				// stop re-showing at it.
 				if (!AllowMultiple) {
-                    panel.HidesOthers = true;
+                    actualPanel.HidesOthers = true;
                     var node = layer.Stack.Last;
                     while(node != null) {
                         node.Value.gameObject.SetActive(false);

@@ -50,7 +50,7 @@ public class AStar<Domain> : IPathFinder<Domain>
 		}
 
 		Node root = new Node( null, 0, 0, start );
-		PriorityQueue<float, Node> pq = new PriorityQueue<float, Node>();
+		Brirario.Collections.PriorityQueue<float, Node> pq = new Brirario.Collections.PriorityQueue<float, Node>();
 		pq.Enqueue( root, 0 );
 		// found holds values already expanded. cost holds nodes still queued, keyed by value, so
 		// each value is queued at most once.

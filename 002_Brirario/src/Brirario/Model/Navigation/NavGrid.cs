@@ -131,16 +131,16 @@ public class NavGrid
 		}
 
 		//Convert the path back to the original fractional space
-		float remainder_ix0 = x0 - (float)Math.Round( x0 );
-		float remainder_iy0 = y0 - (float)Math.Round( y0 );
-		float remainder_ix1 = x1 - (float)Math.Round( x1 );
-		float remainder_iy1 = y1 - (float)Math.Round( y1 );
+		float remainder_ix0 = x0 - (float)ix0 / _subdivisions;
+		float remainder_iy0 = y0 - (float)iy0 / _subdivisions;
+		float remainder_ix1 = x1 - (float)ix1 / _subdivisions;
+		float remainder_iy1 = y1 - (float)iy1 / _subdivisions;
 
 		List<Utils.Tuple<float, float>> resultList = new List<Utils.Tuple<float, float>>();
 
-		// Example: a 4-cell path blends at 0, 0.25, 0.5 and 0.75, so the last point never gets the
-		// full end offset.
-		float percent = 1.0f / resultPath.Count;
+		// Example: a 4-cell path blends at 0, 1/3, 2/3 and 1, so the ends keep the exact start
+		// and end points.
+		float percent = resultPath.Count > 1 ? 1.0f / ( resultPath.Count - 1 ) : 0;
 
 		for( int index = 0; index < resultPath.Count; index++ )
 		{

@@ -54,17 +54,17 @@ namespace Brirario.Model.State
 			BaseState next = config.Create();
 			next.StateMachine = this;
 
+			if( null != config.Parent && !_configStack.Contains( config.Parent ) )
+			{
+				throw new ApplicationException( "Transition state " + state + " not part of current parent" );
+			}
+
 			// Exits and pops until the top is the target's parent. For a top-level target this
 			// empties both stacks.
 			while( _configStack.Count != 0 && config.Parent != _configStack.Peek() )
 			{
 				_configStack.Pop();
 				_stateStack.Pop().OnExit();
-			}
-
-			if( _configStack.Count != 0 && config.Parent != _configStack.Peek() )
-			{
-				throw new ApplicationException( "Transition state " + state + " not part of current parent" );
 			}
 
 			Log.Debug( "Moving to " + state );

@@ -107,6 +107,12 @@ namespace Brirario.Model.Steps
 				throw new ApplicationException( "Stepper needs to be started first" );
 			}
 
+			// Once finished, Next does nothing.
+			if( _current >= _steps.Count )
+			{
+				return;
+			}
+
 			if( _steps.Count == 0 )
 			{
 				Finish.Raise();
@@ -166,7 +172,8 @@ namespace Brirario.Model.Steps
 			{
 				if( _steps[index].GetType() == type )
 				{
-					_steps[_current].OnExit();
+					if( _current < _steps.Count )
+						_steps[_current].OnExit();
 					_current = index;
 					_steps[_current].OnEntry();
 					StepChange.Raise();
