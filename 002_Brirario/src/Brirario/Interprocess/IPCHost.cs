@@ -157,7 +157,7 @@ namespace Brirario.Interprocess
 			{
 				socket = ((Socket)ar.AsyncState).EndAccept(ar);
 			}
-			catch (ObjectDisposedException)
+			catch (Exception e) when (e is ObjectDisposedException || e is SocketException)
 			{
 				// Stop closed the listening socket while this accept was pending.
 				return;
