@@ -42,6 +42,10 @@ namespace UnityEngine
         static string tapPath;
         internal static GameObject tapped;
 
+        static readonly List<Action> nextFrame = new List<Action>();
+        /// <summary>Runs the action at the start of the next frame (for answers that arrive later, like a store's).</summary>
+        internal static void Post(Action action) { nextFrame.Add(action); }
+
         class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; }
 
         // ---------------- host API ----------------
@@ -59,6 +63,11 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             Input.BeginFrame(tapPath);
             tapPath = null;
+            var posted = nextFrame.ToArray(); nextFrame.Clear();
+            foreach (var a in posted)
+            {
+                try { a(); } catch (Exception e) { Debug.LogException(e); }
+            }
 
             RunStarts();
             fixedAccumulator += Time.deltaTime;
@@ -87,7 +96,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in objects.ToArray()) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrame.Clear();
             scenes.Clear(); layers.Clear();
             activeScene = -1; pendingScene = -1; fixedAccumulator = 0f; tapPath = null; tapped = null;
             Time.ResetClock(); Input.ResetState(); Resources.ClearCache();
@@ -193,7 +202,6 @@ namespace UnityEngine
             if (type.IsDefined(typeof(DisallowMultipleComponent), true) && g.GetComponent(type) != null) return null;
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectRef = g;
-            c.name = g.name;
             g.components.Add(c);
             if (depth > 0) Placeholders.Fill(c, depth);
             var mb = c as MonoBehaviour;
@@ -498,7 +506,7 @@ namespace UnityEngine
             {
                 if (c is Transform || c.destroyed) continue;
                 var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                n.gameObjectRef = g; n.name = c.name;
+                n.gameObjectRef = g;
                 var sb = c as Behaviour;
                 if (sb != null) ((Behaviour)n).enabledFlag = sb.enabledFlag;
                 g.components.Add(n);

@@ -11,7 +11,11 @@ namespace UnityEngine
         internal bool destroyed;
         string _name = "";
 
-        public string name { get { return _name; } set { _name = value ?? ""; } }
+        public string name
+        {
+            get { var c = this as Component; return c != null && c.gameObjectRef != null ? c.gameObjectRef.name : _name; }
+            set { var c = this as Component; if (c != null && c.gameObjectRef != null) c.gameObjectRef.name = value; else _name = value ?? ""; }
+        }
         public HideFlags hideFlags { get; set; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
