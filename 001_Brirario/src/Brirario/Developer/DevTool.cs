@@ -308,6 +308,22 @@ namespace Brirario.Developer
 		}
 
 		/// <summary>
+		/// A member whose attributes cannot be read (an attribute type that does not load) counts as
+		/// untagged, as GetTypesSafely skips what cannot be interrogated.
+		/// </summary>
+		static bool IsTagged( MemberInfo member, Type attribute )
+		{
+			try
+			{
+				return member.GetCustomAttributes( attribute, false ).Length > 0;
+			}
+			catch( TypeLoadException )
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
 		/// Scans every loaded assembly for static methods, public or not. Without FlattenHierarchy
 		/// each static method is found only on its declaring type, so it is seen once.
 		/// </summary>
@@ -317,7 +333,7 @@ namespace Brirario.Developer
 				from asm in AppDomain.CurrentDomain.GetAssemblies()
 				from type in GetTypesSafely( asm )
 				from method in type.GetMethods( BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic )
-				where method.GetCustomAttributes( typeof( DevCommandAttribute ), false ).Length > 0
+				where IsTagged( method, typeof( DevCommandAttribute ) )
 				select method;
 
 			foreach( var v in allCommands )
@@ -335,7 +351,7 @@ namespace Brirario.Developer
 				from asm in AppDomain.CurrentDomain.GetAssemblies()
 				from type in GetTypesSafely( asm )
 				from prop in type.GetProperties( BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic )
-				where prop.GetCustomAttributes( typeof( DevPropertyAttribute ), false ).Length > 0
+				where IsTagged( prop, typeof( DevPropertyAttribute ) )
 				select prop;
 
 			foreach( var p in allProps )
