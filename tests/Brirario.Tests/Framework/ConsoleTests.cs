@@ -48,7 +48,7 @@ namespace Brirario.Tests.Framework
             var input = (InputField)Field(console, "_inputField");
             var output = (LinkedList<string>)Field(console, "_buffer");
             foreach (var line in new[] { "up_fast", "add_one", "set speed 5", "get speed", "set fixed 1", "echo v=${speed} x=${x}",
-                                         "nope", "echo \"open", "fail", "help add_one" })
+                                         "nope", "echo \"open", "fail", "help add_one", "log nowhere" })
                 input.onEndEdit.Invoke(line);
             DevConsole.WriteLine("from code");
 
@@ -65,6 +65,7 @@ namespace Brirario.Tests.Framework
             Assert.Contains("Could not terminate open string", lines);
             Assert.Contains("Error: boom", lines);
             Assert.Contains("from code", lines);
+            Assert.Contains("No such context: nowhere", lines);
             ServiceLocator.Flush();
         }
     }

@@ -46,6 +46,12 @@ namespace Brirario.Tests.Framework
             Assert.InRange(r, 2f, 3f);
             Assert.Throws<ArgumentOutOfRangeException>(() => rand.Range(3, 2));
 
+            var root = new UnityEngine.GameObject("root");
+            new UnityEngine.GameObject("child").transform.SetParent(root.transform, false);
+            root.transform.DestroyChildren();
+            UnityEngine.EngineHost.Step(0.02f);
+            Assert.Equal(0, root.transform.childCount);
+
             Assert.Equal("Target", SymbolUtils.GetMethodInfo<int>(x => Target(x)).Name);
             Assert.Throws<ArgumentException>(() => SymbolUtils.GetMethodInfo<int, int>(x => x + 1));
         }
