@@ -9,7 +9,7 @@ namespace Brirario.Tests.Framework
     // F8 (logging through configured appenders) and F9 (diagnostic contexts and timers).
     public class LoggingTests
     {
-        const string Config =
+        internal const string Config =
             "{\"appenders\":{\"mem\":{\"output\":\"Brirario.Tests.Framework.MemoryOutput, Brirario.Tests\"," +
             "\"layout\":\"Brirario.Logging.PatternLayout\",\"pattern\":\"{level} {name}: {message}\"}}," +
             "\"loggers\":{\"root\":{\"level\":\"Info\",\"appenders\":[\"mem\"]}," +

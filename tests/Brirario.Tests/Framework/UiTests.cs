@@ -1,6 +1,8 @@
 using System.IO;
 using System.Reflection;
 using Brirario.Assets;
+using Brirario.Json;
+using Brirario.Logging;
 using Brirario.UI;
 using DradeLio;
 using UnityEngine;
@@ -71,16 +73,20 @@ namespace Brirario.Tests.Framework
             var resources = EngineHost.ResourcesFolder;
             EngineHost.ResourcesFolder = folder;
             var assets = new AssetService();
+            LogSystem.Initialize(JsonParser.ParseObject(LoggingTests.Config));
+            MemoryOutput.Lines.Clear();
             try
             {
                 Assert.Equal("hi", assets.Get<TextAsset>("note").text);
                 Assert.Null(assets.Get<TextAsset>("missing"));
+                Assert.Equal("Warn AssetService: Resource \"missing\" could not be loaded.", Assert.Single(MemoryOutput.Lines));
                 var prefab = Resources.Load<GameObject>("thing");
                 Assert.NotSame(prefab, assets.Get<GameObject>("thing"));
             }
             finally
             {
                 EngineHost.ResourcesFolder = resources;
+                LogSystem.Initialize(null);
             }
         }
     }
