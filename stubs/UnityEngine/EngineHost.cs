@@ -124,8 +124,13 @@ namespace UnityEngine
         }
         static void LoadSceneNow(int index)
         {
-            foreach (var g in objects.ToArray())
-                if (!g.destroyed && !g.isAsset && g.transform.parent == null && !g.keepOnLoad) DestroyNow(g);
+            // Objects made before any scene was loaded (by the start) count as the first scene's own.
+            if (activeScene >= 0)
+            {
+                foreach (var g in objects.ToArray())
+                    if (!g.destroyed && !g.isAsset && g.transform.parent == null && !g.keepOnLoad) DestroyNow(g);
+            }
+            else foreach (var g in objects) g.sceneIndex = index;
             activeScene = index;
             var s = scenes[index];
             s.Value?.Invoke(s.Key);
