@@ -29,7 +29,6 @@ namespace UnityEngine
         /// <summary>How many levels of blank placeholder objects fill a component's serialized references.</summary>
         public static int PlaceholderDepth = 2;
 
-        internal static bool creatingAsset;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();

@@ -14,7 +14,7 @@ namespace UnityEngine
         Transform _transform;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, EngineHost.creatingAsset) { }
+        public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name)
         {
             foreach (var t in components) AddComponent(t);

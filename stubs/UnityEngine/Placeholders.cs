@@ -93,10 +93,12 @@ namespace UnityEngine
             return poco;
         }
 
+        // A field named as a prefab holds an asset: its placeholder stays outside the scene (no messages).
         static Transform Child(GameObject owner, string name)
         {
-            var g = new GameObject(name, owner.isAsset);
-            g.transform.SetParent(owner.transform, false);
+            bool asset = owner.isAsset || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            var g = new GameObject(name, asset);
+            if (asset == owner.isAsset) g.transform.SetParent(owner.transform, false);
             return g.transform;
         }
 
