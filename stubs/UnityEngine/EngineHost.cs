@@ -29,7 +29,6 @@ namespace UnityEngine
         /// <summary>How many levels of blank placeholder objects fill a component's serialized references.</summary>
         public static int PlaceholderDepth = 2;
 
-        internal static bool creatingAsset;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -124,8 +123,13 @@ namespace UnityEngine
         }
         static void LoadSceneNow(int index)
         {
-            foreach (var g in objects.ToArray())
-                if (!g.destroyed && !g.isAsset && g.transform.parent == null && !g.keepOnLoad) DestroyNow(g);
+            // Objects made before any scene was loaded (by the start) count as the first scene's own.
+            if (activeScene >= 0)
+            {
+                foreach (var g in objects.ToArray())
+                    if (!g.destroyed && !g.isAsset && g.transform.parent == null && !g.keepOnLoad) DestroyNow(g);
+            }
+            else foreach (var g in objects) g.sceneIndex = index;
             activeScene = index;
             var s = scenes[index];
             s.Value?.Invoke(s.Key);
