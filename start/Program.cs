@@ -78,12 +78,20 @@ namespace Start
     {
         public static void Register()
         {
-            // Seam: each builder creates the scene's root objects (notes/jobs.md 1.5) once the
-            // game's classes for it are in the build; until then the scenes are empty.
-            EngineHost.RegisterScene(0, "Splash", scene => { });
-            EngineHost.RegisterScene(1, "Garage", scene => { });
-            EngineHost.RegisterScene(2, "Endless", scene => { });
-            EngineHost.RegisterScene(3, "Intro", scene => { });
+            EngineHost.RegisterScene(0, "Splash", Build);
+            EngineHost.RegisterScene(1, "Garage", Build);
+            EngineHost.RegisterScene(2, "Endless", Build);
+            EngineHost.RegisterScene(3, "Intro", Build);
+        }
+
+        /// <summary>
+        /// Seam: per scene, create its root objects here (notes/jobs.md 1.5: Splash gets a Main
+        /// Camera and a Splash with its splashImage, ...) once the game's classes for it are in
+        /// the build; until then the scenes are empty.
+        /// </summary>
+        static void Build(string scene)
+        {
+            Console.WriteLine("start: scene " + scene + " loaded");
         }
     }
 }
