@@ -58,6 +58,15 @@ namespace UnityEngine
         /// <summary>One engine frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy, scene change.</summary>
         public static void Step(float deltaTime)
         {
+            if (stepping) return;
+            stepping = true;
+            try { Frame(deltaTime); }
+            finally { stepping = false; }
+        }
+        static bool stepping;
+
+        static void Frame(float deltaTime)
+        {
             if (activeScene < 0 && pendingScene < 0 && scenes.ContainsKey(0)) LoadSceneNow(0);
             Time.Advance(deltaTime);
             Input.BeginFrame(tapPath);

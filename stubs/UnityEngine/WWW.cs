@@ -60,7 +60,8 @@ namespace UnityEngine
     /// <summary>An HTTP request started at construction; done when the reply (or the failure) is in.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        static readonly HttpClient client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate }) { Timeout = TimeSpan.FromSeconds(60) };
+        // The body comes as sent: the game unzips its server's replies itself.
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.None }) { Timeout = TimeSpan.FromSeconds(60) };
         readonly Task task;
         byte[] body = new byte[0];
         string err;
