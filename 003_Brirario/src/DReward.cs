@@ -372,6 +372,11 @@ public class DReward
         }
     }
 
+    public void SetItem(eItemID itemID, int specialID1, int specialID2, int specialID3, int specialID4, int specialID5, int amount)
+    {
+        SetItem(itemID, specialID1, specialID2, specialID3, specialID4, specialID5, 0, amount);
+    }
+
     /// <summary>
     /// Set an item to reward directly when item has special parameter
     /// </summary>
@@ -380,9 +385,7 @@ public class DReward
         switch (itemID)
         {
             case eItemID.mysteryBox:
-                DMysteryBox box = MysteryBoxDatas.GetMysteryBoxData(specialID1);
-                // Sets RewardAmount on the object returned by MysteryBoxDatas before storing it;
-                // that call is not checked for null here.
+                DMysteryBox box = new DMysteryBox(MysteryBoxDatas.GetMysteryBoxData(specialID1), specialID1, specialID2, specialID3, specialID4);
                 box.RewardAmount = specialID2;
                 SetItemAmount(box, amount);
                 break;
@@ -580,7 +583,7 @@ public class DReward
         }
     }
 
-    public string GetConsumeItemsStr(bool isUserItem, bool isGuildItem)
+    public string GetConsumeItemsStr(bool isUserItem = true, bool isGuildItem = false)
     {
         string retString = "";
 
@@ -613,7 +616,7 @@ public class DReward
         return retString;
     }
 
-    public string GetAddItemsStr(bool isUserItem, bool isGuildItem)
+    public string GetAddItemsStr(bool isUserItem = true, bool isGuildItem = false)
     {
         string retString = "";
 

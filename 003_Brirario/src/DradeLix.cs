@@ -91,16 +91,15 @@ public class Balance
 
         _VehicleDatas.Clear ();
         VehicleDatas.LoadVehicleDatas (mbStrings[4]);
-        // Dictionary.Add throws on a repeated vehicleID, so duplicate rows abort Init partway
-        // through, leaving later tables stale and IsValid false.
+        // A repeated id keeps its last row.
         for (int i = 0; i < VehicleDatas.datas.Count; i++) {
-            _VehicleDatas.Add (VehicleDatas.datas [i].vehicleID, VehicleDatas.datas [i]);
+            _VehicleDatas[VehicleDatas.datas [i].vehicleID] = VehicleDatas.datas [i];
         }
 
         _WeaponDatas.Clear ();
         WeaponDatas.LoadWeaponDatas (mbStrings[5]);
         for (int i=0; i<WeaponDatas.datas.Count; i++) {
-            _WeaponDatas.Add (WeaponDatas.datas [i].partID, WeaponDatas.datas [i]);
+            _WeaponDatas[WeaponDatas.datas [i].partID] = WeaponDatas.datas [i];
         }
 
 		_ItemDatas.Clear ();
@@ -108,7 +107,7 @@ public class Balance
 		for (int i=0; i<ItemDatas.datas.Count; i++) {
 			// Items are keyed by "itemID;specialID", so one ItemID can have several entries that
 			// differ by SpecialID. Item 12 with special 3 becomes "12;3".
-			_ItemDatas.Add (GetItemUniqueKey((int)ItemDatas.datas [i].ItemID, ItemDatas.datas [i].SpecialID), ItemDatas.datas [i]);
+			_ItemDatas[GetItemUniqueKey((int)ItemDatas.datas [i].ItemID, ItemDatas.datas [i].SpecialID)] = ItemDatas.datas [i];
 		}
 
         _GeneralDatas.Clear ();

@@ -66,14 +66,10 @@ public class VehicleDatas
 	{
 		if(this.fuelUpgradeValues!=null)
 		{
-			// Asking for a missing level inserts a placeholder list holding only 0, so lookups
-			// permanently add keys and change Count and GetEvolveLevels results.
+			// A missing level gives a placeholder list holding only 0; the table is not changed.
 			if(!fuelUpgradeValues.ContainsKey(evolveLevel))
-				this.fuelUpgradeValues.Add(evolveLevel,new List<float>(){0});
-			// Compares the number of keys, not the level, against evolveLevel; with keys 0 and 1
-			// present, level 2 returns null even after the insert above.
-			if(this.fuelUpgradeValues.Count>evolveLevel)
-				return this.fuelUpgradeValues[evolveLevel];
+				return new List<float>(){0};
+			return this.fuelUpgradeValues[evolveLevel];
 		}
 		return null;
 	}
@@ -81,8 +77,8 @@ public class VehicleDatas
 	{
 		if(this.fuelUpgradeValues!=null)
 		{
-			if(!fuelUpgradeValues.ContainsKey(evolveLevel))
-				this.fuelUpgradeValues.Add(evolveLevel,new List<float>(){0});
+			if(!fuelUpgradeValues.ContainsKey(evolveLevel) && level!=0)
+				return 0;
 			// Step 0 of a level means "before any upgrade": it carries over the last value of the
 			// previous level, or the stock fuel for the first level.
 			if(level==0)
@@ -174,7 +170,7 @@ public class VehicleDatas
 		if(this.armorUpgradeValues!=null)
 		{
 			if(!this.armorUpgradeValues.ContainsKey(evolveLevel))
-				this.armorUpgradeValues.Add(evolveLevel,new List<float>(){0});
+				return new List<float>(){0};
 			return this.armorUpgradeValues[evolveLevel];
 		}
 		return null;
@@ -183,8 +179,8 @@ public class VehicleDatas
 	{
 		if(this.armorUpgradeValues!=null)
 		{
-			if(!this.armorUpgradeValues.ContainsKey(evolveLevel))
-				this.armorUpgradeValues.Add(evolveLevel,new List<float>(){0});
+			if(!this.armorUpgradeValues.ContainsKey(evolveLevel) && level!=0)
+				return 0;
 			// Same carry-over rule as fuel: step 0 of level n equals the final armor value of
 			// level n-1, else the stock armor.
 			if(level==0)
@@ -384,14 +380,14 @@ public class VehicleDatas
 								eItemID abilType=(eItemID)Util_Server.Int_TryParse(currSplit[index++]);
 								int abilLvl=Util_Server.Int_TryParse(currSplit[index++]);
 								// Each of the three ability slots is added with amount 1, with the
-								// level carried in the item itself.
-								parameters.abilities.AddItem(new DItem(abilType,abilLvl),1);
+								// level carried in the item itself; an empty slot (id 0) is skipped.
+								if(abilType>eItemID.coin) parameters.abilities.AddItem(new DItem(abilType,abilLvl),1);
 								eItemID abilType2=(eItemID)Util_Server.Int_TryParse(currSplit[index++]);
 								int abilLvl2=Util_Server.Int_TryParse(currSplit[index++]);
-								parameters.abilities.AddItem(new DItem(abilType2,abilLvl2),1);
+								if(abilType2>eItemID.coin) parameters.abilities.AddItem(new DItem(abilType2,abilLvl2),1);
 								eItemID abilType3=(eItemID)Util_Server.Int_TryParse(currSplit[index++]);
 								int abilLvl3=Util_Server.Int_TryParse(currSplit[index++]);
-								parameters.abilities.AddItem(new DItem(abilType3,abilLvl3),1);
+								if(abilType3>eItemID.coin) parameters.abilities.AddItem(new DItem(abilType3,abilLvl3),1);
 								int displayOrder=Util_Server.Int_TryParse(currSplit[index++]);
 								bool isOnlyGift=Util_Server.Int_TryParse(currSplit[index++])==1;
 								bool isOnlyIAP=Util_Server.Int_TryParse(currSplit[index++])==1;
@@ -469,7 +465,7 @@ public class VehicleDatas
 								{
 									DReward reqs=new DReward();
 									int costC=Util_Server.Int_TryParse(currSplit[index++]);
-									if(GameDatas.USE_CASH_FOR_WEAPON_UPGRADE && costC>0)
+									if(GameDatas.USE_CASH_FOR_VEHICLE_UPGRADE && costC>0)
 										reqs.SetItemAmount(new DItem(eItemID.coin),costC);
 									int costBT=Util_Server.Int_TryParse(currSplit[index++]);
 									int costST=Util_Server.Int_TryParse(currSplit[index++]);

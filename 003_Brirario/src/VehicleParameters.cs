@@ -8,6 +8,9 @@ using System.Collections.Generic;
 [Serializable]
 public class VehicleParameters
 {
+	// The stat rows of the garage's stats panel, in its order.
+	public enum eStatGui { handling, speed, cash, score, hitResist, rageFillBonus, rageDuration, comboTime }
+
 	public float armor;
 
 	public float fuel;
@@ -178,12 +181,12 @@ public class VehicleParameters
 	}
 
 	/// <summary>
-	/// Attack sums hitPoint, damage, reload and flat hit-point modifiers, then scales by the guild
+	/// Attack sums hitPoint, damage, reload and flat attack modifiers, then scales by the guild
 	/// war multiplier.
 	/// </summary>
 	public float getAttackPoint()
 	{
-		return (this.hitPoint + this.getDamage() + this.getReload() + this.extras.GetModifierItemValue(eItemID.modifier_battle_hitPointAdd) + this.abilities.GetModifierItemValue(eItemID.modifier_battle_hitPointAdd)) * GameDatas.GUILD_WAR_AP_MULTILIER;
+		return (this.hitPoint + this.getDamage() + this.getReload() + this.extras.GetModifierItemValue(eItemID.modifier_battle_attackAdd) + this.abilities.GetModifierItemValue(eItemID.modifier_battle_attackAdd)) * GameDatas.GUILD_WAR_AP_MULTILIER;
 	}
 
 	public float getHitPointMultiplier()
@@ -265,7 +268,7 @@ public class VehicleParameters
 	/// Combines the vehicle model, equipped parts, vehicle modifiers, weapon and weapon modifiers.
 	/// Any null argument is skipped, and with all null the result is all zeros.
 	/// </summary>
-	public static VehicleParameters GetVehicleParameter(DVehicle dVehicle, DWeapon dWeapon, List<DPart> dParts)
+	public static VehicleParameters GetVehicleParameter(DVehicle dVehicle, DWeapon dWeapon, List<DPart> dParts = null)
 	{
 		VehicleParameters vehicleParameters = new VehicleParameters();
 		if (dVehicle != null && dVehicle.Data != null)

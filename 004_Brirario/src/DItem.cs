@@ -16,7 +16,7 @@ public class DItem
 	protected int _displayOrder = 0;
 	protected ItemDatas data;
 
-    public DItem(eItemID itemID, int specialID, string name, DReward price, int displayOrder) : this(itemID, specialID, 0, 0, name, price, displayOrder)
+    public DItem(eItemID itemID, int specialID, string name, DReward price = null, int displayOrder = 0) : this(itemID, specialID, 0, 0, name, price, displayOrder)
     {
     }
 
@@ -284,8 +284,8 @@ public class DItem
     /// specialID5 is not used. Returns null for none; guild flag and badge items take only the
     /// first special ID and no display order.
     /// </summary>
-    public static DItem Create(eItemID itemID, int specialID1, int specialID2, int specialID3, int specialID4, int specialID5, int
-            displayOrder)
+    public static DItem Create(eItemID itemID, int specialID1, int specialID2, int specialID3, int specialID4 = 0, int specialID5 = 0, int
+            displayOrder = 0)
     {
         if (itemID == eItemID.none) return null;
         switch (itemID)

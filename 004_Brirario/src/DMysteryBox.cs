@@ -133,18 +133,17 @@ public class DMysteryBox : DItem
     }
 
 	/// <summary>
-	/// Chance of a single draw: this ID's weight over all weights. If the ID appears more than once
-	/// only the last entry counts; if it is absent the result is 1 over the total weight.
+	/// Chance of a single draw: this ID's weights over all weights (0 if it is absent).
 	/// </summary>
 	public float GetItemChance(eItemID id)
 	{
-	    float chance = 1;
+	    float chance = 0;
 	    float totalProb = 0;
 	    for(int i = 0; i < _itemList.Count; i++)
 		{
 		    totalProb += _itemList[i].Probability;
 		    if (_itemList[i].Item.ItemID.Equals(id))
-                chance = _itemList[i].Probability;
+                chance += _itemList[i].Probability;
 		}
 
 		chance /= totalProb;
@@ -196,8 +195,7 @@ public class DMysteryBox : DItem
 		    foreach (var mItem in items)
 		    {
 		        probability += mItem.Probability;
-		        // Uses >=, so a draw of 0 goes to the first item even when its weight is 0.
-		        if (probability >= current)
+		        if (probability > current)
 		        {
 		            winner = mItem;
 		            break;

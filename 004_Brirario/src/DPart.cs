@@ -16,6 +16,10 @@ public class DPart : DItem
 		_equipped = used;
 		_owned = owned;
 	}
+
+	public DPart(int vehicleID, int partID) : this(vehicleID, partID, true, true)
+	{
+	}
 	
 	public DPart(int vehicleID, int partID, bool owned, Hashtable data) : base(eItemID.vehiclePart, vehicleID, partID)
 	{

@@ -272,7 +272,7 @@ public class DVehicle : DItem
 	/// <summary>
 	/// The VIP bonus is added only to a valid value, so -1 still signals no value.
 	/// </summary>
-	public float GetFuelVehicleParameterOnLevelWithVIP(int level, float vip)
+	public float GetFuelVehicleParameterOnLevelWithVIP(int level, float vip = 0f)
 	{
 		float v = GetVehicleParameterOnLevel(eVehicleParameters.fuel, level);
 		if (v >= 0) {
@@ -281,7 +281,7 @@ public class DVehicle : DItem
 		return v;
 	}
 
-	public float GetArmorVehicleParameterOnLevelWithVIP(int level, float vip)
+	public float GetArmorVehicleParameterOnLevelWithVIP(int level, float vip = 0f)
 	{
 		float v = GetVehicleParameterOnLevel(eVehicleParameters.armor, level);
 		if (v >= 0) {

@@ -12,7 +12,7 @@ public class GW_Manager
 	/// Works out one side only; the second side is passed as empty (id -1, no items), and only its
 	/// first result is returned.
 	/// </summary>
-	public static HPAndAPData GetBaseHpAndAP(int v_id, int v_evolveLevel, int v_fuelLevel, int v_armorLevel, int w_id, int w_evolveLevel, int w_damageLevel, int w_reloadLevel, bool useAttackBonus, string items_vehicle_abilities, string items_weapon_abilities, string items_vehicle_sockets, string items_weapon_sockets, string items_guildwar, string items_building, string items_player, float warProgress, Balance balance = null)
+	public static HPAndAPData GetBaseHpAndAP(int v_id, int v_evolveLevel, int v_fuelLevel, int v_armorLevel, int w_id, int w_evolveLevel, int w_damageLevel, int w_reloadLevel, bool useAttackBonus, string items_vehicle_abilities, string items_weapon_abilities = null, string items_vehicle_sockets = null, string items_weapon_sockets = null, string items_guildwar = null, string items_building = null, string items_player = null, float warProgress = 0f, Balance balance = null)
 	{
 		// The second side gets ids -1, zero levels and null item strings, so only index 0 carries
 		// meaningful values.
@@ -616,7 +616,7 @@ public class GW_Manager
 			{
 				if(DoLog)
 				{
-					LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.ATTACKER_MISSED : eCutScene.DEFENDER_MISSED);
+					LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.A_ATTACK_B_AND_B_DODGE : eCutScene.B_ATTACK_A_AND_A_DODGE);
 				}
 				F2.RecalcCritChanceAfterDodge();
 				F1.RecalcHpAfterEnemyDodge();
@@ -641,14 +641,14 @@ public class GW_Manager
 					{
 						if(DoLog)
 						{
-							LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.ATTACKER_WON_CRIT : eCutScene.DEFENDER_WON_CRIT);
+							LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.A_CRITICALHIT_KILL_B : eCutScene.B_CRITICALHIT_KILL_A);
 						}
 					}
 					else
 					{
 						if(DoLog)
 						{
-							LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.ATTACKER_WON : eCutScene.DEFENDER_WON);
+							LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.A_KILL_B : eCutScene.B_KILL_A);
 						}
 					}
 					Winner = F1;
@@ -673,7 +673,7 @@ public class GW_Manager
 					{
 						if(DoLog)
 						{
-							LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.DEFENDER_COUNTERED_WON : eCutScene.ATTACKER_COUNTERED_WON);
+							LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.A_ATTACK_B_AND_B_COUNTERATTACK_KILL_A : eCutScene.B_ATTACK_A_AND_A_COUNTERATTACK_KILL_B);
 						}
 						Winner = F2;
 						break;
@@ -684,7 +684,7 @@ public class GW_Manager
 				{
 					if(DoLog)
 					{
-						LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.ATTACKER_CRITICAL_HIT : eCutScene.DEFENDER_CRITICAL_HIT);
+						LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.A_CRITICALHIT_B : eCutScene.B_CRITICALHIT_A);
 					}
 					// A critical hit raises the defender's counter chance for later turns.
 					F2.RecalcCounterAttackChanceAfterCritical();
@@ -693,14 +693,14 @@ public class GW_Manager
 				{
 					if(DoLog)
 					{
-						LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.ATTACKER_COUNTERED : eCutScene.DEFENDER_COUNTERED);
+						LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.A_ATTACK_B_AND_B_COUNTERATTACK_A : eCutScene.B_ATTACK_A_AND_A_COUNTERATTACK_B);
 					}
 				}
 				else
 				{
 					if(DoLog)
 					{
-						LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.ATTACKER_HIT : eCutScene.DEFENDER_HIT);
+						LogBattleEvent(Attacker, Defender, evlist, ((object)F1 == (object)Attacker) ? eCutScene.A_ATTACK_B : eCutScene.B_ATTACK_A);
 					}
 				}
 			}
@@ -831,15 +831,15 @@ public class Fighter
 	/// Only these item ids affect a fighter; all others in the string are ignored.
 	/// </summary>
 	private static HashSet<int> itemlist = new HashSet<int>() {
-		(int) eItemID.modifier_battle_criticalAdd,
-		(int) eItemID.modifier_battle_dodgeAdd,
-		(int) eItemID.modifier_battle_counterAdd,
-		(int) eItemID.modifier_vehicle_criticalAdd,
-		(int) eItemID.modifier_vehicle_dodgeAdd,
-		(int) eItemID.modifier_vehicle_counterAdd,
-		(int) eItemID.modifier_weapon_criticalAdd,
-		(int) eItemID.modifier_weapon_dodgeAdd,
-		(int) eItemID.modifier_weapon_counterAdd,
+		(int) eItemID.modifier_battle_criticalChance,
+		(int) eItemID.modifier_battle_dodgeChance,
+		(int) eItemID.modifier_battle_counterChance,
+		(int) eItemID.modifier_battle_criticalChance_increasePerTurn,
+		(int) eItemID.modifier_battle_dodgeChance_increasePerTurn,
+		(int) eItemID.modifier_battle_counterChance_increasePerTurn,
+		(int) eItemID.modifier_battle_criticalChance_afterDodge,
+		(int) eItemID.modifier_battle_hitPointsAdd_afterEnemyDodge,
+		(int) eItemID.modifier_battle_counterChance_whenEnemyCrits,
 		(int) eItemID.debuff_0,
 		(int) eItemID.debuff_1,
 		(int) eItemID.debuff_2
@@ -967,34 +967,34 @@ public class Fighter
 
 				switch(itemID)
 				{
-					case (int)eItemID.modifier_battle_criticalAdd:
+					case (int)eItemID.modifier_battle_criticalChance:
 					{
 						IncreaseCriticalChance(itemChance);
 						break;
 					}
-					case (int)eItemID.modifier_battle_dodgeAdd:
+					case (int)eItemID.modifier_battle_dodgeChance:
 					{
 						IncreaseDodgeChance(itemChance);
 						break;
 					}
-					case (int)eItemID.modifier_battle_counterAdd:
+					case (int)eItemID.modifier_battle_counterChance:
 					{
 						IncreaseCounterChance(itemChance);
 						break;
 					}
 					// Vehicle items add nothing at once; they raise chances every round through
 					// RecalcChances.
-					case (int)eItemID.modifier_vehicle_criticalAdd:
+					case (int)eItemID.modifier_battle_criticalChance_increasePerTurn:
 					{
 						CriticalChanceIncrease += itemChance;
 						break;
 					}
-					case (int)eItemID.modifier_vehicle_dodgeAdd:
+					case (int)eItemID.modifier_battle_dodgeChance_increasePerTurn:
 					{
 						DodgeChanceIncrease += itemChance;
 						break;
 					}
-					case (int)eItemID.modifier_vehicle_counterAdd:
+					case (int)eItemID.modifier_battle_counterChance_increasePerTurn:
 					{
 						CounterAttackChanceIncrease += itemChance;
 						break;
@@ -1016,17 +1016,17 @@ public class Fighter
 					}
 					// Weapon items act on events: crit chance after dodging, HP when the enemy
 					// dodges, and counter chance after being critically hit.
-					case (int)eItemID.modifier_weapon_criticalAdd:
+					case (int)eItemID.modifier_battle_criticalChance_afterDodge:
 					{
 						IncCriticalChanceAfterDodge += itemChance;
 						break;
 					}
-					case (int)eItemID.modifier_weapon_dodgeAdd:
+					case (int)eItemID.modifier_battle_hitPointsAdd_afterEnemyDodge:
 					{
 						AddHitPointsAfterDodge += itemChance;
 						break;
 					}
-					case (int)eItemID.modifier_weapon_counterAdd:
+					case (int)eItemID.modifier_battle_counterChance_whenEnemyCrits:
 					{
 						IncCounterChanceAfterCrits += itemChance;
 						break;

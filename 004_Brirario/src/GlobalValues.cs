@@ -315,7 +315,9 @@ public enum eIAP
   /// </summary>
   none = 100,
   watch_video_coin,
-  watch_video_gold
+  watch_video_gold,
+  watch_video_challenge_ticket,
+  watch_video_endurance_ticket
 }
 
 public enum eLayer

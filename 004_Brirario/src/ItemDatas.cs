@@ -322,9 +322,8 @@ public class ItemDatas
             foreach (string a in strArray)
             {
                 string[] strArray1 = a.Split('#');
-                // The guard allows 6 fields but 18 are read; a row with 6 to 17 fields throws
-                // IndexOutOfRange, which aborts all remaining rows through the catch.
-                if (strArray1.Length >= 6)
+                // 18 fields are read; shorter rows are skipped.
+                if (strArray1.Length >= 18)
                 {
                     int num = 0;
                     eItemCategory category = (eItemCategory)Util_Server.Int_TryParse(strArray1[num++]);

@@ -42,10 +42,10 @@ public class MysteryBoxDatas {
 							DReward priceReward = new DReward(new Dictionary<DItem, int> { { gold, price } });
 
 							int type = Util_Server.Int_TryParse(boxInfos[index++]);
-							// Unknown type values fall back to COMMON instead of failing the load.
+							// Unknown type values fall back to none instead of failing the load.
 							DMysteryBox.eType boxType = Enum.IsDefined(typeof(DMysteryBox.eType), type)
 								? (DMysteryBox.eType)type
-								: DMysteryBox.eType.COMMON;
+								: DMysteryBox.eType.none;
 
 							
 							int requirePrestigePoint = Util_Server.Int_TryParse(boxInfos[index++]);

@@ -114,7 +114,7 @@ public static class Util_Server
 
 		int million = cash/1000000;
 		if (cash >= 1000000) {
-			cashStr += million + ",";
+			cashStr += (million >= 1000 ? million / 1000 + "," + IntAddLeadingZero(million % 1000) : million.ToString()) + ",";
 		}
 
 		// The lowest group is always padded to three digits, while the leading thousands group is
@@ -163,7 +163,7 @@ public static class Util_Server
 
 		long million = cash/1000000;
 		if (cash >= 1000000) {
-			cashStr += million + ",";
+			cashStr += (million >= 1000 ? million / 1000 + "," + IntAddLeadingZero((int)(million % 1000)) : million.ToString()) + ",";
 		}
 
 		if (cash >= 1000) {

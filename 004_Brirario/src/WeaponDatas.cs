@@ -85,10 +85,8 @@ public class WeaponDatas
         {
             if (!damageUpgradeValues.ContainsKey(evolveLevel))
             {
-                // Every per-level getter inserts a single-placeholder list for an unknown evolve
-                // level, so asking for a level changes the dictionary and can change what
-                // GetMaxDamageUpgradeValue, GetEvolveLevels and IsEvolveEnabled report afterwards.
-                damageUpgradeValues.Add(evolveLevel, new List<float> { 0 });
+                // An unknown evolve level gives a single-placeholder list; the table is not changed.
+                return new List<float> { 0 };
             }
             return damageUpgradeValues[evolveLevel];
         }
@@ -99,9 +97,9 @@ public class WeaponDatas
     {
         if (damageUpgradeValues != null)
         {
-            if (!damageUpgradeValues.ContainsKey(evolveLevel))
+            if (!damageUpgradeValues.ContainsKey(evolveLevel) && level != 0)
             {
-                damageUpgradeValues.Add(evolveLevel, new List<float> { 0 });
+                return 0;
             }
             if (level == 0)
             {
@@ -225,7 +223,7 @@ public class WeaponDatas
         {
             if (!cooldownUpgradeValues.ContainsKey(evolveLevel))
             {
-                cooldownUpgradeValues.Add(evolveLevel, new List<float> { 0 });
+                return new List<float> { 0 };
             }
             return cooldownUpgradeValues[evolveLevel];
         }
@@ -236,9 +234,9 @@ public class WeaponDatas
     {
         if (cooldownUpgradeValues != null)
         {
-            if (!cooldownUpgradeValues.ContainsKey(evolveLevel))
+            if (!cooldownUpgradeValues.ContainsKey(evolveLevel) && level != 0)
             {
-                cooldownUpgradeValues.Add(evolveLevel, new List<float> { 0 });
+                return 0;
             }
             if (level == 0)
             {
@@ -590,17 +588,16 @@ public class WeaponDatas
 
                             eItemID sA1 = (eItemID)Util_Server.Int_TryParse(kvp[index++]);
                             int sA1Count = Util_Server.Int_TryParse(kvp[index++]);
-                            // Each of the three ability slots is added even when its id or count
-                            // parses to zero.
-                            sP.abilities.AddItem(new DItem(sA1, sA1Count), 1);
+                            // Each of the three ability slots is added; an empty slot (id 0) is skipped.
+                            if (sA1 > eItemID.coin) sP.abilities.AddItem(new DItem(sA1, sA1Count), 1);
                             
                             eItemID sA2 = (eItemID)Util_Server.Int_TryParse(kvp[index++]);
                             int sA2Count = Util_Server.Int_TryParse(kvp[index++]);
-                            sP.abilities.AddItem(new DItem(sA2, sA2Count), 1);
+                            if (sA2 > eItemID.coin) sP.abilities.AddItem(new DItem(sA2, sA2Count), 1);
 
                             eItemID sA3 = (eItemID)Util_Server.Int_TryParse(kvp[index++]);
                             int sA3Count = Util_Server.Int_TryParse(kvp[index++]);
-                            sP.abilities.AddItem(new DItem(sA3, sA3Count), 1);
+                            if (sA3 > eItemID.coin) sP.abilities.AddItem(new DItem(sA3, sA3Count), 1);
 
                             int sortOrder = Util_Server.Int_TryParse(kvp[index++]);
                             bool eO1 = Util_Server.Int_TryParse(kvp[index++]) == 1;
@@ -632,6 +629,9 @@ public class WeaponDatas
                                 case eWeaponCollection.shotgun:
                                     randomDamage = 100;
                                     ammoID = eItemID.ammo_shotgun;
+                                    break;
+                                case eWeaponCollection.rocket:
+                                    ammoID = eItemID.ammo_rocket;
                                     break;
                             }
 
@@ -901,6 +901,12 @@ public class WeaponDatas
             }
         }
         return null;
+    }
+
+    // Weapon part types share the weapon part ids (above 2000).
+    public static WeaponDatas GetDatas(ePartType partType)
+    {
+        return GetDatas((int)partType);
     }
 
     public static WeaponDatas GetDatas(eItemID ammoID)

@@ -33,7 +33,8 @@ public enum eWeaponCollection
     /// Appended after rocket, which keeps the values of the earlier entries unchanged.
     /// </summary>
     rifle_turret,
-	max
+	max,
+	None = none
 };
 
 #endregion
@@ -249,6 +250,16 @@ public enum eTier
 	gm_guild = 106,
 
 	vehicle = 201,
+
+	// Other names the client code gives these tiers.
+	None = none,
+	eTier201 = vehicle,
+	veh_1 = vehicle,
+	SPECIAL_VEHICLE_1 = vehicle,
+	guild = gm_guild,
+	tierBeast = tier_MAX,
+	// Base of the hot-sale modes (vehicle id = tier - hotsale); not in the code, picked above the vehicle range.
+	hotsale = 301,
 };
 
 

@@ -65,6 +65,7 @@ namespace DradeLix{
 			GAME_ValidateReceiptIOS = 1011,
 			GAME_ValidateReceiptAndroid = 1012,
 			GAME_Checkconnection = 1013,
+			TEST_RespondForConnection = GAME_Checkconnection,
 			GAME_PVP_LoadOpponents = 1014,
 			GAME_GetServerTime = 1015,
 			GAME_PVP_SendScore = 1016,
@@ -228,6 +229,12 @@ namespace DradeLix{
 			ERROR_WWW = -10001,
 			ERROR_Server_maintenance = -10002,
 			ERROR_DB = -10003,
+			// The client's own failures below are named by the client code only; their values
+			// are picked next in this range.
+			ERROR_Connection = -10004,
+			ERROR_MISSING_CLIENT_TIME = -10005,
+			ERROR_WRONG_CLIENT_TIME = -10006,
+			InvalidToken = -10007,
 			/// <summary>
 			/// Banned is the only server code that is negative.
 			/// </summary>
@@ -237,6 +244,7 @@ namespace DradeLix{
 			/// Zero means success.
 			/// </summary>
 			None = 0,
+			NO_ERROR = None,
 			
 	
 			//User.php
@@ -268,6 +276,10 @@ namespace DradeLix{
 			AlreadyAMemberOfAGuild = 105,
 			GuildMembershipRequestExpired = 106,
 			GuildNameTaken = 107,
+			// Named by the client code only; values picked next in this range.
+			CantEquipMore = 108,
+			InsufficientResources = 109,
+			GuildCashLimitReached = 110,
 			
 			//guild war
 			GuildWar_InMatchmakingAlready = 301,
