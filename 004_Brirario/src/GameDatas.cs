@@ -42,6 +42,102 @@ public static partial class GameDatas
 	public static List<eItemID> SERVER_USER_SAVED_ITEMS = new List<eItemID>();
 	public static List<eItemID> SERVER_GUILD_SAVED_ITEMS = new List<eItemID>();
 
+	// Switches of the store and the game's features.
+	public static bool USE_REQUIREMENT = true;
+	public static bool USE_SPECIAL_OFFER = true;
+	public static bool USE_FLASH_SALE = true;
+	public static bool PVP_ENABLED = true;
+	public static bool GUILD_ENABLED = true;
+	public static bool GUILD_WAR_ENABLED = true;
+	public static bool GUILD_WAR_USE_ATTACKER_PENALTY = true;
+	public static bool GUILD_WAR_IS_SUDDEN_ATTACK_CONSUMES_ENERGY = true;
+	public static bool FACEBOOK_LIKE_ENABLED = false;
+
+	// Story level (tier, level id) at which a feature unlocks.
+	public static sUnlockTier BEASTMODE_UNLOCKLEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 2 };
+	public static sUnlockTier FAT_ZOMBIE_1_UNLOCKLEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 3 };
+	public static sUnlockTier COMBO_TUTORIAL_LEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 3 };
+	public static sUnlockTier JUMPER_ZOMBIE_1_UNLOCKLEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 4 };
+	public static sUnlockTier CUSTOMIZATION_UNLOCKLEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 5 };
+	public static sUnlockTier STRIKER_ZOMBIE_1_UNLOCKLEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 6 };
+	public static sUnlockTier PVP_UNLOCK_LEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 7 };
+	public static sUnlockTier BOUNTY_UNLOCK_LEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 8 };
+	public static sUnlockTier CARSERIES_UNLOCK_LEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 10 };
+	public static sUnlockTier GUILD_UNLOCK_LEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 12 };
+	public static int FORGE_TUTORIAL_LEVEL = 4;
+	public static int GUILD_UNLOCK_MINPRESTIGE = 100;
+
+	// Player and run values.
+	public static int USER_STARTER_COIN = 1000;
+	public static int USER_STARTER_GOLD = 10;
+	public static int SAVEDATA_PLAYTIME_SEC = 60;
+	public static float FUEL_CONSUMPTION_PER_SEC = 1f;
+	public static int REVIVE_FUEL_1 = 50, REVIVE_ARMOR_1 = 50, REVIVE_FUEL_2 = 100, REVIVE_ARMOR_2 = 100;
+	public static int GL_ADDFUEL_POWERUP = 20, GL_ADDARMOR_POWERUP = 20, GL_ADDAMMO_POWERUP = 1;
+	public static int GL_ADDARMOR_HIT_NORMAL_ZOMBIE = -1, GL_ADDARMOR_HIT_FAT_ZOMBIE = -5, GL_ADDARMOR_HIT_STRIKER = -5,
+		GL_ADDARMOR_HIT_BIG_CAR = -15, GL_ADDARMOR_HIT_CAR = -10, GL_ADDARMOR_HIT_EXPLODING_CAR = -15, GL_ADDARMOR_HIT_EXPLODABLE_CAR = -10,
+		GL_ADDARMOR_HIT_BRICK = -5, GL_ADDARMOR_HIT_BRICK_HARD = -10, GL_ADDARMOR_HIT_BIG_ROCK = -15, GL_ADDARMOR_HIT_BARREL = -5,
+		GL_ADDARMOR_HIT_LANDMINE = -20;
+	public static int GL_ADDBEASTMODE_HIT_ZOMBI_NORMAL = 2, GL_ADDBEASTMODE_HIT_ZOMBI_FAT = 5, GL_ADDBEASTMODE_HIT_ZOMBI_JUMPER = 4,
+		GL_ADDBEASTMODE_HIT_ZOMBI_STRIKER = 5, GL_ADDBEASTMODE_SHOT_ZOMBI_NORMAL = 2, GL_ADDBEASTMODE_SHOT_ZOMBI_STRIKER = 4,
+		GL_ADDBEASTMODE_EXPLODED_ZOMBIE_NORMAL = 2, GL_ADDBEASTMODE_POWERUP = 20;
+
+	// Ads, videos, flash sales and the bounty shop (seconds, percents, gold).
+	public static float ADS_SESSION_COOLDOWN_LVL_1 = 300f, ADS_SESSION_COOLDOWN_LVL_30 = 120f;
+	public static int REWARDED_VIDEO_SPEEDUP_TIME_EXPLORE = 900;
+	public static int FLASH_SALE_START_DELAY = 3600, FLASH_SALE_DURATION = 3600, FLASH_SALE_COOLDOWN = 86400;
+	public static int FLASH_SALE_DISCOUNT = 1, FLASH_SALE_BIG_BUNDLE_CHANCE = 20;
+	public static int BOUNTY_SHOP_REFRESH_GOLD = 10, BOUNTY_SHOP_REFRESH_TIME = 86400;
+	public static int FACEBOOK_LIKE_GOLD = 10;
+
+	// PvP.
+	public static int PVP_EASY_SCORE_WIN = 10, PVP_MEDIUM_SCORE_WIN = 20, PVP_HARD_SCORE_WIN = 30;
+	public static int PVP_SKULL_REWARD_WINNER = 3, PVP_SKULL_REWARD_LOSER = 1;
+	public static int PVP_WINNER_CHEAT = 0, PVP_LOSER_CHEAT = 0, PVP_SCORE_SCATTER = 10;
+
+	// Guilds and guild war.
+	public static int GUILD_CREATION_COIN_PRICE = 10000, GUILD_DONATE_AMOUNT = 1;
+	public static int GUILD_WAR_ATTACKING_SAME_OPPONENT_PENALTY_SEC = 3600;
+	public static int GUILD_WAR_BATTLE_EXTRA_ATTACK_HP_VALUE = 10;
+	public static int GUILD_WAR_WARPOINT_FOR_WINNING_WAR = 100, GUILD_WAR_WARPOINT_FOR_CAPTURING_MIDDLE_BUILDING = 50;
+	public static DReward GUILD_WAR_ATTACKING_SAME_OPPONENT_SKIP_PRICE = new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.gold), 10 } });
+	public static DReward GUILD_WAR_BATTLE_EXTRA_ATTACK_PRICE = new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.gold), 10 } });
+	public static DReward GUILD_WAR_BATTLE_SHOW_WINNING_CHANCE_PRICE = new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.gold), 5 } });
+
+	// Timers: seconds a rewarded video takes off, and the gold price factor to finish early.
+	public static float GetVideoSpeedUpTime(eTimerType type) { return 900f; }
+	public static float GetSpeedUpMultiplier(eTimerType type) { return 1f; }
+	/// <summary>
+	/// Extra percent on an IAP pack while a coin or gold multiplier event is on: the live-ops entry's
+	/// first extra parameter (0 when no such event).
+	/// </summary>
+	public static int GetHolidayContentIAPMul(eIAP iap)
+	{
+		LiveOpsDatas lod = null;
+		if (iap >= eIAP.coin_pack_1 && iap <= eIAP.coin_pack_4 && holidayContentsEnabled.isCoinMultiplier)
+			lod = LiveOpsDatas.Get(LiveOpsDatas.eType.coinMultiplier, 0);
+		else if (iap >= eIAP.gold_pack_1 && iap <= eIAP.gold_pack_4 && holidayContentsEnabled.isGoldMultiplier)
+			lod = LiveOpsDatas.Get(LiveOpsDatas.eType.goldMultiplier, 0);
+		return lod != null ? lod.ExtraParam : 0;
+	}
+
+	// Gold price to open forge slot idx.
+	public static int GetForgeUnlockGoldPrice(int idx) { return 50 * (idx + 1); }
+
+	/// <summary>
+	/// The lower-grade tokens that forge (step by step) into the given one, from the forge data.
+	/// </summary>
+	public static List<eItemID> GetBeforeTokens(eItemID token)
+	{
+		List<eItemID> before = new List<eItemID>();
+		IForgeableItem from = ItemDatas.GetForgeableItemByToItem(new DItem(token));
+		while (from != null && !before.Contains(((DItem)from).ItemID)) {
+			before.Add(((DItem)from).ItemID);
+			from = ItemDatas.GetForgeableItemByToItem(new DItem(((DItem)from).ItemID));
+		}
+		return before;
+	}
+
 	/// <summary>
 	/// Which live-ops events, seasons and sales are on; LiveOpsDatas.LoadBalance sets the flags.
 	/// </summary>
