@@ -107,7 +107,8 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrame.Clear();
             scenes.Clear(); layers.Clear();
             activeScene = -1; pendingScene = -1; fixedAccumulator = 0f; tapPath = null; tapped = null;
-            Time.ResetClock(); Input.ResetState(); Resources.ClearCache();
+            Time.ResetClock(); Input.ResetState(); Resources.ClearCache(); Application.ResetState();
+            TouchScreenKeyboard.ResetState(); Purchasing.StoreStandIn.Reset();
         }
 
         // ---------------- scenes ----------------
@@ -321,8 +322,11 @@ namespace UnityEngine
         {
             var m = FindMethod(b.GetType(), name, !noArg);
             if (m == null) return null;
-            try { return m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+            var ps = m.GetParameters();
+            if (ps.Length == 1 && arg == null && ps[0].ParameterType.IsValueType) arg = Activator.CreateInstance(ps[0].ParameterType);
+            try { return m.Invoke(b, ps.Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+            catch (ArgumentException e) { Debug.LogException(e); return null; }
         }
 
         /// <summary>Sends a message with one argument (OnApplicationPause(bool) and the like) to every live behaviour.</summary>

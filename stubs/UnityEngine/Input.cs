@@ -105,6 +105,7 @@ namespace UnityEngine
     {
         /// <summary>The keyboard the game opened last (a test types into it and closes it).</summary>
         public static TouchScreenKeyboard current { get; private set; }
+        internal static void ResetState() { current = null; }
         public string text { get; set; }
         public bool active { get; set; }
         public bool done { get; set; }

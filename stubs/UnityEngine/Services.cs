@@ -121,6 +121,7 @@ namespace UnityEngine
         /// <summary>The last address given to OpenURL (nothing is opened).</summary>
         public static string lastOpenedURL { get; private set; }
 
+        internal static void ResetState() { quitRequested = false; lastOpenedURL = null; }
         public static void Quit() { quitRequested = true; EngineHost.SendToAll("OnApplicationQuit", null); }
         public static void OpenURL(string url) { lastOpenedURL = url; }
         public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
