@@ -1,0 +1,5 @@
+public enum eLocalNotificationRepeatInterval
+{
+    Never,
+    Week
+}
