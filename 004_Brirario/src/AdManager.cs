@@ -1,3 +1,4 @@
+// Stand-in for the video ad networks (PluginManager.ads): no ad service, so no video is ever cached.
 using System;
 
 /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in for the device services (PluginManager.core): local notifications are kept in the process, no store review opens.
 using System;
 using System.Collections.Generic;
 

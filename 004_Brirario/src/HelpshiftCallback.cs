@@ -1,6 +1,4 @@
-/// <summary>
-/// Replies waiting in the support conversation; the support stand-in has none.
-/// </summary>
+// Stand-in for the support-chat service's unread-reply counter: there are never any replies.
 public static class HelpshiftCallback
 {
     public static int UnReadMessageCount = 0;

@@ -1,3 +1,4 @@
+// Stand-in for the support-chat service (PluginManager.Support): shows nothing, keeps nothing.
 using System.Collections.Generic;
 
 /// <summary>
