@@ -121,7 +121,7 @@ public static class MiniJSON
         }
         else if (value is IConvertible && !(value is Enum) && !(value is DateTime) && !(value is DBNull))
         {
-            w.WriteRawValue(Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture));
+            w.WriteRawValue(Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture), true);
         }
         else
         {
