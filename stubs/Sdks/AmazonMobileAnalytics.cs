@@ -1,7 +1,4 @@
 // Stand-in for the AWS Mobile Analytics and Cognito SDK for Unity (Amazon.*): recorded events go nowhere outside the process.
-namespace Amazon { }
-namespace Amazon.Runtime { }
-namespace Amazon.CognitoIdentity { }
 
 namespace Amazon.MobileAnalytics.MobileAnalyticsManager
 {

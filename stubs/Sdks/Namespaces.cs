@@ -1,4 +1,5 @@
 // Stand-ins for the outside namespaces that the game only imports and takes no type from: empty declarations.
+// An empty namespace is seen only inside its own assembly, so Brirario.csproj compiles this file, not Sdks.csproj.
 namespace Beldavo { }
 namespace Cookie.Stores { }
 namespace DG.Tweening { }
@@ -17,3 +18,11 @@ namespace USR { }
 namespace Xft { }
 namespace ZenFulcrum.EmbeddedBrowser { }
 namespace ZennoNorClient { }
+namespace Amazon.Runtime { }
+namespace Amazon.CognitoIdentity { }
+namespace GameMessages { }
+namespace GameResource { }
+namespace P31 { }
+namespace P31RestKit { }
+namespace p31.rest.json { }
+namespace p31.rest.request { }

@@ -24,7 +24,3 @@ namespace Prime31
     }
 }
 
-namespace P31 { }
-namespace P31RestKit { }
-namespace p31.rest.json { }
-namespace p31.rest.request { }
