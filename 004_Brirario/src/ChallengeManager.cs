@@ -21,6 +21,20 @@ public class ChallengeManager
 	}
 	
 	/// <summary>
+	/// Completions per challenge level and star count.
+	/// </summary>
+	private readonly System.Collections.Generic.Dictionary<int, ChallengeComplete> completes = new System.Collections.Generic.Dictionary<int, ChallengeComplete>();
+
+	/// <summary>
+	/// How often the level was completed with the given stars; null when never.
+	/// </summary>
+	public ChallengeComplete GetChallengeComplete(int levelID, int stars)
+	{
+		ChallengeComplete cc;
+		return completes.TryGetValue(levelID * 10 + stars, out cc) ? cc : null;
+	}
+
+	/// <summary>
 	/// Sends the level ID and star count as one game request. Parameters are added without clearing
 	/// first, so anything left over from an earlier request goes out with them.
 	/// </summary>
@@ -31,6 +45,16 @@ public class ChallengeManager
 		ServerCommunication.Instance.AddParams("st", stars + "");
 		
 		ServerCommunication.Instance.StartGameRequest(OnChallengeCompletedAdded, OnChallengeCompletedAddedFailed, null);
+
+		ChallengeComplete cc = GetChallengeComplete(levelID, stars);
+		if (cc == null)
+		{
+			completes[levelID * 10 + stars] = new ChallengeComplete(levelID, stars, 1);
+		}
+		else
+		{
+			cc.Count++;
+		}
 	}	
 	
 	/// <summary>

@@ -56,6 +56,29 @@ public class GMExplore : GameMode
 	}
 
 	/// <summary>
+	/// The expedition diary so far as one text, an entry a line in time order.
+	/// </summary>
+	public static string GetDiary(TimerSaveData timerSaveData, int levelID)
+	{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		var entries = ScavengeDatas.GetDiary(timerSaveData, levelID);
+		if (entries != null)
+		{
+			var times = new System.Collections.Generic.List<int>(entries.Keys);
+			times.Sort();
+			foreach (int time in times)
+			{
+				foreach (var text in entries[time].Texts)
+				{
+					if (sb.Length > 0) sb.Append('\n');
+					sb.Append(text.GetText());
+				}
+			}
+		}
+		return sb.ToString();
+	}
+
+	/// <summary>
 	/// Returns null when the mystery box ID is unknown.
 	/// </summary>
 	public override DReward GetReward()

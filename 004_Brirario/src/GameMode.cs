@@ -35,6 +35,8 @@ public class GameMode
     public bool IsInverseControl = false;
     public eLevelMode LevelMode = eLevelMode.level;
     public bool IsNight = false;
+    public eNewFeatureOnLevel newFeature = eNewFeatureOnLevel.none;
+    public bool IsTurretMode { get { return LevelMode == eLevelMode.turret; } }
     public int Energy = 1;
     public int PrestigePoint = 1;
     public int skipPrice = 1;

@@ -264,6 +264,9 @@ public class Mission
         GW_DonateXCash,
         GW_GetXWarPoint,
         GW_PlayXBattles,
+
+        // The balance tables mark an empty mission slot with 0.
+        None = NoEvent,
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ public class MissionRequirement
     {
     };
 
-    public MissionRequirement(RequirementType rType, float param, List<int> missionID)
+    public MissionRequirement(RequirementType rType, float param, List<int> missionID = null)
     {
         this.rType = rType;
         this.param = param;

@@ -1,7 +1,7 @@
 /// <summary>
-/// New-feature badge kind on a map button; None shows no badge.
+/// Older name for the new-feature kinds of a map button: None shows no badge.
 /// </summary>
-public enum NewFeatureType_v2
+public static class NewFeatureType_v2
 {
-    None,
+    public const eNewFeatureOnLevel None = eNewFeatureOnLevel.none;
 }

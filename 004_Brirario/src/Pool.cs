@@ -16,9 +16,9 @@ public class Pool
     public int count = 5;
     public bool prewarm = true;
 
-    [NonSerialized]
+    [System.NonSerialized]
     public List<PoolObject> actived_objects = new List<PoolObject>();
-    [NonSerialized]
+    [System.NonSerialized]
     public List<PoolObject> deactived_objects = new List<PoolObject>();
 
     private Transform parent;

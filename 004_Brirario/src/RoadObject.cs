@@ -107,7 +107,9 @@ public class RoadObject : PoolObject
         zombieNormal = 9,
         MIN_PART = 10,
         part_slicer = 11,
-        MAX_PART = 12
+        MAX_PART = 12,
+        car = 13,
+        none = 14
     };
 
     public eRoadObjectType type;

@@ -111,7 +111,7 @@ public class RoadObjectGenerator : MonoBehaviour
         {
             TurretPatternList = (Transform)UnityEngine.Object.Instantiate(Resources.LoadAll<Transform>("Patterns/Turret/" + gameMode.levelID.ToString())[0], patternsParent);
         }
-        else if (gameMode.LevelMode == eLevelMode.classic)
+        else if (gameMode.LevelMode == eLevelMode.level)
         {
             eTier t = gameMode.tier;
             int lvl = gameMode.levelID;
@@ -935,7 +935,7 @@ public class RoadObjectGenerator : MonoBehaviour
                         // spacing rules. Other modes only route the generic powerup_in_pattern
                         // placeholder. The element's type is overwritten, so the pattern asset
                         // keeps the result.
-                        if (GameLogic.Instance.gameMode.LevelMode == eLevelMode.classic || GameLogic.Instance.gameMode.LevelMode == eLevelMode.pvp)
+                        if (GameLogic.Instance.gameMode.LevelMode == eLevelMode.level || GameLogic.Instance.gameMode.LevelMode == eLevelMode.pvp)
                         {
                             if (element.type == RoadObject.eRoadObjectType.powerup_in_pattern || element.type == RoadObject.eRoadObjectType.powerup_fuel ||
                                     element.type == RoadObject.eRoadObjectType.powerup_nitro || element.type == RoadObject.eRoadObjectType.powerup_repairkit ||
@@ -1318,7 +1318,7 @@ public class RoadObjectGenerator : MonoBehaviour
 
     public void OnDie()
     {
-        if (GameLogic.Instance.gameMode.LevelMode == eLevelMode.classic && GameLogic.Instance.vehicle.vehiclePhysics.isOutOfFuel)
+        if (GameLogic.Instance.gameMode.LevelMode == eLevelMode.level && GameLogic.Instance.vehicle.vehiclePhysics.isOutOfFuel)
         {
             StartCoroutine(DelayZombies());
         }

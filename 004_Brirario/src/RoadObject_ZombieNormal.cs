@@ -1596,7 +1596,7 @@ public class RoadObject_ZombieNormal : RoadObject
   /// saw score, missions, achievements and power meter progress. Mode 2 applies a random hit look.
   /// Mode 0 only ragdolls.
   /// </summary>
-  protected void RagdollMode(bool enable, int mode)
+  protected void RagdollMode(bool enable, int mode = 0)
   {
     if( enable )
       lastRagdollTime = Time.time;

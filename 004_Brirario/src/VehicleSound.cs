@@ -48,7 +48,6 @@ public class VehicleSound : MonoBehaviour
     {
         if (pvpEngine != null)
         {
-            pvpEngine.panStereo = second ? 0.5f : -0.5f;
             pvpEngine.volume = 1f;
             pvpEngine.Play();
         }
