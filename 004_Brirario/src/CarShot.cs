@@ -29,7 +29,7 @@ public class CarShot : MonoBehaviour {
 		if(needPostEffect) {
 			var texture = Brirario.Game.ResourceManaging.AssetBundleManager.LoadResource<Texture2D>("basic", "world", false);
 			postEffect.ColorCorrection_Blend_Factor = 0;
-			postEffect.ChangeLUT_Jani(texture, 0);
+			postEffect.ChangeLUT_Zalvevio(texture, 0);
 		}
 
 		camera.gameObject.SetActive(true);

@@ -167,6 +167,8 @@ public static class MissionSystem
     {
         if (tier == eTier.gm_pvp)
             return PvPManager.gameMode;
+        if (tier == eTier.gm_guild)
+            return GuildManager.gameMode;
 
         foreach (GameMode gm in MissionLevels)
         {

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 public class ParticleDummy : MonoBehaviour {
     public enum eParticleType {
         NitroFX,
-        ShiftFX
+        ShiftFX,
+        Normal
     }
 
 
