@@ -29,7 +29,6 @@ namespace UnityEngine
         /// <summary>How many levels of blank placeholder objects fill a component's serialized references.</summary>
         public static int PlaceholderDepth = 2;
 
-        internal static bool creatingAsset;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -41,6 +40,10 @@ namespace UnityEngine
         static float fixedAccumulator;
         static string tapPath;
         internal static GameObject tapped;
+
+        static readonly List<Action> nextFrame = new List<Action>();
+        /// <summary>Runs the action at the start of the next frame (for answers that arrive later, like a store's).</summary>
+        internal static void Post(Action action) { nextFrame.Add(action); }
 
         class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; }
 
@@ -55,10 +58,24 @@ namespace UnityEngine
         /// <summary>One engine frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy, scene change.</summary>
         public static void Step(float deltaTime)
         {
+            if (stepping) return;
+            stepping = true;
+            try { Frame(deltaTime); }
+            finally { stepping = false; }
+        }
+        static bool stepping;
+
+        static void Frame(float deltaTime)
+        {
             if (activeScene < 0 && pendingScene < 0 && scenes.ContainsKey(0)) LoadSceneNow(0);
             Time.Advance(deltaTime);
             Input.BeginFrame(tapPath);
             tapPath = null;
+            var posted = nextFrame.ToArray(); nextFrame.Clear();
+            foreach (var a in posted)
+            {
+                try { a(); } catch (Exception e) { Debug.LogException(e); }
+            }
 
             RunStarts();
             fixedAccumulator += Time.deltaTime;
@@ -87,10 +104,11 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in objects.ToArray()) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrame.Clear();
             scenes.Clear(); layers.Clear();
             activeScene = -1; pendingScene = -1; fixedAccumulator = 0f; tapPath = null; tapped = null;
-            Time.ResetClock(); Input.ResetState(); Resources.ClearCache();
+            Time.ResetClock(); Input.ResetState(); Resources.ClearCache(); Application.ResetState();
+            TouchScreenKeyboard.ResetState(); Purchasing.StoreStandIn.Reset();
         }
 
         // ---------------- scenes ----------------
@@ -115,8 +133,13 @@ namespace UnityEngine
         }
         static void LoadSceneNow(int index)
         {
-            foreach (var g in objects.ToArray())
-                if (!g.destroyed && !g.isAsset && g.transform.parent == null && !g.keepOnLoad) DestroyNow(g);
+            // Objects made before any scene was loaded (by the start) count as the first scene's own.
+            if (activeScene >= 0)
+            {
+                foreach (var g in objects.ToArray())
+                    if (!g.destroyed && !g.isAsset && g.transform.parent == null && !g.keepOnLoad) DestroyNow(g);
+            }
+            else foreach (var g in objects) g.sceneIndex = index;
             activeScene = index;
             var s = scenes[index];
             s.Value?.Invoke(s.Key);
@@ -193,7 +216,6 @@ namespace UnityEngine
             if (type.IsDefined(typeof(DisallowMultipleComponent), true) && g.GetComponent(type) != null) return null;
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectRef = g;
-            c.name = g.name;
             g.components.Add(c);
             if (depth > 0) Placeholders.Fill(c, depth);
             var mb = c as MonoBehaviour;
@@ -300,8 +322,11 @@ namespace UnityEngine
         {
             var m = FindMethod(b.GetType(), name, !noArg);
             if (m == null) return null;
-            try { return m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+            var ps = m.GetParameters();
+            if (ps.Length == 1 && arg == null && ps[0].ParameterType.IsValueType) arg = Activator.CreateInstance(ps[0].ParameterType);
+            try { return m.Invoke(b, ps.Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+            catch (ArgumentException e) { Debug.LogException(e); return null; }
         }
 
         /// <summary>Sends a message with one argument (OnApplicationPause(bool) and the like) to every live behaviour.</summary>
@@ -498,7 +523,7 @@ namespace UnityEngine
             {
                 if (c is Transform || c.destroyed) continue;
                 var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                n.gameObjectRef = g; n.name = c.name;
+                n.gameObjectRef = g;
                 var sb = c as Behaviour;
                 if (sb != null) ((Behaviour)n).enabledFlag = sb.enabledFlag;
                 g.components.Add(n);
