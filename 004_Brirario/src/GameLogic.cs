@@ -714,7 +714,7 @@ public class GameLogic : MonoBehaviour
 
         DReward ammo = new DReward();
         ammo.AddItem(new DItem(w.Datas.ammoID, 0), used);
-        User.Me.Inventory.ConsumeItem(ammo, null, null, "Ammo");
+        User.Me.Inventory.ConsumeItem(ammo, null, error => Debug.LogError("Ammo use failed: " + error), "Ammo");
         w.starterMagazines = w.magazines;
     }
 

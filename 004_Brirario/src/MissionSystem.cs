@@ -328,7 +328,8 @@ public static class MissionSystem
                 }
                 else
                 {
-                    gm.missionParams[i] = param;
+                    // A value that carries over runs keeps its best.
+                    gm.missionParams[i] = m.isOneMatch ? param : Mathf.Max(gm.missionParams[i], param);
                 }
             }
             gm.OnEvent(type, param, isAddition);
