@@ -13,14 +13,16 @@ using UnityEngine;
 public static class MissionSystem
 {
     /// <summary>
-    /// Positions of the level tables among the balance text's "|||" sections.
+    /// Positions of the level tables among the balance text's "|||" sections (CGame.eBalanceType
+    /// level, endurance, challange and turret as the balance lays them out; explore locations and
+    /// road lists follow the last table, items).
     /// </summary>
-    public const int SECTION_LEVELS = 8;
-    public const int SECTION_TURRET = 9;
-    public const int SECTION_CHALLENGE = 10;
-    public const int SECTION_ENDURANCE = 11;
-    public const int SECTION_EXPLORE = 12;
-    public const int SECTION_ROADS = 13;
+    public const int SECTION_LEVELS = 6;
+    public const int SECTION_ENDURANCE = 12;
+    public const int SECTION_CHALLENGE = 13;
+    public const int SECTION_TURRET = 16;
+    public const int SECTION_EXPLORE = 22;
+    public const int SECTION_ROADS = 23;
 
     public class IngameParams
     {

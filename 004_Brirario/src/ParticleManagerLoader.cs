@@ -7,7 +7,7 @@ public class ParticleManagerLoader : MonoBehaviour
     {
         ParticleManager pm = null;
         // MID quality and lower get the LOD1 manager, higher settings get LOD0.
-        if (User.Quality <= eQuality.medium)
+        if (User.Quality <= eGraphicsQuality.MID)
         {
             pm = Resources.Load<ParticleManager>("ParticleManager_LOD1");
         }
