@@ -416,6 +416,7 @@ public enum ePartPlacement
   Paint = 0,
   Vinyl = 1,
   Wheel = 2,
+  Body = 3, // Part.cs places body textures here; 3 is the value the enum leaves free
   FrontBumper = 4,
   BackBumper = 5,
   Roof = 6,

@@ -84,7 +84,8 @@ public enum eParticle
     Crusher_RoadCracks_Forest,
     CrusherExplode,
     JumperExplode,
-    BarrelHit_Turret
+    BarrelHit_Turret,
+    Bullet // ParticleManager.Awake skips prewarming it; added last so no other value moves
 }
 
 
