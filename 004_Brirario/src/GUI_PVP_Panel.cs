@@ -72,7 +72,7 @@ public class GUI_PVP_Panel : MonoBehaviour
     this.img_background.material = PvPManager.GetTournamentImage(pvpSaveData.PvpID);
     // Only the first item of the first reward entry is shown as the winner prize.
     if (this.gameMode.tournamentData.Rewards.Count > 0)
-      GUI_2D.Instance.SetRewardGUI(this.gameMode.tournamentData.Rewards[0].Reward.GetFirstItem().Key, this.gameMode.tournamentData.Rewards[0].Reward.GetFirstItem().Value, this.zz_winner_price, this.lbl_winner_price, (Material) null, false, false);
+      GUI_2D.Instance.SetRewardGUI(this.gameMode.tournamentData.Rewards[0].Reward.GetFirstItem().Key, this.gameMode.tournamentData.Rewards[0].Reward.GetFirstItem().Value, this.zz_winner_price, this.lbl_winner_price, null, false, false);
     this.initied = true;
   }
 

@@ -31,7 +31,7 @@ public class GUI_PVP_Panel_LastResult : MonoBehaviour
     // Both winner labels always show the same text.
     this.lblWinnerName2.SetText(this.lblWinnerName.text, eFont.Font1, true, true);
     if (this.tournamentData.Rewards.Count > 0)
-      GUI_2D.Instance.SetRewardGUI(this.tournamentData.Rewards[0].Reward.GetFirstItem().Key, this.tournamentData.Rewards[0].Reward.GetFirstItem().Value, this.zz_winner_price, this.lbl_winner_price, (Material) null, false, false);
+      GUI_2D.Instance.SetRewardGUI(this.tournamentData.Rewards[0].Reward.GetFirstItem().Key, this.tournamentData.Rewards[0].Reward.GetFirstItem().Value, this.zz_winner_price, this.lbl_winner_price, null, false, false);
     this.initied = true;
   }
 
