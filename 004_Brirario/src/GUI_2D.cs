@@ -484,9 +484,8 @@ public class GUI_2D : MonoBehaviour
 
 	public IEnumerator OnCustomize()
 	{
+		GUI_Garage.needToShowCustomization = true;
 		yield return StartCoroutine(OnGarage());
-		GUI_Garage garage = Get<GUI_Garage>();
-		if (garage != null) garage.SelectBottomMenu(GUI_Garage.eBottomMenu.customize);
 	}
 
 	public IEnumerator OnProfile()

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using GUI_Upgrade_Component;
+using static GUI_Upgrade_Component;
 
 /// <summary>
 /// Popup for buying an amount of one item, paid by the user or by the guild depending on the item.

@@ -35,7 +35,7 @@ public class GUI_PVP_RankUp : GUI_Base
     // Stays hidden and ignores input until the delay and the show animation finish.
     this.gameObject.SetActive(false);
     this.inputEnabled = false;
-    this.OnCloseAction = new GUI_Base.dOnIEnumerator(this.OnContinue);
+    this.OnCloseAction = new dOnIEnumerator(this.OnContinue);
     PVPTournamentData tournamentData = PvPManager.gameMode.tournamentData;
     PVPSaveData pvpSaveData = User.Me.GetPVPSaveData(tournamentData.ID);
     // trOld is used without a null check here, but PlayShowAnim allows for it being null.

@@ -10,7 +10,7 @@ public class GUI_TutorialStory : GUI_Base
 {
     public Transform btn_ok;
     public TextMesh lbl_text;
-    GUI_Base.dOnIEnumerator	_onOk;
+    dOnIEnumerator	_onOk;
     Story _story;
     
     bool needToContinue;
@@ -78,7 +78,7 @@ public class GUI_TutorialStory : GUI_Base
 
     IEnumerator OnOk1()
     {
-        yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_Garage>());
+        yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.OnGarage());
     }
 
     IEnumerator ShowStory()

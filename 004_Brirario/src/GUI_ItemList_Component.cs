@@ -1,0 +1,117 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The player's items of some categories as a grid of GUI_ItemDisplay; tapping one selects it, and
+/// with a use action (dUseItem) the selected item is handed to that action for the given slot.
+/// </summary>
+public class GUI_ItemList_Component : MonoBehaviour
+{
+	public GUI_ScrollList_Simple scrollList;
+	public Transform btnUse;
+	public float itemSpacing = 120f;
+	public int columns = 5;
+
+	HashSet<eItemCategory> categories;
+	dUseItem onUse;
+	int slot;
+	bool showName;
+	eItemID firstItemID;
+
+	readonly List<GUI_ItemDisplay> displays = new List<GUI_ItemDisplay>();
+	GUI_ItemDisplay selected;
+
+	public static GUI_ItemList_Component Spawn(Transform parent)
+	{
+		GameObject go = new GameObject("GUI_ItemList_Component");
+		go.transform.parent = parent;
+		go.transform.localPosition = V3.zero;
+		go.transform.localScale = V3.one;
+		return go.AddComponent<GUI_ItemList_Component>();
+	}
+
+	public void Init(HashSet<eItemCategory> categories, dUseItem onUse, int slot, bool showName, eItemID firstItemID)
+	{
+		this.categories = categories;
+		this.onUse = onUse;
+		this.slot = slot;
+		this.showName = showName;
+		this.firstItemID = firstItemID;
+		Refresh();
+	}
+
+	public void Refresh()
+	{
+		DItem selectedItem = selected != null ? selected.Item : null;
+		foreach (GUI_ItemDisplay d in displays)
+		{
+			if (d != null) Destroy(d.gameObject);
+		}
+		displays.Clear();
+		selected = null;
+
+		if (categories == null) return;
+
+		List<KeyValuePair<DItem, int>> items = new List<KeyValuePair<DItem, int>>();
+		foreach (KeyValuePair<DItem, int> kvp in User.Me.Inventory.Items.Items)
+		{
+			if (kvp.Value > 0 && categories.Contains(kvp.Key.Category)) items.Add(kvp);
+		}
+		// The item asked for comes first.
+		items.Sort((a, b) => (b.Key.ItemID == firstItemID).CompareTo(a.Key.ItemID == firstItemID));
+
+		Transform parent = scrollList != null && scrollList.container != null ? scrollList.container : transform;
+		for (int i = 0; i < items.Count; i++)
+		{
+			GUI_ItemDisplay d = GUI_ItemDisplay.Spawn(parent);
+			d.transform.localPosition = new Vector3((i % columns) * itemSpacing, -(i / columns) * itemSpacing, 0);
+			d.Set(items[i].Key, items[i].Value, false, true, showName, false);
+			d.SetTapAction(OnTapItem);
+			d.SetTapParams(d);
+			displays.Add(d);
+			if (selectedItem != null && items[i].Key.Equals(selectedItem)) SelectItem(d);
+		}
+
+		if (scrollList != null)
+		{
+			scrollList.maxContainerPos = Mathf.Max(scrollList.minContainerPos, ((items.Count + columns - 1) / columns) * itemSpacing);
+		}
+	}
+
+	void OnTapItem(object[] p)
+	{
+		if (p != null && p.Length > 0) SelectItem(p[0] as GUI_ItemDisplay);
+	}
+
+	public GUI_ItemDisplay GetItemComponent(DItem item)
+	{
+		return displays.Find(d => d != null && d.Item != null && d.Item.Equals(item));
+	}
+
+	public void SelectItem(GUI_ItemDisplay display)
+	{
+		if (selected != null) selected.Select(false);
+		selected = display;
+		if (selected != null) selected.Select(true);
+	}
+
+	/// <summary>
+	/// Hands the selected item to the use action (forge, socket, guild-war item).
+	/// </summary>
+	public IEnumerator OnForgeItem()
+	{
+		if (selected != null && onUse != null)
+		{
+			yield return GUI_2D.Instance.StartCoroutine(onUse(selected.Item, slot));
+		}
+	}
+
+	void Update()
+	{
+		if (btnUse != null && GUI_2D.Instance.tappedObject == btnUse)
+		{
+			GUI_2D.Instance.StartCoroutine(OnForgeItem());
+		}
+	}
+}

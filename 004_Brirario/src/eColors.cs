@@ -1,0 +1,7 @@
+/// <summary>
+/// Named colour indices of Util.Colorize(string, int).
+/// </summary>
+public static class eColors
+{
+	public const int grinchGreen = 2;
+}
