@@ -28,10 +28,10 @@ public class GUI_2D : MonoBehaviour
 	/// <summary>
 	/// The object touched this frame (set for one frame), where the touch started and where it ended.
 	/// </summary>
-	[NonSerialized] public Transform tappedObject;
-	[NonSerialized] public Transform tappedDownObject;
-	[NonSerialized] public Transform tappedDownObject2;
-	[NonSerialized] public Transform tappedUpObject;
+	[System.NonSerialized] public Transform tappedObject;
+	[System.NonSerialized] public Transform tappedDownObject;
+	[System.NonSerialized] public Transform tappedDownObject2;
+	[System.NonSerialized] public Transform tappedUpObject;
 
 	readonly List<GUI_Base> guis = new List<GUI_Base>();
 
@@ -586,7 +586,7 @@ public class GUI_2D : MonoBehaviour
 
 	public IEnumerator OnTurret()
 	{
-		yield return StartCoroutine(Open<GUI_Events>(2));
+		yield return StartCoroutine(Open<GUI_Events>(0));
 	}
 
 	public IEnumerator ShowExplore(GMExplore gmExplore = null)
@@ -594,12 +594,12 @@ public class GUI_2D : MonoBehaviour
 		if (gmExplore != null)
 			yield return StartCoroutine(OnScavenge(gmExplore));
 		else
-			yield return StartCoroutine(Open<GUI_Events>(0));
+			yield return StartCoroutine(Open<GUI_Events>(2));
 	}
 
 	public IEnumerator OnScavenge(GMExplore gmExplore)
 	{
-		yield return StartCoroutine(Open<GUI_Events>(0));
+		yield return StartCoroutine(Open<GUI_Events>(2));
 		GUI_Events events = Get<GUI_Events>();
 		if (events != null) events.OnScavengeStart(gmExplore);
 	}
@@ -825,7 +825,7 @@ public class GUI_2D : MonoBehaviour
 
 	public bool NeedToCheckConnection()
 	{
-		return !ServerCommunication.IsLoggedIn && Get<GUI_ServerConnection>() == null;
+		return !ServerCommunication.Instance.IsLoggedIn && Get<GUI_ServerConnection>() == null;
 	}
 
 	/// <summary>
@@ -872,7 +872,7 @@ public class GUI_2D : MonoBehaviour
 	/// <summary>
 	/// Sets an item's icon, count and name on a reward row.
 	/// </summary>
-	public void SetRewardGUI(DItem item, int count, ZZSprite icon, TextMesh lblCount, TextMesh lblName = null, bool countWithX = true, bool needFullName = false)
+	public void SetRewardGUI(DItem item, int count, ZZSprite icon, TextMesh lblCount = null, TextMesh lblName = null, bool countWithX = true, bool needFullName = false)
 	{
 		if (icon != null) icon.Set(ItemDatasClient.GetRewardIcon(item));
 		if (lblCount != null) lblCount.SetText((countWithX ? "x" : string.Empty) + Util.FormatCash(count));

@@ -17,19 +17,19 @@ public abstract class GUI_Base : MonoBehaviour
 	public static float actualZ = 0;
 	const float Z_STEP = 50f;
 
-	[NonSerialized] public bool inputEnabled;
-	[NonSerialized] public bool isShown;
+	[System.NonSerialized] public bool inputEnabled;
+	[System.NonSerialized] public bool isShown;
 
 	/// <summary>
 	/// Run by the close button (and the back key) of the screen.
 	/// </summary>
-	[NonSerialized] public dOnIEnumerator OnCloseAction;
-	[NonSerialized] public dOnIEnumerator OnCustomAction;
-	[NonSerialized] public bool isCloseActionAvailable = true;
+	[System.NonSerialized] public dOnIEnumerator OnCloseAction;
+	[System.NonSerialized] public dOnIEnumerator OnCustomAction;
+	[System.NonSerialized] public bool isCloseActionAvailable = true;
 
-	[NonSerialized] public List<GUI_Button_Highlight> highlight_buttons = new List<GUI_Button_Highlight>();
+	[System.NonSerialized] public List<GUI_Button_Highlight> highlight_buttons = new List<GUI_Button_Highlight>();
 
-	[NonSerialized] public eTier gmTier = eTier.none;
+	[System.NonSerialized] public eTier gmTier = eTier.none;
 
 	/// <summary>
 	/// Dims the screens behind this one.

@@ -20,7 +20,7 @@ public class GUI_Crate_Reward : MonoBehaviour
 
 	private bool isRewarding;
 
-	public void Init(float xSize, bool needFade)
+	public void Init(float xSize, bool needFade = false)
 	{
 		Vector3 c = goBgr.transform.localScale;
 		c.x = xSize;

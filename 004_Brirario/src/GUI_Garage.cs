@@ -36,6 +36,7 @@ public class GUI_Garage : GUI_TabPage
 	public eBottomMenu selectedBottomMenu;
 	private GUI_Garage_MenuBase selectedBottomMenuGUI;
 	public GUI_Garage_MenuBase SelectedBottomMenuGUI => selectedBottomMenuGUI;
+	public GUI_CarCustomization guiCarCustomization => (selectedBottomMenuGUI as GUI_Garage_CarCustomize)?.guiCarCustomization;
 	private bool isContentShowed;
 
 	public static bool isFirstVisit = true;

@@ -23,9 +23,13 @@ public class GUI_ItemDisplaySlot : MonoBehaviour
 		return itemDisplay;
 	}
 
-	public void SetItem(DItem item, int count = 0, bool showAdd = true, bool showCount = true, bool showName = false, bool lockComponent = true)
+	/// <summary>
+	/// The flags go to GUI_ItemDisplay.Set in order: show the add mark, the amount, the name, and lock
+	/// the layout.
+	/// </summary>
+	public void SetItem(DItem item, int count = 0, bool useAvatar = true, bool showAmount = true, bool useStarRating = false, bool itemListActive = true)
 	{
-		GetItemDisplay().Set(item, count, showAdd, showCount, showName, lockComponent);
+		GetItemDisplay().Set(item, count, useAvatar, showAmount, useStarRating, itemListActive);
 	}
 
 	public void SetEmptySocket(bool useAvatar, bool isActive = false, bool isTutorial = false, Action<object[]> action = null)

@@ -31,7 +31,7 @@ public class GUI_ItemList_Component : MonoBehaviour
 		return go.AddComponent<GUI_ItemList_Component>();
 	}
 
-	public void Init(HashSet<eItemCategory> categories, dUseItem onUse, int slot, bool showName, eItemID firstItemID)
+	public void Init(HashSet<eItemCategory> categories, dUseItem onUse = null, int slot = 0, bool showName = false, eItemID firstItemID = eItemID.none)
 	{
 		this.categories = categories;
 		this.onUse = onUse;

@@ -1346,7 +1346,7 @@ public class GUI_MainMenu : GUI_Base {
 
         yield return GUI_2D.Instance.CloseIE<GUI_MenuHighlight>();
         yield return GUI_CrossFader.Show();
-        yield return GUI_2D.Instance.ShowIE<GUI_Challenge>();
+        yield return GUI_2D.Instance.ShowIE<GUI_Events>(1);
     }
 
     IEnumerator OnEvents() {

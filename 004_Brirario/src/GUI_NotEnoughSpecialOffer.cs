@@ -10,7 +10,7 @@ public class GUI_NotEnoughSpecialOffer : GUI_NotEnoughPopupItem
 
     DBundle specialOffer;
 
-    public void Init(eItemID itemID, DBundle specialOffer, bool isFlashSale)
+    public void Init(eItemID itemID, DBundle specialOffer, bool isFlashSaleOffer = false)
     {
         this.itemID = itemID;
         this.specialOffer = specialOffer;
@@ -45,7 +45,7 @@ public class GUI_NotEnoughSpecialOffer : GUI_NotEnoughPopupItem
             lbl_price.SetText(string.Empty);
         }
 
-        lbl_title.SetText(isFlashSale ? RC4.Localize("NOTENOUGH_flash_sale") : RC4.Localize("NOTENOUGH_special_offer"));
+        lbl_title.SetText(isFlashSaleOffer ? RC4.Localize("NOTENOUGH_flash_sale") : RC4.Localize("NOTENOUGH_special_offer"));
     }
 
     protected override IEnumerator OnGoThere()

@@ -17,7 +17,7 @@ public class GUI_Recommendation_Component : MonoBehaviour
     WeaponDatas weaponData;
     VehicleDatas vehicleData;
 
-    public void Init(VehicleDatas vd, WeaponDatas wd)
+    public void Init(VehicleDatas vd, WeaponDatas wd = null)
     {
         vehicleData = vd;
         weaponData = wd;

@@ -37,6 +37,11 @@ public class GUI_Store : GUI_TabBase
         
     }
 
+	public void SetBackButtonVisible(bool visible)
+	{
+		if (btnClose != null) btnClose.gameObject.SetActive(visible);
+	}
+
 	protected override void OnTabChange(int idx)
 	{
 		// The item filter applies only to the tab opened first; switching tabs clears it.

@@ -990,6 +990,11 @@ public class GUI_TopBar : MonoBehaviour
         yield return GUI_2D.Instance.CloseAll();
     }
 
+    public static IEnumerator OnGarage()
+    {
+        yield return GUI_2D.Instance.OnGarage();
+    }
+
     /// <summary>
     /// Garage and weapon highlight the items button, not their own buttons. Indexes without a case
     /// hide the marker.

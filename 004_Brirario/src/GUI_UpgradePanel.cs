@@ -119,7 +119,7 @@ public class GUI_UpgradePanel : GUI_Base {
             PluginManager.analytics.TrackEvent(eEvent.BuyNewWeapon, analytics);
          } else {
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
-            yield return GUI_2D.Instance.StartCoroutine(wd.Requirement.ShowWarining());
+            yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowWarining(wd.Requirement));
          }
       }
    }
@@ -186,7 +186,7 @@ public class GUI_UpgradePanel : GUI_Base {
             PluginManager.analytics.TrackEvent(eEvent.BuyNewCar, analytics);
          } else {
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
-            yield return GUI_2D.Instance.StartCoroutine(vd.Requirement.ShowWarining());
+            yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowWarining(vd.Requirement));
          }
       }
    }
@@ -253,7 +253,7 @@ public class GUI_UpgradePanel : GUI_Base {
             yield return 0;
          } else {
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
-            yield return GUI_2D.Instance.StartCoroutine(part.Requirement.ShowWarining());
+            yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowWarining(part.Requirement));
          }
       }
    }

@@ -176,7 +176,7 @@ public class GUI_WeaponEvolve : MonoBehaviour
                 else
                 {
                     SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
-                    yield return GUI_2D.Instance.StartCoroutine(wdNew.Requirement.ShowWarining());
+                    yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowWarining(wdNew.Requirement));
                 }
             }
         }

@@ -41,9 +41,17 @@ public class ZZSprite : MonoBehaviour
 		Set((ZZSpriteData.eZZSprite)id);
 	}
 
-	public ZZSpriteData.eZZSprite GetData()
+	/// <summary>
+	/// Where the current frame sits on the atlas: the frame size (tiling) and its grid row and
+	/// column (coord), or null when no sprite is set.
+	/// </summary>
+	public ZZSpriteData.SpriteData GetData()
 	{
-		return sprite;
+		if (sprite == ZZSpriteData.eZZSprite.none) return null;
+		ZZSpriteData.SpriteData data = new ZZSpriteData.SpriteData();
+		data.tiling = tiling;
+		data.coord = new Vector2((1f - offset.y - tiling.x) / tiling.y, offset.x / tiling.x + frame);
+		return data;
 	}
 
 	/// <summary>

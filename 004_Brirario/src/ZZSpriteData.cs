@@ -4,6 +4,15 @@
 /// </summary>
 public static class ZZSpriteData
 {
+	/// <summary>
+	/// A frame of the atlas: its size in texture space and its row (x) and column (y) in the grid.
+	/// </summary>
+	public class SpriteData
+	{
+		public UnityEngine.Vector2 tiling;
+		public UnityEngine.Vector2 coord;
+	}
+
 	public enum eZZSpriteRenderMode
 	{
 		Normal,
