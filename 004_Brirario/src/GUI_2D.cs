@@ -853,10 +853,18 @@ public class GUI_2D : MonoBehaviour
 		if (animateTopBar) yield return StartCoroutine(AnimateTopBarCurrencyIE(reward));
 	}
 
-	public IEnumerator ShowReward2D(DReward reward, bool animateTopBar = true)
+	public IEnumerator ShowReward2D(Dictionary<RewardType, int> reward, bool animateTopBar = true)
 	{
 		yield return StartCoroutine(ShowIE<GUI_GetReward_2D>(reward));
-		if (animateTopBar) yield return StartCoroutine(AnimateTopBarCurrencyIE(reward));
+		if (animateTopBar)
+		{
+			DReward dReward = new DReward();
+			foreach (KeyValuePair<RewardType, int> kvp in reward)
+			{
+				dReward.AddItem(new DItem((eItemID)Enum.Parse(typeof(eItemID), kvp.Key.ToString())), kvp.Value);
+			}
+			yield return StartCoroutine(AnimateTopBarCurrencyIE(dReward));
+		}
 	}
 
 	public IEnumerator ShowReward3D(DMysteryBox mysteryBox, int count, bool isFree)

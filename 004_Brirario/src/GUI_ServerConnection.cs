@@ -1,3 +1,4 @@
+using Brirario.Game.ResourceManaging;
 using UnityEngine;
 using System.Collections;
 using System;

@@ -84,7 +84,7 @@ public class GUI_Store_MysteryBox_Pack : MonoBehaviour
         }
         this.goOtherMysterySlots.Clear();
         if ((Object)this.mshCrate != (Object)null)
-            this.mshCrate.Set(ItemDatasClient.GetSpriteData((DItem)mysteryBox, true));
+            this.mshCrate.Set(ItemDatasClient.GetSpriteData(mysteryBox, true));
         this.lbl_rewardCount.SetText(string.Format("You will get {0} of the following items:", (object)mysteryBox.GetRewardCountString()), eFont.Font1, true, true);
         this.lblOpen1.SetText(Localization.Localize("BUTTON_buy"), eFont.Font1, true, true);
         this.lblOpen10.SetText(string.Format(Localization.Localize("BUTTON_buy_x"), (object)10), eFont.Font1, true, true);
@@ -96,19 +96,19 @@ public class GUI_Store_MysteryBox_Pack : MonoBehaviour
         this.go_rays3.SetActive(this.goldPrice >= 30);
         DReward reward1 = new DReward();
         reward1.SetItemAmount(new DItem(eItemID.gold), this.goldPrice);
-        this.btnOpen.Refresh((DReward)null, reward1, false);
+        this.btnOpen.Refresh((string)null, reward1, false);
         DReward reward2 = new DReward();
         reward2.SetItemAmount(new DItem(eItemID.gold), this.goldPrice * 50);
-        this.btnOpen50.Refresh((DReward)null, reward2, false);
+        this.btnOpen50.Refresh((string)null, reward2, false);
         DReward reward3 = new DReward();
         reward3.SetItemAmount(new DItem(eItemID.gold), this.goldPrice * 10);
-        this.btnOpen10.Refresh((DReward)null, reward3, false);
+        this.btnOpen10.Refresh((string)null, reward3, false);
         DReward reward4 = new DReward();
         reward4.SetItemAmount(new DItem(eItemID.gold), this.goldPrice * 100);
-        this.btnOpen100.Refresh((DReward)null, reward4, false);
+        this.btnOpen100.Refresh((string)null, reward4, false);
         DReward reward5 = new DReward();
         reward5.SetItemAmount(new DItem(eItemID.gold), this.goldPrice * 1000);
-        this.btnOpen1000.Refresh((DReward)null, reward5, false);
+        this.btnOpen1000.Refresh((string)null, reward5, false);
         this.goBasic.SetActive(this.isBasic);
         this.goInfo.SetActive(!this.isBasic);
         this.Refresh();
@@ -127,7 +127,7 @@ public class GUI_Store_MysteryBox_Pack : MonoBehaviour
         this.btnOpen.transform.localPosition = localPosition;
         DReward reward = new DReward();
         reward.SetItemAmount(new DItem(eItemID.gold), 0);
-        this.btnOpen.Refresh((DReward)null, reward, false);
+        this.btnOpen.Refresh((string)null, reward, false);
     }
 
     private void InitItems()

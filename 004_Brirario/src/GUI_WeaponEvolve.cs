@@ -28,7 +28,7 @@ public class GUI_WeaponEvolve : MonoBehaviour
         {
             // The top bar shows weapon tokens while this panel is open; on Hide, the upgrade
             // tokens are added back.
-            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.guiTopBar.SetTokens(eItemID.token_weapon_bronze));
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.guiTopBar.SetTokens(new DItem(eItemID.token_weapon_bronze)));
         }
 
         yield return GUI_2D.Instance.StartCoroutine(GUIAnimation.PlayShowAnim_TOP(goAnim));
@@ -37,7 +37,7 @@ public class GUI_WeaponEvolve : MonoBehaviour
     {
         if (GUI_2D.Instance.guiTopBar != null)
         {
-            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.guiTopBar.SetTokens(eItemID.token_weapon_bronze, eItemID.token_weapon_upgrade_bronze));
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.guiTopBar.SetTokens(new DItem(eItemID.token_weapon_bronze), new DItem(eItemID.token_weapon_upgrade_bronze)));
         }
         
         yield return GUI_2D.Instance.StartCoroutine(GUIAnimation.PlayHideAnim_BOTTOM(goAnim));
@@ -47,7 +47,7 @@ public class GUI_WeaponEvolve : MonoBehaviour
     #region Init
     public void Init(WeaponDatas wd)
     {
-        lblName.SetText(wd.Name);
+        lblName.SetText(wd.Name());
 
         var wSaveData = User.GetWeaponSaveData(wd.partType);
         Sprite spr = null; 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Brirario.Game;
+using VehicleManaging = Brirario.Game.VehicleManaging;
 
 public class GUI_Weapons_BuyGun : GUI_Weapons_MenuBase
 {
