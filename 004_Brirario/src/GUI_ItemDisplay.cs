@@ -205,7 +205,7 @@ public class GUI_ItemDisplay : MonoBehaviour
 				SoundManager.Instance.Play2D (SoundManager.eSoundClip2D.GUI_Button_01);
 				onTap (tapParams);
 			} else {
-				if (hasItem && User.Me.ActualTutorialId == TutorialManager.eID.None)
+				if (hasItem && User.Me.ActualTutorialId == MenuTutorial.eID.none)
 				{
 					SoundManager.Instance.Play2D (SoundManager.eSoundClip2D.GUI_Button_01);
 					GUI_2D.Instance.StartCoroutine (GUI_2D.Instance.ShowIE<GUI_Tooltip> (new GUI_Tooltip.TooltipData_Item ()

@@ -371,7 +371,7 @@ public class GUI_MyGuild_ChatPage : GUI_TabPage {
         yield return null;
         if (p.Length > 0 && p[0] != null && p[0] is Guild) {
             Guild guild = (Guild)p[0];
-            if (User.Me.ActualTutorialId == TutorialInGame.eType.Completed && guild != null && guild.tokenRequests != null) {
+            if (User.Me.ActualTutorialId == MenuTutorial.eID.none && guild != null && guild.tokenRequests != null) {
                 for (int i = 0; i < guild.tokenRequests.Count; i++) {
                     if (guild.tokenRequests[i].granterID > 0 && guild.tokenRequests[i].requesterID == User.Me.ID && !guild.tokenRequests[i].redeemed) {
                         guild.tokenRequests[i].amount = GameDatas.GUILD_DONATE_AMOUNT;

@@ -72,7 +72,12 @@ public class MenuTutorial {
 		guildwar_battlescreen_opponent_hp,
 		guildwar_battlescreen_opponent_ap,
 		guildwar_battlescreen_fight,
-		MAX
+		MAX,
+		// No tutorial running: what the screens call None, NONE, Blank or disabled is none.
+		None = none,
+		NONE = none,
+		Blank = none,
+		disabled = none,
 	}
 
 	/// <summary>

@@ -1084,7 +1084,7 @@ public class Mission
         }
         // The one-ride suffix is shown only in endurance mode. In other modes a single-match
         // mission gets no extra text.
-        if (this.isOneMatch && gm.LevelMode == Config.LevelMode.ENDURANCE)
+        if (this.isOneMatch && gm.LevelMode == eLevelMode.endurance)
         {
             text += " " + Localization.Localize("MISSION_one_ride");
         }

@@ -153,7 +153,7 @@ public static class Util
 		"DEEF33"
     };
 
-    public static string Colorize(string s, int colorCode)
+    public static string Colorize(this string s, int colorCode)
     {
         return string.Format("<color=#{0}>{1}</color>", colorCodes[colorCode], s);
     }
@@ -489,7 +489,7 @@ public static class Util
     /// Returns 0 on unparsable input. A value that fits a long but not an int is clamped to
     /// int.MinValue or int.MaxValue. Shares static fields, so call only from the main thread.
     /// </summary>
-    public static int Int_TryParse(string parseStr)
+    public static int Int_TryParse(this string parseStr)
     {
         tryParseIntRet = 0;
         if (!int.TryParse(parseStr, out tryParseIntRet))
@@ -567,7 +567,7 @@ public static class Util
     /// "1,000,005". Short form gives 15300 as "15K" and 2500000 as "2.5M", using one decimal unless
     /// the value is whole.
     /// </summary>
-    public static string FormatCash(int cash, bool shorten = false)
+    public static string FormatCash(this int cash, bool shorten = false)
     {
         cashStr = cash < 0 ? "-" : string.Empty;
         if (cash < 0)
@@ -631,7 +631,7 @@ public static class Util
     /// In short form, 10000..999999 is divided by 1000 before grouping, so 15300 gives "15K".
     /// Larger values take the "M" path.
     /// </summary>
-    public static string FormatCash(long cash, bool shorten = false)
+    public static string FormatCash(this long cash, bool shorten = false)
     {
         cashStr = cash < 0 ? "-" : string.Empty;
         if (cash < 0)
@@ -1039,7 +1039,7 @@ public static class Util
     /// check is strict, exactly 86400 s stays in hours, as "24:00:00". Negative input gives
     /// "00:00".
     /// </summary>
-    public static string GetFormattedTime3(float timer, bool needDays = true)
+    public static string GetFormattedTime3(this float timer, bool needDays = true)
     {
         if (timer < 0)
         {
