@@ -84,7 +84,7 @@ public class MenuTutorial {
 	/// Fire-and-forget entry point. The coroutine runs on GUI_2D, so it stops if that object is
 	/// destroyed.
 	/// </summary>
-	public static void Show(eID id, int idx, bool forceComplete = false){
+	public static void Show(eID id, int idx = 0, bool forceComplete = false){
 		GUI_2D.Instance.StartCoroutine(ShowIE(id, idx, forceComplete));
 	}
 

@@ -134,7 +134,7 @@ public static class Util
         return original;
     }
 
-    public static string Colorize(float f, int colorCode)
+    public static string Colorize(float f, int colorCode = 2)
     {
         return Colorize(f + string.Empty, colorCode);
     }
@@ -153,7 +153,7 @@ public static class Util
 		"DEEF33"
     };
 
-    public static string Colorize(this string s, int colorCode)
+    public static string Colorize(this string s, int colorCode = 2)
     {
         return string.Format("<color=#{0}>{1}</color>", colorCodes[colorCode], s);
     }
