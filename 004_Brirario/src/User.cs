@@ -256,7 +256,7 @@ public class User : UserInfo
     /// <summary>
     /// The balance reply is the JSON record Balance.Init reads (balanceID, version, platformID, lt,
     /// balanceString). Balance loads its four sections (4 vehicles, 5 weapons, 7 general, 21 items);
-    /// the other sections follow CGame.eBalanceType in the places left free (see BALANCE_SECTIONS).
+    /// the client's tables stand where BALANCE_SECTIONS says. An empty section keeps its table.
     /// </summary>
     public static void OnBalanceArrived(string data)
     {
@@ -275,7 +275,7 @@ public class User : UserInfo
         DateTime now = DailyBonus.GetNow();
         foreach (KeyValuePair<CGame.eBalanceType, int> pair in BALANCE_SECTIONS)
         {
-            if (pair.Value >= sections.Length)
+            if (pair.Value >= sections.Length || sections[pair.Value].Length == 0)
                 continue;
             string section = sections[pair.Value];
             switch (pair.Key)
@@ -300,26 +300,26 @@ public class User : UserInfo
     /// <summary>Where each table stands in the balance string's "|||" sections.</summary>
     public static readonly Dictionary<CGame.eBalanceType, int> BALANCE_SECTIONS = new Dictionary<CGame.eBalanceType, int>
     {
-        { CGame.eBalanceType.level, 0 },
-        { CGame.eBalanceType.offers, 1 },
-        { CGame.eBalanceType.parts, 2 },
-        { CGame.eBalanceType.bundles, 3 },
+        { CGame.eBalanceType.parts, 0 },
+        { CGame.eBalanceType.mysteryboxes, 1 },
+        { CGame.eBalanceType.bundles, 2 },
+        { CGame.eBalanceType.liveops, 3 },
         { CGame.eBalanceType.vehicle, 4 },
         { CGame.eBalanceType.weapon, 5 },
-        { CGame.eBalanceType.mysteryboxes, 6 },
+        { CGame.eBalanceType.level, 6 },
         { CGame.eBalanceType.general, 7 },
-        { CGame.eBalanceType.vipSystem, 8 },
-        { CGame.eBalanceType.metascore, 9 },
-        { CGame.eBalanceType.pvp, 10 },
-        { CGame.eBalanceType.endurance, 11 },
-        { CGame.eBalanceType.challange, 12 },
-        { CGame.eBalanceType.quests, 13 },
-        { CGame.eBalanceType.dailyreward, 14 },
-        { CGame.eBalanceType.turret, 15 },
-        { CGame.eBalanceType.retentionReward, 16 },
-        { CGame.eBalanceType.bounty, 17 },
-        { CGame.eBalanceType.whatsNew, 18 },
-        { CGame.eBalanceType.liveops, 19 },
+        { CGame.eBalanceType.offers, 8 },
+        { CGame.eBalanceType.vipSystem, 9 },
+        { CGame.eBalanceType.metascore, 10 },
+        { CGame.eBalanceType.pvp, 11 },
+        { CGame.eBalanceType.endurance, 12 },
+        { CGame.eBalanceType.challange, 13 },
+        { CGame.eBalanceType.quests, 14 },
+        { CGame.eBalanceType.dailyreward, 15 },
+        { CGame.eBalanceType.turret, 16 },
+        { CGame.eBalanceType.retentionReward, 17 },
+        { CGame.eBalanceType.bounty, 18 },
+        { CGame.eBalanceType.whatsNew, 19 },
         { CGame.eBalanceType.guildWar, 20 },
         { CGame.eBalanceType.items, 21 },
     };
@@ -402,12 +402,12 @@ public class User : UserInfo
 
     public static void SetSocialUserName()
     {
-        if (IsSocialNameSet || !PluginManager.social.IsLoggedIn(eSocialAdapter.Facebook))
+        if (IsSocialNameSet)
             return;
-        string name = PluginManager.social.GetName(eSocialAdapter.Facebook);
-        if (!string.IsNullOrEmpty(name))
+        SocialFriend me = PluginManager.social.GetMe();
+        if (me != null && !string.IsNullOrEmpty(me.name))
         {
-            Me.Name = name;
+            Me.Name = me.name;
             Me.AddNameToBulk();
             IsSocialNameSet = true;
             CGame.needToSaveUserData = true;
