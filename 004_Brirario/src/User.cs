@@ -254,22 +254,22 @@ public class User : UserInfo
 
     #region Server replies
     /// <summary>
-    /// The balance reply is the JSON record Balance.Init reads (balanceID, version, platformID, lt,
-    /// balanceString). Balance loads its four sections (4 vehicles, 5 weapons, 7 general, 21 items);
-    /// the client's tables stand where BALANCE_SECTIONS says. An empty section keeps its table.
+    /// The balance reply (asked for with use_string) is the balance string itself. Balance loads
+    /// its four sections (4 vehicles, 5 weapons, 7 general, 21 items); the client's tables stand
+    /// where BALANCE_SECTIONS says. An empty section keeps its table.
     /// </summary>
     public static void OnBalanceArrived(string data)
     {
-        Hashtable ht = MiniJSON.JsonDecode(data) as Hashtable;
-        if (ht == null)
+        Hashtable ht = new Hashtable
         {
-            Debug.LogError("Balance: unreadable reply");
-            return;
-        }
-
+            { "balanceID", ServerCommunication.BALANCE_VERSION_ID },
+            { "version", ServerCommunication.BALANCE_VERSION_ID },
+            { "platformID", ServerCommunication.PLATFORM_ID },
+            { "balanceString", data ?? string.Empty },
+            { "lt", string.Empty },
+        };
         Balance.Instance.Init(ht);
-        if (ht["version"] != null)
-            LastBalanceVersion = ht["version"].ToString();
+        LastBalanceVersion = Balance.Instance.Version.ToString();
 
         string[] sections = Balance.Instance.BalanceString.Split(new string[] { "|||" }, StringSplitOptions.None);
         DateTime now = DailyBonus.GetNow();
@@ -326,13 +326,15 @@ public class User : UserInfo
 
     /// <summary>
     /// The login reply carries the user record (UserInfo.FromHashtable) and the access token. A
-    /// record without an inventory is a new account: the local progress is sent up.
+    /// record with an empty inventory is a new account: the local progress is sent up, and the
+    /// starter reward is checked when the inventory has been taken.
     /// </summary>
     public static void OnLoggedIn(ResponseMsg msg)
     {
         Me.ID = msg.userID;
         Hashtable ht = msg.data as Hashtable;
-        bool isNewAccount = ht == null || ht["inv"] == null;
+        ArrayList inventory = ht != null ? ht["inv"] as ArrayList : null;
+        bool isNewAccount = inventory == null || inventory.Count == 0;
         if (ht != null)
         {
             if (ht["tkn"] != null)
@@ -355,7 +357,6 @@ public class User : UserInfo
             Me.SendMyOldFullInfo();
             Me.Inventory.SendMyOldFullInventory();
         }
-        CheckStarterReward();
         IsLogInFinished = true;
     }
 
@@ -379,10 +380,12 @@ public class User : UserInfo
         AttentionID = -1;
     }
 
+    /// <summary>A what's-new reply that holds a table (the balance's row format) replaces the news.</summary>
     public static void OnWhatsNewRequestSuccess(ResponseMsg msg)
     {
-        if (msg.data != null)
-            WhatsNewManager.LoadBalance(msg.data.ToString());
+        string table = msg.data as string;
+        if (!string.IsNullOrEmpty(table))
+            WhatsNewManager.LoadBalance(table);
     }
 
     public static void OnWhatsNewRequestFailed(string error)
@@ -427,15 +430,17 @@ public class User : UserInfo
         CGame.needToSaveUserData = true;
     }
 
-    /// <summary>Asks the server for the player's own record and shows what it holds.</summary>
+    /// <summary>Shows the personal data the game keeps about the player.</summary>
     public static void GetTrackedData()
     {
-        UserInfo.GetUserInfo(ID, eUserInfoDepth.localUser, OnTrackedDataArrived, null);
-    }
-
-    private static IEnumerator OnTrackedDataArrived(params object[] values)
-    {
-        yield return GUI_2D.Instance.ShowIE<GUI_FBLoggedIn>(values[0]);
+        Dictionary<string, string> data = new Dictionary<string, string>
+        {
+            { "age", Me.Age > 0 ? Me.Age.ToString() : string.Empty },
+            { "facebook", Me.FBID },
+            { "gamecenter", PluginManager.social.GetID(eSocialAdapter.GameCenter) },
+            { "playgameservices", PluginManager.social.GetID(eSocialAdapter.GooglePlayServices) },
+        };
+        GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_GDPRdataPopup>(data));
     }
     #endregion
 
