@@ -127,7 +127,11 @@ public static class QuestSystem
         }
     }
 
-    public static void OnEvent(Mission.eType mission, float value = 1f, bool additive = true)
+    /// <summary>
+    /// A mission event for every active quest. Events reach the quests at once, so evenInMoment
+    /// (asked by callers that need it at once) changes nothing.
+    /// </summary>
+    public static void OnEvent(Mission.eType mission, float value = 1f, bool additive = true, bool evenInMoment = false)
     {
         foreach (Quest quest in activeQuests.ToArray())
             quest.OnEvent(mission, value, additive);
