@@ -667,10 +667,20 @@ public class User : UserInfo
         }
     }
 
+    /// <summary>
+    /// The daily reward box: open while today's bonus waits to be claimed; once claimed, it runs
+    /// (the daily_reward_box timer) until the next day's bonus.
+    /// </summary>
     public static void CheckDailyRewardBox()
     {
-        // The daily box comes back each day: a timer to the next midnight when none is running.
-        if (Me.GetTimerSaveData(eTimerType.daily_reward_box) == null)
+        DailyBonus.CheckActualBonus();
+        TimerSaveData box = Me.GetTimerSaveData(eTimerType.daily_reward_box);
+        if (!DailyBonus.isActualBonusClaimed)
+        {
+            if (box != null)
+                Me.RemoveTimer(eTimerType.daily_reward_box);
+        }
+        else if (box == null)
         {
             DateTime now = DailyBonus.GetNow();
             DateTime end = now.Date.AddDays(1);
