@@ -86,7 +86,7 @@ public class GUI_ComingSoonPopup : GUI_Base {
             if ((weapons.Count > 0) && (slot < 2))
             {
                 string top = "New Weapon!";
-                string bottom = WeaponDatas.GetDatas(weapons[0]).Name;
+                string bottom = WeaponDatas.GetDatas(weapons[0]).Name();
                 if (bottom != null)
                 {
                     switch (weapons[0])

@@ -248,7 +248,7 @@ public class GUI_UserInfoPopup : GUI_Base
 					GUI_BattleCard_Vehicle vC = GUI_BattleCard_Vehicle.Spawn(vhc_scrollist.container);
 					vC.transform.localPosition = new Vector3(index_X * dist_X, 0, 0);
 					vC.transform.localScale = new Vector3(scaleFactor, scaleFactor, 1);
-					vC.Init(v, userInfo.Inventory.Items.GetParts(v.VehicleID), hideButtons: false, buildingMode: false, saveToFile: false, readOnly: true);
+					vC.Init(v, userInfo.Inventory.Items.GetParts(v.VehicleID));
 					index_X++;
 				}
 			}
@@ -266,7 +266,7 @@ public class GUI_UserInfoPopup : GUI_Base
 					GUI_BattleCard_Weapon wC = GUI_BattleCard_Weapon.Spawn(vhc_scrollist.container);
 					wC.transform.localPosition = new Vector3(index_X * dist_X, 0, 0);
 					wC.transform.localScale = new Vector3(scaleFactor, scaleFactor, 1);
-					wC.Init(w, hideButtons: false, buildingMode: false, saveToFile: false, readOnly: true);
+					wC.Init(w);
 					index_X++;
 				}
 			}
