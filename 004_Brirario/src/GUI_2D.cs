@@ -46,30 +46,30 @@ public class GUI_2D : MonoBehaviour
 		if (Instance == this) Instance = null;
 	}
 
+	Transform pressedObject;
+
 	/// <summary>
 	/// The touch is read after every Update of the frame, so each screen's Update and coroutine sees
-	/// the same tappedObject during the whole next frame.
+	/// the same tappedObject during the whole next frame. A tap is a touch going down on an object;
+	/// tappedUpObject is where a touch that is lifted went down.
 	/// </summary>
 	void LateUpdate()
 	{
 		tappedObject = null;
+		tappedDownObject = null;
 		tappedUpObject = null;
 
 		if (Input.GetMouseButtonDown(0))
 		{
-			tappedDownObject2 = tappedDownObject;
-			tappedDownObject = Raycast();
+			pressedObject = TouchedObject();
+			tappedDownObject = pressedObject;
+			tappedObject = pressedObject;
 		}
 
 		if (Input.GetMouseButtonUp(0))
 		{
-			tappedUpObject = Raycast();
-			// A tap is a touch that starts and ends on the same object.
-			if (tappedUpObject != null && tappedUpObject == tappedDownObject)
-			{
-				tappedObject = tappedUpObject;
-			}
-			tappedDownObject = null;
+			tappedUpObject = pressedObject;
+			pressedObject = null;
 		}
 
 		if (Input.GetKeyDown(KeyCode.Escape))
@@ -82,17 +82,14 @@ public class GUI_2D : MonoBehaviour
 		}
 	}
 
-	Transform Raycast()
+	/// <summary>
+	/// The object under the touch: the engine's input reports it (the hit of a ray from the GUI
+	/// camera through the touch point).
+	/// </summary>
+	Transform TouchedObject()
 	{
-		Camera cam = GUICamera != null ? GUICamera : Camera.main;
-		if (cam == null) return null;
-
-		RaycastHit hit;
-		if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, float.MaxValue))
-		{
-			return hit.transform;
-		}
-		return null;
+		GameObject touched = Input.tappedObject;
+		return touched != null ? touched.transform : null;
 	}
 
 	#region Screens
