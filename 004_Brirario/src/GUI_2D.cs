@@ -35,9 +35,19 @@ public class GUI_2D : MonoBehaviour
 
 	readonly List<GUI_Base> guis = new List<GUI_Base>();
 
+	/// <summary>
+	/// One GUI root lives through scene loads (CGame runs its start coroutine on it); the copy a newly
+	/// loaded scene brings is dropped.
+	/// </summary>
 	void Awake()
 	{
+		if (Instance != null && Instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
 		Instance = this;
+		DontDestroyOnLoad(gameObject);
 		if (GUICamera == null) GUICamera = GetComponentInChildren<Camera>();
 	}
 
