@@ -63,8 +63,8 @@ public static class QuestSystem
     {
         quests = Build(balance) ?? new List<Quest>();
         Load();
-        SetActiveQuests();
         isQuestLoaded = true;
+        SetActiveQuests();
         if (onLoaded != null)
             onLoaded();
     }
@@ -86,8 +86,11 @@ public static class QuestSystem
         }
     }
 
+    /// <summary>Writes the quests' progress to the profile; before LoadQuests the profile keeps its own.</summary>
     public static void Save()
     {
+        if (!isQuestLoaded)
+            return;
         ArrayList saved = new ArrayList();
         foreach (Quest quest in quests)
             saved.Add(quest.ToHastable());
@@ -103,7 +106,7 @@ public static class QuestSystem
     public static void SetActiveQuests()
     {
         string today = DailyBonus.GetNow().Date.Ticks.ToString();
-        if (PlayerPrefs.GetString("QuestDay", string.Empty) != today)
+        if (isQuestLoaded && PlayerPrefs.GetString("QuestDay", string.Empty) != today)
         {
             foreach (Quest quest in quests)
                 if (quest.Type == Quest.eType.daily)
