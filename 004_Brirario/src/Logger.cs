@@ -1,6 +1,8 @@
 using UnityEngine;
 
-/// <summary>The game's log: hands on to the engine's log.</summary>
+/// <summary>
+/// The game's logging calls, written to the engine log.
+/// </summary>
 public static class Logger
 {
     public static void Log(string message)
