@@ -33,7 +33,7 @@ public class RetentionRewardSystem
 			get
 			{
 				Dictionary<DItem, int> dictionary = new Dictionary<DItem, int>();
-				dictionary.Add(GameDatas.GetMysteryBoxData(_rewardMysteryboxID), 1);
+				dictionary.Add(MysteryBoxDatas.GetMysteryBoxData(_rewardMysteryboxID), 1);
 				return new DReward(dictionary);
 			}
 		}
