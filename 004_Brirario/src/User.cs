@@ -511,23 +511,16 @@ public class User : UserInfo
         }
     }
 
-    // The prestige a vehicle gives: each evolve level's point plus its fuel and armor upgrades.
     public static int GetVehiclePrestigeTotal(VehicleDatas vd)
     {
-        int total = 0;
-        for (int evolve = 0; evolve < vd.evolvePrestigePoints.Count; evolve++)
-            total += vd.GetEvolvePrestigePoint(evolve) + Sum(vd.GetFuelUpgradePrestigePoint(evolve), int.MaxValue) + Sum(vd.GetArmorUpgradePrestigePoint(evolve), int.MaxValue);
-        return total;
+        return VehiclePrestige(vd, vd.evolvePrestigePoints.Count, 0, 0);
     }
 
     public static int GetVehiclePrestigeAlreadyGained(DVehicle vehicle, VehicleDatas vd)
     {
         if (vehicle == null || !Me.Inventory.HasVehicle(vd.vehicleID))
             return 0;
-        int gained = 0;
-        for (int evolve = 0; evolve < vehicle.evolveLevel; evolve++)
-            gained += vd.GetEvolvePrestigePoint(evolve) + Sum(vd.GetFuelUpgradePrestigePoint(evolve), int.MaxValue) + Sum(vd.GetArmorUpgradePrestigePoint(evolve), int.MaxValue);
-        return gained + Sum(vd.GetFuelUpgradePrestigePoint(vehicle.evolveLevel), vehicle.fuelLevel) + Sum(vd.GetArmorUpgradePrestigePoint(vehicle.evolveLevel), vehicle.armorLevel);
+        return VehiclePrestige(vd, vehicle.evolveLevel, vehicle.fuelLevel, vehicle.armorLevel);
     }
 
     public static int GetVehiclePrestigeStillAvailable(DVehicle vehicle, VehicleDatas vd)
@@ -535,28 +528,39 @@ public class User : UserInfo
         return GetVehiclePrestigeTotal(vd) - GetVehiclePrestigeAlreadyGained(vehicle, vd);
     }
 
-    // The prestige a weapon gives: each evolve level's point plus its damage and cooldown upgrades.
     public static int GetWeaponPrestigeTotal(WeaponDatas wd)
     {
-        int total = 0;
-        for (int evolve = 0; evolve < wd.evolvePrestigePoints.Count; evolve++)
-            total += wd.GetEvolvePrestigePoint(evolve) + Sum(wd.GetDamageUpgradePrestigePoints(evolve), int.MaxValue) + Sum(wd.GetCooldownUpgradePrestigePoints(evolve), int.MaxValue);
-        return total;
+        return WeaponPrestige(wd, wd.evolvePrestigePoints.Count, 0, 0);
     }
 
     public static int GetWeaponPrestigeAlreadyGained(DWeapon weapon, WeaponDatas wd)
     {
         if (weapon == null || !Me.Inventory.HasWeapon(wd.partID))
             return 0;
-        int gained = 0;
-        for (int evolve = 0; evolve < weapon.evolveLevel; evolve++)
-            gained += wd.GetEvolvePrestigePoint(evolve) + Sum(wd.GetDamageUpgradePrestigePoints(evolve), int.MaxValue) + Sum(wd.GetCooldownUpgradePrestigePoints(evolve), int.MaxValue);
-        return gained + Sum(wd.GetDamageUpgradePrestigePoints(weapon.evolveLevel), weapon.damageLevel) + Sum(wd.GetCooldownUpgradePrestigePoints(weapon.evolveLevel), weapon.reloadLevel);
+        return WeaponPrestige(wd, weapon.evolveLevel, weapon.damageLevel, weapon.reloadLevel);
     }
 
     public static int GetWeaponPrestigeStillAvailable(DWeapon weapon, WeaponDatas wd)
     {
         return GetWeaponPrestigeTotal(wd) - GetWeaponPrestigeAlreadyGained(weapon, wd);
+    }
+
+    // The prestige up to an evolve level and the upgrade levels reached there: every evolve level
+    // below gives its point and all its upgrades' points.
+    private static int VehiclePrestige(VehicleDatas vd, int evolveLevel, int fuelLevel, int armorLevel)
+    {
+        int sum = 0;
+        for (int evolve = 0; evolve < evolveLevel; evolve++)
+            sum += vd.GetEvolvePrestigePoint(evolve) + Sum(vd.GetFuelUpgradePrestigePoint(evolve), int.MaxValue) + Sum(vd.GetArmorUpgradePrestigePoint(evolve), int.MaxValue);
+        return sum + Sum(vd.GetFuelUpgradePrestigePoint(evolveLevel), fuelLevel) + Sum(vd.GetArmorUpgradePrestigePoint(evolveLevel), armorLevel);
+    }
+
+    private static int WeaponPrestige(WeaponDatas wd, int evolveLevel, int damageLevel, int reloadLevel)
+    {
+        int sum = 0;
+        for (int evolve = 0; evolve < evolveLevel; evolve++)
+            sum += wd.GetEvolvePrestigePoint(evolve) + Sum(wd.GetDamageUpgradePrestigePoints(evolve), int.MaxValue) + Sum(wd.GetCooldownUpgradePrestigePoints(evolve), int.MaxValue);
+        return sum + Sum(wd.GetDamageUpgradePrestigePoints(evolveLevel), damageLevel) + Sum(wd.GetCooldownUpgradePrestigePoints(evolveLevel), reloadLevel);
     }
 
     private static int Sum(List<int> points, int count)
