@@ -228,17 +228,8 @@ public class GUI_2D : MonoBehaviour
 		T gui = GetComponentInChildren<T>(true);
 		if (gui == null)
 		{
-			T prefab = Resources.Load<T>(typeof(T).Name);
-			if (prefab != null)
-			{
-				gui = Instantiate(prefab, transform);
-			}
-			else
-			{
-				GameObject go = new GameObject(typeof(T).Name);
-				go.transform.parent = transform;
-				gui = go.AddComponent<T>();
-			}
+			// The screen prefabs sit under a Resources folder by type name, as the tab pages do.
+			gui = Instantiate(Resources.Load<T>(typeof(T).Name), transform);
 		}
 		gui.gameObject.name = typeof(T).Name;
 		return gui;
