@@ -35,7 +35,6 @@ public static class GUIAnimation
 	public static void PrepareAnimation(GameObject go)
 	{
 		if (go == null) return;
-		restPositions[go] = go.transform.localPosition;
 		go.transform.localPosition = RestPosition(go) + Vector3.up * DISTANCE_Y;
 	}
 
@@ -95,6 +94,7 @@ public static class GUIAnimation
 		{
 			go.transform.localPosition = rest;
 		}
+		restPositions.Remove(go);
 	}
 
 	static IEnumerator Move(GameObject go, Vector3 from, Vector3 to, float speed, Space space, bool easeOut)
