@@ -39,18 +39,19 @@ public class GUI_ScrollList_Simple : MonoBehaviour
 	{
 		if (!isScrollingEnabled || container == null || GUI_2D.Instance == null) return;
 
-		if (Input.GetMouseButtonDown(0))
-		{
-			dragging = true;
-			lastMousePos = Input.mousePosition;
-		}
 		if (!Input.GetMouseButton(0))
 		{
 			dragging = false;
 			return;
 		}
-		// Only a touch that started on this list drags it.
-		if (dragging && GUI_2D.Instance.tappedDownObject == transform)
+		// Only a touch that went down on this list drags it.
+		if (GUI_2D.Instance.tappedDownObject == transform)
+		{
+			dragging = true;
+			lastMousePos = Input.mousePosition;
+			return;
+		}
+		if (dragging)
 		{
 			Vector3 delta = Input.mousePosition - lastMousePos;
 			lastMousePos = Input.mousePosition;
