@@ -26,7 +26,9 @@ public class GUI_2D : MonoBehaviour
 	public GameObject go3DCamera;
 
 	/// <summary>
-	/// The object touched this frame (set for one frame), where the touch started and where it ended.
+	/// Each set for one frame: the object tapped, the object a touch went down on (tappedDownObject2
+	/// for a second finger, which the engine's input does not report), and where a lifted touch went
+	/// down.
 	/// </summary>
 	[System.NonSerialized] public Transform tappedObject;
 	[System.NonSerialized] public Transform tappedDownObject;
