@@ -23,8 +23,8 @@ public class GUI_GetReward_Endurance : GUI_Base
 
 		ServerMessage_DailyShowdownEnded message = (ServerMessage_DailyShowdownEnded)values[0];
 		lbl_position.SetText(Util.FormatCash(message.Position));
-		lbl_league_name.SetText(EnduranceManager.GetLeagueName(message.NewLeagueID));
-		zzLeagueIcon.Set(EnduranceManager.GetLeagueIcon(message.NewLeagueID));
+		lbl_league_name.SetText(EnduranceManager.GetLeagueName((eLeagueID)message.NewLeagueID));
+		zzLeagueIcon.Set(EnduranceManager.GetLeagueIcon((eLeagueID)message.NewLeagueID));
 		if (message.Reward != null && message.Reward.Items.Count > 0)
 		{
 			rewardSlot.gameObject.SetActive(true);
