@@ -72,14 +72,19 @@ public class MenuTutorial {
 		guildwar_battlescreen_opponent_hp,
 		guildwar_battlescreen_opponent_ap,
 		guildwar_battlescreen_fight,
-		MAX
+		MAX,
+		// No tutorial running: what the screens call None, NONE, Blank or disabled is none.
+		None = none,
+		NONE = none,
+		Blank = none,
+		disabled = none,
 	}
 
 	/// <summary>
 	/// Fire-and-forget entry point. The coroutine runs on GUI_2D, so it stops if that object is
 	/// destroyed.
 	/// </summary>
-	public static void Show(eID id, int idx, bool forceComplete = false){
+	public static void Show(eID id, int idx = 0, bool forceComplete = false){
 		GUI_2D.Instance.StartCoroutine(ShowIE(id, idx, forceComplete));
 	}
 
