@@ -23,7 +23,7 @@ public class GMGuild : GameMode
 		}
 	}
 
-	public GMGuild(eTier tier, int levelID)
+	public GMGuild(eTier tier, int levelID = 0)
 		: base(tier, levelID, 0, 0, null, null, null, null, null, false)
 	{
 		LevelMode = eLevelMode.guild;

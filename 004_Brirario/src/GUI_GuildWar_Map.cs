@@ -1642,6 +1642,7 @@ public class GUI_GuildWar_Map : GUI_Base
             // started.
             User.LastSelectedTier = GuildManager.gameMode.tier;
             User.LastSelectedLevelId = GuildManager.gameMode.levelID;
+            GuildManager.gameMode.SetBattleInfoForReplay(replay.BattleInfo);
 
             yield return GUI_2D.Instance.StartGame(GuildManager.gameMode);
         }

@@ -251,7 +251,7 @@ public class GUI_MyGuild_ChatPage : GUI_TabPage {
         bool active = false;
         if (GuildManager.guildTimers != null) {
             for (int i = 0; i < GuildManager.guildTimers.Count; i++) {
-                if(GuildManager.guildTimers[i].type == eGuildTimerType.donationRequest && !GuildManager.guildTimers[i].Expired()) {
+                if(GuildManager.guildTimers[i].type == eGuildTimer.token && !GuildManager.guildTimers[i].Expired()) {
                     active = true;
                     break;
                 }
@@ -270,7 +270,7 @@ public class GUI_MyGuild_ChatPage : GUI_TabPage {
         bool enabled = true;
         if (GuildManager.guildTimers != null) {
             for (int i = 0; i < GuildManager.guildTimers.Count; i++) {
-                if (GuildManager.guildTimers[i].type == eGuildTimerType.donationRequest) {
+                if (GuildManager.guildTimers[i].type == eGuildTimer.token) {
                     enabled = GuildManager.guildTimers[i].Expired();
                     if (!enabled) {
                         _timer = GuildManager.guildTimers[i];

@@ -1539,7 +1539,7 @@ public class GuildWarManager
 			{
 				if (warLog[i] == null || warLog[i].WarID != actualWarID) break;
 
-				if (warLog[i].EventType == eWarLogEventType.Attack && warLog[i].IntParam1 == User.Me.ID)
+				if (warLog[i].EventType == GuildWar_WarLogEntry.eLogType.battle && warLog[i].IntParam1 == User.Me.ID)
 				{
 					if (warLog[i].IntParam3 == User.Me.ID)
 					{
@@ -1570,7 +1570,7 @@ public class GuildWarManager
 			{
 				if (warLog[i] == null || warLog[i].WarID != actualWarID) break;
 
-				if (warLog[i].EventType == eWarLogEventType.Attack && 
+				if (warLog[i].EventType == GuildWar_WarLogEntry.eLogType.battle && 
 				    warLog[i].IntParam1 == User.Me.ID && warLog[i].IntParam2 == userID && warLog[i].IntParam5 == buildingID)
 				{
 					return warLog[i].Date;
