@@ -83,7 +83,7 @@ public class GUI_GuildWarEvent_MyGuild : GUI_TabPage
             // WarsPoints includes a bonus per won war. E.g. 3 wins at a bonus of 100 and 1000
             // total show 700 earned in battle and +300 for wins.
             int winPoints = eventGuildInfo.WarsWon * GameDatas.GUILD_WAR_WARPOINT_FOR_WINNING_WAR;
-            int warPoints = eventGuildInfo.WarsPoints - winPoints;
+            long warPoints = eventGuildInfo.WarsPoints - winPoints;
             // With no wars played, dashes are shown instead of zeros.
             lbl_warPoints.SetText(eventGuildInfo.WarsPlayed != 0 ? Util.FormatCash(warPoints) : "-", eFont.Font1);
             lbl_warsWonPoints.SetText(eventGuildInfo.WarsPlayed != 0 && winPoints > 0 ? "+" + Util.FormatCash(winPoints) : "-", eFont.Font1);

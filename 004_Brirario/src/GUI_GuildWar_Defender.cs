@@ -101,7 +101,7 @@ public class GUI_GuildWar_Defender : MonoBehaviour {
 	            }
 
                 // hp and ap
-				HPAndAPData hpAndAp = UserInfo.GetBattlePoints( playerInfo.BuildingID, playerInfo )[0];
+				HPAndAPData hpAndAp = UserInfo.GetBattlePoints( playerInfo.BuildingID, playerInfo, null, false )[0];
 
                 battleCard.HpAndApData = hpAndAp;
 

@@ -178,7 +178,7 @@ public class GUI_PVP_ArenaInfo_Race : MonoBehaviour
             lbl_nextrank.SetText(PvPManager.GetSubRankName(trNext.SubRank));
             lbl_nextrank.color = PvPManager.GetRankColor(trNext.Rank);
 
-			Brirario.Game.DReward rew = trNext.Reward;
+			DReward rew = trNext.Reward;
 			if (rew != null)
 			{
 				GUI_2D.Instance.SetRewardGUI(rew.GetFirstItem().Key, rew.GetFirstItem().Value, zz_reward_next, lbl_reward_next, null);

@@ -143,10 +143,21 @@ public class Guild
 		return null;
 	}
 
-	public string GetMemberName(int userID)
+	/// <summary>
+	/// The member's name; with includeApplicants also the name of a player asking to join.
+	/// </summary>
+	public string GetMemberName(int userID, bool includeApplicants = false)
 	{
 		UserInfo member = GetMemberInfo(userID);
-		return member != null ? member.Name : string.Empty;
+		if (member != null)
+			return member.Name;
+		if (includeApplicants && membershipRequests != null)
+		{
+			GuildMembershipRequest request = membershipRequests.Find(r => r != null && r.userID == userID);
+			if (request != null)
+				return request.name;
+		}
+		return string.Empty;
 	}
 
 	/// <summary>

@@ -17,7 +17,7 @@ public class GuildWar_BuildingInfo
 	public int MaxHitPoints;
 	public DateTime DestroyTime = DateTime.MinValue;
 	public DateTime RebuildTime = DateTime.MinValue;
-	public GuildInventory Items = new GuildInventory();
+	public DReward Items = new DReward();
 
 	public GuildWar_BuildingInfo(Hashtable ht)
 	{

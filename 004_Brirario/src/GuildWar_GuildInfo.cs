@@ -12,7 +12,7 @@ public class GuildWar_GuildInfo
 	public string GuildName = string.Empty;
 	public long GuildLogo;
 	public long WarPoints;
-	public GuildInventory Items = new GuildInventory();
+	public DReward Items = new DReward();
 
 	public GuildWar_GuildInfo(Hashtable ht)
 	{
@@ -42,15 +42,15 @@ public class GuildWar_GuildInfo
 		Items = ParseItems(itemStr);
 	}
 
-	public static GuildInventory ParseItems(string itemStr)
+	public static DReward ParseItems(string itemStr)
 	{
-		GuildInventory inventory = new GuildInventory();
+		DReward items = new DReward();
 		foreach (string i in itemStr.Split(';'))
 		{
 			string[] item = i.Split(',');
 			if (item.Length > 3)
-				inventory.Items.AddItem(new DItem((eItemID)Util.Int_TryParse(item[0]), Util.Int_TryParse(item[1]), Util.Int_TryParse(item[2])), Util.Int_TryParse(item[3]));
+				items.AddItem(new DItem((eItemID)Util.Int_TryParse(item[0]), Util.Int_TryParse(item[1]), Util.Int_TryParse(item[2])), Util.Int_TryParse(item[3]));
 		}
-		return inventory;
+		return items;
 	}
 }
