@@ -46,12 +46,73 @@ namespace GameServer
         public bool Finished { get; set; }
     }
 
+    /// <summary>A guild's profile and people; its store is State.Guilds under the same ID.</summary>
+    public class GuildRec
+    {
+        public int ID { get; set; }
+        public string Name { get; set; } = "";
+        public string Abbrev { get; set; } = "";
+        public string Description { get; set; } = "";
+        public string Motd { get; set; } = "";
+        public int Region { get; set; }
+        public long Logo { get; set; }
+        public int MinPrestige { get; set; }
+        /// <summary>Member ID to rank: 0 leader, 1 officer, 2 member.</summary>
+        public Dictionary<int, int> Members { get; set; } = new Dictionary<int, int>();
+        public List<int> Requests { get; set; } = new List<int>();
+        public List<TokenRequest> Tokens { get; set; } = new List<TokenRequest>();
+    }
+
+    /// <summary>A member's request for tokens: granted by one member, then redeemed by the requester.</summary>
+    public class TokenRequest
+    {
+        public int ID { get; set; }
+        public int ItemID { get; set; }
+        public int Amount { get; set; }
+        public int RequesterID { get; set; }
+        public int GranterID { get; set; }
+        public bool Redeemed { get; set; }
+    }
+
+    public class ChatLine
+    {
+        public long ID { get; set; }
+        public int Channel { get; set; }
+        public int GuildID { get; set; }
+        public int WarID { get; set; }
+        public int Type { get; set; }
+        public string Message { get; set; } = "";
+        public int UserID { get; set; }
+        public string Name { get; set; } = "";
+        public int Avatar { get; set; }
+        public string Date { get; set; } = "";
+    }
+
+    /// <summary>A player's last PvP run of one tournament and mission type, raced by others as an opponent.</summary>
+    public class PvpRun
+    {
+        public int UserID { get; set; }
+        public int Tournament { get; set; }
+        public int MissionType { get; set; }
+        public Dictionary<string, string> Fields { get; set; } = new Dictionary<string, string>();
+    }
+
     public class State
     {
         public int NextID { get; set; } = 1;
         public Dictionary<int, Player> Players { get; set; } = new Dictionary<int, Player>();
         public Dictionary<int, Dictionary<string, Row>> Guilds { get; set; } = new Dictionary<int, Dictionary<string, Row>>();
         public Dictionary<string, Transaction> Transactions { get; set; } = new Dictionary<string, Transaction>();
+        public int NextGuildID { get; set; } = 1;
+        public Dictionary<int, GuildRec> GuildRecs { get; set; } = new Dictionary<int, GuildRec>();
+        public int NextTokenID { get; set; } = 1;
+        public long NextChatID { get; set; } = 1;
+        public List<ChatLine> Chat { get; set; } = new List<ChatLine>();
+        /// <summary>Player ID to (guild-timer type to expiry, "yyyy-MM-dd HH:mm:ss").</summary>
+        public Dictionary<int, Dictionary<int, string>> Timers { get; set; } = new Dictionary<int, Dictionary<int, string>>();
+        public List<PvpRun> PvpRuns { get; set; } = new List<PvpRun>();
+        /// <summary>"tournament:player" to the player's tournament score.</summary>
+        public Dictionary<string, float> PvpScores { get; set; } = new Dictionary<string, float>();
     }
 
     public class Server
@@ -60,6 +121,14 @@ namespace GameServer
         const int ItemVehicle = 2, ItemWeapon = 3, ItemCoin = 0, ItemVehiclePart = 401;
         // eErrorCodes: userNotFound (top-level errorCode); gameDataCannotUpdate and InsufficientResources (a command's data.error).
         const int ErrUserNotFound = 12, ErrCannotUpdate = 19, ErrInsufficientResources = 109;
+        // eErrorCodes of the guild commands.
+        const int ErrNotInGuild = 100, ErrGuildName = 101, ErrGuildAbbrevLength = 102, ErrUnknownGuild = 103, ErrGuildFull = 104,
+            ErrAlreadyInGuild = 105, ErrGuildNameTaken = 107, ErrGuildCashLimitReached = 110, ErrPermissionDenied = 202;
+        // Item ids: vip and prestige points; the guild's limits.
+        const int ItemVipPoint = 15, ItemPrestigePoint = 16, GuildMemberLimit = 30, GuildCashLimit = 1000000;
+        // eChatChannel guild, eChatMessageType of the lines the stand-in writes, eGuildTimer token (hours until the next request).
+        const int ChannelGuild = 1, ChatTokenRequest = 2, ChatTokenSent = 3, ChatMemberJoin = 4, ChatMemberKick = 5, ChatMemberLeave = 6,
+            ChatMemberPromote = 7, ChatMemberDemote = 8, ChatDonate = 11, TimerToken = 1, TokenRequestHours = 8, ChatHistory = 100;
 
         readonly object _lock = new object();
         readonly string _saveFile;
@@ -213,7 +282,7 @@ namespace GameServer
                 me.Token = Guid.NewGuid().ToString("N");
                 if (form["aID"] != null && !me.Record.ContainsKey("av"))
                     me.Record["av"] = form["aID"];
-                data = UserRecord(me);
+                data = GuildFields(UserRecord(me), me.ID);
                 data["tkn"] = me.Token;
                 userID = me.ID;
             }
@@ -239,7 +308,7 @@ namespace GameServer
                     return new JsonObject { ["asset_bundles"] = new JsonArray() };
                 case 1034: // GAME_GetUserInfo
                     Player other;
-                    return _state.Players.TryGetValue(Int(form["uid"]), out other) ? UserRecord(other) : null;
+                    return _state.Players.TryGetValue(Int(form["uid"]), out other) ? GuildFields(UserRecord(other), other.ID) : null;
                 case 1005: // GAME_UpdateUser: the client's progress, stored as sent.
                     foreach (string kv in (form["userData"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
                     {
@@ -302,9 +371,49 @@ namespace GameServer
                     return new JsonObject();
                 case 2502: // MESSAGESYSTEM_ReadMessage
                     return new JsonObject { ["msgID"] = Int(form["msgID"]) };
+                case 3001: // GUILD_UsersGuildID
+                    return new JsonObject { ["gid"] = GuildOf(me.ID) != null ? GuildOf(me.ID).ID : 0 };
+                case 3002: // GUILD_Create
+                    return CreateGuild(me, form);
+                case 3003: // GUILD_RequestMembership
+                case 3004: // GUILD_CancelRequest
+                    return RequestMembership(me, form, cmd == 3003);
+                case 3007: // GUILD_RespondToRequest
+                    return RespondToRequest(me, form);
+                case 3008: // GUILD_LeaveGuild (the player, or a member the player removes)
+                    return LeaveGuild(me, form);
+                case 3009: // GUILD_PromoteMember
+                    return PromoteMember(me, form);
+                case 3010: // GUILD_SearchGuilds
+                case 3045: // GUILD_OfferGuilds
+                    return SearchGuilds(me, form, cmd == 3045);
+                case 3017: // GUILD_SendResource
+                case 3018: // GUILD_RequestResource
+                case 3024: // GUILD_RedeemResource
+                    return TokenCommand(me, form, cmd);
+                case 3020: // GUILD_GetGuildData
+                    return GuildData(me, form);
                 case 3025: // GUILD_ChatSendMessage
                 case 3026: // GUILD_ChatGetMessages
-                    return new JsonObject { ["c"] = 1, ["ms"] = new JsonArray() };
+                    return ChatCommand(me, form, cmd == 3025);
+                case 3027: // GUILD_GetUserTimers
+                    return UserTimers(me);
+                case 3030: // GUILD_UpdateMOTD
+                case 3031: // GUILD_UpdateDescription
+                case 3032: // GUILD_UpdateAbbrev
+                case 3033: // GUILD_UpdateMinPrestige
+                case 3036: // GUILD_UpdateName
+                case 3037: // GUILD_UpdateRegion
+                case 3038: // GUILD_UpdateBanner
+                    return EditGuild(me, form, cmd);
+                case 1014: // GAME_PVP_LoadOpponents
+                    return PvpOpponents(me, form);
+                case 1016: // GAME_PVP_SendScore
+                    return PvpSendScore(me, form);
+                case 1021: // GAME_PVP_GetTopPlayers
+                    return PvpTopPlayers(form);
+                case 1022: // GAME_PVP_GetPositions
+                    return PvpPositions(me);
                 case 5006: // GUILDWAR_EVENT_GetAllEventInfo: no event.
                     return new JsonObject { ["actual"] = null, ["last"] = null, ["next"] = null };
                 default: // ping (1013), attention, what's new, news, error log and the rest: nothing to say.
@@ -476,9 +585,21 @@ namespace GameServer
         JsonNode Donate(Player me, NameValueCollection form)
         {
             bool paid;
+            int coins = 0;
+            foreach (string entry in (form["items"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int itemID, amount;
+                Fields(entry, out itemID, out amount);
+                if (itemID == ItemCoin) coins += Math.Abs(amount);
+            }
+            if (Get(Guild(form["gid"]), ItemCoin, new int[5]).Amount + coins > GuildCashLimit)
+                return new JsonObject { ["error"] = ErrGuildCashLimitReached };
             JsonArray it = Consume(me.Items, form["items"], out paid);
             if (!paid)
                 return new JsonObject { ["error"] = ErrInsufficientResources };
+            GuildRec g;
+            if (coins > 0 && _state.GuildRecs.TryGetValue(Int(form["gid"]), out g))
+                AddChat(me, 1, g.ID, 0, ChatDonate, "0," + coins + ",0");
             return new JsonObject { ["it"] = it, ["git"] = Add(Guild(form["gid"]), form["items"]) };
         }
 
@@ -516,6 +637,477 @@ namespace GameServer
             coin.Amount += price * am;
             it.Add(coin.ToJson());
             return new JsonObject { ["it"] = it };
+        }
+
+        // ---- Guilds: profile, members, requests, tokens; the store is Guild(gid). ----
+
+        GuildRec GuildOf(int userID)
+        {
+            foreach (GuildRec g in _state.GuildRecs.Values)
+                if (g.Members.ContainsKey(userID))
+                    return g;
+            return null;
+        }
+
+        string PlayerName(int userID)
+        {
+            Player p;
+            return _state.Players.TryGetValue(userID, out p) && p.Record.ContainsKey("n") ? p.Record["n"] : "Player" + userID;
+        }
+
+        int Amount(int userID, int itemID)
+        {
+            Player p;
+            int sum = 0;
+            if (_state.Players.TryGetValue(userID, out p))
+                foreach (Row r in p.Items.Values)
+                    if (r.ItemID == itemID) sum += r.Amount;
+            return sum;
+        }
+
+        long Prestige(GuildRec g)
+        {
+            long sum = 0;
+            foreach (int id in g.Members.Keys)
+                sum += Amount(id, ItemPrestigePoint);
+            return sum;
+        }
+
+        /// <summary>The guild record the client's Guild reads; the lists only when asked for.</summary>
+        JsonObject GuildJson(GuildRec g, Player me, bool members, bool requests, bool tokens)
+        {
+            List<GuildRec> ranking = new List<GuildRec>(_state.GuildRecs.Values);
+            ranking.Sort((a, b) => Prestige(b).CompareTo(Prestige(a)));
+            JsonObject ht = new JsonObject
+            {
+                ["id"] = g.ID, ["n"] = g.Name, ["ab"] = g.Abbrev, ["desc"] = g.Description, ["motd"] = g.Motd, ["reg"] = g.Region,
+                ["logo"] = g.Logo, ["pres"] = Prestige(g), ["mp"] = g.MinPrestige, ["mc"] = g.Members.Count, ["ml"] = GuildMemberLimit,
+                ["pos"] = ranking.IndexOf(g) + 1, ["ww"] = 0, ["tw"] = 0, ["wf"] = 0, ["cl"] = GuildCashLimit, ["rc"] = g.Requests.Count,
+                ["app"] = g.Requests.Contains(me.ID) ? 1 : 0,
+            };
+            JsonArray git = new JsonArray();
+            foreach (Row r in Guild(g.ID.ToString()).Values)
+                if (r.Amount > 0)
+                {
+                    JsonObject row = r.ToJson();
+                    row["value"] = r.Amount;
+                    git.Add(row);
+                }
+            ht["git"] = git;
+            if (g.Members.ContainsKey(me.ID))
+                ht["myr"] = g.Members[me.ID];
+            if (members)
+            {
+                JsonArray mem = new JsonArray();
+                foreach (KeyValuePair<int, int> m in g.Members)
+                {
+                    Player p;
+                    if (!_state.Players.TryGetValue(m.Key, out p))
+                        continue;
+                    JsonObject rec = UserRecord(p);
+                    rec["gid"] = g.ID; rec["gna"] = g.Name; rec["gta"] = g.Abbrev; rec["glo"] = g.Logo; rec["rank"] = m.Value;
+                    mem.Add(rec);
+                }
+                ht["mem"] = mem;
+            }
+            if (requests)
+            {
+                JsonArray req = new JsonArray();
+                foreach (int id in g.Requests)
+                {
+                    int cars = 0, weapons = 0;
+                    Player p;
+                    if (_state.Players.TryGetValue(id, out p))
+                        foreach (Row r in p.Items.Values)
+                        {
+                            if (r.ItemID == ItemVehicle && r.Amount > 0) cars++;
+                            if (r.ItemID == ItemWeapon && r.Amount > 0) weapons++;
+                        }
+                    req.Add(new JsonObject { ["id"] = id, ["uid"] = id, ["n"] = PlayerName(id), ["a"] = p != null && p.Record.ContainsKey("av") ? Int(p.Record["av"]) : 0,
+                        ["vip"] = Amount(id, ItemVipPoint), ["pres"] = Amount(id, ItemPrestigePoint), ["cars"] = cars, ["weap"] = weapons });
+                }
+                ht["req"] = req;
+            }
+            if (tokens)
+            {
+                JsonArray tok = new JsonArray();
+                foreach (TokenRequest t in g.Tokens)
+                {
+                    int shown = t.GranterID > 0 ? t.GranterID : t.RequesterID;
+                    Player p;
+                    _state.Players.TryGetValue(shown, out p);
+                    tok.Add(new JsonObject { ["id"] = t.ID, ["itemID"] = t.ItemID, ["am"] = t.Amount, ["rid"] = t.RequesterID, ["gr"] = t.GranterID,
+                        ["red"] = t.Redeemed ? 1 : 0, ["n"] = PlayerName(shown), ["a"] = p != null && p.Record.ContainsKey("av") ? Int(p.Record["av"]) : 0 });
+                }
+                ht["tok"] = tok;
+            }
+            return ht;
+        }
+
+        /// <summary>The player's guild, tag, logo and rank in a user record (gid 0 without a guild).</summary>
+        JsonObject GuildFields(JsonObject record, int userID)
+        {
+            GuildRec g = GuildOf(userID);
+            record["gid"] = g != null ? g.ID : 0;
+            if (g != null)
+            {
+                record["gna"] = g.Name; record["gta"] = g.Abbrev; record["glo"] = g.Logo; record["rank"] = g.Members[userID];
+            }
+            return record;
+        }
+
+        /// <summary>The player's own guild ("my") or the one named by gid; {} when the player has none.</summary>
+        JsonNode GuildData(Player me, NameValueCollection form)
+        {
+            GuildRec g;
+            if (form["my"] == "1")
+                g = GuildOf(me.ID);
+            else if (!_state.GuildRecs.TryGetValue(Int(form["gid"]), out g))
+                return new JsonObject { ["error"] = ErrUnknownGuild };
+            if (g == null)
+                return new JsonObject();
+            return GuildJson(g, me, form["mem"] == "1", form["req"] == "1", form["tok"] == "1");
+        }
+
+        /// <summary>Name 3-16 characters and not taken, tag of exactly 3, the player in no guild.</summary>
+        JsonNode CreateGuild(Player me, NameValueCollection form)
+        {
+            string name = (form["n"] ?? "").Trim(), abbrev = (form["ab"] ?? "").Trim();
+            if (GuildOf(me.ID) != null)
+                return new JsonObject { ["error"] = ErrAlreadyInGuild };
+            if (name.Length < 3 || name.Length > 16)
+                return new JsonObject { ["error"] = ErrGuildName };
+            if (abbrev.Length != 3)
+                return new JsonObject { ["error"] = ErrGuildAbbrevLength };
+            foreach (GuildRec other in _state.GuildRecs.Values)
+                if (string.Equals(other.Name, name, StringComparison.OrdinalIgnoreCase))
+                    return new JsonObject { ["error"] = ErrGuildNameTaken };
+            GuildRec g = new GuildRec { ID = _state.NextGuildID++, Name = name, Abbrev = abbrev, Description = form["desc"] ?? "",
+                Region = Int(form["reg"]), MinPrestige = Int(form["mp"]) };
+            g.Members[me.ID] = 0;
+            _state.GuildRecs[g.ID] = g;
+            foreach (GuildRec other in _state.GuildRecs.Values)
+                other.Requests.Remove(me.ID);
+            return GuildJson(g, me, true, true, true);
+        }
+
+        JsonNode RequestMembership(Player me, NameValueCollection form, bool ask)
+        {
+            GuildRec g;
+            if (!_state.GuildRecs.TryGetValue(Int(form["gid"]), out g))
+                return new JsonObject { ["error"] = ErrUnknownGuild, ["gid"] = Int(form["gid"]) };
+            if (!ask)
+            {
+                g.Requests.Remove(me.ID);
+                return new JsonObject();
+            }
+            if (GuildOf(me.ID) != null)
+                return new JsonObject { ["error"] = ErrAlreadyInGuild, ["gid"] = g.ID };
+            if (g.Members.Count >= GuildMemberLimit)
+                return new JsonObject { ["error"] = ErrGuildFull, ["gid"] = g.ID };
+            if (Amount(me.ID, ItemPrestigePoint) < g.MinPrestige)
+                return new JsonObject { ["error"] = ErrPermissionDenied, ["gid"] = g.ID };
+            if (!g.Requests.Contains(me.ID))
+                g.Requests.Add(me.ID);
+            return new JsonObject();
+        }
+
+        /// <summary>A leader or officer of the player's guild (rank 0 or 1).</summary>
+        GuildRec OfficersGuild(Player me, NameValueCollection form)
+        {
+            GuildRec g = GuildOf(me.ID);
+            return g != null && g.ID == Int(form["gid"]) && g.Members[me.ID] <= 1 ? g : null;
+        }
+
+        JsonNode RespondToRequest(Player me, NameValueCollection form)
+        {
+            GuildRec g = OfficersGuild(me, form);
+            int uid = Int(form["uid"]);
+            if (g == null || !g.Requests.Remove(uid))
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            if (form["acc"] == "1" && GuildOf(uid) == null && g.Members.Count < GuildMemberLimit)
+            {
+                g.Members[uid] = 2;
+                foreach (GuildRec other in _state.GuildRecs.Values)
+                    other.Requests.Remove(uid);
+                AddChat(me, ChannelGuild, g.ID, 0, ChatMemberJoin, PlayerName(uid));
+            }
+            return new JsonObject();
+        }
+
+        /// <summary>The player leaves (a leader only when no other member is left without one); an
+        /// officer or leader removes a member of lower rank. An empty guild is gone.</summary>
+        JsonNode LeaveGuild(Player me, NameValueCollection form)
+        {
+            GuildRec g = GuildOf(me.ID);
+            int uid = Int(form["uid"]);
+            if (g == null || g.ID != Int(form["gid"]) || !g.Members.ContainsKey(uid))
+                return new JsonObject { ["error"] = ErrNotInGuild };
+            if (uid != me.ID && g.Members[me.ID] >= g.Members[uid])
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            bool leader = g.Members[uid] == 0;
+            g.Members.Remove(uid);
+            AddChat(me, ChannelGuild, g.ID, 0, uid == me.ID ? ChatMemberLeave : ChatMemberKick, PlayerName(uid));
+            if (g.Members.Count == 0)
+            {
+                _state.GuildRecs.Remove(g.ID);
+                _state.Guilds.Remove(g.ID);
+            }
+            else if (leader && !g.Members.ContainsValue(0))
+            {
+                int next = -1;
+                foreach (KeyValuePair<int, int> m in g.Members)
+                    if (next < 0 || m.Value < g.Members[next]) next = m.Key;
+                g.Members[next] = 0;
+            }
+            return new JsonObject();
+        }
+
+        JsonNode PromoteMember(Player me, NameValueCollection form)
+        {
+            GuildRec g = OfficersGuild(me, form);
+            int uid = Int(form["uid"]), rank = Math.Clamp(Int(form["rank"]), 0, 2);
+            if (g == null || !g.Members.ContainsKey(uid) || rank < g.Members[me.ID] || g.Members[uid] < g.Members[me.ID])
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            int old = g.Members[uid];
+            g.Members[uid] = rank;
+            AddChat(me, ChannelGuild, g.ID, 0, rank < old ? ChatMemberPromote : ChatMemberDemote, PlayerName(uid));
+            return new JsonObject();
+        }
+
+        JsonNode EditGuild(Player me, NameValueCollection form, int cmd)
+        {
+            GuildRec g = OfficersGuild(me, form);
+            if (g == null)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            string v = form["v"] ?? "";
+            switch (cmd)
+            {
+                case 3030: g.Motd = v; return new JsonObject { ["v"] = v };
+                case 3031: g.Description = v; break;
+                case 3032:
+                    if (v.Trim().Length != 3) return new JsonObject { ["error"] = ErrGuildAbbrevLength };
+                    g.Abbrev = v.Trim(); break;
+                case 3033: g.MinPrestige = Int(v); break;
+                case 3036:
+                    if (v.Trim().Length < 3 || v.Trim().Length > 16) return new JsonObject { ["error"] = ErrGuildName };
+                    g.Name = v.Trim(); break;
+                case 3037: g.Region = Int(v); break;
+                case 3038: long logo; long.TryParse(v, out logo); g.Logo = logo; break;
+            }
+            return GuildJson(g, me, false, false, false);
+        }
+
+        /// <summary>Guilds whose name or tag holds s, ordered by ob ("name", "tag", "prestige" or
+        /// "members"; ascending when od is 1), c of them from st. The offers are guilds the player
+        /// could join, fullest first.</summary>
+        JsonNode SearchGuilds(Player me, NameValueCollection form, bool offers)
+        {
+            string text = (form["s"] ?? "").Trim();
+            List<GuildRec> found = new List<GuildRec>();
+            foreach (GuildRec g in _state.GuildRecs.Values)
+            {
+                if (offers ? g.Members.Count < GuildMemberLimit && !g.Members.ContainsKey(me.ID) && g.MinPrestige <= Amount(me.ID, ItemPrestigePoint)
+                    : text.Length == 0 || g.Name.Contains(text, StringComparison.OrdinalIgnoreCase) || g.Abbrev.Contains(text, StringComparison.OrdinalIgnoreCase))
+                    found.Add(g);
+            }
+            string by = offers ? "members" : form["ob"] ?? "name";
+            Comparison<GuildRec> order = by == "tag" ? (a, b) => string.Compare(a.Abbrev, b.Abbrev, StringComparison.OrdinalIgnoreCase)
+                : by == "prestige" ? (a, b) => Prestige(a).CompareTo(Prestige(b))
+                : by == "members" ? (a, b) => a.Members.Count.CompareTo(b.Members.Count)
+                : (Comparison<GuildRec>)((a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
+            found.Sort(offers || form["od"] != "1" ? (a, b) => order(b, a) : order);
+            JsonArray guilds = new JsonArray();
+            int start = Math.Max(0, Int(form["st"])), count = offers ? 3 : Math.Max(0, Int(form["c"]));
+            for (int i = start; i < found.Count && i < start + count; i++)
+                guilds.Add(GuildJson(found[i], me, false, false, false));
+            return new JsonObject { ["guilds"] = guilds };
+        }
+
+        /// <summary>3018 asks the guild for tokens (one request per TokenRequestHours); 3017 sends
+        /// a member's own tokens for a request; 3024 gives the requester what was sent.</summary>
+        JsonNode TokenCommand(Player me, NameValueCollection form, int cmd)
+        {
+            GuildRec g = GuildOf(me.ID);
+            if (g == null || g.ID != Int(form["gid"]))
+                return new JsonObject { ["error"] = ErrNotInGuild };
+            if (cmd == 3018)
+            {
+                Dictionary<int, string> timers;
+                if (!_state.Timers.TryGetValue(me.ID, out timers))
+                    _state.Timers[me.ID] = timers = new Dictionary<int, string>();
+                DateTime until;
+                if (timers.ContainsKey(TimerToken) && DateTime.TryParse(timers[TimerToken], out until) && until > DateTime.UtcNow)
+                    return new JsonObject { ["error"] = ErrPermissionDenied };
+                TokenRequest t = new TokenRequest { ID = _state.NextTokenID++, ItemID = Int(form["itemID"]), Amount = Math.Abs(Int(form["am"])), RequesterID = me.ID };
+                g.Tokens.Add(t);
+                timers[TimerToken] = DateTime.UtcNow.AddHours(TokenRequestHours).ToString("yyyy-MM-dd HH:mm:ss");
+                AddChat(me, ChannelGuild, g.ID, 0, ChatTokenRequest, t.ID + ";" + t.ItemID + ";" + t.Amount);
+                return new JsonObject();
+            }
+            TokenRequest req = g.Tokens.Find(r => r.ID == Int(form["rid"]));
+            if (req == null)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            bool paid;
+            if (cmd == 3017)
+            {
+                if (req.GranterID > 0 || req.RequesterID == me.ID)
+                    return new JsonObject { ["error"] = ErrPermissionDenied };
+                JsonArray it = Consume(me.Items, req.ItemID + "," + (-req.Amount), out paid);
+                if (!paid)
+                    return new JsonObject { ["error"] = ErrInsufficientResources };
+                req.GranterID = me.ID;
+                AddChat(me, ChannelGuild, g.ID, 0, ChatTokenSent, PlayerName(req.RequesterID) + ";" + req.ID + ";" + req.ItemID + ";" + req.Amount);
+                return new JsonObject { ["it"] = it };
+            }
+            if (req.RequesterID != me.ID || req.GranterID <= 0 || req.Redeemed)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            req.Redeemed = true;
+            return new JsonObject { ["it"] = Add(me.Items, req.ItemID + "," + req.Amount) };
+        }
+
+        JsonNode UserTimers(Player me)
+        {
+            JsonArray timers = new JsonArray();
+            Dictionary<int, string> mine;
+            if (_state.Timers.TryGetValue(me.ID, out mine))
+                foreach (KeyValuePair<int, string> t in mine)
+                    timers.Add(new JsonObject { ["t"] = t.Key, ["e"] = t.Value });
+            return new JsonObject { ["timers"] = timers };
+        }
+
+        // ---- Chat: one history for all channels; the guild channels only for members. ----
+
+        void AddChat(Player me, int channel, int guildID, int warID, int type, string message)
+        {
+            _state.Chat.Add(new ChatLine { ID = _state.NextChatID++, Channel = channel, GuildID = guildID, WarID = warID, Type = type, Message = message,
+                UserID = me.ID, Name = PlayerName(me.ID), Avatar = me.Record.ContainsKey("av") ? Int(me.Record["av"]) : 0,
+                Date = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") });
+        }
+
+        /// <summary>Sends (3025) when asked, then answers the lines of the channel after l, as the
+        /// client reads both. A guild channel of a guild the player is not in is PermissionDenied.</summary>
+        JsonNode ChatCommand(Player me, NameValueCollection form, bool send)
+        {
+            int channel = Int(form["s"]), guildID = channel == 0 ? 0 : Int(form["gid"]), warID = Int(form["w"]);
+            if (channel != 0)
+            {
+                GuildRec g = GuildOf(me.ID);
+                if (g == null || g.ID != guildID)
+                    return new JsonObject { ["error"] = ErrPermissionDenied };
+            }
+            if (send)
+            {
+                if (!string.IsNullOrWhiteSpace(form["m"]))
+                    AddChat(me, channel, guildID, warID, Math.Max(1, Int(form["t"])), form["m"]);
+            }
+            long after;
+            long.TryParse(form["l"], out after);
+            JsonArray ms = new JsonArray();
+            List<ChatLine> lines = _state.Chat.FindAll(c => c.ID > after && c.Channel == channel && c.GuildID == guildID && (channel < 2 || c.WarID == warID));
+            for (int i = Math.Max(0, lines.Count - ChatHistory); i < lines.Count; i++)
+            {
+                ChatLine c = lines[i];
+                ms.Add(new JsonObject { ["id"] = c.ID, ["s"] = c.Channel, ["t"] = c.Type, ["m"] = c.Message, ["uid"] = c.UserID, ["n"] = c.Name,
+                    ["a"] = c.Avatar, ["gid"] = c.GuildID, ["d"] = c.Date });
+            }
+            return new JsonObject { ["c"] = 1, ["ms"] = ms };
+        }
+
+        // ---- PvP: each player's last run per tournament and mission type, and tournament scores. ----
+
+        /// <summary>Keeps the run and the player's new tournament score.</summary>
+        JsonNode PvpSendScore(Player me, NameValueCollection form)
+        {
+            int tournament = Int(form["t"]), missionType = Int(form["mt"]);
+            PvpRun run = _state.PvpRuns.Find(r => r.UserID == me.ID && r.Tournament == tournament && r.MissionType == missionType);
+            if (run == null)
+                _state.PvpRuns.Add(run = new PvpRun { UserID = me.ID, Tournament = tournament, MissionType = missionType });
+            foreach (string key in new[] { "ms", "a", "n", "gt", "vip", "vd", "wd", "vp", "tl" })
+                run.Fields[key] = form[key] ?? "";
+            float score;
+            float.TryParse(form["sc"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out score);
+            _state.PvpScores[tournament + ":" + me.ID] = score;
+            return new JsonObject();
+        }
+
+        float PvpScore(int tournament, int userID)
+        {
+            float s;
+            return _state.PvpScores.TryGetValue(tournament + ":" + userID, out s) ? s : 0;
+        }
+
+        JsonObject PvpPlayer(PvpRun run, int position)
+        {
+            JsonObject p = new JsonObject { ["uid"] = run.UserID, ["sc"] = PvpScore(run.Tournament, run.UserID), ["pos"] = position };
+            foreach (KeyValuePair<string, string> f in run.Fields)
+                p[f.Key] = f.Value;
+            return p;
+        }
+
+        /// <summary>Other players' runs of the tournament's mission type, the closest scores first;
+        /// with fewer than three, the player's own earlier run is raced too. A win brings 30 to 50
+        /// points over an opponent's score ratio, a loss costs 20.</summary>
+        JsonNode PvpOpponents(Player me, NameValueCollection form)
+        {
+            int tournament = Int(form["t"]), missionType = Int(form["mt"]);
+            float mine = PvpScore(tournament, me.ID);
+            List<PvpRun> runs = _state.PvpRuns.FindAll(r => r.Tournament == tournament && r.MissionType == missionType && r.UserID != me.ID);
+            runs.Sort((a, b) => Math.Abs(PvpScore(tournament, a.UserID) - mine).CompareTo(Math.Abs(PvpScore(tournament, b.UserID) - mine)));
+            if (runs.Count < 3)
+                runs.AddRange(_state.PvpRuns.FindAll(r => r.Tournament == tournament && r.MissionType == missionType && r.UserID == me.ID));
+            JsonArray op = new JsonArray();
+            for (int i = 0; i < runs.Count && i < 3; i++)
+            {
+                JsonObject p = PvpPlayer(runs[i], 0);
+                float ratio = (PvpScore(tournament, runs[i].UserID) + 100f) / (mine + 100f);
+                p["ws"] = (int)Math.Clamp(40f * ratio, 30f, 50f);
+                p["ls"] = -20;
+                op.Add(p);
+            }
+            return new JsonObject { ["op"] = op };
+        }
+
+        List<KeyValuePair<int, float>> PvpStandings(int tournament)
+        {
+            List<KeyValuePair<int, float>> list = new List<KeyValuePair<int, float>>();
+            foreach (KeyValuePair<string, float> s in _state.PvpScores)
+            {
+                string[] k = s.Key.Split(':');
+                if (Int(k[0]) == tournament)
+                    list.Add(new KeyValuePair<int, float>(Int(k[1]), s.Value));
+            }
+            list.Sort((a, b) => b.Value.CompareTo(a.Value));
+            return list;
+        }
+
+        JsonNode PvpTopPlayers(NameValueCollection form)
+        {
+            int tournament = Int(form["t"]);
+            List<KeyValuePair<int, float>> standings = PvpStandings(tournament);
+            JsonArray tp = new JsonArray();
+            for (int i = 0; i < standings.Count && i < Math.Max(1, Int(form["c"])); i++)
+            {
+                PvpRun run = _state.PvpRuns.Find(r => r.Tournament == tournament && r.UserID == standings[i].Key);
+                if (run != null)
+                    tp.Add(PvpPlayer(run, i + 1));
+            }
+            return new JsonObject { ["tp"] = tp };
+        }
+
+        /// <summary>The player's place (0 unranked) and the player count of every tournament played.</summary>
+        JsonNode PvpPositions(Player me)
+        {
+            HashSet<int> tournaments = new HashSet<int>();
+            foreach (PvpRun r in _state.PvpRuns)
+                tournaments.Add(r.Tournament);
+            JsonArray pos = new JsonArray();
+            foreach (int t in tournaments)
+            {
+                List<KeyValuePair<int, float>> standings = PvpStandings(t);
+                pos.Add(new JsonObject { ["t"] = t, ["pos"] = standings.FindIndex(s => s.Key == me.ID) + 1, ["pc"] = standings.Count });
+            }
+            return new JsonObject { ["pos"] = pos };
         }
 
         /// <summary>The guild-war channel: the client connects (cmd 1), listens on or off per guild (2/3 events,
