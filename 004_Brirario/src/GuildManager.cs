@@ -384,7 +384,7 @@ public static class GuildManager
 	{
 		Hashtable ht = Data(msg);
 		if (ht != null && ht["id"] != null)
-			SetUsersGuild(new Guild(ht), null);
+			SetUsersGuild(new Guild(ht), ht["myr"]);
 		if (EditGuildCallback != null)
 			EditGuildCallback();
 	}
