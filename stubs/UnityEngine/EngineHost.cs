@@ -29,7 +29,6 @@ namespace UnityEngine
         /// <summary>How many levels of blank placeholder objects fill a component's serialized references.</summary>
         public static int PlaceholderDepth = 2;
 
-        internal static bool creatingAsset;
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -58,6 +57,15 @@ namespace UnityEngine
 
         /// <summary>One engine frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy, scene change.</summary>
         public static void Step(float deltaTime)
+        {
+            if (stepping) return;
+            stepping = true;
+            try { Frame(deltaTime); }
+            finally { stepping = false; }
+        }
+        static bool stepping;
+
+        static void Frame(float deltaTime)
         {
             if (activeScene < 0 && pendingScene < 0 && scenes.ContainsKey(0)) LoadSceneNow(0);
             Time.Advance(deltaTime);
@@ -99,7 +107,8 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrame.Clear();
             scenes.Clear(); layers.Clear();
             activeScene = -1; pendingScene = -1; fixedAccumulator = 0f; tapPath = null; tapped = null;
-            Time.ResetClock(); Input.ResetState(); Resources.ClearCache();
+            Time.ResetClock(); Input.ResetState(); Resources.ClearCache(); Application.ResetState();
+            TouchScreenKeyboard.ResetState(); Purchasing.StoreStandIn.Reset();
         }
 
         // ---------------- scenes ----------------
@@ -313,8 +322,11 @@ namespace UnityEngine
         {
             var m = FindMethod(b.GetType(), name, !noArg);
             if (m == null) return null;
-            try { return m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+            var ps = m.GetParameters();
+            if (ps.Length == 1 && arg == null && ps[0].ParameterType.IsValueType) arg = Activator.CreateInstance(ps[0].ParameterType);
+            try { return m.Invoke(b, ps.Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+            catch (ArgumentException e) { Debug.LogException(e); return null; }
         }
 
         /// <summary>Sends a message with one argument (OnApplicationPause(bool) and the like) to every live behaviour.</summary>
