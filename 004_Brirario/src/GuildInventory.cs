@@ -225,11 +225,10 @@ public class GuildInventory
         if (reward != null)
         {
             // The consume string is built before the loop changes Items.
-            string itemListStr = reward.GetConsumeItemsStr(completeConsumption: false, includeNegativeItems: true);
+            string itemListStr = reward.GetConsumeItemsStr(false, true);
             foreach (KeyValuePair<DItem, int> item in reward.Items)
             {
-                // Entries with negative amounts are skipped here but still appear in the string,
-                // because includeNegativeItems is true.
+                // Entries with negative amounts are skipped, here as in the guild-item string.
                 if (null == item.Key || item.Key.ItemID == eItemID.none || item.Value < 0) continue;
                 if (IsSavedItem(item.Key))
                 {
@@ -334,7 +333,7 @@ public class GuildInventory
         string itemStr = string.Empty;
         if (reward != null)
         {
-            itemStr = reward.GetAddItemsStr(completeConsumption: true, includeNegativeItems: false);
+            itemStr = reward.GetAddItemsStr(false, true);
             foreach (KeyValuePair<DItem, int> item in reward.Items)
             {
                 if (null == item.Key || item.Key.ItemID == eItemID.none ||item.Value <= 0) continue;
@@ -447,8 +446,8 @@ public class GuildInventory
         ServerCommunication.Instance.ClearParams();
         ServerCommunication.Instance.AddParams("cmd", ((int)SendOperations.GUILD_BUY_ITEM).ToString());
         ServerCommunication.Instance.AddParams("guildID", "" + guildID);
-        ServerCommunication.Instance.AddParams("price", price.GetConsumeItemsStr(completeConsumption:false,includeNegativeItems:true));
-        ServerCommunication.Instance.AddParams("items", reward.GetAddItemsStr(completeConsumption:false,includeNegativeItems:true));
+        ServerCommunication.Instance.AddParams("price", price.GetConsumeItemsStr(false, true));
+        ServerCommunication.Instance.AddParams("items", reward.GetAddItemsStr(false, true));
         ServerCommunication.Instance.AddParams("rewardType", ((int)RewardType.BUY_GUILD_ITEM).ToString());
 
         ServerCommunication.Instance.StartGameRequest(

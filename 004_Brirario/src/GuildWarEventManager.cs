@@ -490,8 +490,9 @@ public class GuildWarEventManager
                                 OnGuildWarEnded(warID, rank);
                             }
 
-                            // Battle-type messages are requested again once the war is over.
-                            MessageSystem.Instance.MessageSystem_GetMessages((int)MessageSystem.MessageType.Battle);
+                            // The messages are requested again once the war is over; the war's result
+                            // arrives as one.
+                            MessageSystem.Instance.MessageSystem_GetMessages(100);
                         }
                         break;
 
