@@ -599,7 +599,7 @@ namespace GameServer
                 return new JsonObject { ["error"] = ErrInsufficientResources };
             GuildRec g;
             if (coins > 0 && _state.GuildRecs.TryGetValue(Int(form["gid"]), out g))
-                AddChat(me, 1, g.ID, 0, ChatDonate, "0," + coins + ",0");
+                AddChat(me, ChannelGuild, g.ID, 0, ChatDonate, "0," + coins + ",0");
             return new JsonObject { ["it"] = it, ["git"] = Add(Guild(form["gid"]), form["items"]) };
         }
 
