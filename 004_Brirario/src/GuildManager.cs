@@ -66,7 +66,7 @@ public static class GuildManager
 	}
 
 	/// <summary>
-	/// The reply's data as a table, or null (and a failed-connection check) when it carries an error.
+	/// The reply's data as a table; null when it is missing or carries an error (logged).
 	/// </summary>
 	static Hashtable Data(ResponseMsg msg)
 	{

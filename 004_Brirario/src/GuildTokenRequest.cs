@@ -3,7 +3,8 @@ using System.Collections;
 /// <summary>
 /// A member's request for tokens from the guild (3018), as the guild record's token list (3019)
 /// carries it. granterID stays 0 until a member sends the tokens (3017); redeemed turns true once
-/// the requester has taken them (3024).
+/// the requester has taken them (3024). name and avatarID are the sender's once sent, the
+/// requester's until then.
 /// </summary>
 public class GuildTokenRequest
 {
