@@ -127,7 +127,7 @@ namespace GameServer
         // Item ids: vip and prestige points; the guild's limits.
         const int ItemVipPoint = 15, ItemPrestigePoint = 16, GuildMemberLimit = 30, GuildCashLimit = 1000000;
         // eChatChannel guild, eChatMessageType of the lines the stand-in writes, eGuildTimer token (hours until the next request).
-        const int ChannelGuild = 1, ChatTokenRequest = 2, ChatTokenSent = 3, ChatMemberJoin = 4, ChatMemberKick = 5, ChatMemberLeave = 6,
+        const int ChannelGuild = 1, ChannelWarCommon = 3, ChatTokenRequest = 2, ChatTokenSent = 3, ChatMemberJoin = 4, ChatMemberKick = 5, ChatMemberLeave = 6,
             ChatMemberPromote = 7, ChatMemberDemote = 8, ChatDonate = 11, TimerToken = 1, TokenRequestHours = 8, ChatHistory = 100;
 
         readonly object _lock = new object();
@@ -1004,7 +1004,9 @@ namespace GameServer
             long after;
             long.TryParse(form["l"], out after);
             JsonArray ms = new JsonArray();
-            List<ChatLine> lines = _state.Chat.FindAll(c => c.ID > after && c.Channel == channel && c.GuildID == guildID && (channel < 2 || c.WarID == warID));
+            // The common war channel (3) is the two warring guilds' together.
+            List<ChatLine> lines = _state.Chat.FindAll(c => c.ID > after && c.Channel == channel
+                && (channel == ChannelWarCommon ? c.WarID == warID : c.GuildID == guildID && (channel < 2 || c.WarID == warID)));
             for (int i = Math.Max(0, lines.Count - ChatHistory); i < lines.Count; i++)
             {
                 ChatLine c = lines[i];
