@@ -1,6 +1,7 @@
 // The game's own namespaces that its files import but no file declares; nothing is taken from them.
 namespace Brirario.DataModel { }
 namespace Brirario.GUIs { }
+namespace Brirario.Game.ChatChannel { }
 namespace Brirario.Game.Collections { }
 namespace Brirario.Game.EventSystem { }
 namespace Brirario.Game.PVP { }
