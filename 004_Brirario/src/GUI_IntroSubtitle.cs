@@ -51,6 +51,8 @@ public class GUI_IntroSubtitle : MonoBehaviour
 	private bool wantToSkip;
 	void Awake()
 	{
+		// CGame sends a player to this scene until the intro was played once.
+		PlayerPrefs.SetInt("WasIntroPlayed", 1);
 		HideSkip();
 	}
 
@@ -78,7 +80,10 @@ public class GUI_IntroSubtitle : MonoBehaviour
 			if (subtitle[idx].GetText() != null)
 				lbl_text.SetText(subtitle[idx++].GetText());
 			else
+			{
 				gameObject.SetActive(false);
+				Application.LoadLevel("Garage");
+			}
 		}
 	}
 
