@@ -219,6 +219,15 @@ namespace GameServer
                     return;
                 }
 
+                if (ctx.Request.Url.AbsolutePath.StartsWith("/bundles/"))
+                {
+                    // A pack's file: its name only; the engine stand-in makes its assets.
+                    byte[] pack = Encoding.UTF8.GetBytes(Path.GetFileName(ctx.Request.Url.AbsolutePath));
+                    ctx.Response.OutputStream.Write(pack, 0, pack.Length);
+                    ctx.Response.Close();
+                    return;
+                }
+
                 string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 NameValueCollection form = HttpUtility.ParseQueryString(body);
                 form.Add(ctx.Request.QueryString);
@@ -304,8 +313,8 @@ namespace GameServer
             {
                 case 100: // GAME_GetServerEndPoints: every command on this one address.
                     return new JsonObject { ["GameServer"] = new JsonArray(), ["GWServer"] = new JsonArray(), ["GuildServer"] = new JsonArray() };
-                case 1046: // GAME_GetAvailableAssetBundles: none.
-                    return new JsonObject { ["asset_bundles"] = new JsonArray() };
+                case 1046: // GAME_GetAvailableAssetBundles: the packs the client loads by name (music, world), served at /bundles/.
+                    return new JsonObject { ["asset_bundles"] = new JsonArray(new JsonObject { ["name"] = "music", ["version"] = 1 }, new JsonObject { ["name"] = "world", ["version"] = 1 }) };
                 case 1034: // GAME_GetUserInfo
                     Player other;
                     return _state.Players.TryGetValue(Int(form["uid"]), out other) ? GuildFields(UserRecord(other), other.ID) : null;
