@@ -10,7 +10,6 @@ using UnityEngine.Networking;
 using UnityEngine;
 using Rewards;
 using System.Diagnostics;
-using Debug = UnityEngine.Debug;
 
 public class ServerCommunication
 {
@@ -527,7 +526,7 @@ public class ServerCommunication
         CGame.Instance.StartCoroutine(WaitForRequest(www, eServerCommands.GAME_GetNews, (RequestFinished)User.OnNewsRequestSuccess, (Action<string>)User.OnNewsRequestFailed));
     }
 
-    public void StartGameRequest(RequestFinished req,  System.Action<string> onFailed, ResponseMsg.dOnSuccess onSuccess = null, params object[] retParams)
+    public void StartGameRequest(RequestFinished req = null,  System.Action<string> onFailed = null, ResponseMsg.dOnSuccess onSuccess = null, params object[] retParams)
     {
         if (User.Me.ID != -1)
         {
