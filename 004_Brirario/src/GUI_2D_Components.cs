@@ -300,9 +300,9 @@ public class CompRecommendations
         upgrReload.Refresh();
         upgrAmmo.Refresh();
 
-        // Suggestions are shown only in race mode; the turret check can never fail once the mode
-        // is race.
-        if (gm.LevelMode == eLevelMode.race && gm.LevelMode != eLevelMode.turret)
+        // Suggestions are shown only in story (level) mode; the turret check can never fail once
+        // the mode is level.
+        if (gm.LevelMode == eLevelMode.level && gm.LevelMode != eLevelMode.turret)
         {
             int recIndex = 0;
 

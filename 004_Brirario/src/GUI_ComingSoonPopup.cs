@@ -56,7 +56,7 @@ public class GUI_ComingSoonPopup : GUI_Base {
             if (vehicles.Count > 0)
             {
                 string top = "New Vehicle!";
-                string bottom = VehicleDatas.GetVehicleDatas(vehicles[0]).vehicleName;
+                string bottom = VehicleDatas.GetVehicleDatas((int)vehicles[0]).Name();
                 // A vehicle with no name, or of a type missing from the switch, is skipped and
                 // uses no slot.
                 if (bottom != null)
@@ -210,7 +210,7 @@ public class GUI_ComingSoonPopup : GUI_Base {
         {
             if ((data.requiredLevelId == level) && (data.tier == tier))
             {
-                v.Add(data.vType);
+                v.Add((eVehicle)data.vehicleID);
             }
         }
         return v;
@@ -223,7 +223,7 @@ public class GUI_ComingSoonPopup : GUI_Base {
         {
             if ((data.requiredLevelId == level) && (data.requiredTier == tier))
             {
-                v.Add(data.partType);
+                v.Add((ePartType)data.partID);
             }
         }
         return v;

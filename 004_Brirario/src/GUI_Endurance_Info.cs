@@ -158,7 +158,7 @@ public class GUI_Endurance_Info : GUI_Base {
 		}
 		// The start buttons and ranking are hidden behind the loading view when there is no user
 		// id, a server error, no internet, or a group is still loading.
-		bool hasError=User.ID<=0 || ServerCommunication.Instance.ErrorCode!=ServerCommunication.eErrorCode.none || !GUI_2D.Instance.IsInternetReachable() || EnduranceManager.Instance.IsGroupLoading;
+		bool hasError=User.ID<=0 || ServerCommunication.Instance.ErrorCode!=DradeLix.Enums.eErrorCodes.None || !GUI_2D.Instance.IsInternetReachable() || EnduranceManager.Instance.IsGroupLoading;
         Debug.Log("hasError = "+hasError);
         go_loading.SetActive(hasError);
 		goStart.gameObject.SetActive(!hasError);

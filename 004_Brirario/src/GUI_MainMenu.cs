@@ -1252,7 +1252,7 @@ public class GUI_MainMenu : GUI_Base {
 
         if (GameLogic.Instance != null && GameLogic.Instance.gameMode != null) {
             switch (GameLogic.Instance.gameMode.LevelMode) {
-                case eLevelMode.story:
+                case eLevelMode.level:
                     break;
                 default:
                     CGame.needToLoadNewScreen = true;
@@ -1355,8 +1355,6 @@ public class GUI_MainMenu : GUI_Base {
         if (GameLogic.Instance != null && GameLogic.Instance.gameMode != null) {
             switch (GameLogic.Instance.gameMode.LevelMode) {
                 default:
-                case eLevelMode.none:
-                case eLevelMode.tutorial:
                     CGame.needToLoadNewScreen = true;
                     break;
             }

@@ -189,12 +189,12 @@ public class GUI_MainMenu_Button : MonoBehaviour
 
 
     /// <summary>
-    /// Story tiers are the range from gm_story up to but not including gm_challenge, so one
+    /// Story tiers are the range from tier1 up to but not including tier_MAX, so one
     /// purchase hides energy for all of them.
     /// </summary>
     public void SetEnergyVisible(eTier t)
     {
-        if ((t >= eTier.gm_story && t < eTier.gm_challenge) && User.Me.HasIAP_UnlimitedStoryEnergy)
+        if ((t >= eTier.tier1 && t < eTier.tier_MAX) && User.Me.HasIAP_UnlimitedStoryEnergy)
         {
             SetEnergyVisible(false);
             return;

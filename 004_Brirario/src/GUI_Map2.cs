@@ -35,22 +35,20 @@ public class GUI_Map2 : GUI_Base
 		OnCloseAction = OnClose;
 
 		// validation: selected vehicle is locked        
-		if (!User.HasVehicle(User.SelectedVehicle))
+		if (!User.Me.Inventory.HasVehicle(User.SelectedVehicle))
 		{
-			// The last valid vehicle is used only if still owned; otherwise the muscle car is the
-			// fallback.
-			if (User.HasVehicle(User.LastValidSelectedVehicle))
+			// The last valid vehicle of the selected tier is used only if still owned; otherwise
+			// the muscle car is the fallback. SetSelectedVehicle also reloads the garage model, so
+			// it matches the corrected vehicle.
+			int lastValidVehicle;
+			if (User.Me.LastValidSelectedVehicle.TryGetValue(User.LastSelectedTier, out lastValidVehicle) && User.Me.Inventory.HasVehicle(lastValidVehicle))
 			{
-				User.SelectedVehicle = User.LastValidSelectedVehicle;
+				yield return User.Me.SetSelectedVehicle(lastValidVehicle);
 			}
 			else
 			{
-				User.SelectedVehicle = eVehicle.musclecar;
+				yield return User.Me.SetSelectedVehicle((int)eVehicle.musclecar);
 			}
-
-			// The garage model is reloaded only when the selection changed here, so it matches the
-			// corrected vehicle.
-			GarageLogic.Instance.LoadVehicle(User.SelectedVehicle);
 		}
 
 		// validation: check if user has weapon required for selected tier

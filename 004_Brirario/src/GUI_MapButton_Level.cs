@@ -118,7 +118,7 @@ public class GUI_MapButton_Level : GUI_MapButton
         SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_Close_01);
 
         if (gameMode != null &&
-            gameMode.LevelMode == eLevelMode.mission &&
+            gameMode.LevelMode == eLevelMode.level &&
             gameMode.IsUnlocked() &&
             gameMode.levelID == User.ActualMissionLevel[gameMode.tier])
         {

@@ -60,30 +60,30 @@ public class GUI_MapButton_NewFeature : MonoBehaviour {
 
 		case eNewFeatureOnLevel.car_mustang:
 			return string.Format(Localization.Localize("NEWFEATURE_new_car"),
-				VehicleDatas.GetVehicleDatas(eVehicle.mustang).vehicleName);
+				VehicleDatas.GetVehicleDatas((int)eVehicle.mustang).Name());
 		case eNewFeatureOnLevel.car_hotrod:
 			return string.Format(Localization.Localize("NEWFEATURE_new_car"),
-				VehicleDatas.GetVehicleDatas(eVehicle.hotrod).vehicleName);
+				VehicleDatas.GetVehicleDatas((int)eVehicle.hotrod).Name());
 		case eNewFeatureOnLevel.car_pickup:
 			return string.Format(Localization.Localize("NEWFEATURE_new_car"),
-				VehicleDatas.GetVehicleDatas(eVehicle.pickup).vehicleName);
+				VehicleDatas.GetVehicleDatas((int)eVehicle.pickup).Name());
 		case eNewFeatureOnLevel.car_camaro:
 			return string.Format(Localization.Localize("NEWFEATURE_new_car"),
-				VehicleDatas.GetVehicleDatas(eVehicle.camaro).vehicleName);
+				VehicleDatas.GetVehicleDatas((int)eVehicle.camaro).Name());
 
 		case eNewFeatureOnLevel.weapon_rifle:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_rifle).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_rifle).Name());
 		case eNewFeatureOnLevel.weapon_shotgun:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_shotgun).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_shotgun).Name());
 		// The machinegun features map to the minigun part types.
 		case eNewFeatureOnLevel.weapon_machinegun:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_minigun).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_minigun).Name());
 		case eNewFeatureOnLevel.weapon_rocket:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_rocket).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_rocket).Name());
 
 		case eNewFeatureOnLevel.zombie_fat:
 			return string.Format(Localization.Localize("NEWFEATURE_new_zombie"),
@@ -127,24 +127,24 @@ public class GUI_MapButton_NewFeature : MonoBehaviour {
 				
 		case eNewFeatureOnLevel.weapon_rifle_2:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_rifle_02).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_rifle_02).Name());
 		case eNewFeatureOnLevel.weapon_rifle_3:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_rifle_03).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_rifle_03).Name());
 				
 		case eNewFeatureOnLevel.weapon_shotgun_2:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_shotgun_02).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_shotgun_02).Name());
 		case eNewFeatureOnLevel.weapon_shotgun_3:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_shotgun_03).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_shotgun_03).Name());
 				
 		case eNewFeatureOnLevel.weapon_machinegun_2:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_minigun_02).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_minigun_02).Name());
 		case eNewFeatureOnLevel.weapon_machinegun_3:
 			return string.Format(Localization.Localize("NEWFEATURE_new_weapon"),
-				WeaponDatas.GetDatas(ePartType.weapon_minigun_03).Name);
+				WeaponDatas.GetDatas(ePartType.weapon_minigun_03).Name());
 		}
 		// Enum values with no case above get an empty label instead of an exception.
 		return string.Empty;

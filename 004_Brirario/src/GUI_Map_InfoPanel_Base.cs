@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using Brirario.Game.VehicleManaging;
+using Brirario.Game.WeaponManaging;
 
 /// <summary>
 /// Base for the sliding level info panel: reward icons, slide-in/slide-out animation and the
@@ -79,9 +81,9 @@ public class GUI_Map_InfoPanel_Base : MonoBehaviour {
 
 					switch (pair.Key) {
 						case RewardType.vehicle:
-							// For vehicle and weapon rewards the value holds the enum id rather
-							// than an amount.
-							Sprite s= CGame.Instance.storage.GetVehicleSprite((eVehicle)pair.Value, false);
+							// For vehicle and weapon rewards the value holds the vehicle or weapon
+							// id rather than an amount.
+							GameObject goVehicle = go_rewards[index_lbl];
 							ZZSprite zzs = go_rewards[index_lbl].GetComponent<ZZSprite>();
 							if(zzs == null ){
 								zzs= go_rewards[index_lbl].AddComponent<ZZSprite>();
@@ -98,7 +100,8 @@ public class GUI_Map_InfoPanel_Base : MonoBehaviour {
 							// atlas offset would crop it.
 							go_rewards[index_lbl].GetComponent<Renderer>().material.mainTextureOffset = new Vector2(0.0f,0.0f);
 							go_rewards[index_lbl].GetComponent<Renderer>().material.mainTextureScale = new Vector2(1f,1f);
-							go_rewards[index_lbl].GetComponent<Renderer>().material.mainTexture = s.GetTexture();
+							// The picture is rendered by the loader and set when it arrives.
+							GUI_2D.Instance.StartCoroutine(VehicleImageLoader.Load(pair.Value, new List<DPart>(), 256, VehicleImageLoader.eVehicleSource.Opponent, sp => goVehicle.GetComponent<Renderer>().material.mainTexture = sp.GetTexture(), VehicleImageLoader.eCacheMode.None));
 
 							// 80x40 is a wide slot for vehicle and weapon art; other icons use a
 							// 64x64 square.
@@ -106,7 +109,7 @@ public class GUI_Map_InfoPanel_Base : MonoBehaviour {
 							
 							break;
 						case RewardType.weapon:
-							Sprite s1 = CGame.Instance.storage.GetWeaponSprite((ePartType)pair.Value, false);
+							GameObject goWeapon = go_rewards[index_lbl];
 							ZZSprite zzs1 = go_rewards[index_lbl].GetComponent<ZZSprite>();
 							
 							if(zzs1 == null ){
@@ -119,7 +122,7 @@ public class GUI_Map_InfoPanel_Base : MonoBehaviour {
 							
 							go_rewards[index_lbl].GetComponent<Renderer>().material.mainTextureOffset = new Vector2(0.0f,0.0f);
 							go_rewards[index_lbl].GetComponent<Renderer>().material.mainTextureScale = new Vector2(1f,1f);
-							go_rewards[index_lbl].GetComponent<Renderer>().material.mainTexture = s1.GetTexture();
+							GUI_2D.Instance.StartCoroutine(WeaponImageLoader.LoadImage(pair.Value, sp => goWeapon.GetComponent<Renderer>().material.mainTexture = sp.GetTexture()));
 
 							go_rewards[index_lbl].transform.localScale = new Vector3 (80,40,1);
 							
@@ -315,11 +318,8 @@ public class GUI_Map_InfoPanel_Base : MonoBehaviour {
 
 			if (GUI_2D.Instance.tappedObject == btn_showme && gameMode != null) {
 				// The choice is saved to User before the garage opens, so the garage shows that
-				// vehicle.
-				User.SelectedVehicle = VehicleDatas.GetBestVehicleForTier(gameMode.tier);
-				if (GarageLogic.Instance != null) {
-					GarageLogic.Instance.LoadVehicle(User.SelectedVehicle);
-				}
+				// vehicle (SetSelectedVehicle also loads it into the garage when there is one).
+				GUI_2D.Instance.StartCoroutine(User.Me.SetSelectedVehicle(User.Me.GetBestVehicleForTier(new List<eTier> { gameMode.tier }, null)));
                 GUI_2D.Instance.StartCoroutine (GUI_TopBar.OnGarage ());
 			}
 		}
@@ -518,11 +518,11 @@ public class GUI_Map_InfoPanel_Base : MonoBehaviour {
 				MissionRequirement vReq = reqs.Find(r => r.rType == RequirementType.vehicle);
 				// A vehicle swap takes the place of fuel and armor: those upgrades are only
 				// suggested once the required vehicle is selected.
-				if (vReq != null && User.SelectedVehicle != (eVehicle)vReq.param) {
+				if (vReq != null && User.SelectedVehicle != (int)vReq.param) {
 					if(iAdd < recommendationParents.Length){
 						goLast = vehicleRecommendationComponent.gameObject;
 
-						vehicleRecommendationComponent.Init (VehicleDatas.GetVehicleDatas ((eVehicle)vReq.param));
+						vehicleRecommendationComponent.Init (VehicleDatas.GetVehicleDatas ((int)vReq.param));
 						vehicleRecommendationComponent.gameObject.SetActive (true);
 						vehicleRecommendationComponent.transform.localPosition = recommendationParents [iAdd].transform.localPosition;
 						
@@ -558,7 +558,7 @@ public class GUI_Map_InfoPanel_Base : MonoBehaviour {
 				//Weapon
 				MissionRequirement wReq = reqs.Find(r => r.rType == RequirementType.weapon);
 				// Same rule for the weapon: a swap hides the damage, reload and ammo suggestions.
-				if (wReq != null && User.SelectedWeaponType != (ePartType)wReq.param) {
+				if (wReq != null && User.SelectedWeapon != (int)wReq.param) {
 					if(iAdd < recommendationParents.Length){
 						goLast = weaponRecommendationComponent.gameObject;
 

@@ -123,7 +123,7 @@ public class GUI_Map_InfoPanel_Endurance : GUI_Map_InfoPanel_Base
 
         // Loading covers four cases: no user ID yet, a server error, no internet, or the group
         // still loading. Start, ranking and tickets are hidden while it lasts.
-        bool _isLoading = User.ID <= 0 || ServerCommunication.Instance.HasError || !GUI_2D.Instance.IsInternetReachable() || EnduranceManager.Instance.IsGroupLoading;
+        bool _isLoading = User.ID <= 0 || ServerCommunication.Instance.ErrorCode != DradeLix.Enums.eErrorCodes.None || !GUI_2D.Instance.IsInternetReachable() || EnduranceManager.Instance.IsGroupLoading;
         go_loading.SetActive(_isLoading);
 
         btnStart.gameObject.SetActive(!_isLoading);

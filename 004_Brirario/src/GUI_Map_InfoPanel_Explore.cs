@@ -76,15 +76,16 @@ public class GUI_Map_InfoPanel_Explore : GUI_Map_InfoPanel_Base
         lbl_description.SetText(gm.Description);
         lbl_explore_duration.SetText(Util.GetFormattedTime3(gmExplore.GetExploreTime()));
 
-        GameDatas.MysteryBox_Data mysteryData = GameDatas.GetMysteryBoxData(gmExplore.RewardMysteryID);
+        DMysteryBox mysteryData = MysteryBoxDatas.GetMysteryBoxData(gmExplore.RewardMysteryID);
         if (mysteryData != null)
         {
+            DMysteryItem showCase1 = mysteryData.GetShowCase(1), showCase2 = mysteryData.GetShowCase(2);
             if (mysterySlots.Length > 0)
             {
-                if (mysteryData.showCase1 != RewardType.none)
+                if (showCase1 != null && showCase1.Item.ItemID != eItemID.none)
                 {
                     mysterySlots[0].gameObject.SetActive(true);
-                    mysterySlots[0].Set(CGame.Instance.storage.GetRewardIcon(mysteryData.showCase1));
+                    mysterySlots[0].Set(ItemDatasClient.GetRewardIcon(showCase1.Item));
                 }
                 else
                     mysterySlots[0].gameObject.SetActive(false);
@@ -92,10 +93,10 @@ public class GUI_Map_InfoPanel_Explore : GUI_Map_InfoPanel_Base
             
             if (mysterySlots.Length > 1)
             {
-                if (mysteryData.showCase2 != RewardType.none)
+                if (showCase2 != null && showCase2.Item.ItemID != eItemID.none)
                 {
                     mysterySlots[1].gameObject.SetActive(true);
-                    mysterySlots[1].Set(CGame.Instance.storage.GetRewardIcon(mysteryData.showCase2));
+                    mysterySlots[1].Set(ItemDatasClient.GetRewardIcon(showCase2.Item));
                 }
                 else
                     mysterySlots[1].gameObject.SetActive(false);

@@ -88,9 +88,9 @@ public class GUI_Map_InfoPanel_Mission : GUI_Map_InfoPanel_Base
         // Recommendations can only be hidden here, never shown. They appear only if their own
         // Refresh enabled them and the selected vehicle is available.
         if (compRecommendations.go.activeSelf)
-            compRecommendations.go.SetActive(gm.IsVehicleAvailable(User.SelectedVehicle));
+            compRecommendations.go.SetActive(gm.IsVehicleAvailable(VehicleDatas.GetVehicleDatas(User.SelectedVehicle)));
 
-        compRequirements.go.SetActive(!gm.IsVehicleAvailable(User.SelectedVehicle));
+        compRequirements.go.SetActive(!gm.IsVehicleAvailable(VehicleDatas.GetVehicleDatas(User.SelectedVehicle)));
         // The hint shows only early in tier 1 (mission level below 2), and only when neither
         // recommendations nor requirements take the space.
         compWhatToDo.go.SetActive(User.ActualMissionLevel[eTier.tier1] < 2 && !compRecommendations.go.activeSelf && !compRequirements.go.activeSelf);
@@ -109,7 +109,7 @@ public class GUI_Map_InfoPanel_Mission : GUI_Map_InfoPanel_Base
 
     void InitMissionDatasGUI()
     {
-        if(gm.LevelMode == eLevelMode.DESTROY_AND_SURVIVE)                            
+        if(gm.LevelMode == eLevelMode.level)                            
         {
             guiMissionDatas.gameObject.SetActive(true);
             guiMissionDatas.Init();

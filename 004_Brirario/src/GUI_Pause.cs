@@ -27,7 +27,7 @@ public class GUI_Pause : GUI_Base
         if (GameLogic.Instance != null
             && GameLogic.Instance.gameMode != null)
         {
-            this.lbl_hint.SetText(HintDatas.GetRandomHint(GameLogic.Instance.gameMode.LevelMode == eLevelMode.guild ? HintDatas.Hint.eType.Guild : HintDatas.Hint.eType.Ingame));
+            this.lbl_hint.SetText(HintDatas.GetRandomHint(GameLogic.Instance.gameMode.LevelMode == eLevelMode.guild ? HintDatas.Hint.eType.guildwar : HintDatas.Hint.eType.genreal));
         }
 
         // Each link is checked because the pause screen can open while no vehicle or sound

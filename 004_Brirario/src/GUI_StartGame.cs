@@ -103,9 +103,9 @@ public class GUI_StartGame : GUI_Base
         goChallenge.SetActive(false);
         goTurret.SetActive(false);
 
-        // Inside this branch LevelMode is always mission, so the turret panel is always switched
+        // Inside this branch LevelMode is always level, so the turret panel is always switched
         // off here and the mission panel always on.
-        if(_gm.LevelMode == eLevelMode.mission)
+        if(_gm.LevelMode == eLevelMode.level)
         {
             goTurret.SetActive(_gm.LevelMode == eLevelMode.turret);
             goMission.SetActive(_gm.LevelMode != eLevelMode.turret);
@@ -137,11 +137,11 @@ public class GUI_StartGame : GUI_Base
         btn_customization_lock.SetActive(User.ActualMissionLevel[GameDatas.CUSTOMIZATION_UNLOCKLEVEL.tier] < GameDatas.CUSTOMIZATION_UNLOCKLEVEL.levelID);
         btn_customization_badge.SetActive(User.GetAvailablePlacementCount(CGame.Instance.GetVehicle()) > 0 && User.ActualMissionLevel[GameDatas.CUSTOMIZATION_UNLOCKLEVEL.tier] >= GameDatas.CUSTOMIZATION_UNLOCKLEVEL.levelID);
 
-        car_musclecar.SetActive(User.SelectedVehicle == eVehicle.musclecar);
-        car_mustang.SetActive(User.SelectedVehicle == eVehicle.mustang);
-        car_hotrod.SetActive(User.SelectedVehicle == eVehicle.hotrod);
-        car_camaro.SetActive(User.SelectedVehicle == eVehicle.camaro);
-        car_pickup.SetActive(User.SelectedVehicle == eVehicle.pickup);
+        car_musclecar.SetActive(User.SelectedVehicle == (int)eVehicle.musclecar);
+        car_mustang.SetActive(User.SelectedVehicle == (int)eVehicle.mustang);
+        car_hotrod.SetActive(User.SelectedVehicle == (int)eVehicle.hotrod);
+        car_camaro.SetActive(User.SelectedVehicle == (int)eVehicle.camaro);
+        car_pickup.SetActive(User.SelectedVehicle == (int)eVehicle.pickup);
 
         // Both recommendation panels and the five upgrade panels are created on every Show, and
         // Refresh later decides which of them are visible.
@@ -257,11 +257,11 @@ public class GUI_StartGame : GUI_Base
         {
             MissionRequirement vehicleRequirement = _gm.GetMissionRequirements().Find(r => r.rType == RequirementType.vehicle);
             
-            // The requirement's param holds the enum value as a number, so it is cast through int
+            // The requirement's param holds the vehicle id as a number, so it is cast to int
             // before it is compared with the selection.
-            if(vehicleRequirement != null && User.SelectedVehicle != (eVehicle)(int)vehicleRequirement.param)
+            if(vehicleRequirement != null && User.SelectedVehicle != (int)vehicleRequirement.param)
             {
-                vehicleRecommendationComponent.Init(VehicleDatas.GetVehicleDatas((eVehicle)(int)vehicleRequirement.param), null);
+                vehicleRecommendationComponent.Init(VehicleDatas.GetVehicleDatas((int)vehicleRequirement.param), null);
                 
                 availableGo.Add(vehicleRecommendationComponent.gameObject);
 
@@ -280,14 +280,16 @@ public class GUI_StartGame : GUI_Base
             }
 
             MissionRequirement weaponRequirement = _gm.GetMissionRequirements().Find(r => r.rType == RequirementType.weapon);
+            // The requirement's param holds a weapon id; the selection is compared by its collection.
+            WeaponDatas requiredWeapon = weaponRequirement != null ? WeaponDatas.GetDatas((int)weaponRequirement.param) : null;
 
             // With no weapon collection selected, all weapon upgrades stay hidden and no weapon
             // recommendation appears.
             if (User.SelectedWeaponCollection != eWeaponCollection.None)
             {
-                if (weaponRequirement != null && User.SelectedWeaponCollection != (eWeaponCollection)(int)weaponRequirement.param)
+                if (requiredWeapon != null && User.SelectedWeaponCollection != requiredWeapon.collection)
                 {
-                    weaponRecommendationComponent.Init(null, WeaponCollection.GetActualWeaponData((eWeaponCollection)(int)weaponRequirement.param));
+                    weaponRecommendationComponent.Init(null, WeaponCollection.GetActualWeaponData(requiredWeapon.collection));
                     
                     availableGo.Add(weaponRecommendationComponent.gameObject);
 
@@ -317,7 +319,7 @@ public class GUI_StartGame : GUI_Base
 
             // The warning shows when the car or the weapon is wrong, or when any upgrade panel
             // reports a recommendation of its own.
-            lbl_recommendation_warning.gameObject.SetActive((vehicleRequirement != null && User.SelectedVehicle != (eVehicle)(int)vehicleRequirement.param || weaponRequirement != null && User.SelectedWeaponCollection != (eWeaponCollection)(int)weaponRequirement.param )
+            lbl_recommendation_warning.gameObject.SetActive((vehicleRequirement != null && User.SelectedVehicle != (int)vehicleRequirement.param || requiredWeapon != null && User.SelectedWeaponCollection != requiredWeapon.collection )
                                                             || (upgrFuel.HasRecommendation() || upgrArmor.HasRecommendation() || upgrDamage.HasRecommendation() || upgrReload.HasRecommendation() || upgrAmmo.HasRecommendation()));
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 
 using UnityEngine;
-using Dbg = Brirario.Debugging.Dbg;
 
 /// <summary>
 /// Chapter map screen: builds a window of up to ten level cards for one tier, scrolls to the

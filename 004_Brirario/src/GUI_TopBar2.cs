@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Dbg = Brirario.Debugging.Dbg;
 
 /// <summary>
 /// Component with no members.

@@ -34,7 +34,7 @@ public class GUI_TutorialStory : GUI_Base
         // current line and then leaves once the story is over.
         OnCloseAction = OnOk;
         _onOk = OnOk1;
-        _story = new Story(eCharacterId.Character_Zack, new List<string>() {
+        _story = new Story(eCharacterId.me, new List<string>() {
             "The outbreak was fast. Real damn fast.",
             "The virus has reached every part of the world in only a few weeks.",
             "People lived their normal life in their arrogance that no virus can reach them so far from the epidemic.",

@@ -8,6 +8,10 @@ public class TierData
 	public Color bgColor;
 	public Color levelupBadgeParticleColor;
 	public ZZSpriteData.eZZSprite spriteId;
+	// The tier's map badge sprites (set with the tier's other data, like spriteId).
+	public ZZSpriteData.eZZSprite map_sprite_active;
+	public ZZSpriteData.eZZSprite map_sprite_selected;
+	public ZZSpriteData.eZZSprite map_sprite_locked;
 	public string localizeID;
 	public string TierBgTextureString;
 
