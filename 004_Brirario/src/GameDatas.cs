@@ -124,6 +124,65 @@ public static partial class GameDatas
 	// Gold price to open forge slot idx.
 	public static int GetForgeUnlockGoldPrice(int idx) { return 50 * (idx + 1); }
 
+	// Ticket packs sold for gold on the get-more-tickets popup (tickets, gold). The code holds no
+	// values for them; these are plain picks.
+	public static Dictionary<RewardType, int> BUY_TICKET_CHALLENGE_PACK_FOR_GOLD_1_REWARD = new Dictionary<RewardType, int> { { RewardType.challengeTicket, 5 } };
+	public static Dictionary<RewardType, int> BUY_TICKET_CHALLENGE_PACK_FOR_GOLD_2_REWARD = new Dictionary<RewardType, int> { { RewardType.challengeTicket, 15 } };
+	public static Dictionary<RewardType, int> BUY_TICKET_ENDURANCE_PACK_FOR_GOLD_1_REWARD = new Dictionary<RewardType, int> { { RewardType.enduranceTicket, 5 } };
+	public static Dictionary<RewardType, int> BUY_TICKET_ENDURANCE_PACK_FOR_GOLD_2_REWARD = new Dictionary<RewardType, int> { { RewardType.enduranceTicket, 15 } };
+	public static int BUY_TICKET_CHALLENGE_PACK_FOR_GOLD_1_PRICE = 10, BUY_TICKET_CHALLENGE_PACK_FOR_GOLD_2_PRICE = 25;
+	public static int BUY_TICKET_ENDURANCE_PACK_FOR_GOLD_1_PRICE = 10, BUY_TICKET_ENDURANCE_PACK_FOR_GOLD_2_PRICE = 25;
+
+	/// <summary>
+	/// What a rewarded video gives, by the eIAP id the screens name it with: the coin and gold videos
+	/// pay what IAPDatas' videos pay now (UpdateVideos sets them from the play count); a ticket video
+	/// pays one ticket (a plain pick, the code holds no value). Null for any other id.
+	/// </summary>
+	public static IAP_Data GetIAPData(eIAP iap)
+	{
+		switch (iap)
+		{
+			case eIAP.watch_video_coin: return new IAP_Data(IAPDatas.GetVideo(Brirario.Game.DVideo.eType.coin).Reward);
+			case eIAP.watch_video_gold: return new IAP_Data(IAPDatas.GetVideo(Brirario.Game.DVideo.eType.gold).Reward);
+			case eIAP.watch_video_challenge_ticket: return new IAP_Data(new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.challengeTicket), 1 } }));
+			case eIAP.watch_video_endurance_ticket: return new IAP_Data(new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.enduranceTicket), 1 } }));
+		}
+		return null;
+	}
+
+	/// <summary>A reward that GetIAPData hands out, read as coins, gold or amounts by RewardType.</summary>
+	public class IAP_Data
+	{
+		private DReward reward;
+
+		public IAP_Data(DReward reward) { this.reward = reward; }
+
+		public int GetCash() { return reward.GetItemAmount(eItemID.coin); }
+		public int GetGold() { return reward.GetItemAmount(eItemID.gold); }
+		public Dictionary<RewardType, int> Convert() { return (LevelUpReward)reward; }
+	}
+
+	/// <summary>
+	/// The gold price of a requirement, to have it at once: gold counts as itself, coins go at the
+	/// rate of the store's first coin pack to its first gold pack (rounded up), and any other item at
+	/// 1 gold each (a plain pick, the code holds no value). Always holds the gold entry, 0 when free.
+	/// </summary>
+	public static DReward GetGolrPrice(DReward requirement)
+	{
+		int coinsPerGold = IAPDatas.GetIAPData(eIAP.coin_pack_1).Reward.GetItemAmount(eItemID.coin) / IAPDatas.GetIAPData(eIAP.gold_pack_1).Reward.GetItemAmount(eItemID.gold);
+		int gold = 0;
+		if (requirement != null)
+		{
+			foreach (KeyValuePair<DItem, int> pair in requirement.Items)
+			{
+				if (pair.Value <= 0)
+					continue;
+				gold += pair.Key.ItemID == eItemID.coin ? (pair.Value + coinsPerGold - 1) / coinsPerGold : pair.Value;
+			}
+		}
+		return new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.gold), gold } });
+	}
+
 	/// <summary>
 	/// The lower-grade tokens that forge (step by step) into the given one, from the forge data.
 	/// </summary>
