@@ -144,14 +144,14 @@ public class GUI_BattleCard_Combined : MonoBehaviour
         if (hp != _lastHp)
         {
             _lastHp = hp;
-            lbl_hp.SetText(Util.FormatCash(hp, includePlusSign: false), eFont.Font1);
+            lbl_hp.SetText(Util.FormatCash(hp), eFont.Font1);
         }
     }
 
     public void SetAp(int ap)
     {
         // Unlike SetHp there is no cached value, so the label is reformatted on every call.
-        lbl_attack.SetText(Util.FormatCash(Mathf.Max(0, ap), includePlusSign: false), eFont.Font1);
+        lbl_attack.SetText(Util.FormatCash(Mathf.Max(0, ap)), eFont.Font1);
     }
 
     public void Refresh()
@@ -354,11 +354,11 @@ public class GUI_BattleCard_Combined : MonoBehaviour
         GUI_2D.Instance.StartCoroutine(
             VehicleImageLoader.Load(
                 vehicleID,
-                partList: partList,
+                parts: partList,
                 cacheMode: VehicleImageLoader.eCacheMode.OnlyMemory,
-                onLoaded: OnVehicleLoaded,
-                source: VehicleImageLoader.eVehicleSource.Opponent,
-                imageSize: 256)
+                onImageLoaded: OnVehicleLoaded,
+                vehicleSource: VehicleImageLoader.eVehicleSource.Opponent,
+                imageResolution: 256)
         );
     }
 
@@ -510,25 +510,25 @@ public class GUI_BattleCard_Combined : MonoBehaviour
 
     private IEnumerator OnToolTipHP()
     {
-        // The tutorial steps run only after the tooltip coroutine has finished. Completing both HP
-        // hints with force and then showing the next hints moves the tutorial chain on, whichever
-        // card's HP was tapped.
+        // The tutorial steps run only after the tooltip coroutine has finished. Of the two HP hints
+        // only the current one completes; showing the next hints then moves the tutorial chain on,
+        // whichever card's HP was tapped.
         yield return GUI_2D.Instance.ShowIE<GUI_Tooltip>(new GUI_Tooltip.TooltipData_Battlecard_HP() { hpAndApData = hpAndApData });
 
-        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_my_hp, force: true);
-        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_opponent_hp, force: true);
+        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_my_hp, true);
+        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_opponent_hp, true);
         MenuTutorial.Show(MenuTutorial.eID.guildwar_battlescreen_opponent_hp);
         MenuTutorial.Show(MenuTutorial.eID.guildwar_battlescreen_my_ap);
     }
 
     private IEnumerator OnToolTipAP()
     {
-        // This is the same chain for attack points. It finishes both AP hints, then moves on to
-        // the opponent AP and fight hints.
+        // This is the same chain for attack points. It finishes the current AP hint, then moves on
+        // to the opponent AP and fight hints.
         yield return GUI_2D.Instance.ShowIE<GUI_Tooltip>(new GUI_Tooltip.TooltipData_Battlecard_AP() { hpAndApData = hpAndApData });
 
-        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_my_ap, force: true);
-        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_opponent_ap, force: true);
+        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_my_ap, true);
+        MenuTutorial.Complete(MenuTutorial.eID.guildwar_battlescreen_opponent_ap, true);
         MenuTutorial.Show(MenuTutorial.eID.guildwar_battlescreen_opponent_ap);
         MenuTutorial.Show(MenuTutorial.eID.guildwar_battlescreen_fight);
     }

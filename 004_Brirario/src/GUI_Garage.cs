@@ -161,7 +161,7 @@ public class GUI_Garage : GUI_TabPage
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		User.Me.Inventory.UpdateParts(User.Me.Inventory.GetAllPartsReward());
+		User.Me.Inventory.UpdateParts(User.Me.Inventory.GetAllPartsReward(), null, null);
 	}
 
 	protected override void Update()
@@ -424,7 +424,7 @@ public class GUI_Garage : GUI_TabPage
 		{
 			// Returning to customize restores the stored free camera instead of the default garage
 			// view.
-			CGame.Instance.MainCamera.transform.parent.gameObject.GetComponent<GarageCamera>().SetFreeCam(false, LastCustomizationCamPos, LastCustomizationCamRot);
+			CGame.Instance.MainCamera.transform.parent.gameObject.GetComponent<GarageCamera>().SetFreeCam(false, LastCustomizationCamPos, LastCustomizationCamRot, false);
 		}
 		else
 		{

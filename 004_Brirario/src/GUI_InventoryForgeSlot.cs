@@ -75,7 +75,7 @@ public class GUI_InventoryForgeSlot : MonoBehaviour
 
 		if (timerSaveData != null)
 		{
-			timer_countdown = timerSaveData.GetRechargeCountdown ();
+			timer_countdown = (float)timerSaveData.GetRechargeCountdown ();
 			data = ItemDatas.GetForgeableItem(timerSaveData);
 
 			lbl_timer_time.SetText (Util.GetFormattedTime3 (timer_countdown));
@@ -175,7 +175,7 @@ public class GUI_InventoryForgeSlot : MonoBehaviour
 
 		if (timerSaveData != null)
 		{
-			updateRechargeCountDown = timerSaveData.GetRechargeCountdown ();
+			updateRechargeCountDown = (float)timerSaveData.GetRechargeCountdown ();
 
 			lbl_timer_time.SetText(Util.GetFormattedTime3 (updateRechargeCountDown));
 

@@ -51,7 +51,7 @@ public class GUI_InventoryMysteryBox : MonoBehaviour
                 // Boxes with a zero count are skipped, as are road-type boxes and unknown ids.
                 if (mysteryBoxPair.Value > 0)
                 {
-                    var mysteryBox = GameDatas.GetMysteryBoxData(mysteryBoxPair.Key);
+                    var mysteryBox = MysteryBoxDatas.GetMysteryBoxData(mysteryBoxPair.Key.SpecialID);
 
                     if (mysteryBox != null && mysteryBox.Type != DMysteryBox.eType.road)
                     {

@@ -12,10 +12,10 @@ public class GUI_InventoryMysteryBox_Pack : MonoBehaviour
     public TextMesh lbl_count;
     public Transform btnOpen;
 
-    Brirario.Game.DMysteryBox mysteryBox;
+    DMysteryBox mysteryBox;
 
     #region Refresh
-    public void Refresh(Brirario.Game.DMysteryBox mysteryBox)
+    public void Refresh(DMysteryBox mysteryBox)
     {
         this.mysteryBox = mysteryBox;
         
@@ -23,7 +23,7 @@ public class GUI_InventoryMysteryBox_Pack : MonoBehaviour
         {
             lbl_title.SetText(mysteryBox.Name);
             lbl_count.SetText("" + User.GetMysteryBox(mysteryBox.SpecialID));
-            zzIcon.Set(mysteryBox.GetSpriteData(false));
+            zzIcon.Set(ItemDatasClient.GetSpriteData(mysteryBox, false));
         }
     }
     #endregion

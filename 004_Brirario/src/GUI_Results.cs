@@ -253,9 +253,9 @@ public class GUI_Results : GUI_Base
             // The reward is granted before the crate animation plays, so leaving the screen
             // mid-animation still keeps the grant.
             User.Me.Inventory.AddReward(
-                rewards,
-                success: User.Me.Inventory.OnAddRewardSuccess,
-                failure: User.Me.Inventory.OnAddRewardFailed,
+                rewards, 0, 0,
+                onSuccess: User.Me.Inventory.OnAddRewardSuccess,
+                onFailed: User.Me.Inventory.OnAddRewardFailed,
                 rewardType: eRewardType.RoadCrate);
 
             yield return crateReward.IE_ShowReward(rewards);

@@ -197,7 +197,7 @@ public class GUI_SpecialOffer_Mix : GUI_Base
         {
             // Rounding up keeps the display from showing 0 while time remains; the label is
             // rewritten only when the whole second changes.
-            timeLeft = Mathf.CeilToInt(bundle.GetRechargeCountdown());
+            timeLeft = Mathf.CeilToInt((float)bundle.GetRechargeCountdown());
             if (timeLeft != lastTimeLeft)
             {
                 lbl_duration.SetText(Util.ToTimeString(timeLeft));

@@ -285,7 +285,7 @@ public class GUI_SpecialOffer_Vehicle : GUI_Base
         {
             // Rounds up, so 0.2 s left still shows 1 s, and the label is only rewritten when the
             // whole second changes.
-            timeLeft = Mathf.CeilToInt(bundle.GetRechargeCountdown());
+            timeLeft = Mathf.CeilToInt((float)bundle.GetRechargeCountdown());
             if (timeLeft != lastTimeLeft)
             {
                 lbl_duration.SetText(Util.ToTimeString(timeLeft));

@@ -239,7 +239,7 @@ public class GUI_SpecialOffer_Weapon : GUI_Base
         if (bundle != null)
         {
             // Rounded up, so the label changes only once per whole second.
-            timeLeft = Mathf.CeilToInt(bundle.GetRechargeCountdown());
+            timeLeft = Mathf.CeilToInt((float)bundle.GetRechargeCountdown());
             if (timeLeft != lastTimeLeft)
             {
                 lbl_duration.SetText(Util.ToTimeString(timeLeft));

@@ -68,40 +68,40 @@ public class GUI_UpgradePanel : GUI_Base {
 
       public void Init(ePartType partType) {
          wd = WeaponDatas.GetDatas(partType);
-         WeaponSaveData wsd = User.GetWeaponSaveData(partType);
-         // The saved levels index the upgrade value lists directly. A saved level at or past the
-         // list's Count throws. The maximum shown is always the last list entry, so the lists must
-         // be ordered from weakest to strongest.
-         lbl_weapon_damage_value.SetText(wd.damageUpgradeValues[wsd.damageLevel] + "");
-         lbl_weapon_damage_max_value.SetText(string.Format("(" + Localization.Localize("WEAPONS_damage_max") + ")", wd.damageUpgradeValues[wd.damageUpgradeValues.Count - 1]));
+         DWeapon wsd = User.Me.Inventory.GetWeaponSaveData(wd.partID);
+         // The saved levels are read at the weapon's evolve level; a level past the last loaded
+         // step shows 0. The maximum shown is the last entry of the highest evolve level, so the
+         // lists must be ordered from weakest to strongest.
+         lbl_weapon_damage_value.SetText(wd.GetDamageUpgradeValue(wsd.evolveLevel, wsd.damageLevel) + "");
+         lbl_weapon_damage_max_value.SetText(string.Format("(" + Localization.Localize("WEAPONS_damage_max") + ")", wd.GetMaxDamageUpgradeValue()));
 
-         lbl_weapon_reload_value.SetText(wd.cooldownUpgradeValues[wsd.cooldownLevel] + "s");
+         lbl_weapon_reload_value.SetText(wd.GetCooldownUpgradeValue(wsd.evolveLevel, wsd.reloadLevel) + "s");
          // For reload, the last list entry is labelled as the minimum cooldown. The list is
          // therefore expected to fall toward its end.
-         lbl_weapon_reload_max_value.SetText(string.Format("(" + Localization.Localize("WEAPONS_cooldown_min") + ")", wd.cooldownUpgradeValues[wd.cooldownUpgradeValues.Count - 1]));
-         go_icon_rifle_1.SetActive(wd.partType == ePartType.weapon_rifle);
-         go_icon_rifle_2.SetActive(wd.partType == ePartType.weapon_rifle_02);
-         go_icon_rifle_3.SetActive(wd.partType == ePartType.weapon_rifle_03);
-         go_icon_shotgun_1.SetActive(wd.partType == ePartType.weapon_shotgun);
-         go_icon_shotgun_2.SetActive(wd.partType == ePartType.weapon_shotgun_02);
-         go_icon_shotgun_3.SetActive(wd.partType == ePartType.weapon_shotgun_03);
-         go_icon_minigun_1.SetActive(wd.partType == ePartType.weapon_minigun);
-         go_icon_minigun_2.SetActive(wd.partType == ePartType.weapon_minigun_02);
-         go_icon_minigun_3.SetActive(wd.partType == ePartType.weapon_minigun_03);
+         lbl_weapon_reload_max_value.SetText(string.Format("(" + Localization.Localize("WEAPONS_cooldown_min") + ")", wd.GetMaxCooldownUpgradeValue()));
+         go_icon_rifle_1.SetActive(partType == ePartType.weapon_rifle);
+         go_icon_rifle_2.SetActive(partType == ePartType.weapon_rifle_02);
+         go_icon_rifle_3.SetActive(partType == ePartType.weapon_rifle_03);
+         go_icon_shotgun_1.SetActive(partType == ePartType.weapon_shotgun);
+         go_icon_shotgun_2.SetActive(partType == ePartType.weapon_shotgun_02);
+         go_icon_shotgun_3.SetActive(partType == ePartType.weapon_shotgun_03);
+         go_icon_minigun_1.SetActive(partType == ePartType.weapon_minigun);
+         go_icon_minigun_2.SetActive(partType == ePartType.weapon_minigun_02);
+         go_icon_minigun_3.SetActive(partType == ePartType.weapon_minigun_03);
       }
 
       public IEnumerator Buy() {
          // wd is set only by Init, so Buy before Init ends with no effect and no sound.
          if (wd == null)
             yield break;
-         if (wd.Requirement.IsProgressCompleted()) {
-            wd.Requirement.PayRequirement();
+         if (User.Me.Inventory.HasEnoughResources(wd.Requirement)) {
+            User.Me.Inventory.ConsumeItem(wd.Requirement, null, null, "Buy weapon: " + wd.partID);
             User.OnParamChanged();
             // The weapon is not granted here. A timer keyed by the weapon's part type as an int is
             // saved, with DateTime.Now plus wd.timer seconds as its end in ticks. For example, a
             // 3600-second timer ends one hour of local time after the tap. The payment is taken
             // first, so closing the game after this line keeps both the payment and the timer.
-            TimerSaveData tsd = new TimerSaveData(eTimerType.weapon, Convert.ToInt32(wd.partType), 0, wd.timer, DateTime.Now.AddSeconds(wd.timer).Ticks, true);
+            TimerSaveData tsd = new TimerSaveData(eTimerType.weapon, wd.partID, 0, wd.timer, DateTime.Now.AddSeconds(wd.timer).Ticks, true);
             User.AddTimer(tsd);
             if (GUI_2D.Instance.Get<GUI_Weapons>() != null) {
                GUI_2D.Instance.Get<GUI_Weapons>().RefreshWeapon();
@@ -111,7 +111,7 @@ public class GUI_UpgradePanel : GUI_Base {
             // close finishes, so they reflect the state at that moment.
             yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_UpgradePanel>());
             var analytics = new Dictionary<string, object> {
-               {"VehicleID", wd.partType.ToString() },
+               {"VehicleID", wd.partID.ToString() },
                {"Tier", ((int)User.GetMaxLevel().tier).ToString() },
                {"UserLevel", User.GetMaxLevel().levelID.ToString() },
                {"Early", "false" },
@@ -144,32 +144,31 @@ public class GUI_UpgradePanel : GUI_Base {
       private VehicleDatas vd;
 
       public void Init(eVehicle vhcId) {
-         vd = VehicleDatas.GetVehicleDatas(vhcId);
-         VehicleSaveData vsd = User.GetVehicleSaveData(vhcId);
-         lbl_name.SetText(vd.vehicleName);
+         vd = VehicleDatas.GetVehicleDatas((int)vhcId);
+         DVehicle vsd = User.Me.Inventory.GetVehicle((int)vhcId);
+         lbl_name.SetText(vd.Name());
          lbl_vehicle_fuel_value.SetText(vd.stockParameters.fuel + "");
-         // Fuel and armor upgrade values are increments added to the stock value. Stock fuel of
-         // 100 with a last entry of 50 shows a maximum of 150. The current value shown is the
-         // stock value alone, not the saved upgraded value.
-         lbl_vehicle_fuel_max_value.SetText(string.Format("(" + Localization.Localize("GARAGE_max") + ")", (vd.stockParameters.fuel + vd.fuelUpgradeValues[vd.fuelUpgradeValues.Count - 1])));
+         // The maximum is the last fuel and armor upgrade value of the highest evolve level. The
+         // current value shown is the stock value alone, not the saved upgraded value.
+         lbl_vehicle_fuel_max_value.SetText(string.Format("(" + Localization.Localize("GARAGE_max") + ")", vd.GetMaxFuelUpgradeValue()));
 
          lbl_vehicle_armor_value.SetText(vd.stockParameters.armor + "");
-         lbl_vehicle_armor_max_value.SetText(string.Format("(" + Localization.Localize("GARAGE_max") + ")", (vd.stockParameters.armor + vd.armorUpgradeValues[vd.armorUpgradeValues.Count - 1])));
-         go_icon_musclecar.SetActive(vd.vType == eVehicle.musclecar);
-         go_icon_mustang.SetActive(vd.vType == eVehicle.mustang);
-         go_icon_hotrod.SetActive(vd.vType == eVehicle.hotrod);
-         go_icon_camaro.SetActive(vd.vType == eVehicle.camaro);
-         go_icon_pickup.SetActive(vd.vType == eVehicle.pickup);
+         lbl_vehicle_armor_max_value.SetText(string.Format("(" + Localization.Localize("GARAGE_max") + ")", vd.GetMaxArmorUpgradeValue()));
+         go_icon_musclecar.SetActive(vhcId == eVehicle.musclecar);
+         go_icon_mustang.SetActive(vhcId == eVehicle.mustang);
+         go_icon_hotrod.SetActive(vhcId == eVehicle.hotrod);
+         go_icon_camaro.SetActive(vhcId == eVehicle.camaro);
+         go_icon_pickup.SetActive(vhcId == eVehicle.pickup);
       }
 
       public IEnumerator Buy() {
          if (vd == null)
             yield break;
-         if (vd.Requirement.IsProgressCompleted()) {
-            vd.Requirement.PayRequirement();
+         if (User.Me.Inventory.HasEnoughResources(vd.Requirement)) {
+            User.Me.Inventory.ConsumeItem(vd.Requirement, null, null, "Buy car: " + vd.vehicleID);
             // The vehicle path pays without calling User.OnParamChanged(), unlike the weapon and
             // part paths.
-            TimerSaveData tsd = new TimerSaveData(eTimerType.car, Convert.ToInt32(vd.vType), 0, vd.timer, DateTime.Now.AddSeconds(vd.timer).Ticks, true);
+            TimerSaveData tsd = new TimerSaveData(eTimerType.car, vd.vehicleID, 0, vd.timer, DateTime.Now.AddSeconds(vd.timer).Ticks, true);
             User.AddTimer(tsd);
 
             if (GUI_2D.Instance.Get<GUI_Garage>() != null) {
@@ -178,7 +177,7 @@ public class GUI_UpgradePanel : GUI_Base {
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_Buy_01);
             yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_UpgradePanel>());
             var analytics = new Dictionary<string, object> {
-               {"VehicleID", vd.vType.ToString() },
+               {"VehicleID", vd.vehicleID.ToString() },
                {"Tier", ((int)User.GetMaxLevel().tier).ToString() },
                {"UserLevel", User.GetMaxLevel().levelID.ToString() },
                {"Early", "false" },
@@ -206,13 +205,13 @@ public class GUI_UpgradePanel : GUI_Base {
 
       public void Init(Part p) {
          part = p;
-         go_icon_bbumper.SetActive(p.partPlacement == ePartPlacement.BackBumper);
-         go_icon_fbumper.SetActive(p.partPlacement == ePartPlacement.FrontBumper);
-         go_icon_hood.SetActive(p.partPlacement == ePartPlacement.Roof);
-         go_icon_sides.SetActive(p.partPlacement == ePartPlacement.Side);
-         go_icon_vinyl.SetActive(p.partPlacement == ePartPlacement.Paint);
-         go_icon_wheel.SetActive(p.partPlacement == ePartPlacement.Wheel);
-         go_icon_window.SetActive(p.partPlacement == ePartPlacement.Window);
+         go_icon_bbumper.SetActive(p.resourceData.PartPlacement == ePartPlacement.BackBumper);
+         go_icon_fbumper.SetActive(p.resourceData.PartPlacement == ePartPlacement.FrontBumper);
+         go_icon_hood.SetActive(p.resourceData.PartPlacement == ePartPlacement.Roof);
+         go_icon_sides.SetActive(p.resourceData.PartPlacement == ePartPlacement.Side);
+         go_icon_vinyl.SetActive(p.resourceData.PartPlacement == ePartPlacement.Paint);
+         go_icon_wheel.SetActive(p.resourceData.PartPlacement == ePartPlacement.Wheel);
+         go_icon_window.SetActive(p.resourceData.PartPlacement == ePartPlacement.Window);
       }
 
       /// <summary>
@@ -220,13 +219,13 @@ public class GUI_UpgradePanel : GUI_Base {
       /// have run.
       /// </summary>
       public IEnumerator Buy() {
-         if (part.Requirement.IsProgressCompleted()) {
-            part.Requirement.PayRequirement();
+         if (part.IsProgressCompleted()) {
+            User.Me.Inventory.ConsumeItem(part.Requirement, null, null, "Buy part: " + part.resourceData.PartID);
             User.OnParamChanged();
             // A part timer carries two ids, the vehicle and the part type, while weapon and car
             // timers pass 0 as the second id. Swapping the two arguments would record the purchase
             // against the wrong item.
-            TimerSaveData tsd = new TimerSaveData(eTimerType.car_part, Convert.ToInt32(part.vehicleId), Convert.ToInt32(part.partType), part.UpgradeTime, DateTime.Now.AddSeconds(part.UpgradeTime).Ticks, true);
+            TimerSaveData tsd = new TimerSaveData(eTimerType.car_part, part.resourceData.VehicleID, part.resourceData.PartID, part.UpgradeTime, DateTime.Now.AddSeconds(part.UpgradeTime).Ticks, true);
             User.AddTimer(tsd);
 
             GUI_Garage guiGarage = GUI_2D.Instance.Get<GUI_Garage>();
@@ -246,7 +245,7 @@ public class GUI_UpgradePanel : GUI_Base {
                {"VehicleID", User.SelectedVehicle.ToString() },
                {"Tier", ((int)User.GetMaxLevel().tier).ToString() },
                {"UserLevel", User.GetMaxLevel().levelID.ToString() },
-               {"PartType", part.partType.ToString() },
+               {"PartType", part.resourceData.PartID.ToString() },
             };
             PluginManager.analytics.TrackEvent(eEvent.BuyPart, analytics);
             // This waits one frame after tracking, before the coroutine ends.
@@ -376,7 +375,7 @@ public class GUI_UpgradePanel : GUI_Base {
             GUI_Upgrade_Component.UpgradeLogic ul = (GUI_Upgrade_Component.UpgradeLogic)values[1];
             GUI_Upgrade_Component.UpgradeProperties prop = ul.GetProperties();
             go_upgrade_info.SetActive(true);
-            required = prop.upgradeRequirement;
+            required.Convert(prop.upgradeRequirement);
             timer = prop.upgradeDuration;
 
             if (openType == eOpenType.upgrade_vehicle_fuel || openType == eOpenType.upgrade_vehicle_armor) {
@@ -395,8 +394,8 @@ public class GUI_UpgradePanel : GUI_Base {
          case eOpenType.vehicle:
             go_vehicle_info.SetActive(true);
             eVehicle vhcId = (eVehicle)values[1];
-            required = VehicleDatas.GetVehicleDatas(vhcId).Requirement;
-            timer = VehicleDatas.GetVehicleDatas(vhcId).timer;
+            required.Convert(VehicleDatas.GetVehicleDatas((int)vhcId).Requirement);
+            timer = VehicleDatas.GetVehicleDatas((int)vhcId).timer;
             token_bronze = RewardType.token_vehicle_bronze;
             token_silver = RewardType.token_vehicle_silver;
             token_gold = RewardType.token_vehicle_gold;
@@ -407,7 +406,7 @@ public class GUI_UpgradePanel : GUI_Base {
          case eOpenType.weapon:
             go_weapon_info.SetActive(true);
             ePartType partType = (ePartType)values[1];
-            required = WeaponDatas.GetDatas(partType).Requirement;
+            required.Convert(WeaponDatas.GetDatas(partType).Requirement);
             timer = WeaponDatas.GetDatas(partType).timer;
             token_bronze = RewardType.token_weapon_bronze;
             token_silver = RewardType.token_weapon_silver;
@@ -420,7 +419,7 @@ public class GUI_UpgradePanel : GUI_Base {
             go_part_info.SetActive(true);
             Vehicle vehicle = CGame.Instance.GetVehicle();
             Part p = (Part)values[1];
-            required = p.Requirement;
+            required.Convert(p.Requirement);
             timer = p.UpgradeTime;
             token_bronze = RewardType.token_vehicle_parts_bronze;
             token_silver = RewardType.token_vehicle_parts_silver;

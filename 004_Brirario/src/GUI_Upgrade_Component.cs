@@ -1519,9 +1519,9 @@ public class GUI_Upgrade_Component : MonoBehaviour
             MenuTutorial.Show(MenuTutorial.eID.playAfterBuyWeapon);
 
             // All three tiers are increased on every purchase.
-            AchievementSystem.IncreaseValue(eAchievement.BuyAmmo_Level1);
-            AchievementSystem.IncreaseValue(eAchievement.BuyAmmo_Level2);
-            AchievementSystem.IncreaseValue(eAchievement.BuyAmmo_Level3);
+            AchievementSystem.IncreaseValue(eAchievement.BuyAmmo_Level1, 1);
+            AchievementSystem.IncreaseValue(eAchievement.BuyAmmo_Level2, 1);
+            AchievementSystem.IncreaseValue(eAchievement.BuyAmmo_Level3, 1);
 
             UpgradeLogic.isUpgradeInProgress = false;
 

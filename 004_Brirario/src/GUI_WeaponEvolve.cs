@@ -49,11 +49,12 @@ public class GUI_WeaponEvolve : MonoBehaviour
     {
         lblName.SetText(wd.Name());
 
-        var wSaveData = User.GetWeaponSaveData(wd.partType);
-        Sprite spr = null; 
-        spr = CGame.Instance.storage.GetWeaponSprite(wd.partType);
-        mshWeapon1.material.mainTexture = spr.GetTextureRGB();
-        mshWeapon1.material.SetTexture(ShProperties._Alpha, spr.GetTextureA());
+        var wSaveData = User.Me.Inventory.GetWeaponSaveData(wd.partID);
+        GUI_2D.Instance.StartCoroutine(Brirario.Game.WeaponManaging.WeaponImageLoader.LoadImage(wd.partID, spr =>
+        {
+            mshWeapon1.material.mainTexture = spr.GetTextureRGB();
+            mshWeapon1.material.SetTexture(ShProperties._Alpha, spr.GetTextureA());
+        }));
 
         var level = 0;
 
@@ -64,15 +65,13 @@ public class GUI_WeaponEvolve : MonoBehaviour
         lblDamage1.SetText(Util.FormatCash((int)wd.GetDamageUpgradeValue(wSaveData.evolveLevel, wd.GetDamageUpgradeValues(wSaveData.evolveLevel).Count - 1)));
         lblReload1.SetText(Util.FormatCash((int)wd.GetCooldownUpgradeValue(wSaveData.evolveLevel, wd.GetCooldownUpgradeValues(wSaveData.evolveLevel).Count - 1)));
 
-        Brirario.Game.DReward reward;
+        DReward reward;
 
-        var rewardList = new System.Collections.Generic.Dictionary<Brirario.Game.DItem, int>();
+        var rewardList = new System.Collections.Generic.Dictionary<DItem, int>();
         // The displayed cost is fixed at 2 gold weapon tokens, independent of the weapon.
-        rewardList.Add(new Brirario.Game.DItem(eItemID.token_weapon_gold, 0), 2);
-        reward = new Brirario.Game.DReward(rewardList);
-        var requirement = new ItemRequirement();
-        requirement.Convert(reward);
-        btnEvolve.Refresh(string.Empty, requirement);
+        rewardList.Add(new DItem(eItemID.token_weapon_gold, 0), 2);
+        reward = new DReward(rewardList);
+        btnEvolve.Refresh(string.Empty, reward);
     }
     #endregion
     #region Update
@@ -119,7 +118,7 @@ public class GUI_WeaponEvolve : MonoBehaviour
            
             if (wdOld != null && wdNew != null && wdNew.Requirement != null)
             {
-                if (wdNew.Requirement.IsProgressCompleted())
+                if (User.Me.Inventory.HasEnoughResources(wdNew.Requirement))
                 {
                     if (GUI_2D.Instance.Get<GUI_Weapons>() != null)
                     {
@@ -131,10 +130,10 @@ public class GUI_WeaponEvolve : MonoBehaviour
                     
                     // Payment happens after the buy effect has played, so the effect runs even
                     // though the cost is taken afterwards.
-                    wdNew.Requirement.PayRequirement("Not specified");
+                    User.Me.Inventory.ConsumeItem(wdNew.Requirement, null, null, "Not specified");
                     User.OnParamChanged();
                     // The end time is local now plus timer seconds, stored as DateTime ticks.
-                    var tsd = new TimerSaveData(eTimerType.weapon, (int)wdNew.partType, 0, wdNew.timer, System.DateTime.Now.AddSeconds(wdNew.timer).Ticks, true, (int)wdOld.partType);
+                    var tsd = new TimerSaveData(eTimerType.weapon, wdNew.partID, 0, wdNew.timer, System.DateTime.Now.AddSeconds(wdNew.timer).Ticks, true, wdOld.partID);
                     User.AddTimer(tsd);
 
                     if (GameDatas.USE_TIMER_FOR_WEAPON_BUY)
@@ -146,7 +145,7 @@ public class GUI_WeaponEvolve : MonoBehaviour
                     }
 
                     var data = new System.Collections.Generic.Dictionary<string, object>();
-                    data.Add("WeaponID", wdNew.partType.ToString());
+                    data.Add("WeaponID", wdNew.partID.ToString());
                     data.Add("Tier", ((int)User.LastSelectedTier).ToString());
                     data.Add("UserLevel", User.LastSelectedLevelId.ToString());
                     data.Add("Early", "false");
@@ -155,7 +154,7 @@ public class GUI_WeaponEvolve : MonoBehaviour
 
                     // Only evolved tiers 02 and 03 raise quest events; other part types raise
                     // none.
-                    switch (wdNew.partType)
+                    switch ((ePartType)wdNew.partID)
                     {
                         case ePartType.weapon_minigun_02:
                         case ePartType.weapon_minigun_03:
