@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace Brirario.Tests
+{
+    /// <summary>
+    /// What the game's job tests share: the game-server stand-in started once in this process on a free loopback
+    /// port (the client finds it through BRIRARIO_SERVER, set before any game code reads it), a fresh engine with
+    /// its own data folder, and stepping frames.
+    /// </summary>
+    public static class TestWorld
+    {
+        static readonly int Port = FreePort();
+        static GameServer.Server _server;
+
+        [ModuleInitializer]
+        internal static void PointTheClientAtTheStandIn()
+        {
+            Environment.SetEnvironmentVariable("BRIRARIO_SERVER", "http://127.0.0.1:" + Port);
+        }
+
+        /// <summary>Starts the game-server stand-in once for the whole test run.</summary>
+        public static void StartServer()
+        {
+            if (_server == null)
+                _server = GameServer.Server.Listen(Port.ToString(), null);
+        }
+
+        /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath).</summary>
+        public static void NewEngine()
+        {
+            EngineHost.Reset();
+            string folder = Path.Combine(Path.GetTempPath(), "brirario-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            EngineHost.DataFolder = folder;
+        }
+
+        public static void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+                EngineHost.Step(1f / 30f);
+        }
+
+        /// <summary>Steps frames until the condition holds; false when it still doesn't after maxFrames. HTTP
+        /// replies arrive on other threads, so a frame also waits a little.</summary>
+        public static bool StepUntil(Func<bool> condition, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition())
+                    return true;
+                EngineHost.Step(1f / 30f);
+                System.Threading.Thread.Sleep(2);
+            }
+            return condition();
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
