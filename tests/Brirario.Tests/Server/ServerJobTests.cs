@@ -1,0 +1,125 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Server
+{
+    // The client's server steps against the game-server stand-in: connect, then what grants, spends, sells and donates.
+    public class ServerJobTests
+    {
+        /// <summary>The scene's game root and GUI, as the scene holds them; then the program's connect chain.</summary>
+        static void Connected()
+        {
+            TestWorld.StartServer();
+            TestWorld.NewEngine();
+            new GameObject("GUI_2D").AddComponent<GUI_2D>();
+            new GameObject("Game").AddComponent<CGame>();
+            TestWorld.Step();
+            bool connected = false;
+            CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));
+            Assert.True(TestWorld.StepUntil(() => connected));
+        }
+
+        static IEnumerator Then(IEnumerator first, System.Action done)
+        {
+            yield return first;
+            done();
+        }
+
+        static DReward Of(eItemID item, int amount)
+        {
+            DReward reward = new DReward();
+            reward.AddItem(new DItem(item), amount);
+            return reward;
+        }
+
+        static UserInventory Inventory
+        {
+            get { return User.Me.Inventory; }
+        }
+
+        [Fact]
+        public void ConnectReachesLoggedIn()
+        {
+            Connected();
+            Assert.True(User.Me.ID > 0);
+            Assert.True(User.IsLogInFinished);
+            Assert.NotNull(ServerCommunication.accessToken);
+            Assert.True(ServerCommunication.Instance.hasValidServerTime);
+            Assert.True(Brirario.Game.ResourceManaging.AssetBundleManager.initied);
+        }
+
+        [Fact]
+        public void RewardSetsTheServersNewAmount()
+        {
+            Connected();
+            int before = Inventory.Get(eItemID.token_vehicle_bronze);
+
+            Inventory.AddReward(Of(eItemID.token_vehicle_bronze, 2), 0, 0, null, null, eRewardType.GamelogicReward);
+
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.token_vehicle_bronze) == before + 2));
+        }
+
+        [Fact]
+        public void ConsumeThePlayerCannotPayCallsOnFailed()
+        {
+            Connected();
+            int gold = Inventory.Get(eItemID.gold);
+            Assert.True(gold > 0);
+            string failed = null;
+            bool paid = false;
+
+            Inventory.ConsumeItem(Of(eItemID.gold, 1), p => Then(Empty(), () => paid = true), null, "test");
+            Assert.True(TestWorld.StepUntil(() => paid));
+            Assert.Equal(gold - 1, Inventory.Get(eItemID.gold));
+
+            Inventory.ConsumeItem(Of(eItemID.gold, gold), null, e => failed = e, "test");
+            Assert.True(TestWorld.StepUntil(() => failed != null));
+            Assert.Equal(gold - 1, Inventory.Get(eItemID.gold));
+        }
+
+        [Fact]
+        public void SellPaysTheBalancePriceAndRefusesWhatIsNotHeld()
+        {
+            Connected();
+            Inventory.AddReward(Of(eItemID.token_vehicle_bronze, 1), 0, 0, null, null, eRewardType.GamelogicReward);
+            int tokens = Inventory.Get(eItemID.token_vehicle_bronze);
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.token_vehicle_bronze) > tokens));
+            tokens = Inventory.Get(eItemID.token_vehicle_bronze);
+            int coins = Inventory.Get(eItemID.coin);
+            bool sold = false;
+            string failed = null;
+
+            Inventory.SellItem(new DItem(eItemID.token_vehicle_bronze), 1, null, p => Then(Empty(), () => sold = true));
+            Assert.True(TestWorld.StepUntil(() => sold));
+            Assert.Equal(tokens - 1, Inventory.Get(eItemID.token_vehicle_bronze));
+            Assert.Equal(coins + 100, Inventory.Get(eItemID.coin)); // balance: token_vehicle_bronze sells for 100
+
+            Inventory.SellItem(new DItem(eItemID.token_vehicle_bronze), tokens, e => failed = e, null);
+            Assert.True(TestWorld.StepUntil(() => failed != null));
+            Assert.Equal(tokens - 1, Inventory.Get(eItemID.token_vehicle_bronze));
+        }
+
+        [Fact]
+        public void DonateMovesCoinsToTheGuildAndRefusesWhatIsNotHeld()
+        {
+            Connected();
+            int coins = Inventory.Get(eItemID.coin);
+            bool donated = false;
+            string failed = null;
+
+            Inventory.DonateToGuild(77, Of(eItemID.coin, 10), null, p => Then(Empty(), () => donated = true));
+            Assert.True(TestWorld.StepUntil(() => donated));
+            Assert.Equal(coins - 10, Inventory.Get(eItemID.coin));
+
+            Inventory.DonateToGuild(77, Of(eItemID.coin, coins), e => failed = e, null);
+            Assert.True(TestWorld.StepUntil(() => failed != null));
+            Assert.Equal(coins - 10, Inventory.Get(eItemID.coin));
+        }
+
+        static IEnumerator Empty()
+        {
+            yield break;
+        }
+    }
+}
