@@ -5,8 +5,9 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the game's plugins: store, ads, social sign-in, analytics, device services and support.
-/// Instance creates the object that starts them, hands push to PushNotificationHandler and raises
-/// OnConnectionOpened when the device comes back online.
+/// Instance creates the object that starts them, hands push to PushNotificationHandler, starts the
+/// local notifications (NotificationSender) and raises OnConnectionOpened when the device comes
+/// back online.
 /// </summary>
 public class PluginManager : MonoBehaviour
 {
@@ -52,6 +53,7 @@ public class PluginManager : MonoBehaviour
             new GameObject("PushNotificationHandler").AddComponent<PushNotificationHandler>();
         }
         PushNotificationHandler.instance.RetrieveDeviceToken();
+        Brirario.Game.NotificationManaging.NotificationSender.Init();
     }
 
     void Update()

@@ -344,6 +344,7 @@ public class User : UserInfo
 
         IsloggedIn = true;
         ServerCommunication.Instance.IsLoggedIn = true;
+        ServerCommunication.Instance.IsGameplayEnabled = true;
         CGame.needToSaveUserData = true;
 
         VIPSystem.Instance.UpdateLevel();

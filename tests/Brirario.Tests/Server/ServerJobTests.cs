@@ -8,11 +8,12 @@ namespace Brirario.Tests.Server
     public class ServerJobTests
     {
         /// <summary>The scene's game root and GUI, as the scene holds them; then the program's connect chain.</summary>
-        static void Connected()
+        internal static void Connected()
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
             new GameObject("GUI_2D").AddComponent<GUI_2D>();
+            new GameObject("SoundManager").AddComponent<SoundManager>();
             new GameObject("Game").AddComponent<CGame>();
             TestWorld.Step();
             bool connected = false;
