@@ -70,6 +70,29 @@ namespace Brirario.Tests.Plugins
         }
 
         [Fact]
+        public void PaidPurchaseIsValidatedByTheServerAndGrantsThePack()
+        {
+            ServerJobTests.Connected();
+            StoreStandIn.ApprovePurchases = true; // only a test's own call pays
+            GUI_MainMenu.isMainMenuReached = true;
+            int gold = User.Me.Inventory.Get(eItemID.gold);
+            DIAP pack = IAPDatas.GetIAPData(eIAP.gold_pack_1);
+            int amount = pack.Reward.GetItemAmount(eItemID.gold);
+            Assert.True(amount > 0);
+            try
+            {
+                new GameObject("pack").AddComponent<GUI_Store_IAP_Pack>().Set(pack, false, pack);
+                Tap("pack");
+
+                Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.gold) == gold + amount));
+            }
+            finally
+            {
+                GUI_MainMenu.isMainMenuReached = false;
+            }
+        }
+
+        [Fact]
         public void StoreVideoWithoutAVideoWarnsAndGrantsNothing()
         {
             ServerJobTests.Connected();
