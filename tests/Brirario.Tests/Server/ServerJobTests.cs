@@ -7,14 +7,21 @@ namespace Brirario.Tests.Server
     // The client's server steps against the game-server stand-in: connect, then what grants, spends, sells and donates.
     public class ServerJobTests
     {
-        /// <summary>The scene's game root and GUI, as the scene holds them; then the program's connect chain.</summary>
-        internal static void Connected()
+        /// <summary>A new player (or the player of that ID again) on a fresh device: the scene's camera, GUI, sounds and
+        /// game root as the scene holds them, then the program's connect chain to the end.</summary>
+        internal static void Connected(int userID = -1)
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             new GameObject("GUI_2D").AddComponent<GUI_2D>();
             new GameObject("SoundManager").AddComponent<SoundManager>();
             new GameObject("Game").AddComponent<CGame>();
+            User.LoadData();
+            if (userID > 0)
+                User.Me.ID = userID;
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.IsLoggedIn = false;
             TestWorld.Step();
             bool connected = false;
             CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));
@@ -48,6 +55,15 @@ namespace Brirario.Tests.Server
             Assert.NotNull(ServerCommunication.accessToken);
             Assert.True(ServerCommunication.Instance.hasValidServerTime);
             Assert.True(Brirario.Game.ResourceManaging.AssetBundleManager.initied);
+
+            // The same player on another device: the login reply's record sets the inventory.
+            int id = User.Me.ID, gold = Inventory.Get(eItemID.gold);
+            bool paid = false;
+            Inventory.ConsumeItem(Of(eItemID.gold, 1), p => Then(Empty(), () => paid = true), null, "test");
+            Assert.True(TestWorld.StepUntil(() => paid));
+            Connected(id);
+            Assert.Equal(id, User.Me.ID);
+            Assert.Equal(gold - 1, Inventory.Get(eItemID.gold));
         }
 
         [Fact]
