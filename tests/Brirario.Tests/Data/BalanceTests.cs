@@ -15,7 +15,7 @@ namespace Brirario.Tests.Data
 
             Assert.True(b.IsValid);
             Assert.Equal(2, b._VehicleDatas.Count);
-            Assert.Equal(2, b._WeaponDatas.Count);
+            Assert.Equal(3, b._WeaponDatas.Count);
             Assert.Equal(16, b._GeneralDatas.Count);
             Assert.Equal(65, b.GetGeneralData(186));
 
