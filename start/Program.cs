@@ -1,6 +1,8 @@
-// The start: the host's part (settings, the scene table), then the program's own AppRunner.
+// The start: the host's part (settings, the scene table, the console as touchscreen), then the program's own AppRunner.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using DradeLio;
 using UnityEngine;
 
@@ -9,18 +11,21 @@ namespace Start
     public static class Program
     {
         /// <summary>
-        /// Settings: --frames N (BRIRARIO_FRAMES; 0 runs until Ctrl+C), --data DIR (BRIRARIO_DATA:
+        /// Settings: --server URL (BRIRARIO_SERVER: the game server, http://127.0.0.1:5080 by default),
+        /// --frames N (BRIRARIO_FRAMES; 0 runs until Ctrl+C), --data DIR (BRIRARIO_DATA:
         /// PlayerPrefs and persistentDataPath), --resources DIR (BRIRARIO_RESOURCES: what
         /// Resources.Load reads, holding the framework's config "brirario").
         /// </summary>
         public static int Main(string[] args)
         {
+            // ServerCommunication reads the address from the environment when it is first used.
+            Environment.SetEnvironmentVariable("BRIRARIO_SERVER", Setting(args, "--server", "BRIRARIO_SERVER", "http://127.0.0.1:5080"));
             int frames = int.Parse(Setting(args, "--frames", "BRIRARIO_FRAMES", "0"));
             EngineHost.DataFolder = Setting(args, "--data", "BRIRARIO_DATA", Path.Combine(AppContext.BaseDirectory, "data"));
             EngineHost.ResourcesFolder = Setting(args, "--resources", "BRIRARIO_RESOURCES", Path.Combine(AppContext.BaseDirectory, "Resources"));
             Directory.CreateDirectory(EngineHost.DataFolder);
-            Console.WriteLine("start: data " + EngineHost.DataFolder + ", resources " + EngineHost.ResourcesFolder +
-                ", frame limit " + (frames > 0 ? frames.ToString() : "none"));
+            Console.WriteLine("start: server " + Environment.GetEnvironmentVariable("BRIRARIO_SERVER") + ", data " + EngineHost.DataFolder +
+                ", resources " + EngineHost.ResourcesFolder + ", frame limit " + (frames > 0 ? frames.ToString() : "none"));
 
             Scenes.Register();
 
@@ -28,7 +33,15 @@ namespace Start
             {
                 var frame = new FrameStep(runner, frames);
                 ServiceLocator.Find<Scheduler>().Schedule(frame);
-                Console.WriteLine("start: framework started, running");
+                // The touchscreen's stand-in: each line typed names the object to tap, by its path
+                // ("GUI_2D/GUI_AgeVerification/btn_ok"). At the end of input nothing more is read.
+                new Thread(() =>
+                {
+                    string line;
+                    while ((line = Console.In.ReadLine()) != null)
+                        frame.Tap(line);
+                }) { IsBackground = true }.Start();
+                Console.WriteLine("start: framework started, running; type an object's path to tap it");
                 int exitCode = runner.Run();
                 // The Scheduler holds its updatables weakly.
                 GC.KeepAlive(frame);
@@ -47,14 +60,19 @@ namespace Start
     }
 
     /// <summary>
-    /// Each Scheduler tick steps the engine one frame; at the frame limit the runner ends with 0.
+    /// Each Scheduler tick makes a waiting tap, steps the engine one frame and says which screen
+    /// is on top when that changes; at the frame limit the runner ends with 0.
     /// </summary>
-    class FrameStep : IUpdatable
+    public class FrameStep : IUpdatable
     {
         readonly AppRunner<GCZAppContext> _runner;
         readonly int _limit;
+        readonly List<KeyValuePair<string, int>> _taps = new List<KeyValuePair<string, int>>();
 
         public int Count { get; private set; }
+
+        /// <summary>The path of the screen on top ("GUI_2D/GUI_MainMenu"), or null.</summary>
+        public string Screen { get; private set; }
 
         public FrameStep(AppRunner<GCZAppContext> runner, int limit)
         {
@@ -62,36 +80,57 @@ namespace Start
             _limit = limit;
         }
 
+        /// <summary>Queues a tap on the object at this path ("GUI_2D/GUI_AgeVerification/btn_ok").</summary>
+        public void Tap(string path)
+        {
+            lock (_taps)
+                if (path.Trim().Length > 0)
+                    _taps.Add(new KeyValuePair<string, int>(path.Trim(), Count));
+        }
+
         public void Update(float dt)
         {
+            // A tap waits, as a finger does, until its object is shown on the screen that takes
+            // input; the first queued tap that can be made is made.
+            lock (_taps)
+                for (int i = 0; i < _taps.Count; i++)
+                {
+                    string path = _taps[i].Key;
+                    GameObject target = GameObject.Find(path);
+                    if (target != null && CanTap(target))
+                    {
+                        _taps.RemoveAt(i);
+                        Console.WriteLine("start: frame " + Count + ", tap " + path);
+                        EngineHost.Tap(path);
+                        break;
+                    }
+                    if (Count - _taps[i].Value == 300)
+                        Console.WriteLine("start: frame " + Count + ", nothing to tap at " + path + " yet");
+                }
             EngineHost.Step(dt);
+            GUI_Base top = GUI_2D.Instance != null ? GUI_2D.Instance.GetActualGUI() : null;
+            string screen = top != null ? PathOf(top.transform) : null;
+            if (screen != Screen)
+            {
+                Screen = screen;
+                Console.WriteLine("start: frame " + Count + ", screen " + (screen ?? "none"));
+            }
             if (++Count == _limit)
                 _runner.Terminate(0);
         }
-    }
 
-    /// <summary>
-    /// The scene table, as Unity's build settings had it: index, name and the builder that makes
-    /// the scene's root objects.
-    /// </summary>
-    static class Scenes
-    {
-        public static void Register()
+        /// <summary>Only the screen on top takes a touch, and only while it takes input.</summary>
+        static bool CanTap(GameObject target)
         {
-            EngineHost.RegisterScene(0, "Splash", Build);
-            EngineHost.RegisterScene(1, "Garage", Build);
-            EngineHost.RegisterScene(2, "Endless", Build);
-            EngineHost.RegisterScene(3, "Intro", Build);
+            GUI_Base top = GUI_2D.Instance != null ? GUI_2D.Instance.GetActualGUI() : null;
+            if (top == null)
+                return true;
+            return top.inputEnabled && (target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform));
         }
 
-        /// <summary>
-        /// Seam: per scene, create its root objects here (notes/jobs.md 1.5: Splash gets a Main
-        /// Camera and a Splash with its splashImage, ...) once the game's classes for it are in
-        /// the build; until then the scenes are empty.
-        /// </summary>
-        static void Build(string scene)
+        static string PathOf(Transform t)
         {
-            Console.WriteLine("start: scene " + scene + " loaded");
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
         }
     }
 }

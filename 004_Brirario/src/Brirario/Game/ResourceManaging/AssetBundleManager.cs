@@ -14,7 +14,8 @@ namespace Brirario.Game.ResourceManaging
         public static dOnIEnumerator onDownloadAssetsFailed;
         public static Action onDownloadAssetsSuccess;
 
-        public static string AssetBundleServerURL = "https://assetbundles.example/bundles/";
+        // The packs come from the game server (the BRIRARIO_SERVER setting).
+        public static string AssetBundleServerURL = ServerCommunication.SERVER + "/bundles/";
 
         private static Dictionary<string, AssetBundle> _assetBundles = new Dictionary<string, AssetBundle>(StringComparer.Ordinal);
 

@@ -1,0 +1,188 @@
+// The start: what Unity's scene files held, as root objects with the inspector settings the code cannot run without (no art).
+using System;
+using System.Linq;
+using UnityEngine;
+
+namespace Start
+{
+    /// <summary>
+    /// The scene table, as Unity's build settings had it: index, name and the builder that makes
+    /// the scene's root objects. Serialized references left unset here get the engine stand-in's
+    /// blank placeholders.
+    /// </summary>
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            // The scenes' objects hold what they reference four levels down (GUI root, screen, page, part).
+            EngineHost.PlaceholderDepth = 4;
+            EngineHost.RegisterScene(0, "Splash", Splash);
+            EngineHost.RegisterScene(1, "Garage", Garage);
+            EngineHost.RegisterScene(2, "Endless", Endless);
+            EngineHost.RegisterScene(3, "Intro", Intro);
+            EngineHost.RegisterScene(4, "Benchmark", Benchmark);
+        }
+
+        static void Splash(string scene)
+        {
+            Loaded(scene);
+            MainCamera(true);
+            new GameObject("Splash").AddComponent<global::Splash>();
+        }
+
+        static void Garage(string scene)
+        {
+            Loaded(scene);
+            MainCamera(false);
+            Screens();
+            Gui();
+            Sound();
+            new GameObject("GarageLogic").AddComponent<GarageLogic>();
+            new GameObject("Garage3D").AddComponent<Garage3D>();
+            new GameObject("GarageCamera").AddComponent<GarageCamera>();
+            Particles();
+            new GameObject("ParticleManagerLoader").AddComponent<ParticleManagerLoader>();
+            Game(null);
+        }
+
+        static void Endless(string scene)
+        {
+            Loaded(scene);
+            MainCamera(false);
+            Screens();
+            Gui();
+            Sound();
+            Game(Prefab<GameLogic>());
+        }
+
+        static void Intro(string scene)
+        {
+            Loaded(scene);
+            MainCamera(false);
+            new GameObject("GUI_IntroSubtitle").AddComponent<GUI_IntroSubtitle>();
+        }
+
+        /// <summary>The benchmark scene's code is not in the sources; CGame only loads it while no quality is kept.</summary>
+        static void Benchmark(string scene)
+        {
+            Loaded(scene);
+        }
+
+        /// <summary>
+        /// CGame with its inspector settings: the scene's Storage (its prefabs blank, outside the
+        /// scene), the cubemaps and the GameLogic prefab of a run.
+        /// </summary>
+        static void Game(GameLogic gameLogic)
+        {
+            GameObject go = new GameObject("CGame");
+            go.SetActive(false);
+            int depth = EngineHost.PlaceholderDepth;
+            EngineHost.PlaceholderDepth = 0;
+            Storage storage = go.AddComponent<Storage>();
+            CGame game = go.AddComponent<CGame>();
+            EngineHost.PlaceholderDepth = depth;
+            storage.pBattleCardVehicle = Prefab<GUI_BattleCard_Vehicle>();
+            storage.pBattleCardWeapon = Prefab<GUI_BattleCard_Weapon>();
+            storage.pGuildBadge = Prefab<GUI_GuildBadge>();
+            storage.pGuildFlagProp = Prefab<GUI_MyGuild_FlagProp>();
+            storage.pGuildWarBuildingComponent = Prefab<GUI_GuildWar_BuildingComp>();
+            storage.pGuildWarBuildingVFX = Prefab<GUI_GuildWar_Building_VFX>();
+            storage.pModifierItem = Prefab<GUI_ItemDisplay>();
+            // The cars, by the names of the vehicle list in Resources.
+            foreach (eVehicle id in Enum.GetValues(typeof(eVehicle)))
+            {
+                Vehicle car = Resources.Load<Vehicle>(id.ToString());
+                car.vehicleID = (int)id;
+                if (car.GetComponent<VehiclePhysics>() == null)
+                {
+                    car.gameObject.AddComponent<Rigidbody>();
+                    car.gameObject.AddComponent<VehiclePhysics>();
+                }
+                storage.vehicles.Add(car);
+            }
+            game.storage = storage;
+            game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
+            game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
+            game.p_Gamelogic = gameLogic;
+            go.SetActive(true);
+        }
+
+        /// <summary>
+        /// The screens of the start path whose buttons sit in panels that the screen shows one at
+        /// a time: each button in its panel, so only what the screen shows can be tapped.
+        /// </summary>
+        static void Screens()
+        {
+            GUI_ServerConnection connection = Resources.Load<GUI_ServerConnection>("GUI_ServerConnection");
+            In(connection.goLoaded, connection.btn_login_fb, connection.btn_login_guest);
+            In(connection.goLoaded_FB, connection.btn_fb_logged_in);
+            In(connection.goGuestLoginAttention, connection.btn_login_guest_ok, connection.btn_login_guest_fb);
+            In(connection.goErrorNoNet, connection.btn_retry_nointernet);
+            In(connection.goErrorServerIssue, connection.btn_retry_noserver);
+            In(connection.goOtherServerIssue, connection.btn_retry_otherServerIssue);
+            In(connection.goNewVersionAvailable, connection.btn_new_version);
+            In(connection.goBanned, connection.btn_banned_ok);
+            In(connection.goInvalidToken, connection.btn_invalid_token_restart);
+
+            GUI_DailyBonus bonus = Resources.Load<GUI_DailyBonus>("GUI_DailyBonus");
+            In(bonus.goRewardAvailable, bonus.btn_claim);
+            In(bonus.goRewardNoMore, bonus.btn_closeNoMore);
+        }
+
+        static void In(GameObject panel, params Transform[] buttons)
+        {
+            foreach (Transform button in buttons)
+                button.SetParent(panel.transform, false);
+        }
+
+        /// <summary>The sound manager with the names of its music in the "music" pack; each names a prefab that holds an AudioSource.</summary>
+        static void Sound()
+        {
+            SoundManager sound = new GameObject("SoundManager").AddComponent<SoundManager>();
+            sound.path_menuMusic = "MenuMusic";
+            sound.path_guildWarMusic = "GuildWarMusic";
+            foreach (string music in new[] { sound.path_menuMusic, sound.path_guildWarMusic })
+            {
+                GameObject prefab = Resources.Load<GameObject>(music);
+                if (prefab.GetComponent<AudioSource>() == null)
+                    prefab.AddComponent<AudioSource>();
+            }
+        }
+
+        /// <summary>The particle managers ParticleManagerLoader makes: one pool for each eParticle, in its order, with no art.</summary>
+        static void Particles()
+        {
+            foreach (string name in new[] { "ParticleManager_LOD0", "ParticleManager_LOD1" })
+            {
+                ParticleManager manager = Resources.Load<ParticleManager>(name);
+                while (manager.pools.Count <= (int)Enum.GetValues(typeof(eParticle)).Cast<eParticle>().Max())
+                    manager.pools.Add(new Pool());
+            }
+        }
+
+        /// <summary>A prefab: a blank object of its type outside the scene.</summary>
+        static T Prefab<T>() where T : Component
+        {
+            return Resources.Load<T>(typeof(T).Name);
+        }
+
+        static void Loaded(string scene)
+        {
+            Console.WriteLine("start: scene " + scene + " loaded");
+        }
+
+        static void MainCamera(bool orthographic)
+        {
+            GameObject go = new GameObject("Main Camera") { tag = "MainCamera" };
+            go.AddComponent<Camera>().orthographic = orthographic;
+        }
+
+        /// <summary>The GUI root with its own camera; screens it does not hold come from their blank prefabs.</summary>
+        static void Gui()
+        {
+            GameObject gui = new GameObject("GUI_2D");
+            new GameObject("GUICamera").AddComponent<Camera>().transform.SetParent(gui.transform, false);
+            gui.AddComponent<GUI_2D>();
+        }
+    }
+}
