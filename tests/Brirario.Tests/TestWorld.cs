@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,10 +18,14 @@ namespace Brirario.Tests
         static readonly int Port = FreePort();
         static GameServer.Server _server;
 
+        /// <summary>What the engine logged as exceptions (a script's message or coroutine that threw) since NewEngine.</summary>
+        public static readonly List<string> Exceptions = new List<string>();
+
         [ModuleInitializer]
         internal static void PointTheClientAtTheStandIn()
         {
             Environment.SetEnvironmentVariable("BRIRARIO_SERVER", "http://127.0.0.1:" + Port);
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text); };
         }
 
         /// <summary>Starts the game-server stand-in once for the whole test run.</summary>
@@ -34,6 +39,7 @@ namespace Brirario.Tests
         public static void NewEngine()
         {
             EngineHost.Reset();
+            Exceptions.Clear();
             string folder = Path.Combine(Path.GetTempPath(), "brirario-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             EngineHost.DataFolder = folder;
