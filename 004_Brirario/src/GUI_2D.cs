@@ -497,7 +497,7 @@ public class GUI_2D : MonoBehaviour
 	public IEnumerator OnPrestige()
 	{
 		SetSelectionTopBar(GUI_TopBar.eIndex.profile);
-		yield return StartCoroutine(Open<GUI_MyProfile>(1));
+		yield return StartCoroutine(Open<GUI_MyProfile>(2));
 	}
 
 	public IEnumerator OnVip()

@@ -51,6 +51,9 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(GameObject)) return EngineHost.NewAsset(name);
             if (typeof(Component).IsAssignableFrom(type))
             {
+                // A prefab named after its script (a tab page loaded by its base type) holds that script.
+                var named = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null);
+                if (named != null && type.IsAssignableFrom(named)) type = named;
                 var g = EngineHost.NewAsset(name);
                 return EngineHost.AddComponent(g, type, EngineHost.PlaceholderDepth);
             }

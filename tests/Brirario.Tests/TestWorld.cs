@@ -51,6 +51,15 @@ namespace Brirario.Tests
                 EngineHost.Step(1f / 30f);
         }
 
+        /// <summary>A touch on the object (a screen's button) at the next frame.</summary>
+        public static void Tap(Component button)
+        {
+            string path = button.name;
+            for (Transform t = button.transform.parent; t != null; t = t.parent)
+                path = t.name + "/" + path;
+            EngineHost.Tap(path);
+        }
+
         /// <summary>Steps frames until the condition holds; false when it still doesn't after maxFrames. HTTP
         /// replies arrive on other threads, so a frame also waits a little.</summary>
         public static bool StepUntil(Func<bool> condition, int maxFrames = 600)

@@ -1,0 +1,71 @@
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Gui
+{
+    // G40: the profile page, opened as the main menu opens it.
+    public class ProfileTests
+    {
+        /// <summary>A fresh player logged in to the stand-in, on a scene with the game root and the GUI root.</summary>
+        internal static GUI_2D NewPlayer()
+        {
+            TestWorld.StartServer();
+            TestWorld.NewEngine();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            GUI_2D gui = new GameObject("GUI", typeof(GUI_2D)).GetComponent<GUI_2D>();
+            // The map's panels need the map scene's objects; the screens here don't use it.
+            UnityEngine.Object.DestroyImmediate(gui.guiMap.gameObject);
+            gui.guiMap = null;
+            new GameObject("SoundManager", typeof(SoundManager));
+            CGame game = new GameObject("Game", typeof(CGame)).GetComponent<CGame>();
+            // A prefab the scene's storage holds is an asset, not a live object.
+            game.storage.pGuildWarBuildingComponent.gameObject.SetActive(false);
+            User.LoadData();
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.Login();
+            Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
+            TestWorld.Exceptions.Clear();
+            return gui;
+        }
+
+        /// <summary>A tab screen as the scene held it under the GUI root: hidden, with its tab manager and tabs.</summary>
+        internal static T TabScreen<T>(GUI_2D gui, int tabs) where T : GUI_TabBase
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.transform.SetParent(gui.transform);
+            T screen = go.AddComponent<T>();
+            GUI_TabManager manager = go.AddComponent<GUI_TabManager>();
+            for (int i = 0; i < tabs; i++)
+            {
+                GameObject tab = new GameObject("tab" + i, typeof(BoxCollider2D));
+                tab.transform.SetParent(go.transform);
+                GUI_Tab guiTab = tab.AddComponent<GUI_Tab>();
+                guiTab.goLocked.SetActive(false);
+                manager.tabs.Add(guiTab);
+            }
+            go.SetActive(false);
+            return screen;
+        }
+
+        [Fact]
+        public void AShortNameIsRefusedAndTheNameStays()
+        {
+            GUI_2D gui = NewPlayer();
+            string name = User.Me.Name;
+            TabScreen<GUI_MyProfile>(gui, 4);
+            gui.StartCoroutine(gui.ShowIE<GUI_MyProfile>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile>() != null), "profile");
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile_ProfilePage>() != null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled), "page");
+
+            TestWorld.Tap(gui.Get<GUI_MyProfile_ProfilePage>().btn_change_name);
+            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.current != null));
+            TouchScreenKeyboard.current.text = "  ";
+            TouchScreenKeyboard.current.active = false;
+
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() != null));
+            Assert.Null(gui.Get<GUI_NameChanger_Popup>());
+            Assert.Equal(name, User.Me.Name);
+            Assert.Empty(TestWorld.Exceptions);
+        }
+    }
+}
