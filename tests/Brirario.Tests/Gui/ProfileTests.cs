@@ -48,7 +48,7 @@ namespace Brirario.Tests.Gui
         }
 
         [Fact]
-        public void AShortNameIsRefusedAndTheNameStays()
+        public void AShortNameIsRefusedAndANewOneAsksForANameChanger()
         {
             GUI_2D gui = NewPlayer();
             string name = User.Me.Name;
@@ -62,8 +62,18 @@ namespace Brirario.Tests.Gui
             TouchScreenKeyboard.current.text = "  ";
             TouchScreenKeyboard.current.active = false;
 
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() != null));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() != null && gui.Get<GUI_InfoPopup>().inputEnabled));
             Assert.Null(gui.Get<GUI_NameChanger_Popup>());
+            Assert.Equal(name, User.Me.Name);
+
+            // A new name asks for a name changer item, and stays unchanged until one is spent.
+            TestWorld.Tap(gui.Get<GUI_InfoPopup>().btn_ok);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() == null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_MyProfile_ProfilePage>().btn_change_name);
+            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.current.active));
+            TouchScreenKeyboard.current.text = "  Alexander the Great  ";
+            TouchScreenKeyboard.current.active = false;
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NameChanger_Popup>() != null && gui.Get<GUI_NameChanger_Popup>().inputEnabled));
             Assert.Equal(name, User.Me.Name);
             Assert.Empty(TestWorld.Exceptions);
         }
