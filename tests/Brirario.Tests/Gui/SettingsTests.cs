@@ -1,3 +1,5 @@
+using System.Linq;
+using Brirario.Game.NotificationManaging;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +33,37 @@ namespace Brirario.Tests.Gui
             Assert.Equal(0, PlayerPrefs.GetInt("IsSoundEnabled", 1));
             Assert.Equal(1, PlayerPrefs.GetInt("IsMusicEnabled", 0));
             Assert.Equal((int)eQuality.low, PlayerPrefs.GetInt("Quality", -1));
+            Assert.Empty(TestWorld.Exceptions);
+        }
+
+        [Fact]
+        public void ATopicsButtonCyclesInGameOnlyPushAndOff()
+        {
+            GUI_2D gui = ProfileTests.NewPlayer();
+            // The page as its prefab holds it: one topic button with its three states (off, in game, push).
+            GUI_Settings_NotificationsPage prefab = Resources.Load<GUI_TabPage>("GUI_Settings_NotificationsPage") as GUI_Settings_NotificationsPage;
+            for (int i = 0; i < 3; i++)
+                prefab.btn_Button.btn_state.Add(new GameObject("state" + i));
+            ProfileTests.TabScreen<GUI_Settings>(gui, 4);
+            gui.StartCoroutine(gui.ShowIE<GUI_Settings>(1));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Settings_NotificationsPage>() != null && gui.Get<GUI_Settings_NotificationsPage>().inputEnabled));
+            GUI_Notification_Button general = gui.Get<GUI_Settings_NotificationsPage>().GetComponentsInChildren<GUI_Notification_Button>()
+                .First(b => b.topic == eNotificationTopic.General);
+            general.name = "general"; // the clones share one name, and a tap finds its object by path
+
+            // A new player has each topic in game only.
+            Assert.True(NotificationSettings.IsSubscribedToTopic(eNotificationTopic.General, eNotificationType.Ingame));
+            Assert.False(NotificationSettings.IsSubscribedToTopic(eNotificationTopic.General, eNotificationType.Push));
+            TestWorld.Tap(general);
+            TestWorld.Step(2);
+            Assert.True(NotificationSettings.IsSubscribedToTopic(eNotificationTopic.General, eNotificationType.Push));
+            Assert.True(general.btn_state[2].activeSelf);
+            TestWorld.Tap(general);
+            TestWorld.Step(2);
+            Assert.False(NotificationSettings.IsSubscribedToTopic(eNotificationTopic.General, eNotificationType.Ingame));
+            Assert.False(NotificationSettings.IsSubscribedToTopic(eNotificationTopic.General, eNotificationType.Push));
+            // The other topics keep theirs.
+            Assert.True(NotificationSettings.IsSubscribedToTopic(eNotificationTopic.PVP, eNotificationType.Ingame));
             Assert.Empty(TestWorld.Exceptions);
         }
     }
