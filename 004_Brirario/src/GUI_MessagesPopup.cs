@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The player's inbox (MessageSystem): one row per message, newest first; tapping a row runs that
-/// message's read action.
+/// message's read action, and the server's answer (read or not) closes the validating overlay and
+/// lists the inbox again.
 /// </summary>
 public class GUI_MessagesPopup : GUI_Base
 {
@@ -21,6 +22,11 @@ public class GUI_MessagesPopup : GUI_Base
 		gameObject.SetActive(true);
 		inputEnabled = false;
 		OnCloseAction = OnClose;
+
+		MessageSystem.Instance.OnReadMessageSuccess -= OnReadMessageSuccess;
+		MessageSystem.Instance.OnReadMessageSuccess += OnReadMessageSuccess;
+		MessageSystem.Instance.OnReadMessageFailed -= OnReadMessageFailed;
+		MessageSystem.Instance.OnReadMessageFailed += OnReadMessageFailed;
 
 		Refresh();
 
@@ -41,6 +47,24 @@ public class GUI_MessagesPopup : GUI_Base
 			btn_rows[i].gameObject.SetActive(has);
 			if (has) lbl_rows[i].SetText(shown[i].Title);
 		}
+	}
+
+	protected override void OnDestroy()
+	{
+		MessageSystem.Instance.OnReadMessageSuccess -= OnReadMessageSuccess;
+		MessageSystem.Instance.OnReadMessageFailed -= OnReadMessageFailed;
+		base.OnDestroy();
+	}
+
+	// The inbox is on top again when the overlay closes, and OnReactivate lists it again.
+	void OnReadMessageSuccess()
+	{
+		GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_Validating>());
+	}
+
+	void OnReadMessageFailed(int errorCode)
+	{
+		GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_Validating>());
 	}
 
 	public override void OnReactivate()
