@@ -93,10 +93,12 @@ namespace UnityEngine
             return poco;
         }
 
-        // A field named as a prefab holds an asset: its placeholder stays outside the scene (no messages).
+        // A field named as a prefab ("...prefab...", or the game's "pName" and "p_name") holds an asset: its placeholder
+        // stays outside the scene (no messages).
         static Transform Child(GameObject owner, string name)
         {
-            bool asset = owner.isAsset || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool asset = owner.isAsset || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                || name.Length > 1 && name[0] == 'p' && (name[1] == '_' || char.IsUpper(name[1]));
             var g = new GameObject(name, asset);
             if (asset == owner.isAsset) g.transform.SetParent(owner.transform, false);
             return g.transform;

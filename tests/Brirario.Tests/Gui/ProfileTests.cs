@@ -17,9 +17,7 @@ namespace Brirario.Tests.Gui
             UnityEngine.Object.DestroyImmediate(gui.guiMap.gameObject);
             gui.guiMap = null;
             new GameObject("SoundManager", typeof(SoundManager));
-            CGame game = new GameObject("Game", typeof(CGame)).GetComponent<CGame>();
-            // A prefab the scene's storage holds is an asset, not a live object.
-            game.storage.pGuildWarBuildingComponent.gameObject.SetActive(false);
+            new GameObject("Game", typeof(CGame));
             User.LoadData();
             User.IsLogInFinished = false;
             ServerCommunication.Instance.Login();
