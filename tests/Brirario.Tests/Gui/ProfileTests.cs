@@ -75,5 +75,43 @@ namespace Brirario.Tests.Gui
             Assert.Equal(name, User.Me.Name);
             Assert.Empty(TestWorld.Exceptions);
         }
+
+        [Fact]
+        public void AvatarAndAgeChosenFromTheProfileAreTheProfiles()
+        {
+            GUI_2D gui = NewPlayer();
+            TabScreen<GUI_MyProfile>(gui, 4);
+            gui.StartCoroutine(gui.ShowIE<GUI_MyProfile>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile_ProfilePage>() != null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled));
+            GUI_MyProfile_ProfilePage page = gui.Get<GUI_MyProfile_ProfilePage>();
+
+            // The avatars go in their list's order (0, 1, 3, ...).
+            TestWorld.Tap(page.btn_avatarSelection);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AvatarSelection>() != null && gui.Get<GUI_AvatarSelection>().inputEnabled));
+            GUI_AvatarSelection avatars = gui.Get<GUI_AvatarSelection>();
+            TestWorld.Tap(avatars.btn_next);
+            TestWorld.Step(2);
+            TestWorld.Tap(avatars.btn_next);
+            TestWorld.Step(2);
+            TestWorld.Tap(avatars.btn_ok);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AvatarSelection>() == null && page.inputEnabled));
+            TestWorld.Step();
+            Assert.Equal(3, User.Me.AvatarID);
+            Assert.Equal(AvatarDatas.GetAvatar(3).Description(), page.lbl_avatar_description.text);
+
+            // The age gate starts at 18 for a player who told none.
+            TestWorld.Tap(page.btn_select_age);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AgeVerification>() != null && gui.Get<GUI_AgeVerification>().inputEnabled));
+            GUI_AgeVerification age = gui.Get<GUI_AgeVerification>();
+            for (int i = 0; i < 6; i++)
+            {
+                TestWorld.Tap(age.btn_minus);
+                TestWorld.Step(2);
+            }
+            TestWorld.Tap(age.btn_ok);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AgeVerification>() == null));
+            Assert.Equal(12, User.Me.Age);
+            Assert.Empty(TestWorld.Exceptions);
+        }
     }
 }
