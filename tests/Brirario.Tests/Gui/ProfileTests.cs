@@ -113,5 +113,16 @@ namespace Brirario.Tests.Gui
             Assert.Equal(12, User.Me.Age);
             Assert.Empty(TestWorld.Exceptions);
         }
+
+        [Fact]
+        public void ThePrestigeButtonOpensTheProfileOnItsPrestigeTab()
+        {
+            GUI_2D gui = NewPlayer();
+            TabScreen<GUI_MyProfile>(gui, 4);
+            gui.StartCoroutine(gui.OnPrestige());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile>() != null && gui.Get<GUI_MyProfile>().inputEnabled));
+            Assert.IsType<GUI_MyProfile_PrestigePage>(gui.Get<GUI_MyProfile>().GetActualPage);
+            Assert.Empty(TestWorld.Exceptions);
+        }
     }
 }
