@@ -282,9 +282,12 @@ public class GUI_2D : MonoBehaviour
 		CheckBackgrounds();
 		Check3DCamera();
 
+		// The screen on top again takes input even when its OnReactivate skips the base (the main
+		// menu does while its Show still runs the popups it opens).
 		GUI_Base top = GetActualGUI();
 		if (wasTop && top != null)
 		{
+			top.inputEnabled = true;
 			top.OnReactivate();
 		}
 	}

@@ -239,7 +239,8 @@ namespace UnityEngine
         public void Rewind() { foreach (var s in states.Values) s.time = 0f; }
         public void Rewind(string name) { State(name).time = 0f; }
         public void Sample() { }
-        public AnimationClip GetClip(string name) { AnimationState s; return states.TryGetValue(name, out s) ? s.clip : null; }
+        // A clip the missing art would have held is a blank one, as the indexer gives.
+        public AnimationClip GetClip(string name) { AnimationState s = State(name); return s != null ? s.clip : null; }
         public int GetClipCount() { return states.Count; }
         public void AddClip(AnimationClip c, string newName) { var s = State(newName); s.clip = c; }
         public void RemoveClip(string name) { states.Remove(name); }

@@ -34,16 +34,17 @@ namespace UnityEngine
     }
     public sealed class GUILayoutOption { }
 
-    /// <summary>No Java VM: calls return default values.</summary>
+    /// <summary>No Java VM: calls return default values, and a Java object asked for is an empty one (whose calls do the same).</summary>
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
+        static T Empty<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default(T); }
         public void Call(string methodName, params object[] args) { }
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Empty<ReturnType>(); }
         public void CallStatic(string methodName, params object[] args) { }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-        public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
-        public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Empty<ReturnType>(); }
+        public FieldType Get<FieldType>(string fieldName) { return Empty<FieldType>(); }
+        public FieldType GetStatic<FieldType>(string fieldName) { return Empty<FieldType>(); }
         public void Set<FieldType>(string fieldName, FieldType val) { }
         public void Dispose() { }
     }

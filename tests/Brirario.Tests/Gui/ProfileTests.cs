@@ -6,7 +6,8 @@ namespace Brirario.Tests.Gui
     // G40: the profile page, opened as the main menu opens it.
     public class ProfileTests
     {
-        /// <summary>A fresh player logged in to the stand-in, on a scene with the game root and the GUI root.</summary>
+        /// <summary>A fresh player connected to the stand-in (balance and login), on a scene with the game root and the GUI
+        /// root.</summary>
         internal static GUI_2D NewPlayer()
         {
             TestWorld.StartServer();
@@ -20,7 +21,8 @@ namespace Brirario.Tests.Gui
             new GameObject("Game", typeof(CGame));
             User.LoadData();
             User.IsLogInFinished = false;
-            ServerCommunication.Instance.Login();
+            ServerCommunication.Instance.IsLoggedIn = false;
+            CGame.Instance.StartCoroutine(ServerCommunication.Instance.Connect());
             Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
             TestWorld.Exceptions.Clear();
             return gui;
