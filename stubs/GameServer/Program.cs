@@ -113,6 +113,8 @@ namespace GameServer
         public List<PvpRun> PvpRuns { get; set; } = new List<PvpRun>();
         /// <summary>"tournament:player" to the player's tournament score.</summary>
         public Dictionary<string, float> PvpScores { get; set; } = new Dictionary<string, float>();
+        /// <summary>Endurance level to (player to the player's best score); everyone plays in one bronze group.</summary>
+        public Dictionary<int, Dictionary<int, int>> LeagueScores { get; set; } = new Dictionary<int, Dictionary<int, int>>();
     }
 
     public class Server
@@ -414,6 +416,9 @@ namespace GameServer
                     return PvpTopPlayers(form);
                 case 1022: // GAME_PVP_GetPositions
                     return PvpPositions(me);
+                case 1002: // GAME_SendLeagueScore
+                case 1003: // GAME_GetLeagueScores
+                    return LeagueScores(me, form, cmd == 1002);
                 case 5006: // GUILDWAR_EVENT_GetAllEventInfo: no event.
                     return new JsonObject { ["actual"] = null, ["last"] = null, ["next"] = null };
                 default: // ping (1013), attention, what's new, news, error log and the rest: nothing to say.
@@ -1031,6 +1036,27 @@ namespace GameServer
             float.TryParse(form["sc"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out score);
             _state.PvpScores[tournament + ":" + me.ID] = score;
             return new JsonObject();
+        }
+
+        JsonNode LeagueScores(Player me, NameValueCollection form, bool send)
+        {
+            Dictionary<int, int> scores;
+            if (!_state.LeagueScores.TryGetValue(Int(form["l"]), out scores))
+                _state.LeagueScores[Int(form["l"])] = scores = new Dictionary<int, int>();
+            if (send)
+            {
+                scores[me.ID] = Math.Max(Int(form["s"]), scores.ContainsKey(me.ID) ? scores[me.ID] : 0);
+                return new JsonObject();
+            }
+            JsonArray ranks = new JsonArray();
+            List<KeyValuePair<int, int>> order = new List<KeyValuePair<int, int>>(scores);
+            order.Sort((a, b) => b.Value.CompareTo(a.Value));
+            foreach (KeyValuePair<int, int> kv in order)
+            {
+                Player p = _state.Players[kv.Key];
+                ranks.Add(new JsonObject { ["uid"] = kv.Key, ["name"] = p.Record.ContainsKey("n") ? p.Record["n"] : "", ["av"] = p.Record.ContainsKey("av") ? p.Record["av"] : "0", ["score"] = kv.Value });
+            }
+            return new JsonObject { ["league"] = 1, ["ranks"] = ranks };
         }
 
         float PvpScore(int tournament, int userID)

@@ -1,0 +1,147 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Gameplay
+{
+    // A run of each mode, started from its start screen as the player does: the screen spends the
+    // energy and GUI_2D.StartGame loads the mission scene, whose CGame starts the run.
+    public class RunTests
+    {
+        // What a scene with CGame held: the main camera, CGame with the run's prefab and the car prefab in its storage.
+        static CGame SceneObjects()
+        {
+            GameObject cam = new GameObject("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>();
+            GameObject scene = new GameObject("CGame");
+            scene.SetActive(false);
+            CGame game = scene.AddComponent<CGame>();
+            game.p_Gamelogic = Resources.Load<GameLogic>("Gamelogic");
+            Vehicle car = Resources.Load<Vehicle>("Vehicle2");
+            car.vehicleID = 2;
+            car.gameObject.AddComponent<Rigidbody>();
+            car.gameObject.AddComponent<VehiclePhysics>();
+            game.storage.vehicles.Add(car);
+            game.storage.challengeDifficultyTextColors = new Color[GMChallenge.levelNames.Length];
+            scene.SetActive(true);
+            return game;
+        }
+
+        // Connected, with the objects the menus run on; a returning player whose in-run tutorials
+        // (which stop time until tapped) are done.
+        static void Connect()
+        {
+            TestWorld.StartServer();
+            TestWorld.NewEngine();
+            EngineHost.RegisterScene((int)eLevel.Mission, "Endless", s => SceneObjects());
+            new GameObject("GUI_2D").AddComponent<GUI_2D>();
+            new GameObject("SoundManager").AddComponent<SoundManager>();
+            CGame game = SceneObjects();
+            bool done = false;
+            game.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
+            Assert.True(TestWorld.StepUntil(() => done, 2000));
+            foreach (MenuTutorial.eID id in new[] { MenuTutorial.eID.controls, MenuTutorial.eID.beastmodeHelp, MenuTutorial.eID.weaponHelp, MenuTutorial.eID.combo, MenuTutorial.eID.turretMode })
+                User.Me.ForceCompleteTutorial(id);
+        }
+
+        static IEnumerator Then(IEnumerator inner, Action then)
+        {
+            yield return inner;
+            then();
+        }
+
+        // The start screen shows, then its Start button's handler runs; the run is then under way.
+        static GameLogic Start(IEnumerator show, Func<IEnumerator> onStart)
+        {
+            GUI_2D.Instance.StartCoroutine(show);
+            TestWorld.Step(30);
+            GUI_2D.Instance.StartCoroutine(onStart());
+            Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.inprogress, 300));
+            return GameLogic.Instance;
+        }
+
+        // A page of the events screen's tabs, as its tab makes it.
+        static T Page<T>() where T : GUI_TabPage
+        {
+            return new GameObject(typeof(T).Name).AddComponent<T>();
+        }
+
+        // Frames until the condition holds (a run of a full tank is some 3000 frames).
+        static bool Drive(Func<bool> until)
+        {
+            for (int i = 0; i < 4000 && !until(); i++)
+                TestWorld.Step();
+            return until();
+        }
+
+        static void Hit(GameLogic run, RoadObject.eRoadObjectType type, int times)
+        {
+            for (int i = 0; i < times; i++)
+                run.vehicle.OnCollideRoadObject(type);
+        }
+
+        [Fact]
+        public void StoryMissionSpendsEnergyCountsDistanceAndKillsAndPaysItsCash()
+        {
+            Connect();
+            int coins = User.Me.Inventory.Get(eItemID.coin);
+            int energy = User.Energy_Story.GetEnergies();
+            GameMode level = MissionSystem.GetLevel(eTier.tier1, 1);
+
+            GameLogic run = Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            Assert.Same(level, run.gameMode);
+            Assert.Equal(energy - level.Energy, User.Energy_Story.GetEnergies());
+            TestWorld.Step(60);
+            Assert.True(run.Distance > 0);
+            Hit(run, RoadObject.eRoadObjectType.zombie_normal, 2);
+            Assert.Equal(2, run.Kills);
+
+            // The tank runs dry, the car stops and the results screen shows.
+            Assert.True(Drive(() => GUI_2D.Instance.Get<GUI_Results>() != null));
+            Assert.Equal(GameLogic.eState.endedFuel, run.State);
+            Assert.True(level.missionParams[0] >= 500);  // distance 500
+            Assert.Equal(2, level.missionParams[1]);     // kill 10 zombies
+            Result result = run.CreateResult();
+            Assert.Equal(2 * GameLogic.CASH_PER_KILL, result.CashReward_kills);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) != coins, 300));
+            Assert.Equal(coins + result.CashReward + result.CashRewardVIP, User.Me.Inventory.Get(eItemID.coin));
+        }
+
+        [Fact]
+        public void EnduranceRunSendsItsDistanceAsTheLeagueScore()
+        {
+            Connect();
+            GMEndurance gm = (GMEndurance)MissionSystem.GetLevel(eTier.gm_endurance, GMEndurance.LEVELID_OFFSET + 1);
+            int energy = User.Energy_Endurance.GetEnergies();
+
+            GameLogic run = Start(GUI_2D.Instance.ShowIE<GUI_Endurance_Info>(gm), () => GUI_2D.Instance.Get<GUI_Endurance_Info>().OnStart(true));
+            Assert.Equal(energy - gm.Energy, User.Energy_Endurance.GetEnergies());
+            Assert.True(Drive(() => GUI_2D.Instance.Get<GUI_Results_Endurance>() != null));
+            Assert.Equal((int)run.Distance, (int)gm.FinalScore);
+            // The results screen reloads the league group, which now ranks the score sent.
+            Assert.True(TestWorld.StepUntil(() => EnduranceManager.Instance.GetMyRank(gm.levelID) != null, 300));
+            Assert.Equal((int)gm.FinalScore, (int)EnduranceManager.Instance.GetMyRank(gm.levelID).score);
+        }
+
+        [Fact]
+        public void ChallengeRunEarnsTheStarsOfItsFinishedMissions()
+        {
+            Connect();
+            GMChallenge gm = (GMChallenge)MissionSystem.GetLevel(eTier.gm_challenge, GMChallenge.LEVELID_OFFSET + 1);
+            int energy = User.Energy_Challenge.GetEnergies();
+            int prestige = User.Me.Inventory.Get(eItemID.prestigePoint);
+            GUI_StartGame_Challenge page = Page<GUI_StartGame_Challenge>();
+
+            GameLogic run = Start(page.Show(gm.tier, gm.levelID), page.OnStart);
+            Assert.Equal(energy - gm.Energy, User.Energy_Challenge.GetEnergies());
+            Assert.True(Drive(() => GUI_2D.Instance.Get<GUI_Results_Challenge>() != null));
+            // 1000 m driven, 20 kills not: one star, kept, and its reward paid.
+            Assert.Equal(1, gm.GetStars());
+            Assert.Equal(1, gm.ActualLevel);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.prestigePoint) != prestige, 300));
+            Assert.Equal(prestige + gm.GetPrestigePointReward(1), User.Me.Inventory.Get(eItemID.prestigePoint));
+        }
+    }
+}
