@@ -644,7 +644,7 @@ public class GameLogic : MonoBehaviour
     }
 
     /// <summary>
-    /// Cash: CASH_PER_SCORE per score, CASH_PER_KILL per kill and CASH_PER_COIN per coin, plus the
+    /// Cash: CASH_PER_SCORE per score, CASH_PER_KILL per kill (a turret level's cashPerZombie) and CASH_PER_COIN per coin, plus the
     /// vehicle's cash bonus, times the mode's cash multiplier; VIP adds its cash bonus on top.
     /// </summary>
     public Result CreateResult()
@@ -667,7 +667,9 @@ public class GameLogic : MonoBehaviour
 
         float mul = gameMode.GetCashMultiplier();
         r.CashReward_score = (int)(r.Score * CASH_PER_SCORE * mul);
-        r.CashReward_kills = (int)(r.Kills * CASH_PER_KILL * mul);
+        // A turret level names its own cash per zombie.
+        int cashPerKill = gameMode is GMTurret ? ((GMTurret)gameMode).cashPerZombie : CASH_PER_KILL;
+        r.CashReward_kills = (int)(r.Kills * cashPerKill * mul);
         r.CashReward_collected = (int)(r.CoinsCollected * CASH_PER_COIN * mul);
         int baseCash = r.CashReward_score + r.CashReward_kills + r.CashReward_collected;
         float vehicleBonus = vehicle != null ? vehicle._extraCashMultiplier - 1f : 0f;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Brirario.Game.ResourceManaging;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,7 @@ namespace Brirario.Tests.Gameplay
             GameObject cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
             cam.AddComponent<Camera>();
+            cam.AddComponent<ZZPostEffect>();
             GameObject scene = new GameObject("CGame");
             scene.SetActive(false);
             CGame game = scene.AddComponent<CGame>();
@@ -142,6 +144,36 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal(1, gm.ActualLevel);
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.prestigePoint) != prestige, 300));
             Assert.Equal(prestige + gm.GetPrestigePointReward(1), User.Me.Inventory.Get(eItemID.prestigePoint));
+        }
+
+        [Fact]
+        public void TurretRunPaysTheRewardsOfItsMissionsAtTheFinish()
+        {
+            Connect();
+            // What the weapons' asset bundle held: the turret gun's part row and its prefab; the car has a weapon dummy.
+            PartResourceData.LoadDatas("partID;placement;vehicleID;prefab;particle;texture\n2011;Weapon;0;turret_gun;null;null");
+            Resources.Load<GameObject>("turret_gun").AddComponent<WeaponTurretArena>();
+            GameObject dummy = new GameObject("weapon_dummy");
+            dummy.AddComponent<PartDummy>().placement = ePartPlacement.Weapon;
+            dummy.transform.SetParent(Resources.Load<Vehicle>("Vehicle2").vehicleModel.transform, false);
+            GMTurret gm = (GMTurret)MissionSystem.GetLevel(eTier.gm_turret, 40001);
+            int energy = User.Energy_Turret.GetEnergies();
+            int prestige = User.Me.Inventory.Get(eItemID.prestigePoint);
+            GUI_StartGame_Turret page = Page<GUI_StartGame_Turret>();
+
+            GameLogic run = Start(page.Show(gm.tier, gm.levelID), page.OnStart);
+            Assert.Equal(energy - gm.Energy, User.Energy_Turret.GetEnergies());
+            TestWorld.Step(30);
+            Assert.IsType<WeaponTurretArena>(run.vehicle.GetEquipedWeapon());
+            // Zombies reach the car, then the car reaches the finish.
+            Hit(run, RoadObject.eRoadObjectType.zombie_normal, 20);
+            Hit(run, RoadObject.eRoadObjectType.turret_finish, 1);
+            Assert.Equal(GameLogic.eState.turretFinished, run.State);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Results_Turret>() != null, 300));
+            Assert.True(gm.IsMissionFinished(0));  // kill 20 zombies
+            Assert.Equal(20 * gm.cashPerZombie, run.CreateResult().CashReward_kills);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.prestigePoint) != prestige, 300));
+            Assert.Equal(prestige + gm.GetPrestigePointReward(), User.Me.Inventory.Get(eItemID.prestigePoint));
         }
     }
 }
