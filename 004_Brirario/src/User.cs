@@ -737,7 +737,9 @@ public class User : UserInfo
         }
     }
 
-    /// <summary>Ends a timer (ran out or claimed): it is removed and the player is saved.</summary>
+    /// <summary>Ends a timer (ran out or claimed): it is removed and the player is saved. An
+    /// expedition that succeeded pays its location's mystery-box reward and shows it; one that
+    /// failed says so.</summary>
     public static IEnumerator CompleteTimer(TimerSaveData tsd, bool needSound)
     {
         if (tsd == null)
@@ -751,6 +753,18 @@ public class User : UserInfo
         GUI_MainMenu mm = GUI_2D.Instance.Get<GUI_MainMenu>();
         if (mm != null)
             mm.RefreshAttentions();
+        GMExplore explore = tsd.type == eTimerType.explore ? MissionSystem.GetLevel(eTier.gm_explore, tsd.id) as GMExplore : null;
+        if (explore != null)
+        {
+            DReward reward = tsd.isSuccessful ? explore.GetReward() : null;
+            if (reward != null)
+            {
+                Me.Inventory.AddReward(reward, 0, 0, Me.Inventory.OnAddRewardSuccess, Me.Inventory.OnAddRewardFailed, eRewardType.ScavangeCompleted);
+                GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_ExploreFinished>(explore, reward, tsd.extraParam));
+            }
+            else
+                GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_ExploreFailed>(explore, tsd.extraParam));
+        }
         yield return null;
     }
 

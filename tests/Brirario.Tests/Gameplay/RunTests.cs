@@ -175,5 +175,48 @@ namespace Brirario.Tests.Gameplay
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.prestigePoint) != prestige, 300));
             Assert.Equal(prestige + gm.GetPrestigePointReward(), User.Me.Inventory.Get(eItemID.prestigePoint));
         }
+
+        [Fact]
+        public void ExpeditionStartsSpeedsUpForGoldAndPaysItsBoxWhenCollected()
+        {
+            Connect();
+            GMExplore gm = (GMExplore)MissionSystem.GetLevel(eTier.gm_explore, 1);
+            bool paid = false;
+            User.Me.Inventory.AddReward(new DReward(new System.Collections.Generic.Dictionary<DItem, int> { { new DItem(eItemID.gold), 100 } }), 0, 0, m => { paid = true; return null; }, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => paid, 300));
+            int gold = User.Me.Inventory.Get(eItemID.gold);
+
+            GUI_ScavengeStart_Popup start = Page<GUI_ScavengeStart_Popup>();
+            GUI_2D.Instance.StartCoroutine(start.Show(gm));
+            TestWorld.Step(30);
+            UnityEngine.Random.InitState(4);  // a seed whose roll is under the location's chance
+            GUI_2D.Instance.StartCoroutine(start.OnStart());
+            Assert.True(TestWorld.StepUntil(() => User.Me.GetTimerSaveData(eTimerType.explore) != null, 60));
+            TimerSaveData timer = User.Me.GetTimerSaveData(eTimerType.explore);
+            Assert.True(timer.isSuccessful);
+            Assert.True(timer.GetRechargeCountdown() > 0);
+
+            // The progress page: speeding up costs gold per minute left (twice for a short trip), then collect.
+            GUI_Scavenge_Progress page = Page<GUI_Scavenge_Progress>();
+            page.scrollList.gameObject.AddComponent<BoxCollider2D>();
+            GUI_2D.Instance.StartCoroutine(page.Show());
+            TestWorld.Step(30);
+            int price = 2 * TimerManager.GetEarlyGoldByTime((float)timer.GetRechargeCountdown(), timer.maxTime, 1f);
+            EngineHost.Tap(Path(page.btnSpeedUpGold));
+            Assert.True(TestWorld.StepUntil(() => timer.GetRechargeCountdown() <= 0, 300));
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.gold) != gold, 300));
+            Assert.Equal(gold - price, User.Me.Inventory.Get(eItemID.gold));
+            // Location 1's box holds coins or item 201.
+            int coins = User.Me.Inventory.Get(eItemID.coin), items = User.Me.Inventory.Get((eItemID)201);
+            EngineHost.Tap(Path(page.btnCollect));
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_ExploreFinished>() != null, 300));
+            Assert.Null(User.Me.GetTimerSaveData(eTimerType.explore));
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > coins || User.Me.Inventory.Get((eItemID)201) > items, 300));
+        }
+
+        static string Path(Transform t)
+        {
+            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        }
     }
 }
