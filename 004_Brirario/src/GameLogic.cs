@@ -377,6 +377,7 @@ public class GameLogic : MonoBehaviour
             if (roadObjectsReady)
                 roadObjectGenerator.SetDistanceTaken(z);
 
+            FeedPvPMission();
             MissionSystem.ingameParams.distance = distance;
             MissionSystem.OnEvent(Mission.eType.Distance, distance, false);
             MissionSystem.OnEvent(Mission.eType.Score, score, false);
@@ -422,6 +423,27 @@ public class GameLogic : MonoBehaviour
             {
                 OnEndGame();
             }
+        }
+    }
+
+    /// <summary>
+    /// An arena race's mission counts what its type names, of what the run counts here (the HUD
+    /// shows it and GMPvP reports it).
+    /// </summary>
+    private void FeedPvPMission()
+    {
+        GMPvP pvp = gameMode as GMPvP;
+        if (pvp == null || pvp.mission == null)
+            return;
+
+        switch (pvp.mission.type)
+        {
+            case Mission_PVP.eType.KillZombies: pvp.mission.current = kills; break;
+            case Mission_PVP.eType.ShootZombies: pvp.mission.current = shootZombies; break;
+            case Mission_PVP.eType.DestroyExplosives: pvp.mission.current = barrelsExploded; break;
+            case Mission_PVP.eType.Combo: pvp.mission.current = maxCombo; break;
+            case Mission_PVP.eType.Distance: pvp.mission.current = distance; break;
+            case Mission_PVP.eType.Score: pvp.mission.current = score; break;
         }
     }
 

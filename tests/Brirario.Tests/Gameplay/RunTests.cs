@@ -59,7 +59,9 @@ namespace Brirario.Tests.Gameplay
         {
             GUI_2D.Instance.StartCoroutine(show);
             TestWorld.Step(30);
-            GUI_2D.Instance.StartCoroutine(onStart());
+            IEnumerator start = onStart();
+            if (start != null)
+                GUI_2D.Instance.StartCoroutine(start);
             Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.inprogress, 300));
             return GameLogic.Instance;
         }
@@ -212,6 +214,31 @@ namespace Brirario.Tests.Gameplay
             Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_ExploreFinished>() != null, 300));
             Assert.Null(User.Me.GetTimerSaveData(eTimerType.explore));
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > coins || User.Me.Inventory.Get((eItemID)201) > items, 300));
+        }
+
+        [Fact]
+        public void ArenaRaceCountsItsMissionAndSendsTheWinningScore()
+        {
+            Connect();
+            PVPTournamentData td = PvPManager.GetTournamentData(1);
+            GMPvP gm = new GMPvP(td, eTier.gm_pvp, 50000, new Mission_PVP(Mission_PVP.eType.Distance), td.Tiers, td.Energy);
+            PvPManager.gameMode = gm;  // the arena's panel, tapped
+            // The opponent: the player's own recorded run of 100 m.
+            PvPManager.SendMyLastScore(td.ID, gm.mission.type, 100f, User.Me.Vehicle, User.Me.Weapon, User.Me.Parts, User.Me.AvatarID, 0, "{}");
+            TestWorld.Step(10);
+            float before = User.Me.GetPVPSaveData(td.ID).Score;
+            GUI_PVP_ArenaInfo_Race race = new GameObject("Race").AddComponent<GUI_PVP_ArenaInfo_Race>();
+            race.Init(gm);
+            PvPManager.LoadOpponents(td.ID, gm.mission.type);
+            Assert.True(TestWorld.StepUntil(() => { GUI_2D.Instance.StartCoroutine(race.OnStart()); return PvPManager.selectedOpponent != null; }));
+
+            // The car select's Continue.
+            GameLogic run = Start(GUI_2D.Instance.OnStartGame(gm), () => null);
+            Assert.Same(gm, run.gameMode);
+            Assert.True(Drive(() => GUI_2D.Instance.Get<GUI_Results_Pvp>() != null));
+            Assert.Equal(run.Distance, gm.mission.current);
+            Assert.True(User.Me.GetPVPSaveData(td.ID).Score >= before + PvPManager.selectedOpponent.WinScore * (1f - GameDatas.PVP_SCORE_SCATTER / 100f) - 1);
+            Assert.Equal((int)(run.Score * GameLogic.CASH_PER_SCORE * gm.GetCashMultiplier()), run.CreateResult().CashReward_score);
         }
 
         static string Path(Transform t)
