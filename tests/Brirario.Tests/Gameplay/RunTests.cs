@@ -22,25 +22,33 @@ namespace Brirario.Tests.Gameplay
             CGame game = scene.AddComponent<CGame>();
             game.p_Gamelogic = Resources.Load<GameLogic>("Gamelogic");
             Vehicle car = Resources.Load<Vehicle>("Vehicle2");
-            car.vehicleID = 2;
-            car.gameObject.AddComponent<Rigidbody>();
-            car.gameObject.AddComponent<VehiclePhysics>();
+            if (car.vehicleID != 2)
+            {
+                car.vehicleID = 2;
+                car.gameObject.AddComponent<Rigidbody>();
+                car.gameObject.AddComponent<VehiclePhysics>();
+            }
             game.storage.vehicles.Add(car);
             game.storage.challengeDifficultyTextColors = new Color[GMChallenge.levelNames.Length];
             scene.SetActive(true);
             return game;
         }
 
-        // Connected, with the objects the menus run on; a returning player whose in-run tutorials
-        // (which stop time until tapped) are done.
+        // Connected, with the objects the menus run on; a player whose in-run tutorials (which stop
+        // time until tapped) are done.
         static void Connect()
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
+            GameLogic.Instance = null;  // an earlier test's run went with its engine
             EngineHost.RegisterScene((int)eLevel.Mission, "Endless", s => SceneObjects());
             new GameObject("GUI_2D").AddComponent<GUI_2D>();
             new GameObject("SoundManager").AddComponent<SoundManager>();
             CGame game = SceneObjects();
+            // A new player on this fresh device.
+            User.LoadData();
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.IsLoggedIn = false;
             bool done = false;
             game.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
             Assert.True(TestWorld.StepUntil(() => done, 2000));
@@ -111,6 +119,20 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal(2 * GameLogic.CASH_PER_KILL, result.CashReward_kills);
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) != coins, 300));
             Assert.Equal(coins + result.CashReward + result.CashRewardVIP, User.Me.Inventory.Get(eItemID.coin));
+        }
+
+        [Fact]
+        public void StoryStartWithoutEnoughEnergyOffersEnergyAndStartsNoRun()
+        {
+            Connect();
+            User.Energy_Story.ConsumeEnergy(User.Energy_Story.GetEnergies());
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1));
+            TestWorld.Step(30);
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_OutOfEnergy_Popup>() != null, 60));
+            TestWorld.Step(30);
+            Assert.Null(GameLogic.Instance);
+            Assert.Equal(0, User.Energy_Story.GetEnergies());
         }
 
         [Fact]
