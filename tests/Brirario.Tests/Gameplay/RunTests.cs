@@ -122,6 +122,25 @@ namespace Brirario.Tests.Gameplay
         }
 
         [Fact]
+        public void CarsHitUntilTheArmourIsGoneEndTheRun()
+        {
+            Connect();
+            GameLogic run = Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            float armour = run.vehicle._actualArmor;
+            Hit(run, RoadObject.eRoadObjectType.roadblock_car, 1);
+            Assert.Equal(armour + GameDatas.GL_ADDARMOR_HIT_CAR, run.vehicle._actualArmor);
+            for (int i = 0; i < 20 && run.State == GameLogic.eState.inprogress; i++)
+            {
+                TestWorld.Step(30);
+                Hit(run, RoadObject.eRoadObjectType.roadblock_car, 1);
+            }
+            TestWorld.Step();
+            Assert.Equal(GameLogic.eState.endedArmor, run.State);
+            Assert.True(Drive(() => GUI_2D.Instance.Get<GUI_Results>() != null));
+            Assert.True(run.vehicle._actualFuel > 0);
+        }
+
+        [Fact]
         public void StoryStartWithoutEnoughEnergyOffersEnergyAndStartsNoRun()
         {
             Connect();
