@@ -479,10 +479,11 @@ namespace UnityEngine
                 if (b.awoken) CallMessage(b, "OnDestroy", null, true);
                 StopCoroutines(b, x => true);
                 CancelInvoke(b, null);
-                behaviours.Remove(b);
+                behaviours.RemoveAll(x => ReferenceEquals(x, b));
             }
             c.destroyed = true;
-            c.gameObjectRef?.components.Remove(c);
+            // By reference: a game class may override Equals (Part compares part ids), which the engine never calls.
+            c.gameObjectRef?.components.RemoveAll(x => ReferenceEquals(x, c));
         }
 
         // ---------------- Instantiate ----------------
