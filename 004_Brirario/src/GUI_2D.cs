@@ -282,9 +282,12 @@ public class GUI_2D : MonoBehaviour
 		CheckBackgrounds();
 		Check3DCamera();
 
+		// The screen on top again takes input even when its OnReactivate skips the base (the main
+		// menu does while its Show still runs the popups it opens).
 		GUI_Base top = GetActualGUI();
 		if (wasTop && top != null)
 		{
+			top.inputEnabled = true;
 			top.OnReactivate();
 		}
 	}
@@ -497,7 +500,7 @@ public class GUI_2D : MonoBehaviour
 	public IEnumerator OnPrestige()
 	{
 		SetSelectionTopBar(GUI_TopBar.eIndex.profile);
-		yield return StartCoroutine(Open<GUI_MyProfile>(1));
+		yield return StartCoroutine(Open<GUI_MyProfile>(2));
 	}
 
 	public IEnumerator OnVip()

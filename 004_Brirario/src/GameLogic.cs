@@ -377,6 +377,7 @@ public class GameLogic : MonoBehaviour
             if (roadObjectsReady)
                 roadObjectGenerator.SetDistanceTaken(z);
 
+            FeedPvPMission();
             MissionSystem.ingameParams.distance = distance;
             MissionSystem.OnEvent(Mission.eType.Distance, distance, false);
             MissionSystem.OnEvent(Mission.eType.Score, score, false);
@@ -422,6 +423,27 @@ public class GameLogic : MonoBehaviour
             {
                 OnEndGame();
             }
+        }
+    }
+
+    /// <summary>
+    /// An arena race's mission counts what its type names, of what the run counts here (the HUD
+    /// shows it and GMPvP reports it).
+    /// </summary>
+    private void FeedPvPMission()
+    {
+        GMPvP pvp = gameMode as GMPvP;
+        if (pvp == null || pvp.mission == null)
+            return;
+
+        switch (pvp.mission.type)
+        {
+            case Mission_PVP.eType.KillZombies: pvp.mission.current = kills; break;
+            case Mission_PVP.eType.ShootZombies: pvp.mission.current = shootZombies; break;
+            case Mission_PVP.eType.DestroyExplosives: pvp.mission.current = barrelsExploded; break;
+            case Mission_PVP.eType.Combo: pvp.mission.current = maxCombo; break;
+            case Mission_PVP.eType.Distance: pvp.mission.current = distance; break;
+            case Mission_PVP.eType.Score: pvp.mission.current = score; break;
         }
     }
 
@@ -644,7 +666,7 @@ public class GameLogic : MonoBehaviour
     }
 
     /// <summary>
-    /// Cash: CASH_PER_SCORE per score, CASH_PER_KILL per kill and CASH_PER_COIN per coin, plus the
+    /// Cash: CASH_PER_SCORE per score, CASH_PER_KILL per kill (a turret level's cashPerZombie) and CASH_PER_COIN per coin, plus the
     /// vehicle's cash bonus, times the mode's cash multiplier; VIP adds its cash bonus on top.
     /// </summary>
     public Result CreateResult()
@@ -667,7 +689,9 @@ public class GameLogic : MonoBehaviour
 
         float mul = gameMode.GetCashMultiplier();
         r.CashReward_score = (int)(r.Score * CASH_PER_SCORE * mul);
-        r.CashReward_kills = (int)(r.Kills * CASH_PER_KILL * mul);
+        // A turret level names its own cash per zombie.
+        int cashPerKill = gameMode is GMTurret ? ((GMTurret)gameMode).cashPerZombie : CASH_PER_KILL;
+        r.CashReward_kills = (int)(r.Kills * cashPerKill * mul);
         r.CashReward_collected = (int)(r.CoinsCollected * CASH_PER_COIN * mul);
         int baseCash = r.CashReward_score + r.CashReward_kills + r.CashReward_collected;
         float vehicleBonus = vehicle != null ? vehicle._extraCashMultiplier - 1f : 0f;
