@@ -177,12 +177,46 @@ namespace Start
             go.AddComponent<Camera>().orthographic = orthographic;
         }
 
-        /// <summary>The GUI root with its own camera; screens it does not hold come from their blank prefabs.</summary>
+        /// <summary>
+        /// The GUI root with its own camera and, hidden among its children, the tab screens with
+        /// their tab managers and tabs ("GUI_2D/GUI_Store/tab3"); the other screens come from their
+        /// blank prefabs.
+        /// </summary>
         static void Gui()
         {
             GameObject gui = new GameObject("GUI_2D");
             new GameObject("GUICamera").AddComponent<Camera>().transform.SetParent(gui.transform, false);
+            TabScreen<GUI_Story>(gui, 2);
+            TabScreen<GUI_Store>(gui, 5);
+            TabScreen<GUI_Inventory2>(gui, 4);
+            TabScreen<GUI_Settings>(gui, 4);
+            TabScreen<GUI_MyProfile>(gui, 4);
+            TabScreen<GUI_Events>(gui, 3);
+            TabScreen<GUI_PVP>(gui, 2);
+            TabScreen<GUI_PVP_ArenaInfo>(gui, 3);
+            TabScreen<GUI_Chat>(gui, 3);
+            TabScreen<GUI_Guild>(gui, 3);
+            TabScreen<GUI_MyGuild>(gui, 5);
+            TabScreen<GUI_GuildWarEvent>(gui, 4);
+            TabScreen<GUI_GuildWarEventResults>(gui, 3);
+            TabScreen<GUI_DailyShowdown_Level>(gui, 3);
             gui.AddComponent<GUI_2D>();
+        }
+
+        static void TabScreen<T>(GameObject gui, int tabs) where T : GUI_TabBase
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.transform.SetParent(gui.transform, false);
+            go.AddComponent<T>();
+            GUI_TabManager manager = go.AddComponent<GUI_TabManager>();
+            for (int i = 0; i < tabs; i++)
+            {
+                GUI_Tab tab = new GameObject("tab" + i, typeof(BoxCollider2D)).AddComponent<GUI_Tab>();
+                tab.transform.SetParent(go.transform, false);
+                tab.goLocked.SetActive(false);
+                manager.tabs.Add(tab);
+            }
         }
     }
 }
