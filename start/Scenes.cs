@@ -88,6 +88,9 @@ namespace Start
             storage.pGuildWarBuildingComponent = Prefab<GUI_GuildWar_BuildingComp>();
             storage.pGuildWarBuildingVFX = Prefab<GUI_GuildWar_Building_VFX>();
             storage.pModifierItem = Prefab<GUI_ItemDisplay>();
+            // Each tier's look names its background texture and title.
+            foreach (eTier tier in Enum.GetValues(typeof(eTier)))
+                storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
             // The cars, by the names of the vehicle list in Resources.
             foreach (eVehicle id in Enum.GetValues(typeof(eVehicle)))
             {
@@ -127,6 +130,17 @@ namespace Start
             GUI_DailyBonus bonus = Resources.Load<GUI_DailyBonus>("GUI_DailyBonus");
             In(bonus.goRewardAvailable, bonus.btn_claim);
             In(bonus.goRewardNoMore, bonus.btn_closeNoMore);
+
+            // The story page's card for each tier of the story.
+            GUI_Story_TierChaptersPage story = (GUI_Story_TierChaptersPage)Resources.Load<GUI_TabPage>(typeof(GUI_Story_TierChaptersPage).FullName);
+            if (story.storyTiers.Count == 0)
+                foreach (eTier tier in new[] { eTier.tier1, eTier.tier2, eTier.tier3, eTier.tier4 })
+                {
+                    GUI_Story_Tier_Panel card = Resources.Load<GUI_Story_Tier_Panel>(tier.ToString());
+                    card.tier = tier;
+                    card.transform.SetParent(story.transform, false);
+                    story.storyTiers.Add(card);
+                }
         }
 
         static void In(GameObject panel, params Transform[] buttons)
