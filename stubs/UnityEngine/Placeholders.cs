@@ -77,7 +77,8 @@ namespace UnityEngine
                 if (ct == null) return null;
                 if (IsSingleton(ct)) return EngineHost.LiveObjects(ct).FirstOrDefault();
                 var g = Child(owner, name).gameObject;
-                return EngineHost.AddComponent(g, ct, depth - 1);
+                // A prefab held by a scene object is filled as its own root, as its asset would be.
+                return EngineHost.AddComponent(g, ct, g.isAsset && !owner.isAsset ? EngineHost.PlaceholderDepth : depth - 1);
             }
             if (typeof(Object).IsAssignableFrom(ft))
             {

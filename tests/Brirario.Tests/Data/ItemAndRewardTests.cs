@@ -35,7 +35,7 @@ namespace Brirario.Tests.Data
         public void UnknownIdGivesAnEmptyRecord()
         {
             ShippedBalance.Load();
-            ItemDatas unknown = ItemDatas.GetDatas(eItemID.nameChanger);
+            ItemDatas unknown = ItemDatas.GetDatas(eItemID.warPoint);
             Assert.NotNull(unknown);
             Assert.Equal(eItemCategory.none, unknown.Category);
             Assert.False(unknown.IsUserItem());
