@@ -43,6 +43,15 @@ namespace Start
                 }) { IsBackground = true }.Start();
                 Console.WriteLine("start: framework started, running; type an object's path to tap it");
                 int exitCode = runner.Run();
+                // The player leaves as on the device: the game goes to the background (it sends
+                // what it keeps for the server), a second for the replies, then it quits.
+                EngineHost.SendToAll("OnApplicationPause", true);
+                for (int i = 0; i < 30; i++)
+                {
+                    EngineHost.Step(0.033f);
+                    Thread.Sleep(33);
+                }
+                Application.Quit();
                 // The Scheduler holds its updatables weakly.
                 GC.KeepAlive(frame);
                 Console.WriteLine("start: stopped after " + frame.Count + " frames, exit code " + exitCode);
