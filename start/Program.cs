@@ -77,6 +77,8 @@ namespace Start
         readonly AppRunner<GCZAppContext> _runner;
         readonly int _limit;
         readonly List<KeyValuePair<string, int>> _taps = new List<KeyValuePair<string, int>>();
+        GUI_Base _top;
+        int _shownAt;
 
         public int Count { get; private set; }
 
@@ -99,25 +101,17 @@ namespace Start
 
         public void Update(float dt)
         {
-            // A tap waits, as a finger does, until its object is shown on the screen that takes
-            // input; the first queued tap that can be made is made.
-            lock (_taps)
-                for (int i = 0; i < _taps.Count; i++)
-                {
-                    string path = _taps[i].Key;
-                    GameObject target = GameObject.Find(path);
-                    if (target != null && CanTap(target))
-                    {
-                        _taps.RemoveAt(i);
-                        Console.WriteLine("start: frame " + Count + ", tap " + path);
-                        EngineHost.Tap(path);
-                        break;
-                    }
-                    if (Count - _taps[i].Value == 300)
-                        Console.WriteLine("start: frame " + Count + ", nothing to tap at " + path + " yet");
-                }
-            EngineHost.Step(dt);
+            // A tap waits, as a finger does, until its object is shown on the screen that has
+            // taken input for half a second; the first queued tap that can be made is made.
             GUI_Base top = GUI_2D.Instance != null ? GUI_2D.Instance.GetActualGUI() : null;
+            bool ready = top == null || top.inputEnabled;
+            if (top != _top || !ready)
+                _shownAt = Count;
+            _top = top;
+            if (ready && Count - _shownAt >= 15)
+                TapFirstShown(top);
+            EngineHost.Step(dt);
+            top = GUI_2D.Instance != null ? GUI_2D.Instance.GetActualGUI() : null;
             string screen = top != null ? PathOf(top.transform) : null;
             if (screen != Screen)
             {
@@ -128,13 +122,23 @@ namespace Start
                 _runner.Terminate(0);
         }
 
-        /// <summary>Only the screen on top takes a touch, and only while it takes input.</summary>
-        static bool CanTap(GameObject target)
+        void TapFirstShown(GUI_Base top)
         {
-            GUI_Base top = GUI_2D.Instance != null ? GUI_2D.Instance.GetActualGUI() : null;
-            if (top == null)
-                return true;
-            return top.inputEnabled && (target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform));
+            lock (_taps)
+                for (int i = 0; i < _taps.Count; i++)
+                {
+                    string path = _taps[i].Key;
+                    GameObject target = GameObject.Find(path);
+                    if (target != null && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)))
+                    {
+                        _taps.RemoveAt(i);
+                        Console.WriteLine("start: frame " + Count + ", tap " + path);
+                        EngineHost.Tap(path);
+                        return;
+                    }
+                    if (Count - _taps[i].Value == 300)
+                        Console.WriteLine("start: frame " + Count + ", nothing to tap at " + path + " yet");
+                }
         }
 
         static string PathOf(Transform t)
