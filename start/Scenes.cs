@@ -52,6 +52,8 @@ namespace Start
             Screens();
             Gui();
             Sound();
+            Particles();
+            new GameObject("ParticleManagerLoader").AddComponent<ParticleManagerLoader>();
             Game(Prefab<GameLogic>());
         }
 
