@@ -344,13 +344,13 @@ namespace GameServer
                 case 1045: // Game_SellItem
                     return Sell(me, form);
                 case 3047: // GUILD_CONSUME_ITEM (SendOperations): rows of the guild's store
-                    return Consume(Guild(form["guildID"]), form["items"], out _);
+                    return GuildRows(Consume(Guild(form["guildID"]), form["items"], out _));
                 case 3042: // GUILD_AddItem
-                    return new JsonObject { ["git"] = Add(Guild(form["guildID"]), form["it"]) };
+                    return new JsonObject { ["git"] = GuildRows(Add(Guild(form["guildID"]), form["it"])) };
                 case 3044: // GUILD_BuyGuildItem: the guild pays the price, then gets the items.
                     bool paid;
                     JsonArray price = Consume(Guild(form["guildID"]), form["price"], out paid);
-                    return new JsonObject { ["git"] = paid ? Add(Guild(form["guildID"]), form["items"]) : price };
+                    return new JsonObject { ["git"] = GuildRows(paid ? Add(Guild(form["guildID"]), form["items"]) : price) };
                 case 4001: // IAP_StartPurchase
                     string trid = Guid.NewGuid().ToString("N");
                     _state.Transactions[trid] = new Transaction { UserID = me.ID, IapID = Int(form["iapID"]), BundleID = Int(form["bundleID"]) };
@@ -600,7 +600,15 @@ namespace GameServer
             GuildRec g;
             if (coins > 0 && _state.GuildRecs.TryGetValue(Int(form["gid"]), out g))
                 AddChat(me, ChannelGuild, g.ID, 0, ChatDonate, "0," + coins + ",0");
-            return new JsonObject { ["it"] = it, ["git"] = Add(Guild(form["gid"]), form["items"]) };
+            return new JsonObject { ["it"] = it, ["git"] = GuildRows(Add(Guild(form["gid"]), form["items"])) };
+        }
+
+        /// <summary>The guild's store rows carry the amount as "value", the name GuildInventory reads.</summary>
+        static JsonArray GuildRows(JsonArray rows)
+        {
+            foreach (JsonNode r in rows)
+                r["value"] = r["newAmount"].DeepClone();
+            return rows;
         }
 
         Dictionary<string, Row> Guild(string gid)

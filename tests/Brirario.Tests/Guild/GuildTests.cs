@@ -1,0 +1,164 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Guild
+{
+    // Jobs 43-47: find, join and create a guild, its chat, cash donations and token requests, against the stand-in.
+    public class GuildTests
+    {
+        /// <summary>Logs in through the program's connect chain on a scene with the game root and the GUI root: a new
+        /// player, or the player of that ID again. Answers the player's ID.</summary>
+        internal static int LogIn(int userID = -1)
+        {
+            TestWorld.StartServer();
+            TestWorld.NewEngine();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("GUI", typeof(GUI_2D));
+            new GameObject("Game", typeof(CGame));
+            User.LoadData();
+            if (userID > 0)
+                User.Me.ID = userID;
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.IsLoggedIn = false;
+            CGame.Instance.StartCoroutine(ServerCommunication.Instance.Connect());
+            Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
+            return User.Me.ID;
+        }
+
+        internal static string UniqueName(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 16 - prefix.Length);
+        }
+
+        /// <summary>The player's new guild, made through GuildManager.</summary>
+        internal static global::Guild CreateGuild(string name)
+        {
+            GuildManager.CreateGuild(name, "TAG", "", 0, 0, null);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.name == name));
+            return User.Me.guildData;
+        }
+
+        /// <summary>The player asks to join; the leader accepts; the player logs in again as a member.</summary>
+        internal static int Join(int leaderID, int guildID)
+        {
+            int me = User.Me.ID;
+            GuildManager.RequestGuildMembership(guildID);
+            TestWorld.Step(20);
+            LogIn(leaderID);
+            GuildManager.GetUsersGuild(true, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.membershipRequests != null
+                && User.Me.guildData.membershipRequests.Exists(r => r.userID == me)));
+            GuildManager.RespondToGuildMembershipRequest(me, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData.IsUserInGuild(me)));
+            LogIn(me);
+            Assert.Equal(guildID, User.Me.GuildID);
+            return me;
+        }
+
+        [Fact]
+        public void CreateGuildRefusesAShortNameThenMakesThePlayerLeader()
+        {
+            LogIn();
+            bool failed = false;
+            GuildManager.CreateGuildFailedCallback = () => failed = true;
+            GuildManager.CreateGuild("ab", "TAG", "", 0, 0, null);
+            Assert.True(TestWorld.StepUntil(() => failed));
+            Assert.Null(User.Me.guildData);
+
+            string name = UniqueName("Wolf");
+            global::Guild guild = CreateGuild(name);
+            Assert.Equal("TAG", guild.abbrev);
+            Assert.Equal((int)eGuildRank.Leader, User.Me.GuildRank);
+            Assert.True(User.Me.GuildID > 0);
+        }
+
+        [Fact]
+        public void SearchFindsTheGuildAndTheLeaderAcceptsTheRequest()
+        {
+            int leader = LogIn();
+            string name = UniqueName("Crow");
+            int guildID = CreateGuild(name).id;
+
+            int member = LogIn();
+            GuildManager.searchGuilds = null;
+            GuildManager.SearchForGuild(name.Substring(0, 10), 0, 10, 0, "name", 0);
+            Assert.True(TestWorld.StepUntil(() => GuildManager.searchGuilds != null));
+            Assert.Contains(GuildManager.searchGuilds, g => g.id == guildID && g.name == name);
+
+            Join(leader, guildID);
+            GuildManager.GetUsersGuild(true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.members != null));
+            Assert.Equal((int)eGuildRank.Member, User.Me.GuildRank);
+            Assert.Equal(2, User.Me.guildData.members.Count);
+        }
+
+        [Fact]
+        public void ChatLineSentIsReadBack()
+        {
+            LogIn();
+            CreateGuild(UniqueName("Chat"));
+            string line = "hello " + Guid.NewGuid().ToString("N");
+            ChatManager.SendChatMessage(line);
+            Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.guild).Exists(m => m.message == line)));
+            Assert.Equal(User.Me.ID, ChatManager.GetChannel(eChatChannel.guild).Find(m => m.message == line).userID);
+        }
+
+        [Fact]
+        public void DonatedCashMovesToTheGuildAndMoreThanOwnedIsRefused()
+        {
+            LogIn();
+            global::Guild guild = CreateGuild(UniqueName("Cash"));
+            DReward coins = new DReward();
+            coins.AddItem(new DItem(eItemID.coin), 500);
+            int before = User.Me.Inventory.Get(eItemID.coin) + 500;
+            User.Me.Inventory.AddReward(coins, 0, 0, null, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == before));
+
+            DReward gift = new DReward();
+            gift.AddItem(new DItem(eItemID.coin), 200);
+            bool refused = false;
+            User.Me.Inventory.DonateToGuild(guild.id, gift, e => refused = true, null);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == before - 200 && User.Me.guildData.Inventory.Get(eItemID.coin) == 200));
+
+            DReward tooMuch = new DReward();
+            tooMuch.AddItem(new DItem(eItemID.coin), before);
+            User.Me.Inventory.DonateToGuild(guild.id, tooMuch, e => refused = true, null);
+            Assert.True(TestWorld.StepUntil(() => refused));
+            Assert.Equal(before - 200, User.Me.Inventory.Get(eItemID.coin));
+            Assert.Equal(200, User.Me.guildData.Inventory.Get(eItemID.coin));
+        }
+
+        [Fact]
+        public void RequestedTokensSentByAMemberAreRedeemedOnce()
+        {
+            int leader = LogIn();
+            int guildID = CreateGuild(UniqueName("Tokn")).id;
+            DReward tokens = new DReward();
+            tokens.AddItem(new DItem(eItemID.token_weapon_bronze), 10);
+            User.Me.Inventory.AddReward(tokens, 0, 0, null, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 10));
+
+            LogIn();
+            int member = Join(leader, guildID);
+            GuildManager.RequestResource(eItemID.token_weapon_bronze, guildID, 3);
+            Assert.True(TestWorld.StepUntil(() => GuildManager.guildTimers != null && GuildManager.guildTimers.Count > 0));
+
+            LogIn(leader);
+            GuildManager.GetUsersGuild(false, false, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.tokenRequests != null
+                && User.Me.guildData.tokenRequests.Exists(t => t.requesterID == member)));
+            GuildTokenRequest request = User.Me.guildData.tokenRequests.Find(t => t.requesterID == member);
+            GuildManager.SendResource(guildID, request.id, request.amount);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 7));
+
+            LogIn(member);
+            GuildManager.GetUsersGuild(false, false, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.tokenRequests != null));
+            request = User.Me.guildData.tokenRequests.Find(t => t.requesterID == member);
+            Assert.Equal(leader, request.granterID);
+            GuildManager.RedeemResource(guildID, request);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 3));
+        }
+    }
+}
