@@ -292,6 +292,7 @@ public class User : UserInfo
                 case CGame.eBalanceType.whatsNew: WhatsNewManager.LoadBalance(section); break;
                 case CGame.eBalanceType.liveops: LiveOpsDatas.LoadBalance(section, now); break;
                 case CGame.eBalanceType.guildWar: GuildWarEventDatas.LoadBalance(section); break;
+                case CGame.eBalanceType.pvp: PvPManager.LoadBalance(section); break;
             }
         }
         InitEnergySystem();

@@ -16,6 +16,7 @@ namespace Brirario.Tests.Guild
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             new GameObject("GUI", typeof(GUI_2D));
             new GameObject("Game", typeof(CGame));
+            new GameObject("SoundManager", typeof(SoundManager));
             User.LoadData();
             if (userID > 0)
                 User.Me.ID = userID;
@@ -46,14 +47,21 @@ namespace Brirario.Tests.Guild
             GuildManager.RequestGuildMembership(guildID);
             TestWorld.Step(20);
             LogIn(leaderID);
-            GuildManager.GetUsersGuild(true, true);
-            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.membershipRequests != null
+            // Read again until the request has arrived.
+            int frame = 0;
+            Assert.True(TestWorld.StepUntil(() => (frame++ % 30 == 0 && Read()) || User.Me.guildData != null && User.Me.guildData.membershipRequests != null
                 && User.Me.guildData.membershipRequests.Exists(r => r.userID == me)));
             GuildManager.RespondToGuildMembershipRequest(me, true);
             Assert.True(TestWorld.StepUntil(() => User.Me.guildData.IsUserInGuild(me)));
             LogIn(me);
             Assert.Equal(guildID, User.Me.GuildID);
             return me;
+        }
+
+        static bool Read()
+        {
+            GuildManager.GetUsersGuild(true, true);
+            return false;
         }
 
         [Fact]
