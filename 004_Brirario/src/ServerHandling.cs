@@ -145,7 +145,7 @@ public class MyWebSocket : WebSocketSharp.WebSocket
 
     public void SendMessage(string msg)
     {
-        this.SendAsync(msg, null);
+        this.Send(msg);
         LastMessageTime = DateTime.Now;
     }
 }
@@ -194,7 +194,7 @@ public class SocketConnection
 	private void CreateConnection()
     {
 		if (_socket != null && _socket.ReadyState == WebSocketSharp.WebSocketState.Open){
-            _socket.CloseAsync();
+            System.Threading.Tasks.Task.Run(_socket.Close);
         }
         _socket = null;
 
@@ -334,7 +334,7 @@ public class SocketConnection
         {
             if (_socket.ReadyState == WebSocketSharp.WebSocketState.Open)
             {
-                _socket.CloseAsync();
+                System.Threading.Tasks.Task.Run(_socket.Close);
             }
 
             _socket = null;
@@ -392,7 +392,7 @@ public class SocketConnection
 
         if (_socket != null)
         {
-            _socket.ConnectAsync();
+            System.Threading.Tasks.Task.Run(_socket.Connect);
         }
     }
 	//--------------------------------------------------------------
@@ -435,7 +435,7 @@ public class SocketConnection
 
             if (_socket.ReadyState == WebSocketSharp.WebSocketState.Open)
             {
-                _socket.CloseAsync();
+                System.Threading.Tasks.Task.Run(_socket.Close);
             }
         }
     }

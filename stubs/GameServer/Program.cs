@@ -97,6 +97,41 @@ namespace GameServer
         public Dictionary<string, string> Fields { get; set; } = new Dictionary<string, string>();
     }
 
+    /// <summary>A war between two guilds: their buildings, points and log, and which building each member stands in.</summary>
+    public class War
+    {
+        public int ID { get; set; }
+        public int GuildID1 { get; set; }
+        public int GuildID2 { get; set; }
+        public string Start { get; set; } = "";
+        public string End { get; set; } = "";
+        public List<Building> Buildings { get; set; } = new List<Building>();
+        /// <summary>Guild or player ID to war points.</summary>
+        public Dictionary<int, long> GuildPoints { get; set; } = new Dictionary<int, long>();
+        public Dictionary<int, long> PlayerPoints { get; set; } = new Dictionary<int, long>();
+        public Dictionary<int, int> PlayerBuilding { get; set; } = new Dictionary<int, int>();
+        public List<WarLogRow> Log { get; set; } = new List<WarLogRow>();
+    }
+
+    public class Building
+    {
+        public int GuildID { get; set; }
+        public int ID { get; set; }
+        public int HitPoints { get; set; }
+        public int MaxHitPoints { get; set; }
+    }
+
+    /// <summary>One war log event: its type (the client's eLogType) and its five numbers and text, as the log reads them.</summary>
+    public class WarLogRow
+    {
+        public long ID { get; set; }
+        public string Date { get; set; } = "";
+        public int Type { get; set; }
+        public int GuildID { get; set; }
+        public int[] Ip { get; set; } = new int[5];
+        public string Sp2 { get; set; } = "";
+    }
+
     public class State
     {
         public int NextID { get; set; } = 1;
@@ -113,6 +148,11 @@ namespace GameServer
         public List<PvpRun> PvpRuns { get; set; } = new List<PvpRun>();
         /// <summary>"tournament:player" to the player's tournament score.</summary>
         public Dictionary<string, float> PvpScores { get; set; } = new Dictionary<string, float>();
+        /// <summary>Guilds waiting for an opponent, and the wars.</summary>
+        public List<int> Matchmaking { get; set; } = new List<int>();
+        public int NextWarID { get; set; } = 1;
+        public long NextWarLogID { get; set; } = 1;
+        public List<War> Wars { get; set; } = new List<War>();
     }
 
     public class Server
@@ -414,8 +454,19 @@ namespace GameServer
                     return PvpTopPlayers(form);
                 case 1022: // GAME_PVP_GetPositions
                     return PvpPositions(me);
-                case 5006: // GUILDWAR_EVENT_GetAllEventInfo: no event.
-                    return new JsonObject { ["actual"] = null, ["last"] = null, ["next"] = null };
+                case 5006: // GUILDWAR_EVENT_GetAllEventInfo: the one event, running.
+                    return new JsonObject { ["actual"] = WarEvent(), ["last"] = null, ["next"] = null };
+                case 5001: // GUILDWAR_EVENT_GetGuildWarEventGuildInfo
+                    return new JsonObject { ["actual"] = EventGuildInfo(Int(form["guildID"])) };
+                case 5012: // DeclareWar (GuildWarEvent_Commands)
+                case 5013: // CancelDeclareWar
+                    return DeclareWar(me, Int(form["guildID"]), cmd == 5012);
+                case 6001: // GetGuildWarInfo (eGuildWarCommands)
+                    return WarInfo(me, Int(form["gid"]));
+                case 6003: // BattleSim
+                    return Battle(me, form);
+                case 6006: // GetWarLog
+                    return WarLog(Int(form["gid"]), form["maxid"]);
                 default: // ping (1013), attention, what's new, news, error log and the rest: nothing to say.
                     return new JsonObject();
             }
@@ -1024,6 +1075,163 @@ namespace GameServer
             return new JsonObject { ["c"] = 1, ["ms"] = ms };
         }
 
+        // ---- Guild wars: one event that always runs; a guild declaring war waits for the next one to
+        // declare, then the two fight over their buildings. No combat math: an attack on a standing
+        // building wins and takes a quarter of its full hit points, as many war points. ----
+
+        const int WarBuildings = 3, BuildingHitPoints = 1000, WarHours = 24, EventDays = 7;
+        // The client's eGuildWarEvent_GuildStatus and eLogType; DeclareWar's refusals.
+        const int GuildReady = 1, GuildMatching = 2, GuildInWar = 3, LogBattle = 0, LogDestroyed = 1,
+            DeclareInWar = 3, DeclareMatching = 4, DeclareNoRight = -3;
+        readonly DateTime _eventStart = DateTime.UtcNow.Date;
+
+        static string Date(DateTime d)
+        {
+            return d.ToString("yyyy-MM-dd HH:mm:ss");
+        }
+
+        JsonObject WarEvent()
+        {
+            int guilds = _state.Matchmaking.Count + 2 * _state.Wars.Count;
+            return new JsonObject { ["ID"] = 1, ["StartDate"] = Date(_eventStart), ["EndDate"] = Date(_eventStart.AddDays(EventDays)), ["Status"] = 1, ["gidcount"] = guilds };
+        }
+
+        War WarOf(int guildID)
+        {
+            return _state.Wars.FindLast(w => (w.GuildID1 == guildID || w.GuildID2 == guildID) && DateTime.Parse(w.End) > DateTime.UtcNow);
+        }
+
+        JsonObject EventGuildInfo(int guildID)
+        {
+            War war = WarOf(guildID);
+            int played = _state.Wars.FindAll(w => w.GuildID1 == guildID || w.GuildID2 == guildID).Count;
+            long points = 0;
+            foreach (War w in _state.Wars)
+                if (w.GuildPoints.ContainsKey(guildID)) points += w.GuildPoints[guildID];
+            return new JsonObject { ["GuildID"] = guildID, ["WarsPlayed"] = played, ["WarsPoints"] = points,
+                ["Status"] = war != null ? GuildInWar : _state.Matchmaking.Contains(guildID) ? GuildMatching : GuildReady,
+                ["StatusChangedTime"] = war != null ? war.Start : Date(DateTime.UtcNow) };
+        }
+
+        /// <summary>A leader or officer puts the guild in matchmaking (or takes it out); with another guild
+        /// waiting, the two are at war at once.</summary>
+        JsonNode DeclareWar(Player me, int guildID, bool declare)
+        {
+            GuildRec g = GuildOf(me.ID);
+            if (g == null || g.ID != guildID || g.Members[me.ID] > 1)
+                return new JsonObject { ["error"] = DeclareNoRight };
+            if (!declare)
+                _state.Matchmaking.Remove(g.ID);
+            else if (WarOf(g.ID) != null)
+                return new JsonObject { ["error"] = DeclareInWar };
+            else if (_state.Matchmaking.Contains(g.ID))
+                return new JsonObject { ["error"] = DeclareMatching };
+            else if (_state.Matchmaking.Count == 0)
+                _state.Matchmaking.Add(g.ID);
+            else
+            {
+                GuildRec other;
+                _state.GuildRecs.TryGetValue(_state.Matchmaking[0], out other);
+                _state.Matchmaking.RemoveAt(0);
+                War war = new War { ID = _state.NextWarID++, GuildID1 = other != null ? other.ID : 0, GuildID2 = g.ID,
+                    Start = Date(DateTime.UtcNow), End = Date(DateTime.UtcNow.AddHours(WarHours)) };
+                foreach (GuildRec side in new[] { other, g })
+                {
+                    if (side == null) continue;
+                    war.GuildPoints[side.ID] = 0;
+                    for (int b = 1; b <= WarBuildings; b++)
+                        war.Buildings.Add(new Building { GuildID = side.ID, ID = b, HitPoints = BuildingHitPoints, MaxHitPoints = BuildingHitPoints });
+                    int i = 0;
+                    foreach (int member in side.Members.Keys)
+                        war.PlayerBuilding[member] = i++ % WarBuildings + 1;
+                }
+                _state.Wars.Add(war);
+            }
+            return new JsonObject { ["actual"] = EventGuildInfo(g.ID) };
+        }
+
+        JsonObject PlayerInWar(War war, int userID)
+        {
+            GuildRec g = GuildOf(userID);
+            long wp;
+            war.PlayerPoints.TryGetValue(userID, out wp);
+            return new JsonObject { ["warid"] = war.ID, ["uid"] = userID, ["gid"] = g != null ? g.ID : 0, ["bid"] = war.PlayerBuilding.ContainsKey(userID) ? war.PlayerBuilding[userID] : 0,
+                ["wp"] = wp, ["ic"] = 0, ["name"] = PlayerName(userID), ["vd"] = Levels(userID, ItemVehicle, "sve"), ["wd"] = Levels(userID, ItemWeapon, "swe") };
+        }
+
+        /// <summary>The player's selected vehicle or weapon (record key) with its levels, "id#evolve#level#level".</summary>
+        string Levels(int userID, int itemID, string selected)
+        {
+            Player p;
+            Row r;
+            if (!_state.Players.TryGetValue(userID, out p) || !p.Record.ContainsKey(selected) || !p.Items.TryGetValue(Key(itemID, new[] { Int(p.Record[selected]) }), out r))
+                return "";
+            return r.Ep[0] + "#" + r.Ep[1] + "#" + r.Ep[2] + "#" + r.Ep[3];
+        }
+
+        /// <summary>The war of the player's guild: the war, both guilds, every building and the player's own place.</summary>
+        JsonNode WarInfo(Player me, int guildID)
+        {
+            GuildRec mine = GuildOf(me.ID);
+            War war = mine != null && mine.ID == guildID ? WarOf(guildID) : null;
+            if (war == null)
+                return new JsonObject { ["error"] = ErrNotInGuild };
+            JsonArray gi = new JsonArray(), bi = new JsonArray();
+            foreach (int id in new[] { war.GuildID1, war.GuildID2 })
+            {
+                GuildRec g;
+                _state.GuildRecs.TryGetValue(id, out g);
+                gi.Add(new JsonObject { ["warid"] = war.ID, ["gid"] = id, ["name"] = g != null ? g.Name : "", ["logo"] = g != null ? g.Logo : 0, ["wp"] = war.GuildPoints[id], ["it"] = "" });
+            }
+            foreach (Building b in war.Buildings)
+                bi.Add(new JsonObject { ["warid"] = war.ID, ["gid"] = b.GuildID, ["bid"] = b.ID, ["name"] = "Building " + b.ID, ["hp"] = b.HitPoints, ["mhp"] = b.MaxHitPoints, ["it"] = "" });
+            return new JsonObject { ["wi"] = new JsonObject { ["warid"] = war.ID, ["gid1"] = war.GuildID1, ["gid2"] = war.GuildID2, ["startdate"] = war.Start, ["enddate"] = war.End },
+                ["gi"] = gi, ["bi"] = bi, ["mp"] = PlayerInWar(war, me.ID) };
+        }
+
+        void AddWarLog(War war, int type, int guildID, int[] ip, string sp2)
+        {
+            war.Log.Add(new WarLogRow { ID = _state.NextWarLogID++, Date = Date(DateTime.UtcNow), Type = type, GuildID = guildID, Ip = ip, Sp2 = sp2 });
+        }
+
+        /// <summary>The player attacks a standing building of the other guild of their war (its defender is uid2).</summary>
+        JsonNode Battle(Player me, NameValueCollection form)
+        {
+            GuildRec mine = GuildOf(me.ID);
+            War war = mine != null ? WarOf(mine.ID) : null;
+            int target = Int(form["gid"]), bid = Int(form["bid"]), defender = Int(form["uid2"]);
+            Building b = war != null && war.ID == Int(form["warid"]) && target != mine.ID ? war.Buildings.Find(x => x.GuildID == target && x.ID == bid) : null;
+            if (b == null || b.HitPoints <= 0)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            int damage = Math.Min(b.HitPoints, b.MaxHitPoints / 4);
+            b.HitPoints -= damage;
+            war.GuildPoints[mine.ID] += damage;
+            war.PlayerPoints[me.ID] = (war.PlayerPoints.ContainsKey(me.ID) ? war.PlayerPoints[me.ID] : 0) + damage;
+            AddWarLog(war, LogBattle, mine.ID, new[] { me.ID, defender, me.ID, damage, bid }, damage + ";" + b.HitPoints + ";" + b.MaxHitPoints + ";0");
+            if (b.HitPoints == 0)
+                AddWarLog(war, LogDestroyed, mine.ID, new[] { me.ID, defender, 0, 0, bid }, "");
+            return new JsonObject
+            {
+                ["battleResult"] = new JsonObject { ["win"] = 1, ["bhp"] = b.HitPoints, ["dmg"] = damage, ["twp"] = damage, ["dwp"] = damage, ["cw"] = 0, ["cwp"] = 0 },
+                ["battleInfo"] = new JsonArray(), ["playersData"] = new JsonArray(),
+            };
+        }
+
+        /// <summary>The events of the guild's war after maxid.</summary>
+        JsonNode WarLog(int guildID, string maxid)
+        {
+            War war = WarOf(guildID);
+            long after;
+            long.TryParse(maxid, out after);
+            JsonArray log = new JsonArray();
+            if (war != null)
+                foreach (WarLogRow r in war.Log)
+                    if (r.ID > after)
+                        log.Add(new JsonObject { ["id"] = r.ID, ["warid"] = war.ID, ["date"] = r.Date, ["evid"] = r.Type, ["gid"] = r.GuildID,
+                            ["ip1"] = r.Ip[0], ["ip2"] = r.Ip[1], ["ip3"] = r.Ip[2], ["ip4"] = r.Ip[3], ["ip5"] = r.Ip[4], ["sp2"] = r.Sp2 });
+            return log;
+        }
+
         // ---- PvP: each player's last run per tournament and mission type, and tournament scores. ----
 
         /// <summary>Keeps the run and the player's new tournament score.</summary>
@@ -1121,7 +1329,7 @@ namespace GameServer
         }
 
         /// <summary>The guild-war channel: the client connects (cmd 1), listens on or off per guild (2/3 events,
-        /// 7/8 war) and keeps alive (5). The stand-in holds no war, so it reads them and has nothing to push.</summary>
+        /// 7/8 war) and keeps alive (5). The stand-in reads them and pushes nothing: its wars are read over HTTP.</summary>
         static async Task GuildWarSocket(WebSocket ws)
         {
             byte[] buffer = new byte[8192];
