@@ -168,5 +168,53 @@ namespace Brirario.Tests.Guild
             GuildManager.RedeemResource(guildID, request);
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 3));
         }
+    
+        [Fact]
+        public void LeaderSetsTheMessageAMemberMayNotRenameAndLeaves()
+        {
+            int leader = LogIn();
+            global::Guild guild = CreateGuild(UniqueName("Lead"));
+            bool updated = false;
+            GuildManager.MessageUpdatedCallback = () => updated = true;
+            GuildManager.UpdateMOTD(guild.id, "Meet at noon");
+            Assert.True(TestWorld.StepUntil(() => updated));
+            GuildManager.MessageUpdatedCallback = null;
+            Assert.Equal("Meet at noon", User.Me.guildData.message);
+
+            LogIn();
+            Join(leader, guild.id);
+            GuildManager.GetUsersGuild(false);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null));
+            bool edited = false;
+            GuildManager.EditGuildCallback = () => edited = true;
+            GuildManager.UpdateName(guild.id, "Renamed");
+            Assert.True(TestWorld.StepUntil(() => edited));
+            GuildManager.EditGuildCallback = null;
+            Assert.Equal(guild.name, User.Me.guildData.name);
+
+            GuildManager.LeaveGuild(guild.id, User.Me.ID);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData == null));
+            Assert.Equal(0, User.Me.GuildID);
+            LogIn(leader);
+            GuildManager.GetUsersGuild(true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.members != null));
+            Assert.Single(User.Me.guildData.members);
+        }
+
+        [Fact]
+        public void GlobalChatLineIsReadByAPlayerOfAnotherGuild()
+        {
+            LogIn();
+            CreateGuild(UniqueName("Glob"));
+            string line = "all " + Guid.NewGuid().ToString("N");
+            ChatManager.SendChatMessage(line, eChatMessageType.normal, false, eChatChannel.global);
+            TestWorld.Step(20);
+
+            LogIn();
+            CreateGuild(UniqueName("Othr"));
+            ChatManager.ClearChannel(eChatChannel.global);
+            ChatManager.GetChatMessages(eChatChannel.global);
+            Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.global).Exists(m => m.message == line)));
+        }
     }
 }
