@@ -72,6 +72,7 @@ namespace Brirario.Tests.Guild
             GuildManager.CreateGuildFailedCallback = () => failed = true;
             GuildManager.CreateGuild("ab", "TAG", "", 0, 0, null);
             Assert.True(TestWorld.StepUntil(() => failed));
+            GuildManager.CreateGuildFailedCallback = null;
             Assert.Null(User.Me.guildData);
 
             string name = UniqueName("Wolf");

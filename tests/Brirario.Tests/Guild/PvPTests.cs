@@ -23,6 +23,13 @@ namespace Brirario.Tests.Guild
             return PvPManager.selectedOpponent != null;
         }
 
+        static bool ReadPositions()
+        {
+            PvPManager.ResetLastPositionTime();
+            PvPManager.GetPVPPositions();
+            return false;
+        }
+
         [Fact]
         public void WinningTheRaceRaisesTheScoreAndThePlace()
         {
@@ -50,12 +57,10 @@ namespace Brirario.Tests.Guild
             Assert.True(after - before >= opponent.WinScore * (1f - GameDatas.PVP_SCORE_SCATTER / 100f) - 1);
             Assert.True(PvPManager.NeedToShowScoreChange);
 
-            TestWorld.Step(20);
-            PvPManager.ResetLastPositionTime();
+            // The place, read again until the new score has arrived.
             gm.tournamentData.UserCurrentPosition = 0;
-            PvPManager.GetPVPPositions();
-            Assert.True(TestWorld.StepUntil(() => gm.tournamentData.UserCurrentPosition > 0));
-            Assert.Equal(1, gm.tournamentData.UserCurrentPosition);
+            int frame = 0;
+            Assert.True(TestWorld.StepUntil(() => (frame++ % 30 == 0 && ReadPositions()) || gm.tournamentData.UserCurrentPosition == 1));
             Assert.True(gm.tournamentData.PlayerCount >= 2);
         }
     
