@@ -463,6 +463,8 @@ namespace GameServer
                     return DeclareWar(me, Int(form["guildID"]), cmd == 5012);
                 case 6001: // GetGuildWarInfo (eGuildWarCommands)
                     return WarInfo(me, Int(form["gid"]));
+                case 6002: // GetBuildingInfo
+                    return BuildingInfo(me, form);
                 case 6003: // BattleSim
                     return Battle(me, form);
                 case 6006: // GetWarLog
@@ -1184,9 +1186,33 @@ namespace GameServer
                 gi.Add(new JsonObject { ["warid"] = war.ID, ["gid"] = id, ["name"] = g != null ? g.Name : "", ["logo"] = g != null ? g.Logo : 0, ["wp"] = war.GuildPoints[id], ["it"] = "" });
             }
             foreach (Building b in war.Buildings)
-                bi.Add(new JsonObject { ["warid"] = war.ID, ["gid"] = b.GuildID, ["bid"] = b.ID, ["name"] = "Building " + b.ID, ["hp"] = b.HitPoints, ["mhp"] = b.MaxHitPoints, ["it"] = "" });
+                bi.Add(BuildingJson(war, b));
             return new JsonObject { ["wi"] = new JsonObject { ["warid"] = war.ID, ["gid1"] = war.GuildID1, ["gid2"] = war.GuildID2, ["startdate"] = war.Start, ["enddate"] = war.End },
                 ["gi"] = gi, ["bi"] = bi, ["mp"] = PlayerInWar(war, me.ID) };
+        }
+
+        JsonObject BuildingJson(War war, Building b)
+        {
+            return new JsonObject { ["warid"] = war.ID, ["gid"] = b.GuildID, ["bid"] = b.ID, ["name"] = "Building " + b.ID, ["hp"] = b.HitPoints, ["mhp"] = b.MaxHitPoints, ["it"] = "" };
+        }
+
+        /// <summary>A building of the player's war and the players standing in it (keyed by their IDs).</summary>
+        JsonNode BuildingInfo(Player me, NameValueCollection form)
+        {
+            GuildRec mine = GuildOf(me.ID);
+            War war = mine != null ? WarOf(mine.ID) : null;
+            int guildID = Int(form["gid"]), bid = Int(form["bid"]);
+            Building b = war != null && war.ID == Int(form["warid"]) ? war.Buildings.Find(x => x.GuildID == guildID && x.ID == bid) : null;
+            if (b == null)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            JsonObject pl = new JsonObject();
+            foreach (KeyValuePair<int, int> p in war.PlayerBuilding)
+            {
+                GuildRec g = GuildOf(p.Key);
+                if (p.Value == bid && g != null && g.ID == guildID)
+                    pl[p.Key.ToString()] = PlayerInWar(war, p.Key);
+            }
+            return new JsonObject { ["pl"] = pl, ["bi"] = BuildingJson(war, b) };
         }
 
         void AddWarLog(War war, int type, int guildID, int[] ip, string sp2)

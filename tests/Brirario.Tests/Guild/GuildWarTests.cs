@@ -35,10 +35,14 @@ namespace Brirario.Tests.Guild
             Assert.Equal(firstGuild, war.actualGuildWar_WarInfo.GuildID1);
             Assert.Equal(secondGuild, war.actualGuildWar_guildInfos[0].GuildID);
             GuildWar_BuildingInfo building = war.actualGuildWar_buildingInfos.Find(b => b.GuildID == firstGuild);
+            war.GuildWar_GetBuildingInfo(war.actualGuildWar_WarInfo.WarID, firstGuild, building.BuildingID);
+            Assert.True(TestWorld.StepUntil(() => war.actualGuildWar_playerInfos != null && war.actualGuildWar_playerInfos.Exists(p => p.ID == first)));
+            GuildWar_PlayerInfo defender = war.actualGuildWar_playerInfos.Find(p => p.ID == first);
+            Assert.Equal(building.BuildingID, defender.BuildingID);
 
             bool fought = false;
             war.OnBattleSimArrived = () => fought = true;
-            war.GuildWar_BattleSim(first, war.actualGuildWar_WarInfo.WarID, false, User.Me.SelectedVehicle, User.Me.SelectedWeapon, building.BuildingID, firstGuild);
+            war.GuildWar_BattleSim(defender.ID, war.actualGuildWar_WarInfo.WarID, false, User.Me.SelectedVehicle, User.Me.SelectedWeapon, building.BuildingID, firstGuild);
             Assert.True(TestWorld.StepUntil(() => fought));
             war.OnBattleSimArrived = null;
             GuildWar_BattleInfo battle = GuildManager.gameMode.BattleInfo;
