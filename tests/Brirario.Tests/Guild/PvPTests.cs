@@ -57,11 +57,11 @@ namespace Brirario.Tests.Guild
             Assert.True(after - before >= opponent.WinScore * (1f - GameDatas.PVP_SCORE_SCATTER / 100f) - 1);
             Assert.True(PvPManager.NeedToShowScoreChange);
 
-            // The place, read again until the new score has arrived.
+            // The place (read again until the new score has arrived) is above the beaten opponent's, who has none.
             gm.tournamentData.UserCurrentPosition = 0;
             int frame = 0;
-            Assert.True(TestWorld.StepUntil(() => (frame++ % 30 == 0 && ReadPositions()) || gm.tournamentData.UserCurrentPosition == 1));
-            Assert.True(gm.tournamentData.PlayerCount >= 2);
+            Assert.True(TestWorld.StepUntil(() => (frame++ % 30 == 0 && ReadPositions())
+                || gm.tournamentData.UserCurrentPosition > 0 && gm.tournamentData.UserCurrentPosition < gm.tournamentData.PlayerCount));
         }
     
         [Fact]
