@@ -24,6 +24,8 @@ namespace Brirario.Tests.Guild
             ServerCommunication.Instance.IsLoggedIn = false;
             CGame.Instance.StartCoroutine(ServerCommunication.Instance.Connect());
             Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
+            // A new account's starting items have been taken by the server.
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
             return User.Me.ID;
         }
 
@@ -64,22 +66,57 @@ namespace Brirario.Tests.Guild
             return false;
         }
 
+        /// <summary>A tap on the object at that path, seen by the screens the frame after.</summary>
+        static void Tap(string path)
+        {
+            EngineHost.Tap(path);
+            TestWorld.Step(2);
+        }
+
+        /// <summary>Taps a field of the create page, types the text into the keyboard it opens and closes it.</summary>
+        static void Type(string button, string text)
+        {
+            Tap("Create/" + button);
+            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.visible));
+            TouchScreenKeyboard.current.text = text;
+            TouchScreenKeyboard.current.active = false;
+            TestWorld.Step(2);
+        }
+
         [Fact]
-        public void CreateGuildRefusesAShortNameThenMakesThePlayerLeader()
+        public void CreatePageRefusesAShortNameThenMakesThePlayerLeaderForTheCoinPrice()
         {
             LogIn();
-            bool failed = false;
-            GuildManager.CreateGuildFailedCallback = () => failed = true;
-            GuildManager.CreateGuild("ab", "TAG", "", 0, 0, null);
-            Assert.True(TestWorld.StepUntil(() => failed));
-            GuildManager.CreateGuildFailedCallback = null;
+            int coins = User.Me.Inventory.Get(eItemID.coin);
+            GUI_Guild_CreatePage page = new GameObject("Create", typeof(GUI_Guild_CreatePage)).GetComponent<GUI_Guild_CreatePage>();
+            // The scene's region list row.
+            page.countrySelector.go_regionPrefab = new GameObject("RegionRow", typeof(GUI_Country));
+            GUI_2D.Instance.StartCoroutine(page.Show());
+            TestWorld.Step(2);
+
+            Type("btn_name", "ab");
+            Type("btn_tag", "TAG");
+            Tap("Create/btn_create/btn");
+            Assert.True(page.go_error.activeSelf);
+            Assert.Contains("too short", page.lbl_error.text);
             Assert.Null(User.Me.guildData);
 
+            // Short of the price: nothing is asked of the server.
             string name = UniqueName("Wolf");
-            global::Guild guild = CreateGuild(name);
-            Assert.Equal("TAG", guild.abbrev);
+            Type("btn_name", name);
+            Tap("Create/btn_create/btn");
+            TestWorld.Step(10);
+            Assert.Null(User.Me.guildData);
+
+            DReward cash = new DReward();
+            cash.AddItem(new DItem(eItemID.coin), GameDatas.GUILD_CREATION_COIN_PRICE);
+            User.Me.Inventory.AddReward(cash, 0, 0, null, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == coins + GameDatas.GUILD_CREATION_COIN_PRICE));
+            Tap("Create/btn_create/btn");
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.Inventory.Get(eItemID.coin) == coins));
+            Assert.Equal(name, User.Me.guildData.name);
+            Assert.Equal("TAG", User.Me.guildData.abbrev);
             Assert.Equal((int)eGuildRank.Leader, User.Me.GuildRank);
-            Assert.True(User.Me.GuildID > 0);
         }
 
         [Fact]
