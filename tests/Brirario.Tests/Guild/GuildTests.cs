@@ -187,8 +187,10 @@ namespace Brirario.Tests.Guild
 
             LogIn();
             int member = Join(leader, guildID);
+            GuildManager.guildTimers = null;
             GuildManager.RequestResource(eItemID.token_weapon_bronze, guildID, 3);
-            Assert.True(TestWorld.StepUntil(() => GuildManager.guildTimers != null && GuildManager.guildTimers.Count > 0));
+            // The next request waits for the token timer (the chat page's request button is off until it runs out).
+            Assert.True(TestWorld.StepUntil(() => GuildManager.guildTimers != null && GuildManager.guildTimers.Exists(t => t.type == eGuildTimer.token && !t.Expired())));
 
             LogIn(leader);
             GuildManager.GetUsersGuild(false, false, true);
