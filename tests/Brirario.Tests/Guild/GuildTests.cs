@@ -140,14 +140,32 @@ namespace Brirario.Tests.Guild
         }
 
         [Fact]
-        public void ChatLineSentIsReadBack()
+        public void ChatPageSendsNoEmptyLineAndALongLineCutTo128IsReadBack()
         {
             LogIn();
             CreateGuild(UniqueName("Chat"));
-            string line = "hello " + Guid.NewGuid().ToString("N");
-            ChatManager.SendChatMessage(line);
-            Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.guild).Exists(m => m.message == line)));
-            Assert.Equal(User.Me.ID, ChatManager.GetChannel(eChatChannel.guild).Find(m => m.message == line).userID);
+            GUI_MyGuild_ChatPage page = new GameObject("Chat", typeof(GUI_MyGuild_ChatPage)).GetComponent<GUI_MyGuild_ChatPage>();
+            // The scene's chat line rows.
+            page.goChatLinePrefab = new GameObject("ChatLine", typeof(GUI_ChatLine));
+            page.goDonatePrefab = new GameObject("DonateLine", typeof(GUI_ChatLineDonate));
+            page.goItemPrefab = new GameObject("ItemLine", typeof(GUI_ChatLineItem));
+            GUI_2D.Instance.StartCoroutine(page.Show());
+            TestWorld.Step(2);
+            long last = ChatManager.GetLastChatMessageID(eChatChannel.guild);
+
+            Tap("Chat/btn_Send");
+            TestWorld.Step(10);
+            Assert.Equal(last, ChatManager.GetLastChatMessageID(eChatChannel.guild));
+
+            string line = Guid.NewGuid().ToString("N") + new string('x', 120);
+            Tap("Chat/btn_inputLine");
+            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.visible));
+            TouchScreenKeyboard.current.text = line;
+            TouchScreenKeyboard.current.active = false;
+            TestWorld.Step(2);
+            Tap("Chat/btn_Send");
+            Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.guild).Exists(m => m.message == line.Substring(0, 128))));
+            Assert.Equal(User.Me.ID, ChatManager.GetChannel(eChatChannel.guild).Find(m => m.message == line.Substring(0, 128)).userID);
         }
 
         [Fact]
