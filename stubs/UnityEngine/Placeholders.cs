@@ -77,7 +77,8 @@ namespace UnityEngine
                 if (ct == null) return null;
                 if (IsSingleton(ct)) return EngineHost.LiveObjects(ct).FirstOrDefault();
                 var g = Child(owner, name).gameObject;
-                return EngineHost.AddComponent(g, ct, depth - 1);
+                // A prefab held by a scene object is filled as its own root, as its asset would be.
+                return EngineHost.AddComponent(g, ct, g.isAsset && !owner.isAsset ? EngineHost.PlaceholderDepth : depth - 1);
             }
             if (typeof(Object).IsAssignableFrom(ft))
             {
@@ -93,10 +94,12 @@ namespace UnityEngine
             return poco;
         }
 
-        // A field named as a prefab holds an asset: its placeholder stays outside the scene (no messages).
+        // A field named as a prefab ("...prefab...", or the game's "pName" and "p_name") holds an asset: its placeholder
+        // stays outside the scene (no messages).
         static Transform Child(GameObject owner, string name)
         {
-            bool asset = owner.isAsset || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool asset = owner.isAsset || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                || name.Length > 1 && name[0] == 'p' && (name[1] == '_' || char.IsUpper(name[1]));
             var g = new GameObject(name, asset);
             if (asset == owner.isAsset) g.transform.SetParent(owner.transform, false);
             return g.transform;
