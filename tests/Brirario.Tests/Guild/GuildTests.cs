@@ -66,20 +66,19 @@ namespace Brirario.Tests.Guild
             return false;
         }
 
-        /// <summary>A tap on the object at that path, seen by the screens the frame after.</summary>
-        static void Tap(string path)
+        /// <summary>Taps a field of a page, types the text into the keyboard it opens and closes it.</summary>
+        static void Type(Transform field, string text)
         {
-            EngineHost.Tap(path);
-            TestWorld.Step(2);
-        }
-
-        /// <summary>Taps a field of the create page, types the text into the keyboard it opens and closes it.</summary>
-        static void Type(string button, string text)
-        {
-            Tap("Create/" + button);
+            TestWorld.Tap(field);
             Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.visible));
             TouchScreenKeyboard.current.text = text;
             TouchScreenKeyboard.current.active = false;
+            TestWorld.Step(2);
+        }
+
+        static void Tap(Transform button)
+        {
+            TestWorld.Tap(button);
             TestWorld.Step(2);
         }
 
@@ -94,17 +93,17 @@ namespace Brirario.Tests.Guild
             GUI_2D.Instance.StartCoroutine(page.Show());
             TestWorld.Step(2);
 
-            Type("btn_name", "ab");
-            Type("btn_tag", "TAG");
-            Tap("Create/btn_create/btn");
+            Type(page.btn_name, "ab");
+            Type(page.btn_tag, "TAG");
+            Tap(page.btn_create.btn);
             Assert.True(page.go_error.activeSelf);
             Assert.Contains("too short", page.lbl_error.text);
             Assert.Null(User.Me.guildData);
 
             // Short of the price: nothing is asked of the server.
             string name = UniqueName("Wolf");
-            Type("btn_name", name);
-            Tap("Create/btn_create/btn");
+            Type(page.btn_name, name);
+            Tap(page.btn_create.btn);
             TestWorld.Step(10);
             Assert.Null(User.Me.guildData);
 
@@ -112,7 +111,7 @@ namespace Brirario.Tests.Guild
             cash.AddItem(new DItem(eItemID.coin), GameDatas.GUILD_CREATION_COIN_PRICE);
             User.Me.Inventory.AddReward(cash, 0, 0, null, null, eRewardType.none);
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == coins + GameDatas.GUILD_CREATION_COIN_PRICE));
-            Tap("Create/btn_create/btn");
+            Tap(page.btn_create.btn);
             Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.Inventory.Get(eItemID.coin) == coins));
             Assert.Equal(name, User.Me.guildData.name);
             Assert.Equal("TAG", User.Me.guildData.abbrev);
@@ -153,17 +152,13 @@ namespace Brirario.Tests.Guild
             TestWorld.Step(2);
             long last = ChatManager.GetLastChatMessageID(eChatChannel.guild);
 
-            Tap("Chat/btn_Send");
+            Tap(page.btn_Send);
             TestWorld.Step(10);
             Assert.Equal(last, ChatManager.GetLastChatMessageID(eChatChannel.guild));
 
             string line = Guid.NewGuid().ToString("N") + new string('x', 120);
-            Tap("Chat/btn_inputLine");
-            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.visible));
-            TouchScreenKeyboard.current.text = line;
-            TouchScreenKeyboard.current.active = false;
-            TestWorld.Step(2);
-            Tap("Chat/btn_Send");
+            Type(page.btn_inputLine, line);
+            Tap(page.btn_Send);
             Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.guild).Exists(m => m.message == line.Substring(0, 128))));
             Assert.Equal(User.Me.ID, ChatManager.GetChannel(eChatChannel.guild).Find(m => m.message == line.Substring(0, 128)).userID);
         }
