@@ -463,6 +463,8 @@ namespace GameServer
                     return new JsonObject { ["actual"] = WarEvent(), ["last"] = null, ["next"] = null };
                 case 5001: // GUILDWAR_EVENT_GetGuildWarEventGuildInfo
                     return new JsonObject { ["actual"] = EventGuildInfo(Int(form["guildID"])) };
+                case 5010: // GetLeaderboard
+                    return new JsonObject { ["lead"] = Leaderboard(Int(form["gid"]), Int(form["pre"]), Int(form["post"])) };
                 case 5012: // DeclareWar (GuildWarEvent_Commands)
                 case 5013: // CancelDeclareWar
                     return DeclareWar(me, Int(form["guildID"]), cmd == 5012);
@@ -1118,6 +1120,26 @@ namespace GameServer
             return new JsonObject { ["GuildID"] = guildID, ["WarsPlayed"] = played, ["WarsPoints"] = points,
                 ["Status"] = war != null ? GuildInWar : _state.Matchmaking.Contains(guildID) ? GuildMatching : GuildReady,
                 ["StatusChangedTime"] = war != null ? war.Start : Date(DateTime.UtcNow) };
+        }
+
+        /// <summary>The event's guilds that went to war, by war points: pre of them above the guild's place and post below.</summary>
+        JsonArray Leaderboard(int guildID, int pre, int post)
+        {
+            Dictionary<int, long> points = new Dictionary<int, long>();
+            foreach (War w in _state.Wars)
+                foreach (KeyValuePair<int, long> g in w.GuildPoints)
+                    points[g.Key] = (points.ContainsKey(g.Key) ? points[g.Key] : 0) + g.Value;
+            List<KeyValuePair<int, long>> ranked = new List<KeyValuePair<int, long>>(points);
+            ranked.Sort((a, b) => b.Value.CompareTo(a.Value));
+            int mine = Math.Max(0, ranked.FindIndex(g => g.Key == guildID));
+            JsonArray lead = new JsonArray();
+            for (int i = Math.Max(0, mine - pre); i < ranked.Count && i <= mine + post; i++)
+            {
+                GuildRec g;
+                _state.GuildRecs.TryGetValue(ranked[i].Key, out g);
+                lead.Add(new JsonObject { ["name"] = g != null ? g.Name : "", ["tag"] = g != null ? g.Abbrev : "", ["guildid"] = ranked[i].Key, ["rank"] = i + 1, ["warpoints"] = ranked[i].Value });
+            }
+            return lead;
         }
 
         /// <summary>A leader or officer puts the guild in matchmaking (or takes it out); with another guild

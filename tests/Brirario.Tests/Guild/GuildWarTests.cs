@@ -49,6 +49,15 @@ namespace Brirario.Tests.Guild
             Assert.True(battle.IsAttackerWon());
             Assert.Equal(building.MaxHitPoints - battle.TotalDamage, battle.BuildingHitPoints);
 
+            // The event's ranking puts the attacking guild above the attacked one.
+            GuildWarEvent_Leaderboard ranking = null;
+            events.OnLeaderboardArrived = l => ranking = l;
+            events.GuildWarEvent_GetLeaderboard(1);
+            Assert.True(TestWorld.StepUntil(() => ranking != null));
+            events.OnLeaderboardArrived = null;
+            Assert.True(ranking.GetGuildRankInfo(secondGuild).Rank < ranking.GetGuildRankInfo(firstGuild).Rank);
+            Assert.Equal(battle.TotalWarPoints, ranking.GetGuildRankInfo(secondGuild).Points);
+
             war.GuildWar_GetWarLog();
             Assert.True(TestWorld.StepUntil(() => war.warLog != null && war.warLog.Exists(e => e.WarID == war.actualGuildWar_WarInfo.WarID
                 && e.EventType == GuildWar_WarLogEntry.eLogType.battle && e.IntParam1 == User.Me.ID && e.IntParam5 == building.BuildingID)));
