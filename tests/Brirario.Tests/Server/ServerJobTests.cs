@@ -26,6 +26,8 @@ namespace Brirario.Tests.Server
             bool connected = false;
             CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));
             Assert.True(TestWorld.StepUntil(() => connected));
+            // A new account's starting items come back after the login has finished.
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.gold) > 0));
         }
 
         static IEnumerator Then(IEnumerator first, System.Action done)
