@@ -1,0 +1,273 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Guild
+{
+    // Jobs 43-47: find, join and create a guild, its chat, cash donations and token requests, against the stand-in.
+    public class GuildTests
+    {
+        /// <summary>Logs in through the program's connect chain on a scene with the game root and the GUI root: a new
+        /// player, or the player of that ID again. Answers the player's ID.</summary>
+        internal static int LogIn(int userID = -1)
+        {
+            TestWorld.StartServer();
+            TestWorld.NewEngine();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("GUI", typeof(GUI_2D));
+            new GameObject("Game", typeof(CGame));
+            new GameObject("SoundManager", typeof(SoundManager));
+            User.LoadData();
+            if (userID > 0)
+                User.Me.ID = userID;
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.IsLoggedIn = false;
+            CGame.Instance.StartCoroutine(ServerCommunication.Instance.Connect());
+            Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
+            // A new account's starting items have been taken by the server.
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
+            return User.Me.ID;
+        }
+
+        internal static string UniqueName(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 16 - prefix.Length);
+        }
+
+        /// <summary>The player's new guild, made through GuildManager.</summary>
+        internal static global::Guild CreateGuild(string name)
+        {
+            GuildManager.CreateGuild(name, "TAG", "", 0, 0, null);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.name == name));
+            return User.Me.guildData;
+        }
+
+        /// <summary>The player asks to join; the leader accepts; the player logs in again as a member.</summary>
+        internal static int Join(int leaderID, int guildID)
+        {
+            int me = User.Me.ID;
+            GuildManager.RequestGuildMembership(guildID);
+            TestWorld.Step(20);
+            LogIn(leaderID);
+            // Read again until the request has arrived.
+            int frame = 0;
+            Assert.True(TestWorld.StepUntil(() => (frame++ % 30 == 0 && Read()) || User.Me.guildData != null && User.Me.guildData.membershipRequests != null
+                && User.Me.guildData.membershipRequests.Exists(r => r.userID == me)));
+            GuildManager.RespondToGuildMembershipRequest(me, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData.IsUserInGuild(me)));
+            LogIn(me);
+            Assert.Equal(guildID, User.Me.GuildID);
+            return me;
+        }
+
+        static bool Read()
+        {
+            GuildManager.GetUsersGuild(true, true);
+            return false;
+        }
+
+        /// <summary>Taps a field of a page, types the text into the keyboard it opens and closes it.</summary>
+        static void Type(Transform field, string text)
+        {
+            TestWorld.Tap(field);
+            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.visible));
+            TouchScreenKeyboard.current.text = text;
+            TouchScreenKeyboard.current.active = false;
+            TestWorld.Step(2);
+        }
+
+        static void Tap(Transform button)
+        {
+            TestWorld.Tap(button);
+            TestWorld.Step(2);
+        }
+
+        [Fact]
+        public void CreatePageRefusesAShortNameThenMakesThePlayerLeaderForTheCoinPrice()
+        {
+            LogIn();
+            int coins = User.Me.Inventory.Get(eItemID.coin);
+            GUI_Guild_CreatePage page = new GameObject("Create", typeof(GUI_Guild_CreatePage)).GetComponent<GUI_Guild_CreatePage>();
+            // The scene's region list row.
+            page.countrySelector.go_regionPrefab = new GameObject("RegionRow", typeof(GUI_Country));
+            GUI_2D.Instance.StartCoroutine(page.Show());
+            TestWorld.Step(2);
+
+            Type(page.btn_name, "ab");
+            Type(page.btn_tag, "TAG");
+            Tap(page.btn_create.btn);
+            Assert.True(page.go_error.activeSelf);
+            Assert.Contains("too short", page.lbl_error.text);
+            Assert.Null(User.Me.guildData);
+
+            // Short of the price: nothing is asked of the server.
+            string name = UniqueName("Wolf");
+            Type(page.btn_name, name);
+            Tap(page.btn_create.btn);
+            TestWorld.Step(10);
+            Assert.Null(User.Me.guildData);
+
+            DReward cash = new DReward();
+            cash.AddItem(new DItem(eItemID.coin), GameDatas.GUILD_CREATION_COIN_PRICE);
+            User.Me.Inventory.AddReward(cash, 0, 0, null, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == coins + GameDatas.GUILD_CREATION_COIN_PRICE));
+            Tap(page.btn_create.btn);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.Inventory.Get(eItemID.coin) == coins));
+            Assert.Equal(name, User.Me.guildData.name);
+            Assert.Equal("TAG", User.Me.guildData.abbrev);
+            Assert.Equal((int)eGuildRank.Leader, User.Me.GuildRank);
+        }
+
+        [Fact]
+        public void SearchFindsTheGuildAndTheLeaderAcceptsTheRequest()
+        {
+            int leader = LogIn();
+            string name = UniqueName("Crow");
+            int guildID = CreateGuild(name).id;
+
+            int member = LogIn();
+            GuildManager.searchGuilds = null;
+            GuildManager.SearchForGuild(name.Substring(0, 10), 0, 10, 0, "name", 0);
+            Assert.True(TestWorld.StepUntil(() => GuildManager.searchGuilds != null));
+            Assert.Contains(GuildManager.searchGuilds, g => g.id == guildID && g.name == name);
+
+            Join(leader, guildID);
+            GuildManager.GetUsersGuild(true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.members != null));
+            Assert.Equal((int)eGuildRank.Member, User.Me.GuildRank);
+            Assert.Equal(2, User.Me.guildData.members.Count);
+        }
+
+        [Fact]
+        public void ChatPageSendsNoEmptyLineAndALongLineCutTo128IsReadBack()
+        {
+            LogIn();
+            CreateGuild(UniqueName("Chat"));
+            GUI_MyGuild_ChatPage page = new GameObject("Chat", typeof(GUI_MyGuild_ChatPage)).GetComponent<GUI_MyGuild_ChatPage>();
+            // The scene's chat line rows.
+            page.goChatLinePrefab = new GameObject("ChatLine", typeof(GUI_ChatLine));
+            page.goDonatePrefab = new GameObject("DonateLine", typeof(GUI_ChatLineDonate));
+            page.goItemPrefab = new GameObject("ItemLine", typeof(GUI_ChatLineItem));
+            GUI_2D.Instance.StartCoroutine(page.Show());
+            TestWorld.Step(2);
+            long last = ChatManager.GetLastChatMessageID(eChatChannel.guild);
+
+            Tap(page.btn_Send);
+            TestWorld.Step(10);
+            Assert.Equal(last, ChatManager.GetLastChatMessageID(eChatChannel.guild));
+
+            string line = Guid.NewGuid().ToString("N") + new string('x', 120);
+            Type(page.btn_inputLine, line);
+            Tap(page.btn_Send);
+            Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.guild).Exists(m => m.message == line.Substring(0, 128))));
+            Assert.Equal(User.Me.ID, ChatManager.GetChannel(eChatChannel.guild).Find(m => m.message == line.Substring(0, 128)).userID);
+        }
+
+        [Fact]
+        public void DonatedCashMovesToTheGuildAndMoreThanOwnedIsRefused()
+        {
+            LogIn();
+            global::Guild guild = CreateGuild(UniqueName("Cash"));
+            DReward coins = new DReward();
+            coins.AddItem(new DItem(eItemID.coin), 500);
+            int before = User.Me.Inventory.Get(eItemID.coin) + 500;
+            User.Me.Inventory.AddReward(coins, 0, 0, null, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == before));
+
+            DReward gift = new DReward();
+            gift.AddItem(new DItem(eItemID.coin), 200);
+            bool refused = false;
+            User.Me.Inventory.DonateToGuild(guild.id, gift, e => refused = true, null);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == before - 200 && User.Me.guildData.Inventory.Get(eItemID.coin) == 200));
+
+            DReward tooMuch = new DReward();
+            tooMuch.AddItem(new DItem(eItemID.coin), before);
+            User.Me.Inventory.DonateToGuild(guild.id, tooMuch, e => refused = true, null);
+            Assert.True(TestWorld.StepUntil(() => refused));
+            Assert.Equal(before - 200, User.Me.Inventory.Get(eItemID.coin));
+            Assert.Equal(200, User.Me.guildData.Inventory.Get(eItemID.coin));
+        }
+
+        [Fact]
+        public void RequestedTokensSentByAMemberAreRedeemedOnce()
+        {
+            int leader = LogIn();
+            int guildID = CreateGuild(UniqueName("Tokn")).id;
+            DReward tokens = new DReward();
+            tokens.AddItem(new DItem(eItemID.token_weapon_bronze), 10);
+            User.Me.Inventory.AddReward(tokens, 0, 0, null, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 10));
+
+            LogIn();
+            int member = Join(leader, guildID);
+            GuildManager.guildTimers = null;
+            GuildManager.RequestResource(eItemID.token_weapon_bronze, guildID, 3);
+            // The next request waits for the token timer (the chat page's request button is off until it runs out).
+            Assert.True(TestWorld.StepUntil(() => GuildManager.guildTimers != null && GuildManager.guildTimers.Exists(t => t.type == eGuildTimer.token && !t.Expired())));
+
+            LogIn(leader);
+            GuildManager.GetUsersGuild(false, false, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.tokenRequests != null
+                && User.Me.guildData.tokenRequests.Exists(t => t.requesterID == member)));
+            GuildTokenRequest request = User.Me.guildData.tokenRequests.Find(t => t.requesterID == member);
+            GuildManager.SendResource(guildID, request.id, request.amount);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 7));
+
+            LogIn(member);
+            GuildManager.GetUsersGuild(false, false, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.tokenRequests != null));
+            request = User.Me.guildData.tokenRequests.Find(t => t.requesterID == member);
+            Assert.Equal(leader, request.granterID);
+            GuildManager.RedeemResource(guildID, request);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 3));
+        }
+    
+        [Fact]
+        public void LeaderSetsTheMessageAMemberMayNotRenameAndLeaves()
+        {
+            int leader = LogIn();
+            global::Guild guild = CreateGuild(UniqueName("Lead"));
+            bool updated = false;
+            GuildManager.MessageUpdatedCallback = () => updated = true;
+            GuildManager.UpdateMOTD(guild.id, "Meet at noon");
+            Assert.True(TestWorld.StepUntil(() => updated));
+            GuildManager.MessageUpdatedCallback = null;
+            Assert.Equal("Meet at noon", User.Me.guildData.message);
+
+            LogIn();
+            Join(leader, guild.id);
+            GuildManager.GetUsersGuild(false);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null));
+            bool edited = false;
+            GuildManager.EditGuildCallback = () => edited = true;
+            GuildManager.UpdateName(guild.id, "Renamed");
+            Assert.True(TestWorld.StepUntil(() => edited));
+            GuildManager.EditGuildCallback = null;
+            Assert.Equal(guild.name, User.Me.guildData.name);
+
+            GuildManager.LeaveGuild(guild.id, User.Me.ID);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData == null));
+            Assert.Equal(0, User.Me.GuildID);
+            LogIn(leader);
+            GuildManager.GetUsersGuild(true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.guildData.members != null));
+            Assert.Single(User.Me.guildData.members);
+        }
+
+        [Fact]
+        public void GlobalChatLineIsReadByAPlayerOfAnotherGuild()
+        {
+            LogIn();
+            CreateGuild(UniqueName("Glob"));
+            string line = "all " + Guid.NewGuid().ToString("N");
+            ChatManager.SendChatMessage(line, eChatMessageType.normal, false, eChatChannel.global);
+            TestWorld.Step(20);
+
+            LogIn();
+            CreateGuild(UniqueName("Othr"));
+            ChatManager.ClearChannel(eChatChannel.global);
+            ChatManager.GetChatMessages(eChatChannel.global);
+            Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.global).Exists(m => m.message == line)));
+        }
+    }
+}
