@@ -143,6 +143,10 @@ namespace Start
                     card.transform.SetParent(story.transform, false);
                     story.storyTiers.Add(card);
                 }
+            // A tier's level card plays its animations.
+            GUI_Story_Level_Panel level = Resources.Load<GUI_Story_Tier>("GUI_Story_Tier").pStoryLevel;
+            if (level.GetComponent<Animation>() == null)
+                level.gameObject.AddComponent<Animation>();
         }
 
         static void In(GameObject panel, params Transform[] buttons)

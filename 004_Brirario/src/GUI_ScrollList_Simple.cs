@@ -4,6 +4,7 @@ using UnityEngine;
 /// A list moved by dragging: a touch that starts on this object's collider drags the container
 /// between minContainerPos and maxContainerPos (along y, or x when horizontal).
 /// </summary>
+[RequireComponent(typeof(BoxCollider2D))]
 public class GUI_ScrollList_Simple : MonoBehaviour
 {
 	public Transform container;
