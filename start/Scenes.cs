@@ -84,7 +84,22 @@ namespace Start
             CGame game = go.AddComponent<CGame>();
             EngineHost.PlaceholderDepth = depth;
             storage.pBattleCardVehicle = Prefab<GUI_BattleCard_Vehicle>();
+            // A car's or gun's card has a label for each of its abilities and a slot for each of its sockets.
+            GUI_BattleCard_Vehicle card = storage.pBattleCardVehicle;
+            if (card.vehicleSocketSlots.Length == 0)
+            {
+                card.vehicle_basic_abilities = Parts<TextMesh>(card, "vehicle_basic_ability", 4);
+                card.vehicle_item_abilities = Parts<TextMesh>(card, "vehicle_item_ability", 4);
+                card.vehicleSocketSlots = Parts<GUI_ItemDisplaySlot>(card, "vehicleSocketSlot", 4);
+            }
             storage.pBattleCardWeapon = Prefab<GUI_BattleCard_Weapon>();
+            GUI_BattleCard_Weapon gun = storage.pBattleCardWeapon;
+            if (gun.weaponSocketSlots.Length == 0)
+            {
+                gun.weapon_basic_abilities = Parts<TextMesh>(gun, "weapon_basic_ability", 4);
+                gun.weapon_item_abilities = Parts<TextMesh>(gun, "weapon_item_ability", 4);
+                gun.weaponSocketSlots = Parts<GUI_ItemDisplaySlot>(gun, "weaponSocketSlot", 4);
+            }
             storage.pGuildBadge = Prefab<GUI_GuildBadge>();
             storage.pGuildFlagProp = Prefab<GUI_MyGuild_FlagProp>();
             storage.pGuildWarBuildingComponent = Prefab<GUI_GuildWar_BuildingComp>();
@@ -178,6 +193,17 @@ namespace Start
                 while (manager.pools.Count <= (int)Enum.GetValues(typeof(eParticle)).Cast<eParticle>().Max())
                     manager.pools.Add(new Pool());
             }
+        }
+
+        /// <summary>The numbered parts of a prefab, blank, as children of it.</summary>
+        static T[] Parts<T>(Component prefab, string name, int count) where T : Component
+        {
+            return Enumerable.Range(0, count).Select(i =>
+            {
+                T part = Resources.Load<T>(name + i);
+                part.transform.SetParent(prefab.transform, false);
+                return part;
+            }).ToArray();
         }
 
         /// <summary>A prefab: a blank object of its type outside the scene.</summary>
