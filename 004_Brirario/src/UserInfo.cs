@@ -2311,7 +2311,7 @@ public class UserInfo
                 {
                     Name = ht["name"].ToString();
                     if (User.ID == ID)
-                        SaveMyInfo();
+                        CGame.needToSaveUserData = true;
                     GUI_MyProfile_ProfilePage guiMP = GUI_2D.Instance.Get<GUI_MyProfile_ProfilePage>();
                     if (guiMP != null)
                     {

@@ -1,0 +1,151 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Player
+{
+    // G30-G36 and the player's save: each job computes from the player's own data, through the game's code, against
+    // the game-server stand-in where the code asks the server.
+    public class ProgressJobTests
+    {
+        static UserInventory Inventory
+        {
+            get { return User.Me.Inventory; }
+        }
+
+        [Fact]
+        public void ThePlayerIsSavedEachFrameAndItsProgressGoesUpWhenTheGamePauses()
+        {
+            Server.ServerJobTests.Connected();
+            int id = User.Me.ID;
+            User.Me.Name = "Saved Player";
+            User.Me.AddNameToBulk();
+            DailyBonus.ChangeActualDailyBonus();
+            DateTime ended = DateTime.Now.AddMinutes(-1);
+            User.AddTimer(new TimerSaveData(eTimerType.bounty, 0, 0, 60f, ended.Ticks), false);
+            User.completeTimerCount = 0;
+
+            // CGame.Update marks the timer that ran out; LateUpdate writes the player once.
+            TestWorld.Step();
+            Assert.False(CGame.needToSaveUserData);
+            Assert.True(User.GetTimerSaveData(eTimerType.bounty).isJustCompleted);
+            Assert.Equal(1, User.completeTimerCount);
+
+            // Pausing uploads the progress; the server's answer names the player as it stored the name, and that is kept.
+            User.Me.Name = "Changed Meanwhile";
+            EngineHost.SendToAll("OnApplicationPause", true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Name == "Saved Player"));
+            TestWorld.Step();
+            User.LoadData();
+            Assert.Equal("Saved Player", User.Me.Name);
+
+            // The same player on another device gets the day and the timer back from the server.
+            Server.ServerJobTests.Connected(id);
+            Assert.Equal(1, DailyBonus.GetActualDay());
+            Assert.Equal(ended.Ticks, User.GetTimerSaveData(eTimerType.bounty).EndDate.Ticks);
+        }
+
+        [Fact]
+        public void TheDailyBonusIsClaimedOnceADay()
+        {
+            Server.ServerJobTests.Connected();
+            GUI_2D gui = GUI_2D.Instance;
+            int day = DailyBonus.GetActualDay();
+            DReward bonus = DailyBonus.GetDailyBonus(day).GetReward();
+            int coins = Inventory.Get(eItemID.coin);
+
+            gui.StartCoroutine(gui.CheckDailyBonus());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_DailyBonus>() != null && gui.Get<GUI_DailyBonus>().inputEnabled));
+            EngineHost.Tap(Path(gui.Get<GUI_DailyBonus>().btn_claim));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_DailyBonus>() == null));
+
+            Assert.Equal(day + 1, DailyBonus.GetActualDay());
+            Assert.True(DailyBonus.isActualBonusClaimed);
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.coin) == coins + bonus.GetItemAmount(eItemID.coin)));
+
+            // Claimed today: the check shows nothing; the box runs until tomorrow, when the next bonus opens.
+            gui.StartCoroutine(gui.CheckDailyBonus());
+            TestWorld.Step(5);
+            Assert.Null(gui.Get<GUI_DailyBonus>());
+            User.CheckDailyRewardBox();
+            Assert.NotNull(User.GetTimerSaveData(eTimerType.daily_reward_box));
+            User.Me.LastDailyBonusSavedTimeTicks = DateTime.Now.AddDays(-1).Ticks;
+            User.CheckDailyRewardBox();
+            Assert.False(DailyBonus.isActualBonusClaimed);
+            Assert.Null(User.GetTimerSaveData(eTimerType.daily_reward_box));
+        }
+
+        [Fact]
+        public void AQuestIsClaimedOnlyWhenCompleteAndPaysItsRewardAndPrestige()
+        {
+            Server.ServerJobTests.Connected();
+            Quest quest = QuestSystem.GetDailyQuests()[0];
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+            Assert.True(quest.PrestigePoint > 0);
+
+            CGame.Instance.StartCoroutine(quest.Claim());
+            TestWorld.Step(3);
+            Assert.False(quest.IsClaimed());
+
+            QuestSystem.OnEvent(quest.MissionType, quest.Param);
+            Assert.True(quest.IsCompleted());
+            Assert.Contains(quest, QuestSystem.GetAllNotClaimedQuests());
+            CGame.Instance.StartCoroutine(quest.Claim());
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + quest.PrestigePoint));
+            Assert.True(quest.IsClaimed());
+            Assert.DoesNotContain(quest, QuestSystem.GetAllActiveQuests());
+
+            // The claim is in the profile: quests built anew from the balance load it back.
+            QuestSystem.LoadQuests();
+            Assert.DoesNotContain(QuestSystem.GetAllActiveQuests(), q => q.ID == quest.ID);
+        }
+
+        [Fact]
+        public void AnAchievementPaysOnceWhileItsClaimIsUnderWay()
+        {
+            Server.ServerJobTests.Connected();
+            AchievementSystem.IncreaseValue(eAchievement.Kill_Zombie_Level1, 100000f);
+            int gold = Inventory.Get(eItemID.gold);
+            int reward = GameAchievement.REWARD_GOLD[0];
+
+            CGame.Instance.StartCoroutine(AchievementSystem.ClaimReward(eAchievement.Kill_Zombie_Level1));
+            CGame.Instance.StartCoroutine(AchievementSystem.ClaimReward(eAchievement.Kill_Zombie_Level1));
+            Assert.True(TestWorld.StepUntil(() => !AchievementSystem.isClaiming));
+            TestWorld.Step(10);
+
+            Assert.Equal(gold + reward, Inventory.Get(eItemID.gold));
+            Assert.Equal(1, AchievementSystem.GetCompletedAchievements());
+            Assert.Equal(0, AchievementSystem.GetCompletedAchievements(true));
+        }
+
+        [Fact]
+        public void VipPointsRaiseTheVipLevel()
+        {
+            Server.ServerJobTests.Connected();
+            int level = VIPSystem.Instance.Level;
+            int raised = 0;
+            Action<int> onLevelUp = l => raised = l;
+            VIPSystem.OnLevelUp += onLevelUp;
+            try
+            {
+                User.AddVipPoint((int)VIPSystem.GetVIPLevelInfo(level + 1).pointRequirement, eRewardType.VideoReward);
+                Assert.True(TestWorld.StepUntil(() => raised != 0));
+            }
+            finally
+            {
+                VIPSystem.OnLevelUp -= onLevelUp;
+            }
+            Assert.Equal(level + 1, raised);
+            Assert.Equal(level + 1, VIPSystem.Instance.Level);
+        }
+
+        internal static string Path(Transform t)
+        {
+            string path = t.name;
+            for (Transform p = t.parent; p != null; p = p.parent)
+                path = p.name + "/" + path;
+            return path;
+        }
+    }
+}
