@@ -14,10 +14,18 @@ namespace Brirario.Tests.Player
             get { return User.Me.Inventory; }
         }
 
+        /// <summary>A player the server knows: a new account uploads its first full profile and inventory after the
+        /// login, so the test goes on from the same player's next login, when that is all stored.</summary>
+        internal static void NewPlayer()
+        {
+            Server.ServerJobTests.Connected();
+            Server.ServerJobTests.Connected(User.Me.ID);
+        }
+
         [Fact]
         public void ThePlayerIsSavedEachFrameAndItsProgressGoesUpWhenTheGamePauses()
         {
-            Server.ServerJobTests.Connected();
+            NewPlayer();
             int id = User.Me.ID;
             User.Me.Name = "Saved Player";
             User.Me.AddNameToBulk();
@@ -49,7 +57,7 @@ namespace Brirario.Tests.Player
         [Fact]
         public void TheDailyBonusIsClaimedOnceADay()
         {
-            Server.ServerJobTests.Connected();
+            NewPlayer();
             GUI_2D gui = GUI_2D.Instance;
             int day = DailyBonus.GetActualDay();
             DReward bonus = DailyBonus.GetDailyBonus(day).GetReward();
@@ -79,7 +87,7 @@ namespace Brirario.Tests.Player
         [Fact]
         public void AQuestIsClaimedOnlyWhenCompleteAndPaysItsRewardAndPrestige()
         {
-            Server.ServerJobTests.Connected();
+            NewPlayer();
             Quest quest = QuestSystem.GetDailyQuests()[0];
             int prestige = Inventory.Get(eItemID.prestigePoint);
             Assert.True(quest.PrestigePoint > 0);
@@ -104,14 +112,14 @@ namespace Brirario.Tests.Player
         [Fact]
         public void AnAchievementPaysOnceWhileItsClaimIsUnderWay()
         {
-            Server.ServerJobTests.Connected();
+            NewPlayer();
             AchievementSystem.IncreaseValue(eAchievement.Kill_Zombie_Level1, 100000f);
             int gold = Inventory.Get(eItemID.gold);
             int reward = GameAchievement.REWARD_GOLD[0];
 
             CGame.Instance.StartCoroutine(AchievementSystem.ClaimReward(eAchievement.Kill_Zombie_Level1));
             CGame.Instance.StartCoroutine(AchievementSystem.ClaimReward(eAchievement.Kill_Zombie_Level1));
-            Assert.True(TestWorld.StepUntil(() => !AchievementSystem.isClaiming));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.gold) == gold + reward && !AchievementSystem.isClaiming));
             TestWorld.Step(10);
 
             Assert.Equal(gold + reward, Inventory.Get(eItemID.gold));
@@ -122,7 +130,7 @@ namespace Brirario.Tests.Player
         [Fact]
         public void VipPointsRaiseTheVipLevel()
         {
-            Server.ServerJobTests.Connected();
+            NewPlayer();
             int level = VIPSystem.Instance.Level;
             int raised = 0;
             Action<int> onLevelUp = l => raised = l;
