@@ -716,7 +716,10 @@ public class User : UserInfo
         return Me.SpeedUpTimer(tsd, sec);
     }
 
-    /// <summary>Each frame: brings the energies up to date and marks the timers that ran out.</summary>
+    /// <summary>
+    /// Each frame: brings the energies up to date and marks the timers that ran out; a bought car
+    /// or weapon is delivered when its timer runs out.
+    /// </summary>
     public static void CheckTimers()
     {
         if (_me == null)
@@ -725,7 +728,7 @@ public class User : UserInfo
             if (energy != null)
                 energy.Update();
         DateTime now = DailyBonus.GetNow();
-        foreach (TimerSaveData tsd in _me.TimerSaveDatas)
+        foreach (TimerSaveData tsd in _me.TimerSaveDatas.ToArray())
         {
             if (tsd != null && !tsd.isJustCompleted && tsd.EndDate <= now)
             {
@@ -734,8 +737,26 @@ public class User : UserInfo
                 GUI_MainMenu mm = GUI_2D.Instance.Get<GUI_MainMenu>();
                 if (mm != null)
                     mm.RefreshAttentions();
+                if (tsd.type == eTimerType.car || tsd.type == eTimerType.weapon)
+                    Deliver(tsd);
             }
         }
+    }
+
+    /// <summary>The server adds the car or weapon with its prestige; the timer ends once it is there.</summary>
+    private static void Deliver(TimerSaveData tsd)
+    {
+        DReward reward = new DReward();
+        bool isCar = tsd.type == eTimerType.car;
+        reward.AddItem(isCar ? (DItem)DVehicle.GetStock(tsd.id) : DWeapon.GetStock(tsd.id), 1);
+        int prestige = isCar ? VehicleDatas.GetVehicleDatas(tsd.id).prestigePoint : WeaponDatas.GetDatas(tsd.id).prestigePoint;
+        Me.Inventory.AddReward(reward, 0, prestige, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, isCar ? eRewardType.AddVehicle : eRewardType.AddWeapon);
+    }
+
+    private static IEnumerator OnDelivered(TimerSaveData tsd, object[] p)
+    {
+        yield return CompleteTimer(tsd, false);
+        yield return Me.Inventory.OnAddRewardSuccess(p);
     }
 
     /// <summary>Ends a timer (ran out or claimed): it is removed and the player is saved.</summary>

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -20,12 +21,18 @@ namespace Brirario.Tests.Player
             return reward;
         }
 
-        /// <summary>Spends what the player holds of an item down to the amount left.</summary>
-        static void SpendDownTo(eItemID item, int left)
+        /// <summary>Brings what the player holds of an item to the amount, spent or granted as the server does it.</summary>
+        static void Hold(eItemID item, int amount)
         {
-            bool paid = false;
-            Inventory.ConsumeItem(Of(item, Inventory.Get(item) - left), p => Done(() => paid = true), null, "test");
-            Assert.True(TestWorld.StepUntil(() => paid));
+            int held = Inventory.Get(item);
+            if (held < amount)
+                Grant(Of(item, amount - held));
+            else if (held > amount)
+            {
+                bool paid = false;
+                Inventory.ConsumeItem(Of(item, held - amount), p => Done(() => paid = true), null, "test");
+                Assert.True(TestWorld.StepUntil(() => paid));
+            }
         }
 
         static IEnumerator Done(System.Action done)
@@ -49,40 +56,81 @@ namespace Brirario.Tests.Player
             GUI_2D gui = GUI_2D.Instance;
             DVehicle car = User.Me.Vehicle;
             DReward price = car.Data.GetFuelUpgradeRequirement(car.evolveLevel)[1];
-            Grant(price);
-            int coins = Inventory.Get(eItemID.coin), tokens = Inventory.Get(eItemID.token_vehicle_upgrade_bronze);
             int prestige = Inventory.Get(eItemID.prestigePoint);
             GUI_Upgrade_Component fuel = GUI_Upgrade_Component.Instantiate(GUI_Upgrade_Component.eUpgradeType.car_fuel, gui.transform);
+            fuel.name = "FuelUpgrade";
+            // The prefab's upgrade button, one placeholder level deeper than the engine stand-in fills.
+            Transform button = new GameObject("btn_upgrade").transform;
+            button.SetParent(fuel.transform);
+            fuel.generalDatas.btn_upgrade.btn = button;
+            string upgrade = ProgressJobTests.Path(button);
             TestWorld.Step();
 
             // Locked until the first level is done.
-            gui.StartCoroutine(fuel.OnUpgrade());
+            EngineHost.Tap(upgrade);
             TestWorld.Step(10);
             Assert.Equal(0, User.Me.Vehicle.fuelLevel);
-
             User.Me.ActualMissionLevel[eTier.tier1] = 2;
             fuel.Refresh();
-            gui.StartCoroutine(fuel.OnUpgrade());
+
+            // One coin short of the price: the not-enough-cash popup, nothing paid.
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
+            EngineHost.Tap(upgrade);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            Assert.Equal(0, User.Me.Vehicle.fuelLevel);
+            Assert.Equal(price.GetItemAmount(eItemID.coin) - 1, Inventory.Get(eItemID.coin));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() == null));
+
+            Grant(Of(eItemID.coin, 1));
+            EngineHost.Tap(upgrade);
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Upgrade_Completed>() != null && gui.Get<GUI_Upgrade_Completed>().inputEnabled));
             EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Upgrade_Completed>().btn_continue));
             Assert.True(TestWorld.StepUntil(() => !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress));
             Assert.Equal(1, User.Me.Vehicle.fuelLevel);
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + car.Data.GetFuelUpgradePrestigePoint(car.evolveLevel, 1)));
-            Assert.Equal(coins - price.GetItemAmount(eItemID.coin), Inventory.Get(eItemID.coin));
-            Assert.Equal(tokens - price.GetItemAmount(eItemID.token_vehicle_upgrade_bronze), Inventory.Get(eItemID.token_vehicle_upgrade_bronze));
-
-            // Short of coins: the not-enough-cash popup, nothing paid.
-            DReward next = car.Data.GetFuelUpgradeRequirement(car.evolveLevel)[2];
-            Grant(next);
-            SpendDownTo(eItemID.coin, next.GetItemAmount(eItemID.coin) - 1);
-            gui.StartCoroutine(fuel.OnUpgrade());
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
-            Assert.Equal(1, User.Me.Vehicle.fuelLevel);
-            Assert.Equal(next.GetItemAmount(eItemID.coin) - 1, Inventory.Get(eItemID.coin));
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Assert.Equal(0, Inventory.Get(item.Key.ItemID));
 
             // The server kept the new level.
             Server.ServerJobTests.Connected(User.Me.ID);
             Assert.Equal(1, User.Me.Inventory.GetVehicle(car.VehicleID).fuelLevel);
+        }
+
+        [Fact]
+        public void ABoughtWeaponIsPaidRefusedWhenShortAndArrivesWhenItsTimerRunsOut()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            WeaponDatas gun = WeaponDatas.GetDatas(2002);
+            Assert.False(Inventory.HasWeapon(gun.partID));
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+            User.Me.SelectedWeapon = gun.partID;
+            GUI_Weapons_BuyGun buy = new GameObject("GUI_Weapons_BuyGun").AddComponent<GUI_Weapons_BuyGun>();
+
+            // One coin short of the price: the not-enough-cash popup, nothing paid and no timer.
+            foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
+                Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
+            gui.StartCoroutine(buy.OnBuy());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            Assert.Null(User.GetTimerSaveData(eTimerType.weapon));
+            Assert.Equal(gun.Requirement.GetItemAmount(eItemID.coin) - 1, Inventory.Get(eItemID.coin));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+
+            Grant(Of(eItemID.coin, 1));
+            gui.StartCoroutine(buy.OnBuy());
+            Assert.True(TestWorld.StepUntil(() => User.GetTimerSaveData(eTimerType.weapon) != null));
+            foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
+                Assert.Equal(0, Inventory.Get(item.Key.ItemID));
+            Assert.False(Inventory.HasWeapon(gun.partID));
+
+            // The timer runs out: the weapon arrives with its prestige, and the timer ends.
+            User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(gun.timer + 1));
+            Assert.True(TestWorld.StepUntil(() => Inventory.HasWeapon(gun.partID) && User.GetTimerSaveData(eTimerType.weapon) == null));
+            Assert.Equal(prestige + gun.prestigePoint, Inventory.Get(eItemID.prestigePoint));
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.True(Inventory.HasWeapon(gun.partID));
         }
     }
 }

@@ -31,8 +31,17 @@ namespace Brirario.Tests.Player
         {
             NewPlayer();
             int id = User.Me.ID;
+
+            // The server's answer to an upload names the player as it stored the name, and that is kept.
             User.Me.Name = "Saved Player";
             User.Me.AddNameToBulk();
+            AdminTool.Instance.Send_UpdateUserInfo();
+            User.Me.Name = "Changed Meanwhile";
+            Assert.True(TestWorld.StepUntil(() => User.Me.Name == "Saved Player"));
+            TestWorld.Step();
+            User.LoadData();
+            Assert.Equal("Saved Player", User.Me.Name);
+
             DailyBonus.ChangeActualDailyBonus();
             DateTime ended = DateTime.Now.AddMinutes(-1);
             User.AddTimer(new TimerSaveData(eTimerType.bounty, 0, 0, 60f, ended.Ticks), false);
@@ -44,15 +53,9 @@ namespace Brirario.Tests.Player
             Assert.True(User.GetTimerSaveData(eTimerType.bounty).isJustCompleted);
             Assert.Equal(1, User.completeTimerCount);
 
-            // Pausing uploads the progress; the server's answer names the player as it stored the name, and that is kept.
-            User.Me.Name = "Changed Meanwhile";
+            // Pausing uploads the progress: the same player on another device gets the day and the timer back.
             EngineHost.SendToAll("OnApplicationPause", true);
-            Assert.True(TestWorld.StepUntil(() => User.Me.Name == "Saved Player"));
             TestWorld.Step();
-            User.LoadData();
-            Assert.Equal("Saved Player", User.Me.Name);
-
-            // The same player on another device gets the day and the timer back from the server.
             Server.ServerJobTests.Connected(id);
             Assert.Equal(1, DailyBonus.GetActualDay());
             Assert.Equal(ended.Ticks, User.GetTimerSaveData(eTimerType.bounty).EndDate.Ticks);
