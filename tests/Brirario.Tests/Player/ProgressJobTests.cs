@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -153,6 +154,45 @@ namespace Brirario.Tests.Player
             }
             Assert.Equal(level + 1, raised);
             Assert.Equal(level + 1, VIPSystem.Instance.Level);
+        }
+
+        [Fact]
+        public void ABountyIsBoughtWithSkullsOnlyWhenThePlayerHoldsThePrice()
+        {
+            NewPlayer();
+            DBounty bounty = BountySystem.GetBountyByIndex(1);
+            KeyValuePair<DItem, int> price = bounty.Price.GetFirstItem();
+            KeyValuePair<DItem, int> reward = bounty.Reward.GetFirstItem();
+            GUI_Bounty_Item card = new GameObject("GUI_Bounty_Item").AddComponent<GUI_Bounty_Item>();
+            // The card's three frames (first, silver, gold) each have a title and a count label.
+            card.lblTitles = new TextMesh[3];
+            card.lblCounts = new TextMesh[3];
+            for (int i = 0; i < 3; i++)
+            {
+                card.lblTitles[i] = new GameObject("lbl_title" + i).AddComponent<TextMesh>();
+                card.lblCounts[i] = new GameObject("lbl_count" + i).AddComponent<TextMesh>();
+            }
+            card.Refresh(bounty);
+            string buy = Path(card.btn_buy.btn);
+            int owned = Inventory.Get(reward.Key);
+
+            // Without the skulls the tap does nothing.
+            EngineHost.Tap(buy);
+            TestWorld.Step(10);
+            Assert.Equal(owned, Inventory.Get(reward.Key));
+
+            bool granted = false;
+            Inventory.AddReward(bounty.Price, 0, 0, p => Done(() => granted = true), null, eRewardType.GamelogicReward);
+            Assert.True(TestWorld.StepUntil(() => granted));
+            EngineHost.Tap(buy);
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(reward.Key) == owned + reward.Value));
+            Assert.Equal(0, Inventory.Get(price.Key));
+        }
+
+        static IEnumerator Done(Action done)
+        {
+            done();
+            yield break;
         }
 
         internal static string Path(Transform t)
