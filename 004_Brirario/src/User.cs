@@ -759,11 +759,19 @@ public class User : UserInfo
         yield return Me.Inventory.OnAddRewardSuccess(p);
     }
 
-    /// <summary>Ends a timer (ran out or claimed): it is removed and the player is saved.</summary>
+    /// <summary>
+    /// Ends a timer (ran out or claimed): a forge slot's converted items are granted with their
+    /// prestige; the timer is removed and the player is saved.
+    /// </summary>
     public static IEnumerator CompleteTimer(TimerSaveData tsd, bool needSound)
     {
         if (tsd == null)
             yield break;
+        if (TimerManager.timerCategories[eTimerType.forge].Contains(tsd.type))
+        {
+            IForgeableItem forged = ItemDatas.GetForgeableItem(tsd);
+            Me.Inventory.AddReward(forged.GetConvertTo(), 0, forged.GetPrestigePoint(), Me.Inventory.OnAddRewardSuccess, Me.Inventory.OnAddRewardFailed, eRewardType.CompleteConvertToken);
+        }
         if (needSound)
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Timer_Start_01);
         if (tsd.isJustCompleted && completeTimerCount > 0)

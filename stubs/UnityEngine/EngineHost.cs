@@ -505,6 +505,9 @@ namespace UnityEngine
             if (rotation.HasValue) clone.transform.rotation = rotation.Value;
             foreach (var kv in map)
                 if (kv.Key is Component && !(kv.Key is Transform)) Placeholders.CopyFields((Component)kv.Key, (Component)kv.Value, map);
+            // A prefab's own references that its placeholder left empty are filled in the copy, as for a new component.
+            foreach (var kv in map)
+                if (kv.Value is Component && !(kv.Value is Transform)) Placeholders.Fill((Component)kv.Value, PlaceholderDepth);
             if (clone.activeInHierarchy) WakeTree(clone);
             if (original is GameObject) return clone;
             object mapped;

@@ -58,11 +58,7 @@ namespace Brirario.Tests.Player
             DReward price = car.Data.GetFuelUpgradeRequirement(car.evolveLevel)[1];
             int prestige = Inventory.Get(eItemID.prestigePoint);
             GUI_Upgrade_Component fuel = GUI_Upgrade_Component.Instantiate(GUI_Upgrade_Component.eUpgradeType.car_fuel, gui.transform);
-            fuel.name = "FuelUpgrade";
-            // The prefab's upgrade button, one placeholder level deeper than the engine stand-in fills.
-            Transform button = new GameObject("btn_upgrade").transform;
-            button.SetParent(fuel.transform);
-            fuel.generalDatas.btn_upgrade.btn = button;
+            Transform button = fuel.generalDatas.btn_upgrade.btn;
             string upgrade = ProgressJobTests.Path(button);
             TestWorld.Step();
 
@@ -131,6 +127,42 @@ namespace Brirario.Tests.Player
             Assert.Equal(prestige + gun.prestigePoint, Inventory.Get(eItemID.prestigePoint));
             Server.ServerJobTests.Connected(User.Me.ID);
             Assert.True(Inventory.HasWeapon(gun.partID));
+        }
+
+        [Fact]
+        public void ForgingTakesTheTokensAndCoinsAndTheClaimGrantsTheConvertedItem()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            IForgeableItem forgeable = ItemDatas.GetForgeableItemByFromItem(new DItem(eItemID.token_vehicle_bronze));
+            KeyValuePair<DItem, int> from = forgeable.GetConvertFrom().GetFirstItem();
+            KeyValuePair<DItem, int> to = forgeable.GetConvertTo().GetFirstItem();
+            Hold(from.Key.ItemID, from.Value - 1);
+            Hold(eItemID.coin, forgeable.GetPriceCoin());
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+
+            // One token short: the warning, nothing paid and no forge timer.
+            gui.StartCoroutine(gui.ShowIE<GUI_ForgeStart>(forgeable, 0));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_ForgeStart>() != null && gui.Get<GUI_ForgeStart>().inputEnabled));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_ForgeStart>().btn_forge_start));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughPopup>() != null));
+            Assert.Null(User.GetTimerSaveData(eTimerType.forge));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughPopup>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughPopup>() == null && gui.Get<GUI_ForgeStart>().inputEnabled));
+
+            Grant(Of(from.Key.ItemID, 1));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_ForgeStart>().btn_forge_start));
+            Assert.True(TestWorld.StepUntil(() => User.GetTimerSaveData(eTimerType.forge) != null));
+            Assert.Equal(0, Inventory.Get(from.Key.ItemID));
+            Assert.Equal(0, Inventory.Get(eItemID.coin));
+
+            // The slot's claim once the time is up.
+            int owned = Inventory.Get(to.Key);
+            User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(forgeable.GetTimeToForge() + 1));
+            gui.StartCoroutine(User.CompleteTimer(User.GetTimerSaveData(eTimerType.forge), true));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(to.Key) == owned + to.Value));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + forgeable.GetPrestigePoint()));
+            Assert.Null(User.GetTimerSaveData(eTimerType.forge));
         }
     }
 }
