@@ -16,8 +16,13 @@ namespace Brirario.Tests.Player
 
         static DReward Of(eItemID item, int amount)
         {
+            return Of(new DItem(item), amount);
+        }
+
+        static DReward Of(DItem item, int amount)
+        {
             DReward reward = new DReward();
-            reward.AddItem(new DItem(item), amount);
+            reward.AddItem(item, amount);
             return reward;
         }
 
@@ -163,6 +168,40 @@ namespace Brirario.Tests.Player
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(to.Key) == owned + to.Value));
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + forgeable.GetPrestigePoint()));
             Assert.Null(User.GetTimerSaveData(eTimerType.forge));
+        }
+
+        [Fact]
+        public void AnItemSocketedIntoTheCarLeavesTheInventoryAndOneNotHeldIsRefused()
+        {
+            ProgressJobTests.NewPlayer();
+            DItem socket = new DItem((eItemID)2401, 1); // balance: a general socket item
+            Grant(Of(socket, 1));
+            int car = User.Me.SelectedVehicle;
+            bool socketed = false;
+            int failed = 0;
+            System.Action onSuccess = () => socketed = true;
+            System.Action<int> onFailed = e => failed = e;
+            Inventory.OnAddModifierSuccess += onSuccess;
+            Inventory.OnAddModifierFailed += onFailed;
+            try
+            {
+                Inventory.AddModifierToVehicleSlot(car, 0, socket, eRewardType.AddModifierToVehicle);
+                Assert.True(TestWorld.StepUntil(() => socketed));
+                Assert.Equal(socket.ItemID, Inventory.GetVehicle(car).GetModifier(0).ItemID);
+                Assert.Equal(0, Inventory.Get(socket));
+
+                Inventory.AddModifierToVehicleSlot(car, 1, socket, eRewardType.AddModifierToVehicle);
+                Assert.True(TestWorld.StepUntil(() => failed != 0));
+                Assert.Null(Inventory.GetVehicle(car).GetModifier(1));
+            }
+            finally
+            {
+                Inventory.OnAddModifierSuccess -= onSuccess;
+                Inventory.OnAddModifierFailed -= onFailed;
+            }
+
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.Equal(socket.ItemID, Inventory.GetVehicle(car).GetModifier(0).ItemID);
         }
     }
 }
