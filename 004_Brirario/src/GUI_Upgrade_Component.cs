@@ -1434,9 +1434,14 @@ public class GUI_Upgrade_Component : MonoBehaviour
         }
 
         /// <summary>
-        /// A separate overload with optional arguments, not an override. A call through an
-        /// UpgradeLogic reference runs the base Upgrade instead.
+        /// The upgrade component's button buys one unit at the weapon's price, like a call
+        /// without arguments.
         /// </summary>
+        public override IEnumerator Upgrade()
+        {
+            return Upgrade(null, null);
+        }
+
         public IEnumerator Upgrade(DReward reward = null, DReward price = null)
         {
             if (UpgradeLogic.isUpgradeInProgress) yield break;

@@ -203,5 +203,32 @@ namespace Brirario.Tests.Player
             Server.ServerJobTests.Connected(User.Me.ID);
             Assert.Equal(socket.ItemID, Inventory.GetVehicle(car).GetModifier(0).ItemID);
         }
+
+        [Fact]
+        public void TheAmmoButtonBuysAMagazineAtTheWeaponsPriceAndIsRefusedWhenShort()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            WeaponDatas gun = WeaponDatas.GetDatas(User.Me.SelectedWeapon);
+            DReward price = gun.AmmoData.GetBuyPrice();
+            KeyValuePair<DItem, int> cost = price.GetFirstItem();
+            int ammo = Inventory.Get(gun.ammoID);
+            GUI_Upgrade_Component magazine = GUI_Upgrade_Component.Instantiate(GUI_Upgrade_Component.eUpgradeType.ammo, gui.transform);
+            string buy = ProgressJobTests.Path(magazine.general2Datas.btn_upgrade.btn);
+            TestWorld.Step();
+
+            Hold(cost.Key.ItemID, cost.Value - 1);
+            EngineHost.Tap(buy);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null || gui.Get<GUI_NotEnoughGoldPopup>() != null));
+            Assert.Equal(ammo, Inventory.Get(gun.ammoID));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughGoldPopup>());
+            TestWorld.Step(30);
+
+            Grant(Of(cost.Key.ItemID, 1));
+            EngineHost.Tap(buy);
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(gun.ammoID) == ammo + 1 && !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress));
+            Assert.Equal(0, Inventory.Get(cost.Key.ItemID));
+        }
     }
 }
