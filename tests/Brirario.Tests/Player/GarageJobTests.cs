@@ -230,5 +230,64 @@ namespace Brirario.Tests.Player
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(gun.ammoID) == ammo + 1 && !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress));
             Assert.Equal(0, Inventory.Get(cost.Key.ItemID));
         }
+
+        [Fact]
+        public void ACarEvolvesOnlyWithItsUpgradesMaxedAndThePricePaid()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            DVehicle car = User.Me.Vehicle;
+            DReward price = car.Data.GetEvolveRequirement(0);
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
+            GameObject pageObject = new GameObject("GUI_Garage_CarUpgrade");
+            pageObject.SetActive(false);
+            GUI_Garage_CarUpgrade page = pageObject.AddComponent<GUI_Garage_CarUpgrade>();
+            // The five level pips of fuel and of armour.
+            page.fuelSprites = new List<ZZSprite>();
+            page.armorSprites = new List<ZZSprite>();
+            for (int i = 0; i < 5; i++)
+            {
+                page.fuelSprites.Add(new GameObject("fuel" + i).AddComponent<ZZSprite>());
+                page.armorSprites.Add(new GameObject("armor" + i).AddComponent<ZZSprite>());
+            }
+            pageObject.SetActive(true);
+            page.inputEnabled = true;
+            TestWorld.Step();
+
+            // Locked while fuel and armour are below their last level: only the explaining popup.
+            gui.StartCoroutine(page.OnEvolve());
+            TestWorld.Step(10);
+            Assert.Equal(0, car.evolveLevel);
+
+            // Fuel and armour at their last level, as the server keeps them.
+            car.fuelLevel = car.Data.GetFuelUpgradeValues(0).Count - 1;
+            car.armorLevel = car.Data.GetArmorUpgradeValues(0).Count - 1;
+            bool updated = false;
+            Inventory.UpdateVehicle(Of(car, 1), p => Done(() => updated = true), null);
+            Assert.True(TestWorld.StepUntil(() => updated));
+            page.Refresh();
+
+            // One coin short: the not-enough-cash popup, nothing paid.
+            gui.StartCoroutine(page.OnEvolve());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            Assert.Equal(0, User.Me.Vehicle.evolveLevel);
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() == null && page.inputEnabled));
+
+            Grant(Of(eItemID.coin, 1));
+            gui.StartCoroutine(page.OnEvolve());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Evolve_Car>() != null && gui.Get<GUI_Evolve_Car>().inputEnabled));
+            Assert.Equal(1, User.Me.Vehicle.evolveLevel);
+            Assert.Equal(0, User.Me.Vehicle.fuelLevel);
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Evolve_Car>().btn_ok));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + car.Data.GetEvolvePrestigePoint(0)));
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Assert.Equal(0, Inventory.Get(item.Key.ItemID));
+
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.Equal(1, Inventory.GetVehicle(car.VehicleID).evolveLevel);
+        }
     }
 }
