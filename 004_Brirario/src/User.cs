@@ -737,20 +737,35 @@ public class User : UserInfo
                 GUI_MainMenu mm = GUI_2D.Instance.Get<GUI_MainMenu>();
                 if (mm != null)
                     mm.RefreshAttentions();
-                if (tsd.type == eTimerType.car || tsd.type == eTimerType.weapon)
+                if (tsd.type == eTimerType.car || tsd.type == eTimerType.weapon || tsd.type == eTimerType.car_part)
                     Deliver(tsd);
             }
         }
     }
 
-    /// <summary>The server adds the car or weapon with its prestige; the timer ends once it is there.</summary>
+    /// <summary>
+    /// The server adds the car, weapon or installed car part (vehicle id, part id2) with its
+    /// prestige; the timer ends once it is there.
+    /// </summary>
     private static void Deliver(TimerSaveData tsd)
     {
         DReward reward = new DReward();
-        bool isCar = tsd.type == eTimerType.car;
-        reward.AddItem(isCar ? (DItem)DVehicle.GetStock(tsd.id) : DWeapon.GetStock(tsd.id), 1);
-        int prestige = isCar ? VehicleDatas.GetVehicleDatas(tsd.id).prestigePoint : WeaponDatas.GetDatas(tsd.id).prestigePoint;
-        Me.Inventory.AddReward(reward, 0, prestige, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, isCar ? eRewardType.AddVehicle : eRewardType.AddWeapon);
+        if (tsd.type == eTimerType.car)
+        {
+            reward.AddItem(DVehicle.GetStock(tsd.id), 1);
+            Me.Inventory.AddReward(reward, 0, VehicleDatas.GetVehicleDatas(tsd.id).prestigePoint, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, eRewardType.AddVehicle);
+        }
+        else if (tsd.type == eTimerType.weapon)
+        {
+            reward.AddItem(DWeapon.GetStock(tsd.id), 1);
+            Me.Inventory.AddReward(reward, 0, WeaponDatas.GetDatas(tsd.id).prestigePoint, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, eRewardType.AddWeapon);
+        }
+        else
+        {
+            reward.AddItem(new DPart(tsd.id, tsd.id2), 1);
+            PartDatas part = PartDatas.GetPartData(tsd.id, tsd.id2);
+            Me.Inventory.AddReward(reward, 0, part != null ? part.prestigePoint : 0, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, eRewardType.AddPart);
+        }
     }
 
     private static IEnumerator OnDelivered(TimerSaveData tsd, object[] p)

@@ -289,5 +289,25 @@ namespace Brirario.Tests.Player
             Server.ServerJobTests.Connected(User.Me.ID);
             Assert.Equal(1, Inventory.GetVehicle(car.VehicleID).evolveLevel);
         }
+
+        [Fact]
+        public void ABoughtCarPartIsInstalledWhenItsTimerRunsOut()
+        {
+            ProgressJobTests.NewPlayer();
+            int car = User.Me.SelectedVehicle;
+            PartDatas part = PartDatas.partdatas[car].Find(p => !Inventory.HasPart(car, p.partID));
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+
+            // The customization screen's purchase starts the install timer; it runs out.
+            User.AddTimer(new TimerSaveData(eTimerType.car_part, car, part.partID, 60f, System.DateTime.Now.AddSeconds(60).Ticks), false);
+            TestWorld.Step(3);
+            Assert.False(Inventory.HasPart(car, part.partID));
+            User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(61));
+            Assert.True(TestWorld.StepUntil(() => Inventory.HasPart(car, part.partID) && User.GetTimerSaveData(eTimerType.car_part) == null));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + part.prestigePoint));
+
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.True(Inventory.HasPart(car, part.partID));
+        }
     }
 }
