@@ -97,6 +97,41 @@ namespace GameServer
         public Dictionary<string, string> Fields { get; set; } = new Dictionary<string, string>();
     }
 
+    /// <summary>A war between two guilds: their buildings, points and log, and which building each member stands in.</summary>
+    public class War
+    {
+        public int ID { get; set; }
+        public int GuildID1 { get; set; }
+        public int GuildID2 { get; set; }
+        public string Start { get; set; } = "";
+        public string End { get; set; } = "";
+        public List<Building> Buildings { get; set; } = new List<Building>();
+        /// <summary>Guild or player ID to war points.</summary>
+        public Dictionary<int, long> GuildPoints { get; set; } = new Dictionary<int, long>();
+        public Dictionary<int, long> PlayerPoints { get; set; } = new Dictionary<int, long>();
+        public Dictionary<int, int> PlayerBuilding { get; set; } = new Dictionary<int, int>();
+        public List<WarLogRow> Log { get; set; } = new List<WarLogRow>();
+    }
+
+    public class Building
+    {
+        public int GuildID { get; set; }
+        public int ID { get; set; }
+        public int HitPoints { get; set; }
+        public int MaxHitPoints { get; set; }
+    }
+
+    /// <summary>One war log event: its type (the client's eLogType) and its five numbers and text, as the log reads them.</summary>
+    public class WarLogRow
+    {
+        public long ID { get; set; }
+        public string Date { get; set; } = "";
+        public int Type { get; set; }
+        public int GuildID { get; set; }
+        public int[] Ip { get; set; } = new int[5];
+        public string Sp2 { get; set; } = "";
+    }
+
     public class State
     {
         public int NextID { get; set; } = 1;
@@ -113,6 +148,13 @@ namespace GameServer
         public List<PvpRun> PvpRuns { get; set; } = new List<PvpRun>();
         /// <summary>"tournament:player" to the player's tournament score.</summary>
         public Dictionary<string, float> PvpScores { get; set; } = new Dictionary<string, float>();
+        /// <summary>Guilds waiting for an opponent, and the wars.</summary>
+        public List<int> Matchmaking { get; set; } = new List<int>();
+        public int NextWarID { get; set; } = 1;
+        public long NextWarLogID { get; set; } = 1;
+        public List<War> Wars { get; set; } = new List<War>();
+        /// <summary>Endurance level to (player to the player's best score); everyone plays in one bronze group.</summary>
+        public Dictionary<int, Dictionary<int, int>> LeagueScores { get; set; } = new Dictionary<int, Dictionary<int, int>>();
     }
 
     public class Server
@@ -344,13 +386,13 @@ namespace GameServer
                 case 1045: // Game_SellItem
                     return Sell(me, form);
                 case 3047: // GUILD_CONSUME_ITEM (SendOperations): rows of the guild's store
-                    return Consume(Guild(form["guildID"]), form["items"], out _);
+                    return GuildRows(Consume(Guild(form["guildID"]), form["items"], out _));
                 case 3042: // GUILD_AddItem
-                    return new JsonObject { ["git"] = Add(Guild(form["guildID"]), form["it"]) };
+                    return new JsonObject { ["git"] = GuildRows(Add(Guild(form["guildID"]), form["it"])) };
                 case 3044: // GUILD_BuyGuildItem: the guild pays the price, then gets the items.
                     bool paid;
                     JsonArray price = Consume(Guild(form["guildID"]), form["price"], out paid);
-                    return new JsonObject { ["git"] = paid ? Add(Guild(form["guildID"]), form["items"]) : price };
+                    return new JsonObject { ["git"] = GuildRows(paid ? Add(Guild(form["guildID"]), form["items"]) : price) };
                 case 4001: // IAP_StartPurchase
                     string trid = Guid.NewGuid().ToString("N");
                     _state.Transactions[trid] = new Transaction { UserID = me.ID, IapID = Int(form["iapID"]), BundleID = Int(form["bundleID"]) };
@@ -414,8 +456,26 @@ namespace GameServer
                     return PvpTopPlayers(form);
                 case 1022: // GAME_PVP_GetPositions
                     return PvpPositions(me);
-                case 5006: // GUILDWAR_EVENT_GetAllEventInfo: no event.
-                    return new JsonObject { ["actual"] = null, ["last"] = null, ["next"] = null };
+                case 1002: // GAME_SendLeagueScore
+                case 1003: // GAME_GetLeagueScores
+                    return LeagueScores(me, form, cmd == 1002);
+                case 5006: // GUILDWAR_EVENT_GetAllEventInfo: the one event, running.
+                    return new JsonObject { ["actual"] = WarEvent(), ["last"] = null, ["next"] = null };
+                case 5001: // GUILDWAR_EVENT_GetGuildWarEventGuildInfo
+                    return new JsonObject { ["actual"] = EventGuildInfo(Int(form["guildID"])) };
+                case 5010: // GetLeaderboard
+                    return new JsonObject { ["lead"] = Leaderboard(Int(form["gid"]), Int(form["pre"]), Int(form["post"])) };
+                case 5012: // DeclareWar (GuildWarEvent_Commands)
+                case 5013: // CancelDeclareWar
+                    return DeclareWar(me, Int(form["guildID"]), cmd == 5012);
+                case 6001: // GetGuildWarInfo (eGuildWarCommands)
+                    return WarInfo(me, Int(form["gid"]));
+                case 6002: // GetBuildingInfo
+                    return BuildingInfo(me, form);
+                case 6003: // BattleSim
+                    return Battle(me, form);
+                case 6006: // GetWarLog
+                    return WarLog(Int(form["gid"]), form["maxid"]);
                 default: // ping (1013), attention, what's new, news, error log and the rest: nothing to say.
                     return new JsonObject();
             }
@@ -600,7 +660,15 @@ namespace GameServer
             GuildRec g;
             if (coins > 0 && _state.GuildRecs.TryGetValue(Int(form["gid"]), out g))
                 AddChat(me, ChannelGuild, g.ID, 0, ChatDonate, "0," + coins + ",0");
-            return new JsonObject { ["it"] = it, ["git"] = Add(Guild(form["gid"]), form["items"]) };
+            return new JsonObject { ["it"] = it, ["git"] = GuildRows(Add(Guild(form["gid"]), form["items"])) };
+        }
+
+        /// <summary>The guild's store rows carry the amount as "value", the name GuildInventory reads.</summary>
+        static JsonArray GuildRows(JsonArray rows)
+        {
+            foreach (JsonNode r in rows)
+                r["value"] = r["newAmount"].DeepClone();
+            return rows;
         }
 
         Dictionary<string, Row> Guild(string gid)
@@ -1016,6 +1084,207 @@ namespace GameServer
             return new JsonObject { ["c"] = 1, ["ms"] = ms };
         }
 
+        // ---- Guild wars: one event that always runs; a guild declaring war waits for the next one to
+        // declare, then the two fight over their buildings. No combat math: an attack on a standing
+        // building wins and takes a quarter of its full hit points, as many war points. ----
+
+        const int WarBuildings = 3, BuildingHitPoints = 1000, WarHours = 24, EventDays = 7;
+        // The client's eGuildWarEvent_GuildStatus and eLogType; DeclareWar's refusals.
+        const int GuildReady = 1, GuildMatching = 2, GuildInWar = 3, LogBattle = 0, LogDestroyed = 1,
+            DeclareInWar = 3, DeclareMatching = 4, DeclareNoRight = -3;
+        readonly DateTime _eventStart = DateTime.UtcNow.Date;
+
+        static string Date(DateTime d)
+        {
+            return d.ToString("yyyy-MM-dd HH:mm:ss");
+        }
+
+        JsonObject WarEvent()
+        {
+            int guilds = _state.Matchmaking.Count + 2 * _state.Wars.Count;
+            return new JsonObject { ["ID"] = 1, ["StartDate"] = Date(_eventStart), ["EndDate"] = Date(_eventStart.AddDays(EventDays)), ["Status"] = 1, ["gidcount"] = guilds };
+        }
+
+        War WarOf(int guildID)
+        {
+            return _state.Wars.FindLast(w => (w.GuildID1 == guildID || w.GuildID2 == guildID) && DateTime.Parse(w.End) > DateTime.UtcNow);
+        }
+
+        JsonObject EventGuildInfo(int guildID)
+        {
+            War war = WarOf(guildID);
+            int played = _state.Wars.FindAll(w => w.GuildID1 == guildID || w.GuildID2 == guildID).Count;
+            long points = 0;
+            foreach (War w in _state.Wars)
+                if (w.GuildPoints.ContainsKey(guildID)) points += w.GuildPoints[guildID];
+            return new JsonObject { ["GuildID"] = guildID, ["WarsPlayed"] = played, ["WarsPoints"] = points,
+                ["Status"] = war != null ? GuildInWar : _state.Matchmaking.Contains(guildID) ? GuildMatching : GuildReady,
+                ["StatusChangedTime"] = war != null ? war.Start : Date(DateTime.UtcNow) };
+        }
+
+        /// <summary>The event's guilds that went to war, by war points: pre of them above the guild's place and post below.</summary>
+        JsonArray Leaderboard(int guildID, int pre, int post)
+        {
+            Dictionary<int, long> points = new Dictionary<int, long>();
+            foreach (War w in _state.Wars)
+                foreach (KeyValuePair<int, long> g in w.GuildPoints)
+                    points[g.Key] = (points.ContainsKey(g.Key) ? points[g.Key] : 0) + g.Value;
+            List<KeyValuePair<int, long>> ranked = new List<KeyValuePair<int, long>>(points);
+            ranked.Sort((a, b) => b.Value.CompareTo(a.Value));
+            int mine = Math.Max(0, ranked.FindIndex(g => g.Key == guildID));
+            JsonArray lead = new JsonArray();
+            for (int i = Math.Max(0, mine - pre); i < ranked.Count && i <= mine + post; i++)
+            {
+                GuildRec g;
+                _state.GuildRecs.TryGetValue(ranked[i].Key, out g);
+                lead.Add(new JsonObject { ["name"] = g != null ? g.Name : "", ["tag"] = g != null ? g.Abbrev : "", ["guildid"] = ranked[i].Key, ["rank"] = i + 1, ["warpoints"] = ranked[i].Value });
+            }
+            return lead;
+        }
+
+        /// <summary>A leader or officer puts the guild in matchmaking (or takes it out); with another guild
+        /// waiting, the two are at war at once.</summary>
+        JsonNode DeclareWar(Player me, int guildID, bool declare)
+        {
+            GuildRec g = GuildOf(me.ID);
+            if (g == null || g.ID != guildID || g.Members[me.ID] > 1)
+                return new JsonObject { ["error"] = DeclareNoRight };
+            if (!declare)
+                _state.Matchmaking.Remove(g.ID);
+            else if (WarOf(g.ID) != null)
+                return new JsonObject { ["error"] = DeclareInWar };
+            else if (_state.Matchmaking.Contains(g.ID))
+                return new JsonObject { ["error"] = DeclareMatching };
+            else if (_state.Matchmaking.Count == 0)
+                _state.Matchmaking.Add(g.ID);
+            else
+            {
+                GuildRec other;
+                _state.GuildRecs.TryGetValue(_state.Matchmaking[0], out other);
+                _state.Matchmaking.RemoveAt(0);
+                War war = new War { ID = _state.NextWarID++, GuildID1 = other != null ? other.ID : 0, GuildID2 = g.ID,
+                    Start = Date(DateTime.UtcNow), End = Date(DateTime.UtcNow.AddHours(WarHours)) };
+                foreach (GuildRec side in new[] { other, g })
+                {
+                    if (side == null) continue;
+                    war.GuildPoints[side.ID] = 0;
+                    for (int b = 1; b <= WarBuildings; b++)
+                        war.Buildings.Add(new Building { GuildID = side.ID, ID = b, HitPoints = BuildingHitPoints, MaxHitPoints = BuildingHitPoints });
+                    int i = 0;
+                    foreach (int member in side.Members.Keys)
+                        war.PlayerBuilding[member] = i++ % WarBuildings + 1;
+                }
+                _state.Wars.Add(war);
+            }
+            return new JsonObject { ["actual"] = EventGuildInfo(g.ID) };
+        }
+
+        JsonObject PlayerInWar(War war, int userID)
+        {
+            GuildRec g = GuildOf(userID);
+            long wp;
+            war.PlayerPoints.TryGetValue(userID, out wp);
+            return new JsonObject { ["warid"] = war.ID, ["uid"] = userID, ["gid"] = g != null ? g.ID : 0, ["bid"] = war.PlayerBuilding.ContainsKey(userID) ? war.PlayerBuilding[userID] : 0,
+                ["wp"] = wp, ["ic"] = 0, ["name"] = PlayerName(userID), ["vd"] = Levels(userID, ItemVehicle, "sve"), ["wd"] = Levels(userID, ItemWeapon, "swe") };
+        }
+
+        /// <summary>The player's selected vehicle or weapon (record key) with its levels, "id#evolve#level#level".</summary>
+        string Levels(int userID, int itemID, string selected)
+        {
+            Player p;
+            Row r;
+            if (!_state.Players.TryGetValue(userID, out p) || !p.Record.ContainsKey(selected) || !p.Items.TryGetValue(Key(itemID, new[] { Int(p.Record[selected]) }), out r))
+                return "";
+            return r.Ep[0] + "#" + r.Ep[1] + "#" + r.Ep[2] + "#" + r.Ep[3];
+        }
+
+        /// <summary>The war of the player's guild: the war, both guilds, every building and the player's own place.</summary>
+        JsonNode WarInfo(Player me, int guildID)
+        {
+            GuildRec mine = GuildOf(me.ID);
+            War war = mine != null && mine.ID == guildID ? WarOf(guildID) : null;
+            if (war == null)
+                return new JsonObject { ["error"] = ErrNotInGuild };
+            JsonArray gi = new JsonArray(), bi = new JsonArray();
+            foreach (int id in new[] { war.GuildID1, war.GuildID2 })
+            {
+                GuildRec g;
+                _state.GuildRecs.TryGetValue(id, out g);
+                gi.Add(new JsonObject { ["warid"] = war.ID, ["gid"] = id, ["name"] = g != null ? g.Name : "", ["logo"] = g != null ? g.Logo : 0, ["wp"] = war.GuildPoints[id], ["it"] = "" });
+            }
+            foreach (Building b in war.Buildings)
+                bi.Add(BuildingJson(war, b));
+            return new JsonObject { ["wi"] = new JsonObject { ["warid"] = war.ID, ["gid1"] = war.GuildID1, ["gid2"] = war.GuildID2, ["startdate"] = war.Start, ["enddate"] = war.End },
+                ["gi"] = gi, ["bi"] = bi, ["mp"] = PlayerInWar(war, me.ID) };
+        }
+
+        JsonObject BuildingJson(War war, Building b)
+        {
+            return new JsonObject { ["warid"] = war.ID, ["gid"] = b.GuildID, ["bid"] = b.ID, ["name"] = "Building " + b.ID, ["hp"] = b.HitPoints, ["mhp"] = b.MaxHitPoints, ["it"] = "" };
+        }
+
+        /// <summary>A building of the player's war and the players standing in it (keyed by their IDs).</summary>
+        JsonNode BuildingInfo(Player me, NameValueCollection form)
+        {
+            GuildRec mine = GuildOf(me.ID);
+            War war = mine != null ? WarOf(mine.ID) : null;
+            int guildID = Int(form["gid"]), bid = Int(form["bid"]);
+            Building b = war != null && war.ID == Int(form["warid"]) ? war.Buildings.Find(x => x.GuildID == guildID && x.ID == bid) : null;
+            if (b == null)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            JsonObject pl = new JsonObject();
+            foreach (KeyValuePair<int, int> p in war.PlayerBuilding)
+            {
+                GuildRec g = GuildOf(p.Key);
+                if (p.Value == bid && g != null && g.ID == guildID)
+                    pl[p.Key.ToString()] = PlayerInWar(war, p.Key);
+            }
+            return new JsonObject { ["pl"] = pl, ["bi"] = BuildingJson(war, b) };
+        }
+
+        void AddWarLog(War war, int type, int guildID, int[] ip, string sp2)
+        {
+            war.Log.Add(new WarLogRow { ID = _state.NextWarLogID++, Date = Date(DateTime.UtcNow), Type = type, GuildID = guildID, Ip = ip, Sp2 = sp2 });
+        }
+
+        /// <summary>The player attacks a standing building of the other guild of their war (its defender is uid2).</summary>
+        JsonNode Battle(Player me, NameValueCollection form)
+        {
+            GuildRec mine = GuildOf(me.ID);
+            War war = mine != null ? WarOf(mine.ID) : null;
+            int target = Int(form["gid"]), bid = Int(form["bid"]), defender = Int(form["uid2"]);
+            Building b = war != null && war.ID == Int(form["warid"]) && target != mine.ID ? war.Buildings.Find(x => x.GuildID == target && x.ID == bid) : null;
+            if (b == null || b.HitPoints <= 0)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            int damage = Math.Min(b.HitPoints, b.MaxHitPoints / 4);
+            b.HitPoints -= damage;
+            war.GuildPoints[mine.ID] += damage;
+            war.PlayerPoints[me.ID] = (war.PlayerPoints.ContainsKey(me.ID) ? war.PlayerPoints[me.ID] : 0) + damage;
+            AddWarLog(war, LogBattle, mine.ID, new[] { me.ID, defender, me.ID, damage, bid }, damage + ";" + b.HitPoints + ";" + b.MaxHitPoints + ";0");
+            if (b.HitPoints == 0)
+                AddWarLog(war, LogDestroyed, mine.ID, new[] { me.ID, defender, 0, 0, bid }, "");
+            return new JsonObject
+            {
+                ["battleResult"] = new JsonObject { ["win"] = 1, ["bhp"] = b.HitPoints, ["dmg"] = damage, ["twp"] = damage, ["dwp"] = damage, ["cw"] = 0, ["cwp"] = 0 },
+                ["battleInfo"] = new JsonArray(), ["playersData"] = new JsonArray(),
+            };
+        }
+
+        /// <summary>The events of the guild's war after maxid.</summary>
+        JsonNode WarLog(int guildID, string maxid)
+        {
+            War war = WarOf(guildID);
+            long after;
+            long.TryParse(maxid, out after);
+            JsonArray log = new JsonArray();
+            if (war != null)
+                foreach (WarLogRow r in war.Log)
+                    if (r.ID > after)
+                        log.Add(new JsonObject { ["id"] = r.ID, ["warid"] = war.ID, ["date"] = r.Date, ["evid"] = r.Type, ["gid"] = r.GuildID,
+                            ["ip1"] = r.Ip[0], ["ip2"] = r.Ip[1], ["ip3"] = r.Ip[2], ["ip4"] = r.Ip[3], ["ip5"] = r.Ip[4], ["sp2"] = r.Sp2 });
+            return log;
+        }
+
         // ---- PvP: each player's last run per tournament and mission type, and tournament scores. ----
 
         /// <summary>Keeps the run and the player's new tournament score.</summary>
@@ -1031,6 +1300,27 @@ namespace GameServer
             float.TryParse(form["sc"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out score);
             _state.PvpScores[tournament + ":" + me.ID] = score;
             return new JsonObject();
+        }
+
+        JsonNode LeagueScores(Player me, NameValueCollection form, bool send)
+        {
+            Dictionary<int, int> scores;
+            if (!_state.LeagueScores.TryGetValue(Int(form["l"]), out scores))
+                _state.LeagueScores[Int(form["l"])] = scores = new Dictionary<int, int>();
+            if (send)
+            {
+                scores[me.ID] = Math.Max(Int(form["s"]), scores.ContainsKey(me.ID) ? scores[me.ID] : 0);
+                return new JsonObject();
+            }
+            JsonArray ranks = new JsonArray();
+            List<KeyValuePair<int, int>> order = new List<KeyValuePair<int, int>>(scores);
+            order.Sort((a, b) => b.Value.CompareTo(a.Value));
+            foreach (KeyValuePair<int, int> kv in order)
+            {
+                Player p = _state.Players[kv.Key];
+                ranks.Add(new JsonObject { ["uid"] = kv.Key, ["name"] = p.Record.ContainsKey("n") ? p.Record["n"] : "", ["av"] = p.Record.ContainsKey("av") ? p.Record["av"] : "0", ["score"] = kv.Value });
+            }
+            return new JsonObject { ["league"] = 1, ["ranks"] = ranks };
         }
 
         float PvpScore(int tournament, int userID)
@@ -1113,7 +1403,7 @@ namespace GameServer
         }
 
         /// <summary>The guild-war channel: the client connects (cmd 1), listens on or off per guild (2/3 events,
-        /// 7/8 war) and keeps alive (5). The stand-in holds no war, so it reads them and has nothing to push.</summary>
+        /// 7/8 war) and keeps alive (5). The stand-in reads them and pushes nothing: its wars are read over HTTP.</summary>
         static async Task GuildWarSocket(WebSocket ws)
         {
             byte[] buffer = new byte[8192];

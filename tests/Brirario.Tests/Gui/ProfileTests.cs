@@ -1,0 +1,130 @@
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Gui
+{
+    // G40: the profile page, opened as the main menu opens it.
+    public class ProfileTests
+    {
+        /// <summary>A fresh player connected to the stand-in (balance and login), on a scene with the game root and the GUI
+        /// root.</summary>
+        internal static GUI_2D NewPlayer()
+        {
+            TestWorld.StartServer();
+            TestWorld.NewEngine();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            GUI_2D gui = new GameObject("GUI", typeof(GUI_2D)).GetComponent<GUI_2D>();
+            // The map's panels need the map scene's objects; the screens here don't use it.
+            UnityEngine.Object.DestroyImmediate(gui.guiMap.gameObject);
+            gui.guiMap = null;
+            new GameObject("SoundManager", typeof(SoundManager));
+            new GameObject("Game", typeof(CGame));
+            User.LoadData();
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.IsLoggedIn = false;
+            CGame.Instance.StartCoroutine(ServerCommunication.Instance.Connect());
+            Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
+            TestWorld.Exceptions.Clear();
+            return gui;
+        }
+
+        /// <summary>A tab screen as the scene held it under the GUI root: hidden, with its tab manager and tabs.</summary>
+        internal static T TabScreen<T>(GUI_2D gui, int tabs) where T : GUI_TabBase
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.transform.SetParent(gui.transform);
+            T screen = go.AddComponent<T>();
+            GUI_TabManager manager = go.AddComponent<GUI_TabManager>();
+            for (int i = 0; i < tabs; i++)
+            {
+                GameObject tab = new GameObject("tab" + i, typeof(BoxCollider2D));
+                tab.transform.SetParent(go.transform);
+                GUI_Tab guiTab = tab.AddComponent<GUI_Tab>();
+                guiTab.goLocked.SetActive(false);
+                manager.tabs.Add(guiTab);
+            }
+            go.SetActive(false);
+            return screen;
+        }
+
+        [Fact]
+        public void AShortNameIsRefusedAndANewOneAsksForANameChanger()
+        {
+            GUI_2D gui = NewPlayer();
+            string name = User.Me.Name;
+            TabScreen<GUI_MyProfile>(gui, 4);
+            gui.StartCoroutine(gui.ShowIE<GUI_MyProfile>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile>() != null), "profile");
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile_ProfilePage>() != null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled), "page");
+
+            TestWorld.Tap(gui.Get<GUI_MyProfile_ProfilePage>().btn_change_name);
+            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.current != null));
+            TouchScreenKeyboard.current.text = "  ";
+            TouchScreenKeyboard.current.active = false;
+
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() != null && gui.Get<GUI_InfoPopup>().inputEnabled));
+            Assert.Null(gui.Get<GUI_NameChanger_Popup>());
+            Assert.Equal(name, User.Me.Name);
+
+            // A new name asks for a name changer item, and stays unchanged until one is spent.
+            TestWorld.Tap(gui.Get<GUI_InfoPopup>().btn_ok);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() == null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_MyProfile_ProfilePage>().btn_change_name);
+            Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.current.active));
+            TouchScreenKeyboard.current.text = "  Alexander the Great  ";
+            TouchScreenKeyboard.current.active = false;
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NameChanger_Popup>() != null && gui.Get<GUI_NameChanger_Popup>().inputEnabled));
+            Assert.Equal(name, User.Me.Name);
+            Assert.Empty(TestWorld.Exceptions);
+        }
+
+        [Fact]
+        public void AvatarAndAgeChosenFromTheProfileAreTheProfiles()
+        {
+            GUI_2D gui = NewPlayer();
+            TabScreen<GUI_MyProfile>(gui, 4);
+            gui.StartCoroutine(gui.ShowIE<GUI_MyProfile>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile_ProfilePage>() != null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled));
+            GUI_MyProfile_ProfilePage page = gui.Get<GUI_MyProfile_ProfilePage>();
+
+            // The avatars go in their list's order (0, 1, 3, ...).
+            TestWorld.Tap(page.btn_avatarSelection);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AvatarSelection>() != null && gui.Get<GUI_AvatarSelection>().inputEnabled));
+            GUI_AvatarSelection avatars = gui.Get<GUI_AvatarSelection>();
+            TestWorld.Tap(avatars.btn_next);
+            TestWorld.Step(2);
+            TestWorld.Tap(avatars.btn_next);
+            TestWorld.Step(2);
+            TestWorld.Tap(avatars.btn_ok);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AvatarSelection>() == null && page.inputEnabled));
+            TestWorld.Step();
+            Assert.Equal(3, User.Me.AvatarID);
+            Assert.Equal(AvatarDatas.GetAvatar(3).Description(), page.lbl_avatar_description.text);
+
+            // The age gate starts at 18 for a player who told none.
+            TestWorld.Tap(page.btn_select_age);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AgeVerification>() != null && gui.Get<GUI_AgeVerification>().inputEnabled));
+            GUI_AgeVerification age = gui.Get<GUI_AgeVerification>();
+            for (int i = 0; i < 6; i++)
+            {
+                TestWorld.Tap(age.btn_minus);
+                TestWorld.Step(2);
+            }
+            TestWorld.Tap(age.btn_ok);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AgeVerification>() == null));
+            Assert.Equal(12, User.Me.Age);
+            Assert.Empty(TestWorld.Exceptions);
+        }
+
+        [Fact]
+        public void ThePrestigeButtonOpensTheProfileOnItsPrestigeTab()
+        {
+            GUI_2D gui = NewPlayer();
+            TabScreen<GUI_MyProfile>(gui, 4);
+            gui.StartCoroutine(gui.OnPrestige());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile>() != null && gui.Get<GUI_MyProfile>().inputEnabled));
+            Assert.IsType<GUI_MyProfile_PrestigePage>(gui.Get<GUI_MyProfile>().GetActualPage);
+            Assert.Empty(TestWorld.Exceptions);
+        }
+    }
+}
