@@ -717,7 +717,10 @@ public class User : UserInfo
         return Me.SpeedUpTimer(tsd, sec);
     }
 
-    /// <summary>Each frame: brings the energies up to date and marks the timers that ran out.</summary>
+    /// <summary>
+    /// Each frame: brings the energies up to date and marks the timers that ran out; a bought car
+    /// or weapon is delivered when its timer runs out.
+    /// </summary>
     public static void CheckTimers()
     {
         if (_me == null)
@@ -726,7 +729,7 @@ public class User : UserInfo
             if (energy != null)
                 energy.Update();
         DateTime now = DailyBonus.GetNow();
-        foreach (TimerSaveData tsd in _me.TimerSaveDatas)
+        foreach (TimerSaveData tsd in _me.TimerSaveDatas.ToArray())
         {
             if (tsd != null && !tsd.isJustCompleted && tsd.EndDate <= now)
             {
@@ -735,17 +738,57 @@ public class User : UserInfo
                 GUI_MainMenu mm = GUI_2D.Instance.Get<GUI_MainMenu>();
                 if (mm != null)
                     mm.RefreshAttentions();
+                if (tsd.type == eTimerType.car || tsd.type == eTimerType.weapon || tsd.type == eTimerType.car_part)
+                    Deliver(tsd);
             }
         }
     }
 
-    /// <summary>Ends a timer (ran out or claimed): it is removed and the player is saved. An
-    /// expedition that succeeded pays its location's mystery-box reward and shows it; one that
-    /// failed says so.</summary>
+    /// <summary>
+    /// The server adds the car, weapon or installed car part (vehicle id, part id2) with its
+    /// prestige; the timer ends once it is there.
+    /// </summary>
+    private static void Deliver(TimerSaveData tsd)
+    {
+        DReward reward = new DReward();
+        if (tsd.type == eTimerType.car)
+        {
+            reward.AddItem(DVehicle.GetStock(tsd.id), 1);
+            Me.Inventory.AddReward(reward, 0, VehicleDatas.GetVehicleDatas(tsd.id).prestigePoint, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, eRewardType.AddVehicle);
+        }
+        else if (tsd.type == eTimerType.weapon)
+        {
+            reward.AddItem(DWeapon.GetStock(tsd.id), 1);
+            Me.Inventory.AddReward(reward, 0, WeaponDatas.GetDatas(tsd.id).prestigePoint, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, eRewardType.AddWeapon);
+        }
+        else
+        {
+            reward.AddItem(new DPart(tsd.id, tsd.id2), 1);
+            PartDatas part = PartDatas.GetPartData(tsd.id, tsd.id2);
+            Me.Inventory.AddReward(reward, 0, part != null ? part.prestigePoint : 0, p => OnDelivered(tsd, p), Me.Inventory.OnAddRewardFailed, eRewardType.AddPart);
+        }
+    }
+
+    private static IEnumerator OnDelivered(TimerSaveData tsd, object[] p)
+    {
+        yield return CompleteTimer(tsd, false);
+        yield return Me.Inventory.OnAddRewardSuccess(p);
+    }
+
+    /// <summary>
+    /// Ends a timer (ran out or claimed): a forge slot's converted items are granted with their
+    /// prestige; the timer is removed and the player is saved. An expedition that succeeded pays
+    /// its location's mystery-box reward and shows it; one that failed says so.
+    /// </summary>
     public static IEnumerator CompleteTimer(TimerSaveData tsd, bool needSound)
     {
         if (tsd == null)
             yield break;
+        if (TimerManager.timerCategories[eTimerType.forge].Contains(tsd.type))
+        {
+            IForgeableItem forged = ItemDatas.GetForgeableItem(tsd);
+            Me.Inventory.AddReward(forged.GetConvertTo(), 0, forged.GetPrestigePoint(), Me.Inventory.OnAddRewardSuccess, Me.Inventory.OnAddRewardFailed, eRewardType.CompleteConvertToken);
+        }
         if (needSound)
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Timer_Start_01);
         if (tsd.isJustCompleted && completeTimerCount > 0)

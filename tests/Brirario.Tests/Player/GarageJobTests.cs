@@ -1,0 +1,313 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Player
+{
+    // G12-G20, G28-G29 as far as the player's inventory and prices go: what a screen's button runs, paid from the
+    // player's own amounts, refused when they fall short, and kept by the server.
+    public class GarageJobTests
+    {
+        static UserInventory Inventory
+        {
+            get { return User.Me.Inventory; }
+        }
+
+        static DReward Of(eItemID item, int amount)
+        {
+            return Of(new DItem(item), amount);
+        }
+
+        static DReward Of(DItem item, int amount)
+        {
+            DReward reward = new DReward();
+            reward.AddItem(item, amount);
+            return reward;
+        }
+
+        /// <summary>Brings what the player holds of an item to the amount, spent or granted as the server does it.</summary>
+        static void Hold(eItemID item, int amount)
+        {
+            int held = Inventory.Get(item);
+            if (held < amount)
+                Grant(Of(item, amount - held));
+            else if (held > amount)
+            {
+                bool paid = false;
+                Inventory.ConsumeItem(Of(item, held - amount), p => Done(() => paid = true), null, "test");
+                Assert.True(TestWorld.StepUntil(() => paid));
+            }
+        }
+
+        static IEnumerator Done(System.Action done)
+        {
+            done();
+            yield break;
+        }
+
+        /// <summary>Grants a reward as the server grants it and waits for the new amounts.</summary>
+        static void Grant(DReward reward)
+        {
+            bool granted = false;
+            Inventory.AddReward(reward, 0, 0, p => Done(() => granted = true), null, eRewardType.GamelogicReward);
+            Assert.True(TestWorld.StepUntil(() => granted));
+        }
+
+        [Fact]
+        public void AFuelUpgradeIsPaidFromThePlayersItemsAndRefusedWhenTheyFallShort()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            DVehicle car = User.Me.Vehicle;
+            DReward price = car.Data.GetFuelUpgradeRequirement(car.evolveLevel)[1];
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+            GUI_Upgrade_Component fuel = GUI_Upgrade_Component.Instantiate(GUI_Upgrade_Component.eUpgradeType.car_fuel, gui.transform);
+            Transform button = fuel.generalDatas.btn_upgrade.btn;
+            string upgrade = ProgressJobTests.Path(button);
+            TestWorld.Step();
+
+            // Locked until the first level is done.
+            EngineHost.Tap(upgrade);
+            TestWorld.Step(10);
+            Assert.Equal(0, User.Me.Vehicle.fuelLevel);
+            User.Me.ActualMissionLevel[eTier.tier1] = 2;
+            fuel.Refresh();
+
+            // One coin short of the price: the not-enough-cash popup, nothing paid.
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
+            EngineHost.Tap(upgrade);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            Assert.Equal(0, User.Me.Vehicle.fuelLevel);
+            Assert.Equal(price.GetItemAmount(eItemID.coin) - 1, Inventory.Get(eItemID.coin));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() == null));
+
+            Grant(Of(eItemID.coin, 1));
+            EngineHost.Tap(upgrade);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Upgrade_Completed>() != null && gui.Get<GUI_Upgrade_Completed>().inputEnabled));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Upgrade_Completed>().btn_continue));
+            Assert.True(TestWorld.StepUntil(() => !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress));
+            Assert.Equal(1, User.Me.Vehicle.fuelLevel);
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + car.Data.GetFuelUpgradePrestigePoint(car.evolveLevel, 1)));
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Assert.Equal(0, Inventory.Get(item.Key.ItemID));
+
+            // The server kept the new level.
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.Equal(1, User.Me.Inventory.GetVehicle(car.VehicleID).fuelLevel);
+        }
+
+        [Fact]
+        public void ABoughtWeaponIsPaidRefusedWhenShortAndArrivesWhenItsTimerRunsOut()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            WeaponDatas gun = WeaponDatas.GetDatas(2002);
+            Assert.False(Inventory.HasWeapon(gun.partID));
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+            User.Me.SelectedWeapon = gun.partID;
+            GUI_Weapons_BuyGun buy = new GameObject("GUI_Weapons_BuyGun").AddComponent<GUI_Weapons_BuyGun>();
+
+            // One coin short of the price: the not-enough-cash popup, nothing paid and no timer.
+            foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
+                Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
+            gui.StartCoroutine(buy.OnBuy());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            Assert.Null(User.GetTimerSaveData(eTimerType.weapon));
+            Assert.Equal(gun.Requirement.GetItemAmount(eItemID.coin) - 1, Inventory.Get(eItemID.coin));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+
+            Grant(Of(eItemID.coin, 1));
+            gui.StartCoroutine(buy.OnBuy());
+            Assert.True(TestWorld.StepUntil(() => User.GetTimerSaveData(eTimerType.weapon) != null));
+            foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
+                Assert.Equal(0, Inventory.Get(item.Key.ItemID));
+            Assert.False(Inventory.HasWeapon(gun.partID));
+
+            // The timer runs out: the weapon arrives with its prestige, and the timer ends.
+            User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(gun.timer + 1));
+            Assert.True(TestWorld.StepUntil(() => Inventory.HasWeapon(gun.partID) && User.GetTimerSaveData(eTimerType.weapon) == null));
+            Assert.Equal(prestige + gun.prestigePoint, Inventory.Get(eItemID.prestigePoint));
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.True(Inventory.HasWeapon(gun.partID));
+        }
+
+        [Fact]
+        public void ForgingTakesTheTokensAndCoinsAndTheClaimGrantsTheConvertedItem()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            IForgeableItem forgeable = ItemDatas.GetForgeableItemByFromItem(new DItem(eItemID.token_vehicle_bronze));
+            KeyValuePair<DItem, int> from = forgeable.GetConvertFrom().GetFirstItem();
+            KeyValuePair<DItem, int> to = forgeable.GetConvertTo().GetFirstItem();
+            Hold(from.Key.ItemID, from.Value - 1);
+            Hold(eItemID.coin, forgeable.GetPriceCoin());
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+
+            // One token short: the warning, nothing paid and no forge timer.
+            gui.StartCoroutine(gui.ShowIE<GUI_ForgeStart>(forgeable, 0));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_ForgeStart>() != null && gui.Get<GUI_ForgeStart>().inputEnabled));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_ForgeStart>().btn_forge_start));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughPopup>() != null));
+            Assert.Null(User.GetTimerSaveData(eTimerType.forge));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughPopup>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughPopup>() == null && gui.Get<GUI_ForgeStart>().inputEnabled));
+
+            Grant(Of(from.Key.ItemID, 1));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_ForgeStart>().btn_forge_start));
+            Assert.True(TestWorld.StepUntil(() => User.GetTimerSaveData(eTimerType.forge) != null));
+            Assert.Equal(0, Inventory.Get(from.Key.ItemID));
+            Assert.Equal(0, Inventory.Get(eItemID.coin));
+
+            // The slot's claim once the time is up.
+            int owned = Inventory.Get(to.Key);
+            User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(forgeable.GetTimeToForge() + 1));
+            gui.StartCoroutine(User.CompleteTimer(User.GetTimerSaveData(eTimerType.forge), true));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(to.Key) == owned + to.Value));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + forgeable.GetPrestigePoint()));
+            Assert.Null(User.GetTimerSaveData(eTimerType.forge));
+        }
+
+        [Fact]
+        public void AnItemSocketedIntoTheCarLeavesTheInventoryAndOneNotHeldIsRefused()
+        {
+            ProgressJobTests.NewPlayer();
+            DItem socket = new DItem((eItemID)2401, 1); // balance: a general socket item
+            Grant(Of(socket, 1));
+            int car = User.Me.SelectedVehicle;
+            bool socketed = false;
+            int failed = 0;
+            System.Action onSuccess = () => socketed = true;
+            System.Action<int> onFailed = e => failed = e;
+            Inventory.OnAddModifierSuccess += onSuccess;
+            Inventory.OnAddModifierFailed += onFailed;
+            try
+            {
+                Inventory.AddModifierToVehicleSlot(car, 0, socket, eRewardType.AddModifierToVehicle);
+                Assert.True(TestWorld.StepUntil(() => socketed));
+                Assert.Equal(socket.ItemID, Inventory.GetVehicle(car).GetModifier(0).ItemID);
+                Assert.Equal(0, Inventory.Get(socket));
+
+                Inventory.AddModifierToVehicleSlot(car, 1, socket, eRewardType.AddModifierToVehicle);
+                Assert.True(TestWorld.StepUntil(() => failed != 0));
+                Assert.Null(Inventory.GetVehicle(car).GetModifier(1));
+            }
+            finally
+            {
+                Inventory.OnAddModifierSuccess -= onSuccess;
+                Inventory.OnAddModifierFailed -= onFailed;
+            }
+
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.Equal(socket.ItemID, Inventory.GetVehicle(car).GetModifier(0).ItemID);
+        }
+
+        [Fact]
+        public void TheAmmoButtonBuysAMagazineAtTheWeaponsPriceAndIsRefusedWhenShort()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            WeaponDatas gun = WeaponDatas.GetDatas(User.Me.SelectedWeapon);
+            DReward price = gun.AmmoData.GetBuyPrice();
+            KeyValuePair<DItem, int> cost = price.GetFirstItem();
+            int ammo = Inventory.Get(gun.ammoID);
+            GUI_Upgrade_Component magazine = GUI_Upgrade_Component.Instantiate(GUI_Upgrade_Component.eUpgradeType.ammo, gui.transform);
+            string buy = ProgressJobTests.Path(magazine.general2Datas.btn_upgrade.btn);
+            TestWorld.Step();
+
+            Hold(cost.Key.ItemID, cost.Value - 1);
+            EngineHost.Tap(buy);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null || gui.Get<GUI_NotEnoughGoldPopup>() != null));
+            Assert.Equal(ammo, Inventory.Get(gun.ammoID));
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughGoldPopup>());
+            TestWorld.Step(30);
+
+            Grant(Of(cost.Key.ItemID, 1));
+            EngineHost.Tap(buy);
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(gun.ammoID) == ammo + 1 && !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress));
+            Assert.Equal(0, Inventory.Get(cost.Key.ItemID));
+        }
+
+        [Fact]
+        public void ACarEvolvesOnlyWithItsUpgradesMaxedAndThePricePaid()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            DVehicle car = User.Me.Vehicle;
+            DReward price = car.Data.GetEvolveRequirement(0);
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
+            GameObject pageObject = new GameObject("GUI_Garage_CarUpgrade");
+            pageObject.SetActive(false);
+            GUI_Garage_CarUpgrade page = pageObject.AddComponent<GUI_Garage_CarUpgrade>();
+            // The five level pips of fuel and of armour.
+            page.fuelSprites = new List<ZZSprite>();
+            page.armorSprites = new List<ZZSprite>();
+            for (int i = 0; i < 5; i++)
+            {
+                page.fuelSprites.Add(new GameObject("fuel" + i).AddComponent<ZZSprite>());
+                page.armorSprites.Add(new GameObject("armor" + i).AddComponent<ZZSprite>());
+            }
+            pageObject.SetActive(true);
+            page.inputEnabled = true;
+            TestWorld.Step();
+
+            // Locked while fuel and armour are below their last level: only the explaining popup.
+            gui.StartCoroutine(page.OnEvolve());
+            TestWorld.Step(10);
+            Assert.Equal(0, car.evolveLevel);
+
+            // Fuel and armour at their last level, as the server keeps them.
+            car.fuelLevel = car.Data.GetFuelUpgradeValues(0).Count - 1;
+            car.armorLevel = car.Data.GetArmorUpgradeValues(0).Count - 1;
+            bool updated = false;
+            Inventory.UpdateVehicle(Of(car, 1), p => Done(() => updated = true), null);
+            Assert.True(TestWorld.StepUntil(() => updated));
+            page.Refresh();
+
+            // One coin short: the not-enough-cash popup, nothing paid.
+            gui.StartCoroutine(page.OnEvolve());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            Assert.Equal(0, User.Me.Vehicle.evolveLevel);
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() == null && page.inputEnabled));
+
+            Grant(Of(eItemID.coin, 1));
+            gui.StartCoroutine(page.OnEvolve());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Evolve_Car>() != null && gui.Get<GUI_Evolve_Car>().inputEnabled));
+            Assert.Equal(1, User.Me.Vehicle.evolveLevel);
+            Assert.Equal(0, User.Me.Vehicle.fuelLevel);
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Evolve_Car>().btn_ok));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + car.Data.GetEvolvePrestigePoint(0)));
+            foreach (KeyValuePair<DItem, int> item in price.Items)
+                Assert.Equal(0, Inventory.Get(item.Key.ItemID));
+
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.Equal(1, Inventory.GetVehicle(car.VehicleID).evolveLevel);
+        }
+
+        [Fact]
+        public void ABoughtCarPartIsInstalledWhenItsTimerRunsOut()
+        {
+            ProgressJobTests.NewPlayer();
+            int car = User.Me.SelectedVehicle;
+            PartDatas part = PartDatas.partdatas[car].Find(p => !Inventory.HasPart(car, p.partID));
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+
+            // The customization screen's purchase starts the install timer; it runs out.
+            User.AddTimer(new TimerSaveData(eTimerType.car_part, car, part.partID, 60f, System.DateTime.Now.AddSeconds(60).Ticks), false);
+            TestWorld.Step(3);
+            Assert.False(Inventory.HasPart(car, part.partID));
+            User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(61));
+            Assert.True(TestWorld.StepUntil(() => Inventory.HasPart(car, part.partID) && User.GetTimerSaveData(eTimerType.car_part) == null));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + part.prestigePoint));
+
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.True(Inventory.HasPart(car, part.partID));
+        }
+    }
+}
