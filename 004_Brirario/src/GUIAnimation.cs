@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Coroutine tweens of the GUI objects, run one step per frame. The speed arguments are in
-/// animations per second (5 means 0.2 s).
+/// animations per second (5 means 0.2 s), on unscaled time: the pause and tutorial screens animate
+/// while the run is stopped.
 /// </summary>
 public static class GUIAnimation
 {
@@ -103,7 +104,7 @@ public static class GUIAnimation
 		while (t < 1f)
 		{
 			if (go == null) yield break;
-			t = Mathf.Clamp01(t + Time.deltaTime * speed);
+			t = Mathf.Clamp01(t + Time.unscaledDeltaTime * speed);
 			float k = easeOut ? 1f - (1f - t) * (1f - t) : t * t;
 			Vector3 pos = Vector3.Lerp(from, to, k);
 			if (space == Space.World) go.transform.position = pos; else go.transform.localPosition = pos;
@@ -122,7 +123,7 @@ public static class GUIAnimation
 		while (t < 1f)
 		{
 			if (go == null) yield break;
-			t = Mathf.Clamp01(t + Time.deltaTime * speed);
+			t = Mathf.Clamp01(t + Time.unscaledDeltaTime * speed);
 			go.transform.localScale = Vector3.Lerp(from, to, t);
 			yield return null;
 		}
@@ -139,7 +140,7 @@ public static class GUIAnimation
 		while (t < 1f)
 		{
 			if (go == null) yield break;
-			t = Mathf.Clamp01(t + Time.deltaTime * speed);
+			t = Mathf.Clamp01(t + Time.unscaledDeltaTime * speed);
 			float s = strength * (1f - t);
 			go.transform.localPosition = start + new Vector3(Random.Range(-s, s), Random.Range(-s, s), 0);
 			yield return null;
@@ -158,7 +159,7 @@ public static class GUIAnimation
 		while (t < duration)
 		{
 			if (go == null) yield break;
-			t += Time.deltaTime;
+			t += Time.unscaledDeltaTime;
 			go.transform.localScale = scale * (1f + 0.1f * Mathf.Sin(t * Mathf.PI * 2f));
 			yield return null;
 		}
@@ -181,7 +182,7 @@ public static class GUIAnimation
 		while (t < duration)
 		{
 			if (lbl == null) yield break;
-			t += Time.deltaTime;
+			t += Time.unscaledDeltaTime;
 			int shown = start + (int)(change * Mathf.Clamp01(t / duration));
 			if (minStep > 1) shown -= (shown - start) % minStep;
 			lbl.SetText(Util.FormatCash(shown));

@@ -735,8 +735,17 @@ public class GUI_2D : MonoBehaviour
 		CGame.SetLevel(eLevel.Mission);
 	}
 
+	/// <summary>
+	/// After the car (and gun) is chosen: a story or car-series level opens its start screen, whose
+	/// Start spends the energy; the other modes start at once.
+	/// </summary>
 	public IEnumerator OnStartGame(GameMode gameMode)
 	{
+		if (gameMode.LevelMode == eLevelMode.level)
+		{
+			yield return StartCoroutine(ShowIE<GUI_StartGame_Story>(gameMode.tier, gameMode.levelID));
+			yield break;
+		}
 		yield return StartCoroutine(StartGame(gameMode));
 	}
 

@@ -332,6 +332,7 @@ public class GameLogic : MonoBehaviour
             case eState.paused:
                 Time.timeScale = 0;
                 if (vehicle != null) vehicle.StopWeapons();
+                GUI_2D.Instance.Show<GUI_Pause>();
                 break;
 
             case eState.inprogress:

@@ -11,7 +11,7 @@ namespace Brirario.Tests.Gameplay
     public class RunTests
     {
         // What a scene with CGame held: the main camera, CGame with the run's prefab and the car prefab in its storage.
-        static CGame SceneObjects()
+        internal static CGame SceneObjects()
         {
             GameObject cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
@@ -36,7 +36,7 @@ namespace Brirario.Tests.Gameplay
 
         // Connected, with the objects the menus run on; a player whose in-run tutorials (which stop
         // time until tapped) are done.
-        static void Connect()
+        internal static void Connect()
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
@@ -63,7 +63,7 @@ namespace Brirario.Tests.Gameplay
         }
 
         // The start screen shows, then its Start button's handler runs; the run is then under way.
-        static GameLogic Start(IEnumerator show, Func<IEnumerator> onStart)
+        internal static GameLogic Start(IEnumerator show, Func<IEnumerator> onStart)
         {
             GUI_2D.Instance.StartCoroutine(show);
             TestWorld.Step(30);
@@ -75,13 +75,13 @@ namespace Brirario.Tests.Gameplay
         }
 
         // A page of the events screen's tabs, as its tab makes it.
-        static T Page<T>() where T : GUI_TabPage
+        internal static T Page<T>() where T : GUI_TabPage
         {
             return new GameObject(typeof(T).Name).AddComponent<T>();
         }
 
         // Frames until the condition holds (a run of a full tank is some 3000 frames).
-        static bool Drive(Func<bool> until)
+        internal static bool Drive(Func<bool> until)
         {
             for (int i = 0; i < 4000 && !until(); i++)
                 TestWorld.Step();
@@ -282,7 +282,7 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal((int)(run.Score * GameLogic.CASH_PER_SCORE * gm.GetCashMultiplier()), run.CreateResult().CashReward_score);
         }
 
-        static string Path(Transform t)
+        internal static string Path(Transform t)
         {
             return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
         }

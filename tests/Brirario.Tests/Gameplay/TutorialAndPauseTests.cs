@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Brirario.Tests.Gameplay
+{
+    // The tutorials, the car series and the in-run helpers (pause, revive, skip), on the runs of RunTests.
+    public class TutorialAndPauseTests
+    {
+        [Fact]
+        public void WelcomeTutorialShowsItsPopupAndTheFirstStartCompletesIt()
+        {
+            RunTests.Connect();
+            Assert.Equal(MenuTutorial.eID.none, User.Me.ActualTutorialId);
+
+            MenuTutorial.CheckTutorialsAfterLevelUp();
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_WelcomePopup>() != null, 60));
+            Assert.Equal(MenuTutorial.eID.welcome, User.Me.ActualTutorialId);
+            Assert.Equal((int)MenuTutorial.eID.welcome, PlayerPrefs.GetInt("ACTT", 0));
+            TestWorld.Step(30);
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_WelcomePopup>().btn_ok);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_WelcomePopup>() == null, 60));
+
+            // The first story start ends the welcome tutorial.
+            RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            Assert.True(User.Me.IsCompletedTutorial(MenuTutorial.eID.welcome));
+            Assert.Equal(MenuTutorial.eID.none, User.Me.ActualTutorialId);
+            Assert.Equal(0, PlayerPrefs.GetInt("ACTT", -1));
+        }
+
+        [Fact]
+        public void ControlsTutorialStopsTheFirstRunUntilItsOkIsTapped()
+        {
+            RunTests.Connect();
+            User.Me.RemoveTutorial(MenuTutorial.eID.controls);
+            GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_TutorialIngame>() != null, 200));
+            Assert.Equal(MenuTutorial.eID.controls, User.Me.ActualTutorialId);
+            Assert.True(TestWorld.StepUntil(() => Time.timeScale == 0, 400));
+            TestWorld.Step();
+            float distance = run.Distance;
+            TestWorld.Step(30);
+            Assert.Equal(distance, run.Distance);
+
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_TutorialIngame>().btn_ok);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_TutorialIngame>() == null, 200));
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(User.Me.IsCompletedTutorial(MenuTutorial.eID.controls));
+            Assert.Equal(MenuTutorial.eID.none, User.Me.ActualTutorialId);
+            TestWorld.Step(30);
+            Assert.True(run.Distance > distance);
+        }
+
+        [Fact]
+        public void CarSeriesListsTheSeriesOfItsCarAndStartsItsLevel()
+        {
+            RunTests.Connect();
+            // What the prefabs held: the level list's touch area, a level card's animation, a gun card's sockets.
+            GUI_Story_Tier tierScreen = Resources.Load<GUI_Story_Tier>("GUI_Story_Tier");
+            tierScreen.scrollList.gameObject.AddComponent<BoxCollider2D>();
+            tierScreen.pStoryLevel.gameObject.AddComponent<Animation>();
+            GUI_BattleCard_Weapon gunCard = CGame.Instance.storage.pBattleCardWeapon;
+            gunCard.weaponSocketSlots = new GUI_ItemDisplaySlot[3];
+            for (int i = 0; i < gunCard.weaponSocketSlots.Length; i++)
+                gunCard.weaponSocketSlots[i] = new GameObject("socket" + i).AddComponent<GUI_ItemDisplaySlot>();
+            // A player who reached the car series owns a gun.
+            User.Me.Inventory.AddWeapon(2001);
+            GUI_Story_CarChaptersPage page = RunTests.Page<GUI_Story_CarChaptersPage>();
+            GUI_2D.Instance.StartCoroutine(page.Show());
+            TestWorld.Step(30);
+            GUI_Story_Tier_Panel card = page.GetPanel((eTier)203);
+            Assert.NotNull(card);
+
+            TestWorld.Tap(card.btnBgr);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Story_Tier>() != null, 120));
+            TestWorld.Step(30);
+            GUI_Story_Level_Panel level = GUI_2D.Instance.Get<GUI_Story_Tier>().storyLevels[0];
+            GUI_2D.Instance.StartCoroutine(level.OnStart());
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_WeaponSelect_Popup>() != null, 120));
+
+            // The gun chosen, its start screen spends the series' energy and the run is on that level.
+            int energy = User.Energy_Story.GetEnergies();
+            TestWorld.Step(30);
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.Get<GUI_WeaponSelect_Popup>().OnContinue());
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_StartGame_Story>() != null, 120), string.Join("\n----\n", TestWorld.Exceptions.FindAll(e => !e.Contains("InfoPanel"))));
+            GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>((eTier)203, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            Assert.Equal((eTier)203, run.gameMode.tier);
+            Assert.Equal(energy - run.gameMode.Energy, User.Energy_Story.GetEnergies());
+        }
+
+        [Fact]
+        public void PauseStopsTimeResumeGoesOnAndGarageCancelsTheRun()
+        {
+            RunTests.Connect();
+            GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            TestWorld.Step(30);
+
+            run.hud.OnPause();
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Pause>() != null, 60));
+            Assert.Equal(0f, Time.timeScale);
+            float distance = run.Distance;
+            TestWorld.Step(30);
+            Assert.Equal(distance, run.Distance);
+
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_Pause>().btn_resume);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Pause>() == null, 60));
+            Assert.Equal(GameLogic.eState.inprogress, run.State);
+            TestWorld.Step(30);
+            Assert.True(run.Distance > distance);
+
+            run.hud.OnPause();
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Pause>() != null, 60));
+            TestWorld.Step(10);
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_Pause>().btn_garage);
+            Assert.True(TestWorld.StepUntil(() => GameLogic.Instance == null, 120));
+            Assert.Equal(1f, Time.timeScale);
+        }
+    }
+}
