@@ -40,6 +40,8 @@ public class GameLogic : MonoBehaviour
     /// Seconds a dead car may coast before the run ends anyway.
     /// </summary>
     public const float END_DELAY = 3f;
+    /// <summary>Gold a revive costs (the revive screen's gold option), no balance row giving one.</summary>
+    public const int REVIVE_GOLD = 10;
 
     public static GameLogic Instance;
 
@@ -64,6 +66,7 @@ public class GameLogic : MonoBehaviour
     public bool startPVPAnim = false;
 
     private eState state = eState.uninitialized;
+    private bool reviveOffered;
     private float distance;
     private float distanceReal;
     private float startZ;
@@ -260,6 +263,7 @@ public class GameLogic : MonoBehaviour
         distance = 0;
         distanceReal = 0;
         _reviveCount = 0;
+        reviveOffered = false;
         usedWeaponThisRound = false;
 
         float startPoint = gameMode is Level ? ((Level)gameMode).startPoint : gameMode is GMTurret ? ((GMTurret)gameMode).startPoint : 0;
@@ -417,12 +421,14 @@ public class GameLogic : MonoBehaviour
                 ChangeState(eState.endedFuel);
             }
         }
-        else if ((state == eState.endedFuel || state == eState.endedArmor) && !isEnded)
+        else if ((state == eState.endedFuel || state == eState.endedArmor) && !isEnded && !reviveOffered)
         {
-            // The dead car coasts to a stop first.
+            // The dead car coasts to a stop first; then a revive is offered, and the run ends when
+            // the revive screen's countdown runs out (GUI_Revive).
             if (vehicle.vehiclePhysics.currentSpeed <= 0.2f || Time.time - diedAt > END_DELAY)
             {
-                OnEndGame();
+                reviveOffered = true;
+                GUI_2D.Instance.Show<GUI_Revive>(gameMode, REVIVE_GOLD, state);
             }
         }
     }
@@ -607,6 +613,7 @@ public class GameLogic : MonoBehaviour
     public IEnumerator Revive(eState deathType, int fuel, int armor)
     {
         _reviveCount++;
+        reviveOffered = false;
         isEnded = false;
         diedAt = -1;
         endTime = -1;

@@ -52,7 +52,7 @@ namespace Brirario.Tests.Gameplay
             bool done = false;
             game.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
             Assert.True(TestWorld.StepUntil(() => done, 2000));
-            foreach (MenuTutorial.eID id in new[] { MenuTutorial.eID.controls, MenuTutorial.eID.beastmodeHelp, MenuTutorial.eID.weaponHelp, MenuTutorial.eID.combo, MenuTutorial.eID.turretMode })
+            foreach (MenuTutorial.eID id in new[] { MenuTutorial.eID.controls, MenuTutorial.eID.beastmodeHelp, MenuTutorial.eID.weaponHelp, MenuTutorial.eID.combo, MenuTutorial.eID.turretMode, MenuTutorial.eID.revive })
                 User.Me.ForceCompleteTutorial(id);
         }
 

@@ -83,7 +83,7 @@ namespace Brirario.Tests.Gameplay
             int energy = User.Energy_Story.GetEnergies();
             TestWorld.Step(30);
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.Get<GUI_WeaponSelect_Popup>().OnContinue());
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_StartGame_Story>() != null, 120), string.Join("\n----\n", TestWorld.Exceptions.FindAll(e => !e.Contains("InfoPanel"))));
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_StartGame_Story>() != null, 120), string.Join("\n----\n", TestWorld.Exceptions.FindAll(e => e.Contains("Revive"))));
             GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>((eTier)203, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
             Assert.Equal((eTier)203, run.gameMode.tier);
             Assert.Equal(energy - run.gameMode.Energy, User.Energy_Story.GetEnergies());
@@ -115,6 +115,74 @@ namespace Brirario.Tests.Gameplay
             TestWorld.Tap(GUI_2D.Instance.Get<GUI_Pause>().btn_garage);
             Assert.True(TestWorld.StepUntil(() => GameLogic.Instance == null, 120));
             Assert.Equal(1f, Time.timeScale);
+        }
+        // A story run whose tank is emptied: the car stops and the revive screen offers its options.
+        static GameLogic RunOutOfFuel()
+        {
+            // The screen's prefab named its option buttons apart.
+            GUI_Revive screen = Resources.Load<GUI_Revive>("GUI_Revive");
+            screen.compVideo.btn.name = "btn_video";
+            screen.compGold.btn.name = "btn_gold";
+            GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            run.vehicle._actualFuel = 0;
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Revive>() != null, 300));
+            Assert.Equal(GameLogic.eState.endedFuel, run.State);
+            TestWorld.Step(30);
+            return run;
+        }
+
+        static void GiveGold(int amount)
+        {
+            bool paid = false;
+            User.Me.Inventory.AddReward(new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.gold), amount } }), 0, 0, m => { paid = true; return null; }, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => paid, 300));
+        }
+
+        [Fact]
+        public void ReviveForGoldSpendsItAndTheRunGoesOnWithFuel()
+        {
+            RunTests.Connect();
+            GiveGold(100);
+            int gold = User.Me.Inventory.Get(eItemID.gold);
+            GameLogic run = RunOutOfFuel();
+
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_Revive>().compGold.btn);
+            Assert.True(TestWorld.StepUntil(() => run.State == GameLogic.eState.inprogress, 300));
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.gold) != gold, 300));
+            Assert.Equal(gold - GameLogic.REVIVE_GOLD, User.Me.Inventory.Get(eItemID.gold));
+            Assert.Equal(1, run._reviveCount);
+            Assert.True(run.vehicle._actualFuel > 0);
+            float distance = run.Distance;
+            TestWorld.Step(30);
+            Assert.True(run.Distance > distance);
+        }
+
+        [Fact]
+        public void ReviveIsRefusedWithoutEnoughGoldOrAVideoAndTheRunEnds()
+        {
+            RunTests.Connect();
+            // A player short of the revive's gold.
+            bool spent = false;
+            User.Me.Inventory.ConsumeItem(new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.gold), User.Me.Inventory.Get(eItemID.gold) - GameLogic.REVIVE_GOLD + 1 } }), p => { spent = true; return null; }, null, "test");
+            Assert.True(TestWorld.StepUntil(() => spent, 300));
+            int gold = User.Me.Inventory.Get(eItemID.gold);
+            GameLogic run = RunOutOfFuel();
+            GUI_Revive revive = GUI_2D.Instance.Get<GUI_Revive>();
+            Assert.True(revive.compGold.goDisabled.activeSelf);
+
+            TestWorld.Tap(revive.compGold.btn);
+            TestWorld.Step(10);
+            Assert.Equal(GameLogic.eState.endedFuel, run.State);
+            // The ads stand-in has no video: a warning instead.
+            TestWorld.Tap(revive.compVideo.btn);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_InfoPopup>() != null, 60));
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_InfoPopup>());
+
+            // The countdown runs out and the run ends.
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Results>() != null, 600));
+            Assert.Equal(GameLogic.eState.endedFuel, run.State);
+            Assert.Equal(0, run._reviveCount);
+            Assert.Equal(gold, User.Me.Inventory.Get(eItemID.gold));
         }
     }
 }
