@@ -474,13 +474,17 @@ public static class MissionSystem
     }
 
     /// <summary>
-    /// Completes mission idx of the level being played (paid for by the caller).
+    /// Completes mission idx of the level being played for the level's skipPrice in gold; false
+    /// when the player is short of it (the skip screen then offers gold).
     /// </summary>
     public static bool SkipMission(int idx)
     {
         GameMode gm = GetActualGameMode();
         if (gm == null || gm.missions == null || idx < 0 || idx >= gm.missions.Count || !gm.IsSkippableMission(idx))
             return false;
+        if (User.Me.Inventory.Get(eItemID.gold) < gm.skipPrice)
+            return false;
+        User.Me.Inventory.ConsumeItem(new DReward(new Dictionary<DItem, int> { { new DItem(eItemID.gold), gm.skipPrice } }), null, null, "SkipMission", gm.skipPrice);
 
         gm.missionParams[idx] = Mathf.Max(gm.missions[idx].paramReach, 1);
         gm.checkedNegativeMissions[idx] = false;
