@@ -210,8 +210,10 @@ public class GUI_2D : MonoBehaviour
 			gui = Create<T>();
 		}
 
+		// A tutorial's highlight leaves the screen under it taking input: the object it points at is
+		// tapped there.
 		GUI_Base previous = GetActualGUI();
-		if (previous != null) previous.inputEnabled = false;
+		if (previous != null && !(gui is GUI_MenuHighlight)) previous.inputEnabled = false;
 
 		guis.Add(gui);
 		CheckBackgrounds();

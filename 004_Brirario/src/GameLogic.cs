@@ -614,6 +614,7 @@ public class GameLogic : MonoBehaviour
     {
         _reviveCount++;
         reviveOffered = false;
+        GUI_2D.Instance.Close<GUI_Revive>();
         isEnded = false;
         diedAt = -1;
         endTime = -1;

@@ -123,6 +123,7 @@ namespace Brirario.Tests.Gameplay
             GUI_Revive screen = Resources.Load<GUI_Revive>("GUI_Revive");
             screen.compVideo.btn.name = "btn_video";
             screen.compGold.btn.name = "btn_gold";
+            screen.compTut.btn.name = "btn_tut";
             GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
             run.vehicle._actualFuel = 0;
             Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Revive>() != null, 300));
@@ -152,9 +153,57 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal(gold - GameLogic.REVIVE_GOLD, User.Me.Inventory.Get(eItemID.gold));
             Assert.Equal(1, run._reviveCount);
             Assert.True(run.vehicle._actualFuel > 0);
+            // The revive screen is gone; the run outlasts its countdown.
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Revive>() == null, 60));
             float distance = run.Distance;
-            TestWorld.Step(30);
+            TestWorld.Step(240);
+            Assert.Equal(GameLogic.eState.inprogress, run.State);
             Assert.True(run.Distance > distance);
+        }
+
+        [Fact]
+        public void FirstDeathIsRevivedFreeByTheReviveTutorial()
+        {
+            RunTests.Connect();
+            User.Me.RemoveTutorial(MenuTutorial.eID.revive);
+            int gold = User.Me.Inventory.Get(eItemID.gold);
+            GameLogic run = RunOutOfFuel();
+            GUI_Revive revive = GUI_2D.Instance.Get<GUI_Revive>();
+            Assert.True(revive.compTut.go.activeSelf);
+            Assert.False(revive.compGold.go.activeSelf);
+            Assert.True(TestWorld.StepUntil(() => User.Me.ActualTutorialId == MenuTutorial.eID.revive, 120));
+            // The countdown waits while the tutorial points at the free option.
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_MenuHighlight>() != null, 60));
+            TestWorld.Step(300);
+            Assert.Equal(GameLogic.eState.endedFuel, run.State);
+            Assert.NotNull(GUI_2D.Instance.Get<GUI_Revive>());
+
+            TestWorld.Tap(revive.compTut.btn);
+            Assert.True(TestWorld.StepUntil(() => run.State == GameLogic.eState.inprogress, 300));
+            Assert.True(User.Me.IsCompletedTutorial(MenuTutorial.eID.revive));
+            Assert.Equal(gold, User.Me.Inventory.Get(eItemID.gold));
+        }
+
+        [Fact]
+        public void AStepWhoseScreenIsNotOpenEndsItsTutorialAndARunningOneHoldsOthersBack()
+        {
+            RunTests.Connect();
+            MenuTutorial.CheckTutorialsAfterLevelUp();
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_WelcomePopup>() != null, 60));
+            TestWorld.Step(30);
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_WelcomePopup>().btn_ok);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_WelcomePopup>() == null, 60));
+
+            // While the welcome runs, the out-of-energy tutorial is not started.
+            MenuTutorial.Show(MenuTutorial.eID.outOfEnergy);
+            TestWorld.Step(10);
+            Assert.Equal(MenuTutorial.eID.welcome, User.Me.ActualTutorialId);
+            // Its next step points at the main menu's story button; with no main menu the welcome ends.
+            MenuTutorial.Show(MenuTutorial.eID.welcome, 1);
+            TestWorld.Step(10);
+            Assert.Null(GUI_2D.Instance.Get<GUI_MenuHighlight>());
+            Assert.True(User.Me.IsCompletedTutorial(MenuTutorial.eID.welcome));
+            Assert.Equal(MenuTutorial.eID.none, User.Me.ActualTutorialId);
         }
 
         [Fact]
