@@ -39,6 +39,8 @@ namespace Brirario.Tests.Gameplay
         internal static void Connect()
         {
             TestWorld.StartServer();
+            // An earlier test's run finishes what it sent the server before this player starts.
+            TestWorld.StepUntil(() => false, 25);
             TestWorld.NewEngine();
             GameLogic.Instance = null;  // an earlier test's run went with its engine
             EngineHost.RegisterScene((int)eLevel.Mission, "Endless", s => SceneObjects());
@@ -52,6 +54,8 @@ namespace Brirario.Tests.Gameplay
             bool done = false;
             game.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
             Assert.True(TestWorld.StepUntil(() => done, 2000));
+            // A new account's starting items have been taken by the server (a later reply would undo a reward given now).
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
             foreach (MenuTutorial.eID id in new[] { MenuTutorial.eID.controls, MenuTutorial.eID.beastmodeHelp, MenuTutorial.eID.weaponHelp, MenuTutorial.eID.combo, MenuTutorial.eID.turretMode, MenuTutorial.eID.revive })
                 User.Me.ForceCompleteTutorial(id);
         }
