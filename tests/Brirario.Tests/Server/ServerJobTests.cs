@@ -26,6 +26,8 @@ namespace Brirario.Tests.Server
             bool connected = false;
             CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));
             Assert.True(TestWorld.StepUntil(() => connected));
+            // A new account's starting items have been taken by the server (a later reply would undo what a test spends now).
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
         }
 
         static IEnumerator Then(IEnumerator first, System.Action done)
