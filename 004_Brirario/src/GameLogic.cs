@@ -37,7 +37,7 @@ public class GameLogic : MonoBehaviour
     public const int CASH_PER_KILL = 5;
     public const int CASH_PER_COIN = 10;
     /// <summary>
-    /// Seconds a dead car may coast before the run ends anyway.
+    /// Seconds a dead car may coast before the revive is offered anyway.
     /// </summary>
     public const float END_DELAY = 3f;
     /// <summary>Gold a revive costs (the revive screen's gold option), no balance row giving one.</summary>
