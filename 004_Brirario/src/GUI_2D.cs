@@ -210,8 +210,10 @@ public class GUI_2D : MonoBehaviour
 			gui = Create<T>();
 		}
 
+		// A tutorial's highlight leaves the screen under it taking input: the object it points at is
+		// tapped there.
 		GUI_Base previous = GetActualGUI();
-		if (previous != null) previous.inputEnabled = false;
+		if (previous != null && !(gui is GUI_MenuHighlight)) previous.inputEnabled = false;
 
 		guis.Add(gui);
 		CheckBackgrounds();
@@ -735,8 +737,17 @@ public class GUI_2D : MonoBehaviour
 		CGame.SetLevel(eLevel.Mission);
 	}
 
+	/// <summary>
+	/// After the car (and gun) is chosen: a story or car-series level opens its start screen, whose
+	/// Start spends the energy; the other modes start at once.
+	/// </summary>
 	public IEnumerator OnStartGame(GameMode gameMode)
 	{
+		if (gameMode.LevelMode == eLevelMode.level)
+		{
+			yield return StartCoroutine(ShowIE<GUI_StartGame_Story>(gameMode.tier, gameMode.levelID));
+			yield break;
+		}
 		yield return StartCoroutine(StartGame(gameMode));
 	}
 

@@ -11,7 +11,7 @@ namespace Brirario.Tests.Gameplay
     public class RunTests
     {
         // What a scene with CGame held: the main camera, CGame with the run's prefab and the car prefab in its storage.
-        static CGame SceneObjects()
+        internal static CGame SceneObjects()
         {
             GameObject cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
@@ -36,9 +36,11 @@ namespace Brirario.Tests.Gameplay
 
         // Connected, with the objects the menus run on; a player whose in-run tutorials (which stop
         // time until tapped) are done.
-        static void Connect()
+        internal static void Connect()
         {
             TestWorld.StartServer();
+            // An earlier test's run finishes what it sent the server before this player starts.
+            TestWorld.StepUntil(() => false, 25);
             TestWorld.NewEngine();
             GameLogic.Instance = null;  // an earlier test's run went with its engine
             EngineHost.RegisterScene((int)eLevel.Mission, "Endless", s => SceneObjects());
@@ -52,7 +54,9 @@ namespace Brirario.Tests.Gameplay
             bool done = false;
             game.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
             Assert.True(TestWorld.StepUntil(() => done, 2000));
-            foreach (MenuTutorial.eID id in new[] { MenuTutorial.eID.controls, MenuTutorial.eID.beastmodeHelp, MenuTutorial.eID.weaponHelp, MenuTutorial.eID.combo, MenuTutorial.eID.turretMode })
+            // A new account's starting items have been taken by the server (a later reply would undo a reward given now).
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
+            foreach (MenuTutorial.eID id in new[] { MenuTutorial.eID.controls, MenuTutorial.eID.beastmodeHelp, MenuTutorial.eID.weaponHelp, MenuTutorial.eID.combo, MenuTutorial.eID.turretMode, MenuTutorial.eID.revive })
                 User.Me.ForceCompleteTutorial(id);
         }
 
@@ -63,7 +67,7 @@ namespace Brirario.Tests.Gameplay
         }
 
         // The start screen shows, then its Start button's handler runs; the run is then under way.
-        static GameLogic Start(IEnumerator show, Func<IEnumerator> onStart)
+        internal static GameLogic Start(IEnumerator show, Func<IEnumerator> onStart)
         {
             GUI_2D.Instance.StartCoroutine(show);
             TestWorld.Step(30);
@@ -75,13 +79,13 @@ namespace Brirario.Tests.Gameplay
         }
 
         // A page of the events screen's tabs, as its tab makes it.
-        static T Page<T>() where T : GUI_TabPage
+        internal static T Page<T>() where T : GUI_TabPage
         {
             return new GameObject(typeof(T).Name).AddComponent<T>();
         }
 
         // Frames until the condition holds (a run of a full tank is some 3000 frames).
-        static bool Drive(Func<bool> until)
+        internal static bool Drive(Func<bool> until)
         {
             for (int i = 0; i < 4000 && !until(); i++)
                 TestWorld.Step();
@@ -282,7 +286,7 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal((int)(run.Score * GameLogic.CASH_PER_SCORE * gm.GetCashMultiplier()), run.CreateResult().CashReward_score);
         }
 
-        static string Path(Transform t)
+        internal static string Path(Transform t)
         {
             return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
         }

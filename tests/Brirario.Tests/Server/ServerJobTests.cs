@@ -26,8 +26,14 @@ namespace Brirario.Tests.Server
             bool connected = false;
             CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));
             Assert.True(TestWorld.StepUntil(() => connected));
-            // A new account's starting items come back after the login has finished.
+            // A new account uploads its local inventory after the login has finished; the server answers requests
+            // in any order, so a test's own request waits until that upload is through.
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.gold) > 0));
+            for (int i = 0; i < 50; i++)
+            {
+                TestWorld.Step();
+                System.Threading.Thread.Sleep(5);
+            }
         }
 
         static IEnumerator Then(IEnumerator first, System.Action done)
