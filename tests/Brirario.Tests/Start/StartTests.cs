@@ -15,6 +15,8 @@ namespace Brirario.Tests.Start
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
+            // A new player, as a first start on a device loads one from the empty PlayerPrefs.
+            User.LoadData();
             int depth = EngineHost.PlaceholderDepth;
             try
             {
