@@ -15,8 +15,18 @@ namespace Brirario.Tests.Start
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
-            // A new player, as a first start on a device loads one from the empty PlayerPrefs.
+            // A new player, as a first start on a device loads one from the empty PlayerPrefs, and nothing of an
+            // earlier test's session (what CGame.RestartAll clears when the game starts again).
             User.LoadData();
+            User.IsloggedIn = false;
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.IsLoggedIn = false;
+            ServerCommunication.Instance.IsGameplayEnabled = false;
+            QuestSystem.isQuestLoaded = false;
+            GuildWarManager.Reset();
+            GuildWarEventManager.Reset();
+            Brirario.Game.ResourceManaging.AssetBundleManager.initied = false;
+            GuildManager.IsUsersGuildInited = false;
             int depth = EngineHost.PlaceholderDepth;
             try
             {
