@@ -11,21 +11,7 @@ namespace Brirario.Tests.Guild
         /// player, or the player of that ID again. Answers the player's ID.</summary>
         internal static int LogIn(int userID = -1)
         {
-            TestWorld.StartServer();
-            TestWorld.NewEngine();
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            new GameObject("GUI", typeof(GUI_2D));
-            new GameObject("Game", typeof(CGame));
-            new GameObject("SoundManager", typeof(SoundManager));
-            User.LoadData();
-            if (userID > 0)
-                User.Me.ID = userID;
-            User.IsLogInFinished = false;
-            ServerCommunication.Instance.IsLoggedIn = false;
-            CGame.Instance.StartCoroutine(ServerCommunication.Instance.Connect());
-            Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
-            // A new account's starting items have been taken by the server.
-            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
+            Server.ServerJobTests.Connected(userID);
             return User.Me.ID;
         }
 
