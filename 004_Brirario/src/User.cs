@@ -280,7 +280,8 @@ public class User : UserInfo
             string section = sections[pair.Value];
             switch (pair.Key)
             {
-                case CGame.eBalanceType.level: Level.LoadLevelBalanceLevel(section); break;
+                // MissionSystem reads the road lists the levels refer to, then the levels and the other modes' tables.
+                case CGame.eBalanceType.level: MissionSystem.LoadBalance(Balance.Instance.BalanceString); break;
                 case CGame.eBalanceType.parts: PartDatas.LoadPartDatas(section); break;
                 case CGame.eBalanceType.bundles: BundleDatas.LoadBundleDatas(section); break;
                 case CGame.eBalanceType.mysteryboxes: MysteryBoxDatas.LoadMysteryBoxDatas(section); break;
