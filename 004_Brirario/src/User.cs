@@ -720,7 +720,7 @@ public class User : UserInfo
 
     /// <summary>
     /// Each frame: brings the energies up to date and marks the timers that ran out; a bought car
-    /// or weapon is delivered when its timer runs out.
+    /// or weapon is delivered when its timer runs out; a VIP level-up is shown once, where the GUI is.
     /// </summary>
     public static void CheckTimers()
     {
@@ -732,7 +732,7 @@ public class User : UserInfo
         DateTime now = DailyBonus.GetNow();
         foreach (TimerSaveData tsd in _me.TimerSaveDatas.ToArray())
         {
-            if (tsd != null && !tsd.isJustCompleted && tsd.EndDate <= now)
+            if (tsd != null && !tsd.isJustCompleted && tsd.EndDate <= now && (tsd.type != eTimerType.vipLevelUp || GUI_2D.Instance != null))
             {
                 tsd.isJustCompleted = true;
                 completeTimerCount++;
@@ -741,6 +741,11 @@ public class User : UserInfo
                     mm.RefreshAttentions();
                 if (tsd.type == eTimerType.car || tsd.type == eTimerType.weapon || tsd.type == eTimerType.car_part)
                     Deliver(tsd);
+                else if (tsd.type == eTimerType.vipLevelUp)
+                {
+                    GUI_2D.Instance.Show<GUI_VIPLevelUp>(tsd.id);
+                    GUI_2D.Instance.StartCoroutine(CompleteTimer(tsd, false));
+                }
             }
         }
     }

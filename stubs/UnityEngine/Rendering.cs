@@ -318,6 +318,7 @@ namespace UnityEngine
         public void Clear() { }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         string value = "";

@@ -154,6 +154,14 @@ namespace Brirario.Tests.Player
             }
             Assert.Equal(level + 1, raised);
             Assert.Equal(level + 1, VIPSystem.Instance.Level);
+
+            // The level-up's timer is due at once: the popup lists the new level's benefits, and the timer has ended.
+            GUI_2D gui = GUI_2D.Instance;
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_VIPLevelUp>() != null && gui.Get<GUI_VIPLevelUp>().inputEnabled));
+            Assert.Equal(VIPSystem.GetVIPLevelInfo(level + 1).ToString(), gui.Get<GUI_VIPLevelUp>().lbl_benefits.text);
+            Assert.Null(User.GetTimerSaveData(eTimerType.vipLevelUp));
+            EngineHost.Tap(Path(gui.Get<GUI_VIPLevelUp>().btn_ok));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_VIPLevelUp>() == null));
         }
 
         [Fact]
