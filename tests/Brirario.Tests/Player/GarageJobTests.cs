@@ -291,6 +291,76 @@ namespace Brirario.Tests.Player
         }
 
         [Fact]
+        public void AGunsDamageUpgradeIsPaidAndItEvolvesOnlyMaxedAndPaid()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            Grant(Of(DWeapon.GetStock(2001), 1));
+            User.Me.SelectedWeapon = 2001;
+            DWeapon gun = User.Me.Weapon;
+            DReward damagePrice = gun.Data.GetDamageUpgradeRequirement(0)[1];
+            DReward evolvePrice = gun.Data.GetEvolveRequirement(0);
+            int prestige = Inventory.Get(eItemID.prestigePoint);
+            GameObject pageObject = new GameObject("GUI_Weapons_GunUpgrade");
+            pageObject.transform.SetParent(gui.transform);
+            pageObject.SetActive(false);
+            GUI_Weapons_GunUpgrade page = pageObject.AddComponent<GUI_Weapons_GunUpgrade>();
+            // The five level pips of damage and of reload.
+            page.damageSprites = new List<ZZSprite>();
+            page.reloadSprites = new List<ZZSprite>();
+            for (int i = 0; i < 5; i++)
+            {
+                page.damageSprites.Add(new GameObject("damage" + i).AddComponent<ZZSprite>());
+                page.reloadSprites.Add(new GameObject("reload" + i).AddComponent<ZZSprite>());
+            }
+            pageObject.SetActive(true);
+            TestWorld.Step();
+
+            // The damage upgrade is paid and kept through the weapon's own update, with its prestige.
+            foreach (KeyValuePair<DItem, int> item in damagePrice.Items)
+                Hold(item.Key.ItemID, item.Value);
+            EngineHost.Tap(ProgressJobTests.Path(page.btnUpgradeDamage.btn));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Upgrade_Completed>() != null && gui.Get<GUI_Upgrade_Completed>().inputEnabled));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Upgrade_Completed>().btn_continue));
+            Assert.True(TestWorld.StepUntil(() => !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress));
+            Assert.Equal(1, User.Me.Weapon.damageLevel);
+            Assert.Equal(0, Inventory.Get(eItemID.coin));
+            prestige += gun.Data.GetDamageUpgradePrestigePoint(0, 1);
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige));
+
+            // Evolving: locked below the last damage and reload levels, refused one coin short, then paid.
+            gui.StartCoroutine(page.OnEvolve());
+            TestWorld.Step(10);
+            Assert.Equal(0, User.Me.Weapon.evolveLevel);
+            gun.damageLevel = gun.Data.GetDamageUpgradeValues(0).Count - 1;
+            gun.reloadLevel = gun.Data.GetCooldownUpgradeValues(0).Count - 1;
+            bool updated = false;
+            Inventory.UpdateWeapon(Of(gun, 1), p => Done(() => updated = true), null);
+            Assert.True(TestWorld.StepUntil(() => updated));
+            page.Refresh();
+            foreach (KeyValuePair<DItem, int> item in evolvePrice.Items)
+                Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
+            gui.StartCoroutine(page.OnEvolve());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            Assert.Equal(0, User.Me.Weapon.evolveLevel);
+            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() == null && page.inputEnabled));
+
+            Grant(Of(eItemID.coin, 1));
+            gui.StartCoroutine(page.OnEvolve());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Evolve_Weapon>() != null && gui.Get<GUI_Evolve_Weapon>().inputEnabled));
+            Assert.Equal(1, User.Me.Weapon.evolveLevel);
+            Assert.Equal(0, User.Me.Weapon.damageLevel);
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Evolve_Weapon>().btn_ok));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + gun.Data.GetEvolvePrestigePoint(0)));
+            foreach (KeyValuePair<DItem, int> item in evolvePrice.Items)
+                Assert.Equal(0, Inventory.Get(item.Key.ItemID));
+
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.Equal(1, Inventory.GetWeaponSaveData(gun.Data.partID).evolveLevel);
+        }
+
+        [Fact]
         public void ABoughtCarPartIsInstalledWhenItsTimerRunsOut()
         {
             ProgressJobTests.NewPlayer();
