@@ -111,6 +111,21 @@ namespace GameServer
         public Dictionary<int, long> PlayerPoints { get; set; } = new Dictionary<int, long>();
         public Dictionary<int, int> PlayerBuilding { get; set; } = new Dictionary<int, int>();
         public List<WarLogRow> Log { get; set; } = new List<WarLogRow>();
+        /// <summary>Set once the war is over and its members have their messages.</summary>
+        public bool Ended { get; set; }
+    }
+
+    /// <summary>An unread inbox message (the client's ServerMessage): its type, p1, and rewards as "itemID,amount,p1,p2;...".</summary>
+    public class InboxMessage
+    {
+        public int ID { get; set; }
+        public int UserID { get; set; }
+        public int Type { get; set; }
+        public string Title { get; set; } = "";
+        public string Text { get; set; } = "";
+        public string Arrive { get; set; } = "";
+        public int P1 { get; set; }
+        public string Rewards { get; set; } = "";
     }
 
     public class Building
@@ -153,6 +168,8 @@ namespace GameServer
         public int NextWarID { get; set; } = 1;
         public long NextWarLogID { get; set; } = 1;
         public List<War> Wars { get; set; } = new List<War>();
+        public int NextMessageID { get; set; } = 1;
+        public List<InboxMessage> Messages { get; set; } = new List<InboxMessage>();
         /// <summary>Endurance level to (player to the player's best score); everyone plays in one bronze group.</summary>
         public Dictionary<int, Dictionary<int, int>> LeagueScores { get; set; } = new Dictionary<int, Dictionary<int, int>>();
     }
@@ -176,6 +193,8 @@ namespace GameServer
         readonly string _saveFile;
         readonly string _balance;
         readonly Dictionary<string, int> _sellPrices = new Dictionary<string, int>();
+        /// <summary>The balance's mystery boxes and their items, as MysteryBoxDatas reads them ('#' fields).</summary>
+        readonly List<string[]> _boxes = new List<string[]>(), _boxItems = new List<string[]>();
         State _state = new State();
 
         public Server(string dataFolder)
@@ -193,7 +212,7 @@ namespace GameServer
             }
         }
 
-        /// <summary>Item sell prices (in coins) from the balance's item section, as ItemDatas.LoadBalance reads it.</summary>
+        /// <summary>Item sell prices (in coins) from the balance's item section, as ItemDatas.LoadBalance reads it, and the mystery boxes.</summary>
         void ReadSellPrices()
         {
             string[] sections = _balance == null ? new string[0] : _balance.Split(new[] { "|||" }, StringSplitOptions.None);
@@ -205,6 +224,10 @@ namespace GameServer
                 if (f.Length >= 18)
                     _sellPrices[Int(f[1]) + ":" + Int(f[2])] = Int(f[16]);
             }
+            string[] boxes = sections[1].Trim().Split('|');
+            for (int i = 0; i < boxes.Length && i < 2; i++)
+                foreach (string record in boxes[i].Split(';', StringSplitOptions.RemoveEmptyEntries))
+                    (i == 0 ? _boxes : _boxItems).Add(record.Trim().Split('#'));
         }
 
         public static int Main(string[] args)
@@ -319,6 +342,7 @@ namespace GameServer
 
             Player me = null;
             _state.Players.TryGetValue(userID, out me);
+            EndWars();
             int errorCode = 0;
             JsonNode data = new JsonObject();
 
@@ -418,10 +442,10 @@ namespace GameServer
                     return new JsonObject();
                 case 4003: // IAP_GetPendingPurchases
                     return new JsonObject { ["purchases"] = new JsonArray() };
-                case 2501: // MESSAGESYSTEM_GetMessages: no messages.
-                    return new JsonObject();
+                case 2501: // MESSAGESYSTEM_GetMessages: the player's unread messages.
+                    return Inbox(me);
                 case 2502: // MESSAGESYSTEM_ReadMessage
-                    return new JsonObject { ["msgID"] = Int(form["msgID"]) };
+                    return ReadMessage(me, Int(form["msgID"]));
                 case 3001: // GUILD_UsersGuildID
                     return new JsonObject { ["gid"] = GuildOf(me.ID) != null ? GuildOf(me.ID).ID : 0 };
                 case 3002: // GUILD_Create
@@ -485,6 +509,10 @@ namespace GameServer
                     return Battle(me, form);
                 case 6006: // GetWarLog
                     return WarLog(Int(form["gid"]), form["maxid"]);
+                case 6012: // GetWarResult
+                    return WarResult(Int(form["wid"]));
+                case 5009: // GetResults: the event's ranking around the guild and its own standing.
+                    return new JsonObject { ["lead"] = Leaderboard(Int(form["gid"]), 10, 10), ["actual"] = EventGuildInfo(Int(form["gid"])) };
                 default: // ping (1013), attention, what's new, news, error log and the rest: nothing to say.
                     return new JsonObject();
             }
@@ -1101,6 +1129,8 @@ namespace GameServer
         // The client's eGuildWarEvent_GuildStatus and eLogType; DeclareWar's refusals.
         const int GuildReady = 1, GuildMatching = 2, GuildInWar = 3, LogBattle = 0, LogDestroyed = 1,
             DeclareInWar = 3, DeclareMatching = 4, DeclareNoRight = -3;
+        // ServerMessage's eType guild_war_ended and eCategory events; the mystery-box item and DMysteryBox.eType war_reward_box.
+        const int MessageGuildWarEnded = 3, CategoryEvents = 1, ItemMysteryBox = 14, BoxWarReward = 16;
         readonly DateTime _eventStart = DateTime.UtcNow.Date;
 
         static string Date(DateTime d)
@@ -1272,6 +1302,9 @@ namespace GameServer
             AddWarLog(war, LogBattle, mine.ID, new[] { me.ID, defender, me.ID, damage, bid }, damage + ";" + b.HitPoints + ";" + b.MaxHitPoints + ";0");
             if (b.HitPoints == 0)
                 AddWarLog(war, LogDestroyed, mine.ID, new[] { me.ID, defender, 0, 0, bid }, "");
+            // The client's eWarEndREsason elimination: with none of its buildings standing, the guild's war ends now.
+            if (war.Buildings.TrueForAll(x => x.GuildID != target || x.HitPoints == 0))
+                war.End = Date(DateTime.UtcNow);
             return new JsonObject
             {
                 ["battleResult"] = new JsonObject { ["win"] = 1, ["bhp"] = b.HitPoints, ["dmg"] = damage, ["twp"] = damage, ["dwp"] = damage, ["cw"] = 0, ["cwp"] = 0 },
@@ -1292,6 +1325,134 @@ namespace GameServer
                         log.Add(new JsonObject { ["id"] = r.ID, ["warid"] = war.ID, ["date"] = r.Date, ["evid"] = r.Type, ["gid"] = r.GuildID,
                             ["ip1"] = r.Ip[0], ["ip2"] = r.Ip[1], ["ip3"] = r.Ip[2], ["ip4"] = r.Ip[3], ["ip5"] = r.Ip[4], ["sp2"] = r.Sp2 });
             return log;
+        }
+
+        /// <summary>Ends the wars whose time is up (or that ended by elimination) and puts a guild_war_ended message
+        /// in each member's inbox; the winners' holds the balance's war reward box.</summary>
+        void EndWars()
+        {
+            foreach (War war in _state.Wars)
+            {
+                if (war.Ended || DateTime.Parse(war.End) > DateTime.UtcNow)
+                    continue;
+                war.Ended = true;
+                int winner = Winner(war);
+                string[] box = _boxes.Find(f => f.Length == 11 && Int(f[5]) == BoxWarReward);
+                foreach (int guildID in new[] { war.GuildID1, war.GuildID2 })
+                {
+                    GuildRec g;
+                    if (!_state.GuildRecs.TryGetValue(guildID, out g))
+                        continue;
+                    foreach (int member in g.Members.Keys)
+                        _state.Messages.Add(new InboxMessage { ID = _state.NextMessageID++, UserID = member, Type = MessageGuildWarEnded, Title = "Guild war ended",
+                            Text = guildID == winner ? "Your guild won the war." : "The war is over.", Arrive = Date(DateTime.UtcNow), P1 = war.ID,
+                            Rewards = guildID == winner && box != null ? ItemMysteryBox + ",1," + box[0] + "," + box[7] : "" });
+                }
+            }
+        }
+
+        /// <summary>The other side's buildings the guild has destroyed.</summary>
+        static int Destroyed(War war, int guildID)
+        {
+            return war.Buildings.FindAll(b => b.GuildID != guildID && b.HitPoints == 0).Count;
+        }
+
+        /// <summary>As GUI_GuildWar_Finished judges it: all of the other side's buildings destroyed, else more war points; 0 for a draw.</summary>
+        static int Winner(War war)
+        {
+            if (Destroyed(war, war.GuildID1) >= WarBuildings || Destroyed(war, war.GuildID2) < WarBuildings && war.GuildPoints[war.GuildID1] > war.GuildPoints[war.GuildID2])
+                return war.GuildID1;
+            if (Destroyed(war, war.GuildID2) >= WarBuildings || war.GuildPoints[war.GuildID2] > war.GuildPoints[war.GuildID1])
+                return war.GuildID2;
+            return 0;
+        }
+
+        /// <summary>An ended war: both guilds with their war points and destroyed buildings, and each member's part.</summary>
+        JsonNode WarResult(int warID)
+        {
+            War war = _state.Wars.Find(w => w.ID == warID && w.Ended);
+            if (war == null)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            JsonObject result = new JsonObject { ["WarID"] = war.ID };
+            int side = 1;
+            foreach (int id in new[] { war.GuildID1, war.GuildID2 })
+            {
+                GuildRec g;
+                _state.GuildRecs.TryGetValue(id, out g);
+                result["gid" + side] = id;
+                result["name" + side] = g != null ? g.Name : "";
+                result["reg" + side] = g != null ? g.Region : 0;
+                result["logo" + side] = g != null ? g.Logo : 0;
+                result["war_points_" + side] = war.GuildPoints[id];
+                result["buildings_desrtoyed_" + side++] = Destroyed(war, id);
+            }
+            JsonArray players = new JsonArray();
+            foreach (int uid in war.PlayerBuilding.Keys)
+            {
+                long wp;
+                war.PlayerPoints.TryGetValue(uid, out wp);
+                int attacks = war.Log.FindAll(r => r.Type == LogBattle && r.Ip[0] == uid).Count;
+                players.Add(new JsonObject { ["UserID"] = uid, ["WarPoints"] = wp, ["AttackCount"] = attacks, ["AttackWon"] = attacks,
+                    ["DefenseCount"] = war.Log.FindAll(r => r.Type == LogBattle && r.Ip[1] == uid).Count, ["DefenseWon"] = 0 });
+            }
+            result["Players"] = players;
+            return new JsonObject { ["warresult"] = result };
+        }
+
+        // ---- Inbox: a player's unread messages; reading one pays its rewards. ----
+
+        JsonObject Inbox(Player me)
+        {
+            JsonObject inbox = new JsonObject();
+            int i = 0;
+            foreach (InboxMessage m in _state.Messages.FindAll(x => x.UserID == me.ID))
+            {
+                JsonArray rwds = new JsonArray();
+                foreach (string entry in m.Rewards.Split(';', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int itemID, amount;
+                    int[] ep = Fields(entry, out itemID, out amount);
+                    rwds.Add(new JsonObject { ["itemID"] = itemID, ["amount"] = amount, ["p1"] = ep[0], ["p2"] = ep[1] });
+                }
+                inbox[(++i).ToString()] = new JsonObject { ["rwds"] = rwds, ["msg"] = new JsonObject { ["msgid"] = m.ID, ["uid"] = m.UserID, ["category"] = CategoryEvents,
+                    ["type"] = m.Type, ["title"] = m.Title, ["message"] = m.Text, ["arrive_date"] = m.Arrive, ["p1"] = m.P1 } };
+            }
+            return inbox;
+        }
+
+        /// <summary>Takes the message out of the inbox and pays its rewards; a mystery box (p1 the box, p2 its draws)
+        /// is opened: weighted draws of its items, as the client's DMysteryBox weighs them.</summary>
+        JsonNode ReadMessage(Player me, int msgID)
+        {
+            JsonObject reply = new JsonObject { ["msgID"] = msgID };
+            InboxMessage m = _state.Messages.Find(x => x.ID == msgID && x.UserID == me.ID);
+            if (m == null)
+                return reply;
+            _state.Messages.Remove(m);
+            StringBuilder pay = new StringBuilder();
+            foreach (string entry in m.Rewards.Split(';', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int itemID, amount;
+                int[] ep = Fields(entry, out itemID, out amount);
+                if (itemID != ItemMysteryBox)
+                {
+                    pay.Append(entry + ";");
+                    continue;
+                }
+                List<string[]> items = _boxItems.FindAll(f => f.Length == 8 && Int(f[0]) == ep[0]);
+                int total = 0;
+                foreach (string[] f in items)
+                    total += Int(f[5]);
+                for (int draw = 0; draw < amount * ep[1] && total > 0; draw++)
+                {
+                    int pick = Random.Shared.Next(total);
+                    string[] won = items.Find(f => (pick -= Int(f[5])) < 0);
+                    pay.Append(won[1] + "," + won[2] + "," + won[3] + "," + won[4] + ";");
+                }
+            }
+            if (pay.Length > 0)
+                reply["it"] = Add(me.Items, pay.ToString());
+            return reply;
         }
 
         // ---- PvP: each player's last run per tournament and mission type, and tournament scores. ----

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 namespace Brirario.Tests.Guild
@@ -62,7 +63,66 @@ namespace Brirario.Tests.Guild
             Assert.True(TestWorld.StepUntil(() => war.warLog != null && war.warLog.Exists(e => e.WarID == war.actualGuildWar_WarInfo.WarID
                 && e.EventType == GuildWar_WarLogEntry.eLogType.battle && e.IntParam1 == User.Me.ID && e.IntParam5 == building.BuildingID)));
         }
-    
+
+        [Fact]
+        public void WarEndsWhenASideHasNoBuildingAndTheWinnersWarBoxPays()
+        {
+            GuildWarEventManager events = GuildWarEventManager.Instance;
+            GuildWarManager war = GuildWarManager.Instance;
+            GuildTests.LogIn();
+            int firstGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Gold")).id;
+            events.DeclacreWar(firstGuild);
+            Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == firstGuild));
+            GuildTests.LogIn();
+            int secondGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Iron")).id;
+            events.DeclacreWar(secondGuild);
+            Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == secondGuild));
+            war.GuildWar_GetGuildWarInfo(secondGuild);
+            Assert.True(TestWorld.StepUntil(() => war.actualGuildWar_WarInfo != null && war.actualGuildWar_WarInfo.GuildID2 == secondGuild));
+            int warID = war.actualGuildWar_WarInfo.WarID;
+
+            // Four attacks bring a building down; with the other guild's three down the war ends.
+            GuildManager.gameMode = new GMGuild(eTier.gm_guild);
+            int fought = 0;
+            war.OnBattleSimArrived = () => fought++;
+            foreach (GuildWar_BuildingInfo building in war.actualGuildWar_buildingInfos.FindAll(b => b.GuildID == firstGuild))
+                for (int i = 0; i < 4; i++)
+                {
+                    int before = fought;
+                    war.GuildWar_BattleSim(0, warID, false, User.Me.SelectedVehicle, User.Me.SelectedWeapon, building.BuildingID, firstGuild);
+                    Assert.True(TestWorld.StepUntil(() => fought > before));
+                }
+            war.OnBattleSimArrived = null;
+
+            int coins = User.Me.Inventory.Get(eItemID.coin), gold = User.Me.Inventory.Get(eItemID.gold);
+            MessageSystem.Instance.MessageSystem_GetMessages(100);
+            Assert.True(TestWorld.StepUntil(() => MessageSystem.Instance.GetMessages<ServerMessage_GuildWarEnded>() != null
+                && MessageSystem.Instance.GetMessages<ServerMessage_GuildWarEnded>().Exists(m => m.WarID == warID)));
+            ServerMessage_GuildWarEnded ended = MessageSystem.Instance.GetMessages<ServerMessage_GuildWarEnded>().Find(m => m.WarID == warID);
+            // The finished screen as the scene held it: guild flags drawn on their mesh from the Storage's atlases, a member
+            // row with its top-3 marks.
+            GUI_2D gui = GUI_2D.Instance;
+            foreach (var atlases in new[] { CGame.Instance.storage.PatternAtlases, CGame.Instance.storage.BorderAtlases, CGame.Instance.storage.LogoAtlases })
+                atlases.Add(new FlagAtlas());
+            GUI_GuildWar_Finished finished = new GameObject("GUI_GuildWar_Finished").AddComponent<GUI_GuildWar_Finished>();
+            finished.transform.SetParent(gui.transform);
+            finished.go_guild1_flag.gameObject.AddComponent<MeshRenderer>();
+            finished.go_guild2_flag.gameObject.AddComponent<MeshRenderer>();
+            finished.go_memberInfoRowPrefab.go_positions = new[] { new GameObject("1"), new GameObject("2"), new GameObject("3") };
+            finished.gameObject.SetActive(false);
+            gui.StartCoroutine(ended.OnReadButton());
+            Assert.True(TestWorld.StepUntil(() => finished.inputEnabled));
+            Assert.True(finished.go_win.activeSelf);
+            Assert.Equal(war.lastGuildWar_results.WarPoints2, war.lastGuildWar_results.GetPlayer(User.Me.ID).WarPoints);
+
+            TestWorld.Tap(finished.btn_continue);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_OpenWarBox>() != null && gui.Get<GUI_GuildWar_OpenWarBox>().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_GuildWar_OpenWarBox>().btn_claim);
+            // The box (balance box 3) holds two draws of 1,000 coins or 20 gold.
+            Assert.True(TestWorld.StepUntil(() => (User.Me.Inventory.Get(eItemID.coin) - coins) / 1000 + (User.Me.Inventory.Get(eItemID.gold) - gold) / 20 == 2));
+            Assert.Null(MessageSystem.Instance.GetMessage(ended.ID));
+        }
+
         [Fact]
         public void GuildWarChannelOpensWhenTheMapListens()
         {
