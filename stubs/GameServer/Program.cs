@@ -111,8 +111,9 @@ namespace GameServer
         public Dictionary<int, long> PlayerPoints { get; set; } = new Dictionary<int, long>();
         public Dictionary<int, int> PlayerBuilding { get; set; } = new Dictionary<int, int>();
         public List<WarLogRow> Log { get; set; } = new List<WarLogRow>();
-        /// <summary>Set once the war is over and its members have their messages.</summary>
+        /// <summary>Set once the war is over and its members have their messages; the winning guild (0 for a draw).</summary>
         public bool Ended { get; set; }
+        public int Winner { get; set; }
     }
 
     /// <summary>An unread inbox message (the client's ServerMessage): its type, p1, and rewards as "itemID,amount,p1,p2;...".</summary>
@@ -1131,6 +1132,8 @@ namespace GameServer
             DeclareInWar = 3, DeclareMatching = 4, DeclareNoRight = -3;
         // ServerMessage's eType guild_war_ended and eCategory events; the mystery-box item and DMysteryBox.eType war_reward_box.
         const int MessageGuildWarEnded = 3, CategoryEvents = 1, ItemMysteryBox = 14, BoxWarReward = 16;
+        // The event's war points for a won war, the client's GameDatas.GUILD_WAR_WARPOINT_FOR_WINNING_WAR (its screens take them out of WarsPoints).
+        const int WarWinPoints = 100;
         readonly DateTime _eventStart = DateTime.UtcNow.Date;
 
         static string Date(DateTime d)
@@ -1153,21 +1156,22 @@ namespace GameServer
         {
             War war = WarOf(guildID);
             int played = _state.Wars.FindAll(w => w.GuildID1 == guildID || w.GuildID2 == guildID).Count;
-            long points = 0;
+            int won = _state.Wars.FindAll(w => w.Winner == guildID).Count;
+            long points = won * WarWinPoints;
             foreach (War w in _state.Wars)
                 if (w.GuildPoints.ContainsKey(guildID)) points += w.GuildPoints[guildID];
-            return new JsonObject { ["GuildID"] = guildID, ["WarsPlayed"] = played, ["WarsPoints"] = points,
+            return new JsonObject { ["GuildID"] = guildID, ["WarsPlayed"] = played, ["WarsWon"] = won, ["WarsPoints"] = points,
                 ["Status"] = war != null ? GuildInWar : _state.Matchmaking.Contains(guildID) ? GuildMatching : GuildReady,
                 ["StatusChangedTime"] = war != null ? war.Start : Date(DateTime.UtcNow) };
         }
 
-        /// <summary>The event's guilds that went to war, by war points: pre of them above the guild's place and post below.</summary>
+        /// <summary>The event's guilds that went to war, by war points (a won war's bonus included): pre of them above the guild's place and post below.</summary>
         JsonArray Leaderboard(int guildID, int pre, int post)
         {
             Dictionary<int, long> points = new Dictionary<int, long>();
             foreach (War w in _state.Wars)
                 foreach (KeyValuePair<int, long> g in w.GuildPoints)
-                    points[g.Key] = (points.ContainsKey(g.Key) ? points[g.Key] : 0) + g.Value;
+                    points[g.Key] = (points.ContainsKey(g.Key) ? points[g.Key] : 0) + g.Value + (w.Winner == g.Key ? WarWinPoints : 0);
             List<KeyValuePair<int, long>> ranked = new List<KeyValuePair<int, long>>(points);
             ranked.Sort((a, b) => b.Value.CompareTo(a.Value));
             int mine = Math.Max(0, ranked.FindIndex(g => g.Key == guildID));
@@ -1336,7 +1340,7 @@ namespace GameServer
                 if (war.Ended || DateTime.Parse(war.End) > DateTime.UtcNow)
                     continue;
                 war.Ended = true;
-                int winner = Winner(war);
+                int winner = war.Winner = Winner(war);
                 string[] box = _boxes.Find(f => f.Length == 11 && Int(f[5]) == BoxWarReward);
                 foreach (int guildID in new[] { war.GuildID1, war.GuildID2 })
                 {

@@ -65,7 +65,7 @@ namespace Brirario.Tests.Guild
         }
 
         [Fact]
-        public void WarEndsWhenASideHasNoBuildingAndTheWinnersWarBoxPays()
+        public void WarEndsWhenASideHasNoBuildingAndTheWinnersWarBoxPaysAndCountsInTheEvent()
         {
             GuildWarEventManager events = GuildWarEventManager.Instance;
             GuildWarManager war = GuildWarManager.Instance;
@@ -121,6 +121,15 @@ namespace Brirario.Tests.Guild
             // The box (balance box 3) holds two draws of 1,000 coins or 20 gold.
             Assert.True(TestWorld.StepUntil(() => (User.Me.Inventory.Get(eItemID.coin) - coins) / 1000 + (User.Me.Inventory.Get(eItemID.gold) - gold) / 20 == 2));
             Assert.Null(MessageSystem.Instance.GetMessage(ended.ID));
+
+            // The event's results count the war won, with its bonus war points.
+            GuildWarEvent_Results results = null;
+            events.OnResultsArrived = r => results = r;
+            events.GuildWarEvent_GetResults(1, secondGuild);
+            Assert.True(TestWorld.StepUntil(() => results != null));
+            events.OnResultsArrived = null;
+            Assert.Equal(1, results.GuildInfo.WarsWon);
+            Assert.Equal(war.lastGuildWar_results.WarPoints2 + GameDatas.GUILD_WAR_WARPOINT_FOR_WINNING_WAR, results.GuildInfo.WarsPoints);
         }
 
         [Fact]
