@@ -1123,8 +1123,9 @@ namespace GameServer
         }
 
         // ---- Guild wars: one event that always runs; a guild declaring war waits for the next one to
-        // declare, then the two fight over their buildings. No combat math: an attack on a standing
-        // building wins and takes a quarter of its full hit points, as many war points. ----
+        // declare, then the two fight over their buildings until the war's time is up or one side has
+        // none standing. No combat math: an attack on a standing building wins and takes a quarter of
+        // its full hit points, as many war points. ----
 
         const int WarBuildings = 3, BuildingHitPoints = 1000, WarHours = 24, EventDays = 7;
         // The client's eGuildWarEvent_GuildStatus and eLogType; DeclareWar's refusals.

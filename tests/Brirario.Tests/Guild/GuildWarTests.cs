@@ -3,7 +3,8 @@ using Xunit;
 
 namespace Brirario.Tests.Guild
 {
-    // Jobs 48-50: declaring a war, the battle on the war map, its log, and the guild-war socket.
+    // Jobs 48-50: declaring a war, the battle on the war map, its log, the war's end with its result and war box, and the
+    // guild-war socket.
     public class GuildWarTests
     {
         [Fact]
