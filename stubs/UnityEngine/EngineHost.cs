@@ -26,8 +26,9 @@ namespace UnityEngine
             get { return resourcesFolder ?? (resourcesFolder = Environment.GetEnvironmentVariable("BRIRARIO_RESOURCES") ?? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources")); }
             set { resourcesFolder = value; Resources.ClearCache(); }
         }
-        /// <summary>How many levels of blank placeholder objects fill a component's serialized references.</summary>
-        public static int PlaceholderDepth = 2;
+        /// <summary>How many levels of blank placeholder objects fill a component's serialized references: the game's
+        /// GUI root, a screen, a page and its parts, so a script the scene holds has the objects it uses.</summary>
+        public static int PlaceholderDepth = 4;
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();

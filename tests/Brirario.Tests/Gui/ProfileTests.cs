@@ -14,9 +14,6 @@ namespace Brirario.Tests.Gui
             TestWorld.NewEngine();
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             GUI_2D gui = new GameObject("GUI", typeof(GUI_2D)).GetComponent<GUI_2D>();
-            // The map's panels need the map scene's objects; the screens here don't use it.
-            UnityEngine.Object.DestroyImmediate(gui.guiMap.gameObject);
-            gui.guiMap = null;
             new GameObject("SoundManager", typeof(SoundManager));
             new GameObject("Game", typeof(CGame));
             User.LoadData();

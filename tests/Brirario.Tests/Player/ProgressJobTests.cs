@@ -21,10 +21,6 @@ namespace Brirario.Tests.Player
         {
             Server.ServerJobTests.Connected();
             Server.ServerJobTests.Connected(User.Me.ID);
-            // The map's panels need the map scene's objects, and a prefab the storage holds is no live object.
-            UnityEngine.Object.DestroyImmediate(GUI_2D.Instance.guiMap.gameObject);
-            GUI_2D.Instance.guiMap = null;
-            CGame.Instance.storage.pGuildWarBuildingComponent.gameObject.SetActive(false);
         }
 
         [Fact]
