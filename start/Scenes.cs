@@ -105,6 +105,10 @@ namespace Start
             storage.pGuildWarBuildingComponent = Prefab<GUI_GuildWar_BuildingComp>();
             storage.pGuildWarBuildingVFX = Prefab<GUI_GuildWar_Building_VFX>();
             storage.pModifierItem = Prefab<GUI_ItemDisplay>();
+            // A guild flag's frames, logos and patterns: one blank atlas of each.
+            storage.BorderAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
+            storage.LogoAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
+            storage.PatternAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
             // Each tier's look names its background texture and title.
             foreach (eTier tier in Enum.GetValues(typeof(eTier)))
                 storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
@@ -158,6 +162,10 @@ namespace Start
                     card.transform.SetParent(story.transform, false);
                     story.storyTiers.Add(card);
                 }
+            // The guild page's flag draws on its own renderer.
+            GuildFlag flag = ((GUI_MyGuild_InfoPage)Resources.Load<GUI_TabPage>(typeof(GUI_MyGuild_InfoPage).FullName)).guildFlag;
+            if (flag.GetComponent<MeshRenderer>() == null)
+                flag.gameObject.AddComponent<MeshRenderer>();
             // A tier's level card plays its animations.
             GUI_Story_Level_Panel level = Resources.Load<GUI_Story_Tier>("GUI_Story_Tier").pStoryLevel;
             if (level.GetComponent<Animation>() == null)
