@@ -55,6 +55,9 @@ namespace Start
             Particles();
             new GameObject("ParticleManagerLoader").AddComponent<ParticleManagerLoader>();
             Game(Prefab<GameLogic>());
+            GuildBattleCard(Prefab<GameLogic>());
+            GuildWarMap();
+            CutSceneRig();
         }
 
         static void Intro(string scene)
@@ -124,7 +127,91 @@ namespace Start
             game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
             game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
             game.p_Gamelogic = gameLogic;
+            GuildFlags(storage);
+            CrateItem(storage.pModifierItem);
             go.SetActive(true);
+        }
+
+        // ---- guild flags and the guild battle's rig (helper guildbattle) ----
+
+        /// <summary>
+        /// Guild flags as the scenes drew them: the Storage's pattern, border and logo atlases (no art), and a
+        /// MeshRenderer on each flag of the GUI root's screens, the guild screens and the run's battle screen.
+        /// </summary>
+        static void GuildFlags(Storage storage)
+        {
+            foreach (var atlases in new[] { storage.PatternAtlases, storage.BorderAtlases, storage.LogoAtlases })
+                atlases.Add(new FlagAtlas());
+            Type[] holders = { typeof(GameLogic), typeof(GUI_GuildWar_Map), typeof(GUI_GuildWar_Finished), typeof(GUI_GuildWar_WarPage), typeof(GUI_GuildWarEvent_MyGuild),
+                typeof(GUI_GuildWarEvent_Finished_MyGuildRewards), typeof(GUI_Guild_InfoPopup), typeof(GUI_MyGuild_ChangeLogoPopup), typeof(GUI_MyGuild_DonateCashPopup) };
+            foreach (Component holder in holders.Select(t => (Component)Resources.Load(t.Name, t)).Append(GameObject.Find("GUI_2D").transform))
+                foreach (GuildFlag flag in holder.GetComponentsInChildren<GuildFlag>(true))
+                    if (flag.GetComponent<MeshRenderer>() == null)
+                        flag.gameObject.AddComponent<MeshRenderer>();
+        }
+
+        /// <summary>An item shown from a crate (the battle crate): its sprite drawn on a renderer, its Animation.</summary>
+        static void CrateItem(GUI_ItemDisplay item)
+        {
+            if (item.spr_item.GetComponent<MeshRenderer>() == null)
+                item.spr_item.gameObject.AddComponent<MeshRenderer>();
+            if (item.GetComponent<Animation>() == null)
+                item.gameObject.AddComponent<Animation>();
+        }
+
+        /// <summary>
+        /// The guild war's battle card, one prefab for the attack popup and the run's battle screen: a label for each
+        /// ability and a slot for each socket of its car and gun.
+        /// </summary>
+        static void GuildBattleCard(GameLogic gameLogic)
+        {
+            GUI_BattleCard_Combined card = Prefab<GUI_BattleCard_Combined>();
+            if (card.vehicleSocketSlots.Length == 0)
+            {
+                string path = card.name + "/";
+                card.vehicle_basic_abilities = Parts<TextMesh>(card, path + "vehicle_basic_ability", 4);
+                card.vehicle_item_abilities = Parts<TextMesh>(card, path + "vehicle_item_ability", 4);
+                card.weapon_basic_abilities = Parts<TextMesh>(card, path + "weapon_basic_ability", 4);
+                card.weapon_item_abilities = Parts<TextMesh>(card, path + "weapon_item_ability", 4);
+                card.vehicleSocketSlots = Parts<GUI_ItemDisplaySlot>(card, path + "vehicleSocketSlot", 4);
+                card.weaponSocketSlots = Parts<GUI_ItemDisplaySlot>(card, path + "weaponSocketSlot", 4);
+            }
+            Prefab<GUI_GuildWar_AttackPopup>().pBattleCardCombined = card;
+            gameLogic.battleScreen.p_battleCard = card;
+        }
+
+        /// <summary>
+        /// The war map: for each side, three item slots for each of the five guild-war item types and a label with
+        /// each type's total.
+        /// </summary>
+        static void GuildWarMap()
+        {
+            GUI_GuildWar_Map map = Prefab<GUI_GuildWar_Map>();
+            if (map.activeItemSlots.Length == 0)
+            {
+                map.activeItemSlots = Parts<GUI_ItemDisplaySlot>(map, map.name + "/activeItemSlot", 15);
+                map.activeItemSlots2 = Parts<GUI_ItemDisplaySlot>(map, map.name + "/activeItemSlot2_", 15);
+                map.guildItemStats = Parts<TextMesh>(map, map.name + "/guildItemStat", 5);
+                map.guildItemStats2 = Parts<TextMesh>(map, map.name + "/guildItemStat2_", 5);
+            }
+        }
+
+        /// <summary>
+        /// The mission scene's rig of the guild battle's cut scenes (its art blank): the two cars, the camera parent
+        /// with its Animation, the battle's road-object pattern, the two hit effects, and the rig's Animation with a
+        /// blank clip for each cut scene, named "…__&lt;eCutScene&gt;" as CutSceneManager finds them.
+        /// </summary>
+        static void CutSceneRig()
+        {
+            GameObject rig = new GameObject("CutSceneManager");
+            foreach (string part in new[] { "Car_A", "Car_B", "CameraParent", "Pattern_Guild_War", "VFX_Car_Hit_Bullett", "VFX_Bullet_Ground_Hit" })
+                new GameObject(part).transform.SetParent(rig.transform, false);
+            rig.transform.Find("CameraParent").gameObject.AddComponent<Animation>();
+            rig.transform.Find("Pattern_Guild_War").gameObject.AddComponent<RoadObjectPattern>();
+            Animation clips = rig.AddComponent<Animation>();
+            foreach (DradeLix.Enums.eCutScene scene in Enum.GetValues(typeof(DradeLix.Enums.eCutScene)))
+                clips.AddClip(new AnimationClip { name = "GuildWar__" + scene, length = 0f }, "GuildWar__" + scene);
+            rig.AddComponent<Brirario.Game.GuildWar.CutSceneManager>();
         }
 
         /// <summary>

@@ -275,6 +275,13 @@ public class GameLogic : MonoBehaviour
         roadGenerator.Init(gameMode);
         roadGenerator.UpdateRoads(startZ);
 
+        // A guild battle plays on the mission scene's cut-scene rig, whose pattern lays the road objects.
+        if (gameMode.LevelMode == eLevelMode.guild)
+        {
+            GuildManager.cutSceneManager = FindObjectOfType<Brirario.Game.GuildWar.CutSceneManager>();
+            GuildManager.cutSceneManager.Init();
+        }
+
         // Road objects come from the pattern prefabs; when they cannot be built, the run goes on
         // without them.
         roadObjectsReady = false;
@@ -312,7 +319,13 @@ public class GameLogic : MonoBehaviour
         RoadControll.Instance.ResetDirection();
 
         startTime = Time.time;
-        ChangeState(eState.inprogress);
+        if (gameMode.LevelMode == eLevelMode.guild)
+        {
+            battleScreen.Init(GuildManager.gameMode.BattleInfo);
+            ChangeState(eState.guildintro);
+        }
+        else
+            ChangeState(eState.inprogress);
 
         User.Me.PlayCount++;
         if (gameMode.LevelMode == eLevelMode.turret)
@@ -353,6 +366,16 @@ public class GameLogic : MonoBehaviour
                 LoseCombo(true);
                 break;
 
+            // The rig idles behind the battle screen until its fight button starts the cut scenes.
+            case eState.guildintro:
+                StartCoroutine(GuildManager.cutSceneManager.PlayIdle());
+                StartCoroutine(battleScreen.ShowGuildInfos());
+                break;
+
+            case eState.guildcinematic:
+                StartCoroutine(PlayGuildBattle());
+                break;
+
             case eState.turretFinished:
             case eState.pvpended:
                 endTime = Time.time;
@@ -360,6 +383,18 @@ public class GameLogic : MonoBehaviour
                 OnEndGame();
                 break;
         }
+    }
+
+    /// <summary>
+    /// The battle's cut scenes in order, each shown on the battle screen's cards; then the screen
+    /// hides and the run ends with the battle's results.
+    /// </summary>
+    private IEnumerator PlayGuildBattle()
+    {
+        yield return GuildManager.cutSceneManager.PlayAnimations(battleScreen.PlayCardAnim);
+        ChangeState(eState.guildoutro);
+        yield return battleScreen.PlayHideAnim();
+        OnEndGame();
     }
 
     void Update()

@@ -110,6 +110,8 @@ namespace GameServer
         public Dictionary<int, long> GuildPoints { get; set; } = new Dictionary<int, long>();
         public Dictionary<int, long> PlayerPoints { get; set; } = new Dictionary<int, long>();
         public Dictionary<int, int> PlayerBuilding { get; set; } = new Dictionary<int, int>();
+        /// <summary>Player ID to the battles fought, each spending one of the war's battle energy.</summary>
+        public Dictionary<int, int> PlayerBattles { get; set; } = new Dictionary<int, int>();
         public List<WarLogRow> Log { get; set; } = new List<WarLogRow>();
         /// <summary>Set once the war is over and its members have their messages; the winning guild (0 for a draw).</summary>
         public bool Ended { get; set; }
@@ -1128,6 +1130,8 @@ namespace GameServer
         // its full hit points, as many war points. ----
 
         const int WarBuildings = 3, BuildingHitPoints = 1000, WarHours = 24, EventDays = 7;
+        // Chosen (no balance row gives it): each player's battle energy for a war, one spent per battle.
+        const int BattleEnergy = 20;
         // The client's eGuildWarEvent_GuildStatus and eLogType; DeclareWar's refusals.
         const int GuildReady = 1, GuildMatching = 2, GuildInWar = 3, LogBattle = 0, LogDestroyed = 1,
             DeclareInWar = 3, DeclareMatching = 4, DeclareNoRight = -3;
@@ -1229,7 +1233,14 @@ namespace GameServer
             long wp;
             war.PlayerPoints.TryGetValue(userID, out wp);
             return new JsonObject { ["warid"] = war.ID, ["uid"] = userID, ["gid"] = g != null ? g.ID : 0, ["bid"] = war.PlayerBuilding.ContainsKey(userID) ? war.PlayerBuilding[userID] : 0,
-                ["wp"] = wp, ["ic"] = 0, ["name"] = PlayerName(userID), ["vd"] = Levels(userID, ItemVehicle, "sve"), ["wd"] = Levels(userID, ItemWeapon, "swe") };
+                ["wp"] = wp, ["en"] = BattleEnergy - Battles(war, userID), ["ic"] = 0, ["name"] = PlayerName(userID), ["vd"] = Levels(userID, ItemVehicle, "sve"), ["wd"] = Levels(userID, ItemWeapon, "swe") };
+        }
+
+        static int Battles(War war, int userID)
+        {
+            int n;
+            war.PlayerBattles.TryGetValue(userID, out n);
+            return n;
         }
 
         /// <summary>The player's selected vehicle or weapon (record key) with its levels, "id#evolve#level#level".</summary>
@@ -1291,15 +1302,16 @@ namespace GameServer
             war.Log.Add(new WarLogRow { ID = _state.NextWarLogID++, Date = Date(DateTime.UtcNow), Type = type, GuildID = guildID, Ip = ip, Sp2 = sp2 });
         }
 
-        /// <summary>The player attacks a standing building of the other guild of their war (its defender is uid2).</summary>
+        /// <summary>The player attacks a standing building of the other guild of their war (its defender is uid2), spending one battle energy.</summary>
         JsonNode Battle(Player me, NameValueCollection form)
         {
             GuildRec mine = GuildOf(me.ID);
             War war = mine != null ? WarOf(mine.ID) : null;
             int target = Int(form["gid"]), bid = Int(form["bid"]), defender = Int(form["uid2"]);
             Building b = war != null && war.ID == Int(form["warid"]) && target != mine.ID ? war.Buildings.Find(x => x.GuildID == target && x.ID == bid) : null;
-            if (b == null || b.HitPoints <= 0)
+            if (b == null || b.HitPoints <= 0 || Battles(war, me.ID) >= BattleEnergy)
                 return new JsonObject { ["error"] = ErrPermissionDenied };
+            war.PlayerBattles[me.ID] = Battles(war, me.ID) + 1;
             int damage = Math.Min(b.HitPoints, b.MaxHitPoints / 4);
             b.HitPoints -= damage;
             war.GuildPoints[mine.ID] += damage;

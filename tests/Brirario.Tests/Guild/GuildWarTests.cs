@@ -7,11 +7,21 @@ namespace Brirario.Tests.Guild
     // guild-war socket.
     public class GuildWarTests
     {
+        /// <summary>The player's first gun, as the tutorial's purchase gives it.</summary>
+        static void Armed()
+        {
+            DReward gun = new DReward();
+            gun.AddItem(new DWeapon(2001, 0, 0, 0, new System.Collections.Generic.Dictionary<int, DSocketable>()), 1);
+            User.Me.Inventory.AddReward(gun, 0, 0, null, null, eRewardType.GamelogicReward);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.HasWeapon(2001)));
+        }
+
         [Fact]
         public void DeclaredWarIsFoughtAndTheBattleIsInTheLog()
         {
             GuildWarEventManager events = GuildWarEventManager.Instance;
             int first = GuildTests.LogIn();
+            Armed();
             int firstGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Red")).id;
             events.DeclacreWar(firstGuild);
             Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == firstGuild));
@@ -24,30 +34,56 @@ namespace Brirario.Tests.Guild
             events.OnDeclareWarFailed = null;
 
             GuildTests.LogIn();
+            Armed();
             int secondGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Blue")).id;
             events.DeclacreWar(secondGuild);
             Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == secondGuild));
             Assert.Equal(eGuildWarEvent_GuildStatus.in_war, events.actualGuildWarEventGuildInfo.Status);
 
-            // The war map: its game mode, the war, then an attack on the other guild's building.
+            // The war map in the start's mission scene: its game mode and the war; then an attack on the other guild's
+            // building from its popup, the battle screen, whose fight button plays the cut scenes on the scene's rig,
+            // and the battle's results with the battle crate paid.
             GuildWarManager war = GuildWarManager.Instance;
-            GuildManager.gameMode = new GMGuild(eTier.gm_guild);
-            war.GuildWar_GetGuildWarInfo(secondGuild);
-            Assert.True(TestWorld.StepUntil(() => war.actualGuildWar_WarInfo != null && war.actualGuildWar_WarInfo.GuildID2 == secondGuild));
-            Assert.Equal(firstGuild, war.actualGuildWar_WarInfo.GuildID1);
-            Assert.Equal(secondGuild, war.actualGuildWar_guildInfos[0].GuildID);
-            GuildWar_BuildingInfo building = war.actualGuildWar_buildingInfos.Find(b => b.GuildID == firstGuild);
-            war.GuildWar_GetBuildingInfo(war.actualGuildWar_WarInfo.WarID, firstGuild, building.BuildingID);
-            Assert.True(TestWorld.StepUntil(() => war.actualGuildWar_playerInfos != null && war.actualGuildWar_playerInfos.Exists(p => p.ID == first)));
-            GuildWar_PlayerInfo defender = war.actualGuildWar_playerInfos.Find(p => p.ID == first);
-            Assert.Equal(building.BuildingID, defender.BuildingID);
+            GUI_2D gui = GUI_2D.Instance;
+            int depth = EngineHost.PlaceholderDepth;
+            GuildWar_BuildingInfo building;
+            GuildWar_BattleInfo battle;
+            try
+            {
+                // The start's scenes, the objects made so far standing as the first (no Splash).
+                global::Start.Scenes.Register();
+                EngineHost.RegisterScene(0, "Splash", null);
+                events.GuildWarEvent_GetAllEventInfo();  // as the guild-war screen read it
+                Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEvent != null));
+                gui.StartCoroutine(gui.OnGuildWarMap());
+                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_Map>() != null && gui.Get<GUI_GuildWar_Map>().inputEnabled
+                    && war.actualGuildWar_WarInfo != null && war.actualGuildWar_WarInfo.GuildID2 == secondGuild));
+                Assert.Equal(firstGuild, war.actualGuildWar_WarInfo.GuildID1);
+                Assert.Equal(secondGuild, war.actualGuildWar_guildInfos[0].GuildID);
+                building = war.actualGuildWar_buildingInfos.Find(b => b.GuildID == firstGuild);
+                war.GuildWar_GetBuildingInfo(war.actualGuildWar_WarInfo.WarID, firstGuild, building.BuildingID);
+                Assert.True(TestWorld.StepUntil(() => war.actualGuildWar_playerInfos != null && war.actualGuildWar_playerInfos.Exists(p => p.ID == first)));
+                GuildWar_PlayerInfo defender = war.actualGuildWar_playerInfos.Find(p => p.ID == first);
+                Assert.Equal(building.BuildingID, defender.BuildingID);
 
-            bool fought = false;
-            war.OnBattleSimArrived = () => fought = true;
-            war.GuildWar_BattleSim(defender.ID, war.actualGuildWar_WarInfo.WarID, false, User.Me.SelectedVehicle, User.Me.SelectedWeapon, building.BuildingID, firstGuild);
-            Assert.True(TestWorld.StepUntil(() => fought));
-            war.OnBattleSimArrived = null;
-            GuildWar_BattleInfo battle = GuildManager.gameMode.BattleInfo;
+                battle = GuildManager.gameMode.BattleInfo;
+                gui.StartCoroutine(gui.ShowIE<GUI_GuildWar_AttackPopup>(defender.ID, firstGuild, building.BuildingID));
+                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_AttackPopup>() != null && gui.Get<GUI_GuildWar_AttackPopup>().inputEnabled));
+                TestWorld.Tap(gui.Get<GUI_GuildWar_AttackPopup>().btn_attack);
+                Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.guildintro));
+                GameLogic run = GameLogic.Instance;
+                TestWorld.Step(60);
+                TestWorld.Tap(run.battleScreen.btn_fight);
+                int coins = User.Me.Inventory.Get(eItemID.coin);
+                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Results_Battle>() != null && gui.Get<GUI_Results_Battle>().inputEnabled));
+                Assert.Equal(GameLogic.eState.guildoutro, run.State);
+                Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == coins + 200));
+            }
+            finally
+            {
+                EngineHost.PlaceholderDepth = depth;
+                ServerSocketCommunication.Instance.CloseAllConnections();  // the map's war channel
+            }
             Assert.True(battle.IsAttackerWon());
             Assert.Equal(building.MaxHitPoints - battle.TotalDamage, battle.BuildingHitPoints);
 
@@ -141,6 +177,8 @@ namespace Brirario.Tests.Guild
             bool opened = false;
             ServerSocketCommunication.Instance.OnGuildwarConnectionOpen = () => opened = true;
             ServerSocketCommunication.Instance.GuildWarListenOn();
+            // A channel an earlier test's map opened was closed, as when the app is paused; it opens again on return.
+            ServerSocketCommunication.Instance.OpenAllConnections();
             Assert.True(TestWorld.StepUntil(() => opened));
             ServerSocketCommunication.Instance.OnGuildwarConnectionOpen = null;
             ServerSocketCommunication.Instance.CloseAllConnections();
