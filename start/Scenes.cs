@@ -55,8 +55,6 @@ namespace Start
             Particles();
             new GameObject("ParticleManagerLoader").AddComponent<ParticleManagerLoader>();
             Game(Prefab<GameLogic>());
-            GuildBattleCard(Prefab<GameLogic>());
-            GuildWarMap();
             CutSceneRig();
         }
 
@@ -127,12 +125,21 @@ namespace Start
             game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
             game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
             game.p_Gamelogic = gameLogic;
-            GuildFlags(storage);
-            CrateItem(storage.pModifierItem);
+            GuildWar(storage);
             go.SetActive(true);
         }
 
-        // ---- guild flags and the guild battle's rig (helper guildbattle) ----
+        // ---- the guild war's screens and the guild battle's rig (helper guildbattle) ----
+
+        /// <summary>What the guild war's screens held: guild flags, the war map, the battle card, the finished screen's row, a crate's item.</summary>
+        static void GuildWar(Storage storage)
+        {
+            GuildFlags(storage);
+            GuildWarMap();
+            GuildBattleCard();
+            GuildWarFinished();
+            CrateItem(storage.pModifierItem);
+        }
 
         /// <summary>
         /// Guild flags as the scenes drew them: the Storage's pattern, border and logo atlases (no art), and a
@@ -163,7 +170,7 @@ namespace Start
         /// The guild war's battle card, one prefab for the attack popup and the run's battle screen: a label for each
         /// ability and a slot for each socket of its car and gun.
         /// </summary>
-        static void GuildBattleCard(GameLogic gameLogic)
+        static void GuildBattleCard()
         {
             GUI_BattleCard_Combined card = Prefab<GUI_BattleCard_Combined>();
             if (card.vehicleSocketSlots.Length == 0)
@@ -177,7 +184,15 @@ namespace Start
                 card.weaponSocketSlots = Parts<GUI_ItemDisplaySlot>(card, path + "weaponSocketSlot", 4);
             }
             Prefab<GUI_GuildWar_AttackPopup>().pBattleCardCombined = card;
-            gameLogic.battleScreen.p_battleCard = card;
+            Prefab<GameLogic>().battleScreen.p_battleCard = card;
+        }
+
+        /// <summary>The war's finished screen: its member row with the marks of the top three.</summary>
+        static void GuildWarFinished()
+        {
+            GUI_GuildWar_MemberInfoRow_Results row = Prefab<GUI_GuildWar_Finished>().go_memberInfoRowPrefab;
+            if (row.go_positions.Length == 0)
+                row.go_positions = Parts<Transform>(row, row.name + "/position", 3).Select(t => t.gameObject).ToArray();
         }
 
         /// <summary>

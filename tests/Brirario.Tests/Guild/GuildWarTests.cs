@@ -16,6 +16,30 @@ namespace Brirario.Tests.Guild
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.HasWeapon(2001)));
         }
 
+        static int depth;
+
+        /// <summary>The war map in the start's mission scene (the objects made so far standing as its first scene, no
+        /// Splash): the event as the guild-war screen read it, then the map with the player's war against the guild.</summary>
+        static void WarMap(int guildID)
+        {
+            depth = EngineHost.PlaceholderDepth;
+            global::Start.Scenes.Register();
+            EngineHost.RegisterScene(0, "Splash", null);
+            GuildWarEventManager.Instance.GuildWarEvent_GetAllEventInfo();
+            Assert.True(TestWorld.StepUntil(() => GuildWarEventManager.Instance.actualGuildWarEvent != null));
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.OnGuildWarMap());
+            GuildWarManager war = GuildWarManager.Instance;
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_GuildWar_Map>() != null && GUI_2D.Instance.Get<GUI_GuildWar_Map>().inputEnabled
+                && war.actualGuildWar_WarInfo != null && war.actualGuildWar_WarInfo.GuildID2 == guildID));
+        }
+
+        /// <summary>Back to the blank references the other tests start from, the map's war channel closed.</summary>
+        static void LeaveWarMap()
+        {
+            EngineHost.PlaceholderDepth = depth;
+            ServerSocketCommunication.Instance.CloseAllConnections();
+        }
+
         [Fact]
         public void DeclaredWarIsFoughtAndTheBattleIsInTheLog()
         {
@@ -45,19 +69,11 @@ namespace Brirario.Tests.Guild
             // and the battle's results with the battle crate paid.
             GuildWarManager war = GuildWarManager.Instance;
             GUI_2D gui = GUI_2D.Instance;
-            int depth = EngineHost.PlaceholderDepth;
             GuildWar_BuildingInfo building;
             GuildWar_BattleInfo battle;
             try
             {
-                // The start's scenes, the objects made so far standing as the first (no Splash).
-                global::Start.Scenes.Register();
-                EngineHost.RegisterScene(0, "Splash", null);
-                events.GuildWarEvent_GetAllEventInfo();  // as the guild-war screen read it
-                Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEvent != null));
-                gui.StartCoroutine(gui.OnGuildWarMap());
-                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_Map>() != null && gui.Get<GUI_GuildWar_Map>().inputEnabled
-                    && war.actualGuildWar_WarInfo != null && war.actualGuildWar_WarInfo.GuildID2 == secondGuild));
+                WarMap(secondGuild);
                 Assert.Equal(firstGuild, war.actualGuildWar_WarInfo.GuildID1);
                 Assert.Equal(secondGuild, war.actualGuildWar_guildInfos[0].GuildID);
                 building = war.actualGuildWar_buildingInfos.Find(b => b.GuildID == firstGuild);
@@ -81,8 +97,7 @@ namespace Brirario.Tests.Guild
             }
             finally
             {
-                EngineHost.PlaceholderDepth = depth;
-                ServerSocketCommunication.Instance.CloseAllConnections();  // the map's war channel
+                LeaveWarMap();
             }
             Assert.True(battle.IsAttackerWon());
             Assert.Equal(building.MaxHitPoints - battle.TotalDamage, battle.BuildingHitPoints);
