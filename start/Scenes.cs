@@ -149,9 +149,11 @@ namespace Start
         {
             foreach (var atlases in new[] { storage.PatternAtlases, storage.BorderAtlases, storage.LogoAtlases })
                 atlases.Add(new FlagAtlas());
-            Type[] holders = { typeof(GameLogic), typeof(GUI_GuildWar_Map), typeof(GUI_GuildWar_Finished), typeof(GUI_GuildWar_WarPage), typeof(GUI_GuildWarEvent_MyGuild),
-                typeof(GUI_GuildWarEvent_Finished_MyGuildRewards), typeof(GUI_Guild_InfoPopup), typeof(GUI_MyGuild_ChangeLogoPopup), typeof(GUI_MyGuild_DonateCashPopup) };
-            foreach (Component holder in holders.Select(t => (Component)Resources.Load(t.Name, t)).Append(GameObject.Find("GUI_2D").transform))
+            Type[] holders = { typeof(GameLogic), typeof(GUI_GuildWar_Map), typeof(GUI_GuildWar_Finished), typeof(GUI_GuildWarEvent_Finished), typeof(GUI_Guild_InfoPopup),
+                typeof(GUI_MyGuild_ChangeLogoPopup), typeof(GUI_MyGuild_DonateCashPopup), typeof(GUI_GuildWar_WarPage), typeof(GUI_GuildWarEvent_MyGuild) };
+            // A tab page is loaded by its base type.
+            foreach (Component holder in holders.Select(t => (Component)Resources.Load(t.FullName, typeof(GUI_TabPage).IsAssignableFrom(t) ? typeof(GUI_TabPage) : t))
+                .Append(GameObject.Find("GUI_2D").transform))
                 foreach (GuildFlag flag in holder.GetComponentsInChildren<GuildFlag>(true))
                     if (flag.GetComponent<MeshRenderer>() == null)
                         flag.gameObject.AddComponent<MeshRenderer>();
