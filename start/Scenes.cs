@@ -106,10 +106,6 @@ namespace Start
             storage.pGuildWarBuildingComponent = Prefab<GUI_GuildWar_BuildingComp>();
             storage.pGuildWarBuildingVFX = Prefab<GUI_GuildWar_Building_VFX>();
             storage.pModifierItem = Prefab<GUI_ItemDisplay>();
-            // A guild flag's frames, logos and patterns: one blank atlas of each.
-            storage.BorderAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
-            storage.LogoAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
-            storage.PatternAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
             // Each tier's look names its background texture and title.
             foreach (eTier tier in Enum.GetValues(typeof(eTier)))
                 storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
@@ -152,9 +148,9 @@ namespace Start
         static void GuildFlags(Storage storage)
         {
             foreach (var atlases in new[] { storage.PatternAtlases, storage.BorderAtlases, storage.LogoAtlases })
-                atlases.Add(new FlagAtlas());
+                atlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
             Type[] holders = { typeof(GameLogic), typeof(GUI_GuildWar_Map), typeof(GUI_GuildWar_Finished), typeof(GUI_GuildWarEvent_Finished), typeof(GUI_Guild_InfoPopup),
-                typeof(GUI_MyGuild_ChangeLogoPopup), typeof(GUI_MyGuild_DonateCashPopup), typeof(GUI_GuildWar_WarPage), typeof(GUI_GuildWarEvent_MyGuild) };
+                typeof(GUI_MyGuild_ChangeLogoPopup), typeof(GUI_MyGuild_DonateCashPopup), typeof(GUI_GuildWar_WarPage), typeof(GUI_GuildWarEvent_MyGuild), typeof(GUI_MyGuild_InfoPage) };
             // A tab page is loaded by its base type.
             foreach (Component holder in holders.Select(t => (Component)Resources.Load(t.FullName, typeof(GUI_TabPage).IsAssignableFrom(t) ? typeof(GUI_TabPage) : t))
                 .Append(GameObject.Find("GUI_2D").transform))
@@ -266,10 +262,6 @@ namespace Start
                     card.transform.SetParent(story.transform, false);
                     story.storyTiers.Add(card);
                 }
-            // The guild page's flag draws on its own renderer.
-            GuildFlag flag = ((GUI_MyGuild_InfoPage)Resources.Load<GUI_TabPage>(typeof(GUI_MyGuild_InfoPage).FullName)).guildFlag;
-            if (flag.GetComponent<MeshRenderer>() == null)
-                flag.gameObject.AddComponent<MeshRenderer>();
             // A tier's level card plays its animations.
             GUI_Story_Level_Panel level = Resources.Load<GUI_Story_Tier>("GUI_Story_Tier").pStoryLevel;
             if (level.GetComponent<Animation>() == null)
