@@ -94,9 +94,9 @@ public class GUI_NotEnoughPopup : GUI_Base
 	}
 
 	/// <summary>
-	/// values[0] is the item, values[1] the amount missing, and the optional values[2] the
-	/// fromRevive flag. Every option template is hidden first, because only instantiated copies
-	/// should show.
+	/// values[0] is the item (a DItem or an eItemID), values[1] the amount missing, and the optional
+	/// values[2] the fromRevive flag; a caller's coroutine put before them is not kept. Every option
+	/// template is hidden first, because only instantiated copies should show.
 	/// </summary>
 	public override IEnumerator Show(params object[] values)
 	{
@@ -104,11 +104,12 @@ public class GUI_NotEnoughPopup : GUI_Base
 		base.gameObject.SetActive(value: true);
 		OnCloseAction = OnClose;
 		inputEnabled = false;
-		item = (DItem)values[0];
-		needCount = (int)values[1];
-		if (values.Length > 2)
+		int first = values[0] is Delegate ? 1 : 0;
+		item = values[first] as DItem ?? new DItem((eItemID)(int)values[first]);
+		needCount = (int)values[first + 1];
+		if (values.Length > first + 2)
 		{
-			fromRevive = (bool)values[2];
+			fromRevive = (bool)values[first + 2];
 		}
 		pGoBounty.gameObject.SetActive(value: false);
 		pGoChallenge.gameObject.SetActive(value: false);

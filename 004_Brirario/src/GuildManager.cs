@@ -436,7 +436,7 @@ public static class GuildManager
 		ServerCommunication.Instance.AddParams("gid", guildID.ToString());
 		ServerCommunication.Instance.AddParams("rid", request.id.ToString());
 		ServerCommunication.Instance.AddParams("am", request.amount.ToString());
-		ServerCommunication.Instance.StartGameRequest(OnResourceRedeemed, OnRequestFailed, null, request);
+		ServerCommunication.Instance.StartGameRequest(OnResourceRedeemed, OnRequestFailed, null, request, eRewardType.GuildRedeemResource);
 	}
 
 	static void OnResourceRedeemed(ResponseMsg msg)

@@ -295,6 +295,8 @@ namespace Brirario.Tests.Gameplay
             TestWorld.Step(30);
             TestWorld.Tap(GUI_2D.Instance.Get<GUI_SkipMission>().btn_skip);
             Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_NotEnoughPopup>() != null, 60));
+            TestWorld.Step();
+            Assert.Equal(level.skipPrice - gold, GUI_2D.Instance.Get<GUI_NotEnoughPopup>().needCount);
             Assert.False(level.IsMissionFinished(1));
             Assert.Equal(gold, User.Me.Inventory.Get(eItemID.gold));
         }

@@ -206,6 +206,8 @@ namespace Brirario.Tests.Guild
             Assert.Equal(leader, request.granterID);
             GuildManager.RedeemResource(guildID, request);
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 3));
+            TestWorld.Step(2);
+            Assert.Empty(TestWorld.Exceptions);
         }
     
         [Fact]
