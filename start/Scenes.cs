@@ -83,8 +83,34 @@ namespace Start
             Storage storage = go.AddComponent<Storage>();
             CGame game = go.AddComponent<CGame>();
             EngineHost.PlaceholderDepth = depth;
-            storage.pBattleCardVehicle = Prefab<GUI_BattleCard_Vehicle>();
+            Prefabs(storage);
+            // Each tier's look names its background texture and title.
+            foreach (eTier tier in Enum.GetValues(typeof(eTier)))
+                storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
+            // The cars, by the names of the vehicle list in Resources.
+            foreach (eVehicle id in Enum.GetValues(typeof(eVehicle)))
+            {
+                Vehicle car = Resources.Load<Vehicle>(id.ToString());
+                car.vehicleID = (int)id;
+                if (car.GetComponent<VehiclePhysics>() == null)
+                {
+                    car.gameObject.AddComponent<Rigidbody>();
+                    car.gameObject.AddComponent<VehiclePhysics>();
+                }
+                storage.vehicles.Add(car);
+            }
+            game.storage = storage;
+            game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
+            game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
+            game.p_Gamelogic = gameLogic;
+            go.SetActive(true);
+        }
+
+        /// <summary>The Storage's prefabs and a guild flag's atlases.</summary>
+        public static void Prefabs(Storage storage)
+        {
             // A car's or gun's card has a label for each of its abilities and a slot for each of its sockets.
+            storage.pBattleCardVehicle = Prefab<GUI_BattleCard_Vehicle>();
             GUI_BattleCard_Vehicle card = storage.pBattleCardVehicle;
             if (card.vehicleSocketSlots.Length == 0)
             {
@@ -109,26 +135,6 @@ namespace Start
             storage.BorderAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
             storage.LogoAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
             storage.PatternAtlases.Add(new FlagAtlas { texture = new Texture2D(8, 4) });
-            // Each tier's look names its background texture and title.
-            foreach (eTier tier in Enum.GetValues(typeof(eTier)))
-                storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
-            // The cars, by the names of the vehicle list in Resources.
-            foreach (eVehicle id in Enum.GetValues(typeof(eVehicle)))
-            {
-                Vehicle car = Resources.Load<Vehicle>(id.ToString());
-                car.vehicleID = (int)id;
-                if (car.GetComponent<VehiclePhysics>() == null)
-                {
-                    car.gameObject.AddComponent<Rigidbody>();
-                    car.gameObject.AddComponent<VehiclePhysics>();
-                }
-                storage.vehicles.Add(car);
-            }
-            game.storage = storage;
-            game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
-            game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
-            game.p_Gamelogic = gameLogic;
-            go.SetActive(true);
         }
 
         /// <summary>
@@ -162,14 +168,19 @@ namespace Start
                     card.transform.SetParent(story.transform, false);
                     story.storyTiers.Add(card);
                 }
-            // The guild page's flag draws on its own renderer.
-            GuildFlag flag = ((GUI_MyGuild_InfoPage)Resources.Load<GUI_TabPage>(typeof(GUI_MyGuild_InfoPage).FullName)).guildFlag;
-            if (flag.GetComponent<MeshRenderer>() == null)
-                flag.gameObject.AddComponent<MeshRenderer>();
+            Flag();
             // A tier's level card plays its animations.
             GUI_Story_Level_Panel level = Resources.Load<GUI_Story_Tier>("GUI_Story_Tier").pStoryLevel;
             if (level.GetComponent<Animation>() == null)
                 level.gameObject.AddComponent<Animation>();
+        }
+
+        /// <summary>The guild page's flag draws on its own renderer.</summary>
+        public static void Flag()
+        {
+            GuildFlag flag = ((GUI_MyGuild_InfoPage)Resources.Load<GUI_TabPage>(typeof(GUI_MyGuild_InfoPage).FullName)).guildFlag;
+            if (flag.GetComponent<MeshRenderer>() == null)
+                flag.gameObject.AddComponent<MeshRenderer>();
         }
 
         static void In(GameObject panel, params Transform[] buttons)
@@ -236,7 +247,7 @@ namespace Start
         /// their tab managers and tabs ("GUI_2D/GUI_Store/tab3"); the other screens come from their
         /// blank prefabs.
         /// </summary>
-        static void Gui()
+        public static void Gui()
         {
             GameObject gui = new GameObject("GUI_2D");
             new GameObject("GUICamera").AddComponent<Camera>().transform.SetParent(gui.transform, false);

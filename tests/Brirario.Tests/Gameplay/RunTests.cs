@@ -29,6 +29,7 @@ namespace Brirario.Tests.Gameplay
                 car.gameObject.AddComponent<VehiclePhysics>();
             }
             game.storage.vehicles.Add(car);
+            global::Start.Scenes.Prefabs(game.storage);
             game.storage.challengeDifficultyTextColors = new Color[GMChallenge.levelNames.Length];
             scene.SetActive(true);
             return game;
@@ -44,7 +45,7 @@ namespace Brirario.Tests.Gameplay
             TestWorld.NewEngine();
             GameLogic.Instance = null;  // an earlier test's run went with its engine
             EngineHost.RegisterScene((int)eLevel.Mission, "Endless", s => SceneObjects());
-            new GameObject("GUI_2D").AddComponent<GUI_2D>();
+            global::Start.Scenes.Gui();
             new GameObject("SoundManager").AddComponent<SoundManager>();
             CGame game = SceneObjects();
             // A new player on this fresh device.

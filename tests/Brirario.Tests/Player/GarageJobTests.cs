@@ -107,8 +107,15 @@ namespace Brirario.Tests.Player
             WeaponDatas gun = WeaponDatas.GetDatas(2002);
             Assert.False(Inventory.HasWeapon(gun.partID));
             int prestige = Inventory.Get(eItemID.prestigePoint);
-            User.Me.SelectedWeapon = gun.partID;
-            GUI_Weapons_BuyGun buy = new GameObject("GUI_Weapons_BuyGun").AddComponent<GUI_Weapons_BuyGun>();
+            // The inventory's weapons tab: picking a gun the player lacks shows its buy menu.
+            GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
+            weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[5];
+            weapons.bottomMenuPrefabs[(int)GUI_Weapons.eBottomMenu.buy] = Resources.Load<GUI_Weapons_BuyGun>("GUI_Weapons_BuyGun");
+            gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null));
+            TestWorld.Step(2);
+            gui.Get<GUI_Weapons>().SelectWeapon(gun.partID);
+            GUI_Weapons_BuyGun buy = (GUI_Weapons_BuyGun)gui.Get<GUI_Weapons>().SelectedBottomMenuGUI;
 
             // One coin short of the price: the not-enough-cash popup, nothing paid and no timer.
             foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)

@@ -14,9 +14,10 @@ namespace Brirario.Tests.Server
             TestWorld.StartServer();
             TestWorld.NewEngine();
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            new GameObject("GUI_2D").AddComponent<GUI_2D>();
+            global::Start.Scenes.Flag();
+            global::Start.Scenes.Gui();
             new GameObject("SoundManager").AddComponent<SoundManager>();
-            new GameObject("Game").AddComponent<CGame>();
+            global::Start.Scenes.Prefabs(new GameObject("Game").AddComponent<CGame>().storage);
             User.LoadData();
             if (userID > 0)
                 User.Me.ID = userID;
