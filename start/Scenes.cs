@@ -84,8 +84,34 @@ namespace Start
             Storage storage = go.AddComponent<Storage>();
             CGame game = go.AddComponent<CGame>();
             EngineHost.PlaceholderDepth = depth;
-            storage.pBattleCardVehicle = Prefab<GUI_BattleCard_Vehicle>();
+            Prefabs(storage);
+            // Each tier's look names its background texture and title.
+            foreach (eTier tier in Enum.GetValues(typeof(eTier)))
+                storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
+            // The cars, by the names of the vehicle list in Resources.
+            foreach (eVehicle id in Enum.GetValues(typeof(eVehicle)))
+            {
+                Vehicle car = Resources.Load<Vehicle>(id.ToString());
+                car.vehicleID = (int)id;
+                if (car.GetComponent<VehiclePhysics>() == null)
+                {
+                    car.gameObject.AddComponent<Rigidbody>();
+                    car.gameObject.AddComponent<VehiclePhysics>();
+                }
+                storage.vehicles.Add(car);
+            }
+            game.storage = storage;
+            game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
+            game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
+            game.p_Gamelogic = gameLogic;
+            go.SetActive(true);
+        }
+
+        /// <summary>The Storage's prefabs, and the guild war's screens.</summary>
+        public static void Prefabs(Storage storage)
+        {
             // A car's or gun's card has a label for each of its abilities and a slot for each of its sockets.
+            storage.pBattleCardVehicle = Prefab<GUI_BattleCard_Vehicle>();
             GUI_BattleCard_Vehicle card = storage.pBattleCardVehicle;
             if (card.vehicleSocketSlots.Length == 0)
             {
@@ -106,27 +132,7 @@ namespace Start
             storage.pGuildWarBuildingComponent = Prefab<GUI_GuildWar_BuildingComp>();
             storage.pGuildWarBuildingVFX = Prefab<GUI_GuildWar_Building_VFX>();
             storage.pModifierItem = Prefab<GUI_ItemDisplay>();
-            // Each tier's look names its background texture and title.
-            foreach (eTier tier in Enum.GetValues(typeof(eTier)))
-                storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
-            // The cars, by the names of the vehicle list in Resources.
-            foreach (eVehicle id in Enum.GetValues(typeof(eVehicle)))
-            {
-                Vehicle car = Resources.Load<Vehicle>(id.ToString());
-                car.vehicleID = (int)id;
-                if (car.GetComponent<VehiclePhysics>() == null)
-                {
-                    car.gameObject.AddComponent<Rigidbody>();
-                    car.gameObject.AddComponent<VehiclePhysics>();
-                }
-                storage.vehicles.Add(car);
-            }
-            game.storage = storage;
-            game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
-            game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
-            game.p_Gamelogic = gameLogic;
             GuildWar(storage);
-            go.SetActive(true);
         }
 
         // ---- the guild war's screens and the guild battle's rig (helper guildbattle) ----
@@ -332,7 +338,7 @@ namespace Start
         /// their tab managers and tabs ("GUI_2D/GUI_Store/tab3"); the other screens come from their
         /// blank prefabs.
         /// </summary>
-        static void Gui()
+        public static void Gui()
         {
             GameObject gui = new GameObject("GUI_2D");
             new GameObject("GUICamera").AddComponent<Camera>().transform.SetParent(gui.transform, false);
