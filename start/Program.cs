@@ -129,11 +129,15 @@ namespace Start
                 {
                     string path = _taps[i].Key;
                     GameObject target = GameObject.Find(path);
-                    if (target != null && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)))
+                    // Under a tutorial's highlight the objects it brings in front of it are shown too.
+                    if (target != null && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)
+                        || top is GUI_MenuHighlight && target.GetComponentInParent<GUI_HighlightObject>() != null))
                     {
                         _taps.RemoveAt(i);
                         Console.WriteLine("start: frame " + Count + ", tap " + path);
                         EngineHost.Tap(path);
+                        // The finger waits as long again before the next tap.
+                        _shownAt = Count;
                         return;
                     }
                     if (Count - _taps[i].Value == 300)

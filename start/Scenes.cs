@@ -54,7 +54,22 @@ namespace Start
             Sound();
             Particles();
             new GameObject("ParticleManagerLoader").AddComponent<ParticleManagerLoader>();
-            Game(Prefab<GameLogic>());
+            // The run's HUD waits hidden until the run shows it; it has three mission slots and its animations their clips.
+            GameLogic run = Prefab<GameLogic>();
+            GUI_HUD hud = run.hud;
+            hud.gameObject.SetActive(false);
+            if (hud.goMissionParams.Length == 0)
+            {
+                hud.goMissionParams = Objects(hud, "goMissionParam", 3);
+                hud.txt_missionTitles = Parts<TextMesh>(hud, "txt_missionTitle", 3);
+                hud.txt_missionValues = Parts<TextMesh>(hud, "txt_missionValue", 3);
+                hud.goMissionCompleted = Objects(hud, "goMissionCompleted", 3);
+                hud.goMissionFailed = Objects(hud, "goMissionFailed", 3);
+                hud.progressBars = Parts<Progressbar>(hud, "progressBar", 3);
+                hud.anim_extrascore.clip = hud.anim_mission_completed.clip = new AnimationClip();
+            }
+            Shadows(run);
+            Game(run);
         }
 
         static void Intro(string scene)
@@ -118,6 +133,7 @@ namespace Start
                     car.gameObject.AddComponent<Rigidbody>();
                     car.gameObject.AddComponent<VehiclePhysics>();
                 }
+                Shadows(car);
                 storage.vehicles.Add(car);
             }
             game.storage = storage;
@@ -162,6 +178,29 @@ namespace Start
             GUI_Story_Level_Panel level = Resources.Load<GUI_Story_Tier>("GUI_Story_Tier").pStoryLevel;
             if (level.GetComponent<Animation>() == null)
                 level.gameObject.AddComponent<Animation>();
+            // The revive screen's offers, each in its own panel with its button ("GUI_2D/GUI_Revive/compTut/btn").
+            GUI_Revive revive = Prefab<GUI_Revive>();
+            foreach (var offer in new[] { new { name = "compVideo", comp = revive.compVideo }, new { name = "compGold", comp = revive.compGold }, new { name = "compTut", comp = revive.compTut } })
+            {
+                offer.comp.go.name = offer.name;
+                In(offer.comp.go, offer.comp.btn);
+            }
+            // The tip popup's panel for each kind of tip.
+            GUI_NewMenuTutorial tips = Prefab<GUI_NewMenuTutorial>();
+            if (tips.objTypes.Count == 0)
+                tips.objTypes = Objects(tips, "objType", Enum.GetValues(typeof(GUI_NewMenuTutorial.eType)).Length).ToList();
+            // The weapons page's bottom menus, in eBottomMenu's order (change gun, upgrade, sockets, stats, buy).
+            GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
+            weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[] { Prefab<GUI_Weapons_GunSelection>(), Prefab<GUI_Weapons_GunUpgrade>(),
+                Prefab<GUI_Weapons_GunSockets>(), Prefab<GUI_Weapons_GunStats>(), Prefab<GUI_Weapons_BuyGun>() };
+        }
+
+        /// <summary>A car's soft shadow is a mesh.</summary>
+        static void Shadows(Component prefab)
+        {
+            foreach (VehicleSoftShadow shadow in prefab.GetComponentsInChildren<VehicleSoftShadow>(true))
+                if (shadow.GetComponent<MeshRenderer>() == null)
+                    shadow.gameObject.AddComponent<MeshRenderer>();
         }
 
         static void In(GameObject panel, params Transform[] buttons)
@@ -206,6 +245,11 @@ namespace Start
             }).ToArray();
         }
 
+        static GameObject[] Objects(Component prefab, string name, int count)
+        {
+            return Parts<Transform>(prefab, name, count).Select(t => t.gameObject).ToArray();
+        }
+
         /// <summary>A prefab: a blank object of its type outside the scene.</summary>
         static T Prefab<T>() where T : Component
         {
@@ -224,42 +268,42 @@ namespace Start
         }
 
         /// <summary>
-        /// The GUI root with its own camera and, hidden among its children, the tab screens with
-        /// their tab managers and tabs ("GUI_2D/GUI_Store/tab3"); the other screens come from their
-        /// blank prefabs.
+        /// The GUI root with its own camera; the screens come from their blank prefabs, the tab
+        /// screens' prefabs holding their tab managers and tabs ("GUI_2D/GUI_Store/tab3").
         /// </summary>
         static void Gui()
         {
             GameObject gui = new GameObject("GUI_2D");
             new GameObject("GUICamera").AddComponent<Camera>().transform.SetParent(gui.transform, false);
-            TabScreen<GUI_Story>(gui, 2);
-            TabScreen<GUI_Store>(gui, 5);
-            TabScreen<GUI_Inventory2>(gui, 4);
-            TabScreen<GUI_Settings>(gui, 4);
-            TabScreen<GUI_MyProfile>(gui, 4);
-            TabScreen<GUI_Events>(gui, 3);
-            TabScreen<GUI_PVP>(gui, 2);
-            TabScreen<GUI_PVP_ArenaInfo>(gui, 3);
-            TabScreen<GUI_Chat>(gui, 3);
-            TabScreen<GUI_Guild>(gui, 3);
-            TabScreen<GUI_MyGuild>(gui, 5);
-            TabScreen<GUI_GuildWarEvent>(gui, 4);
-            TabScreen<GUI_GuildWarEventResults>(gui, 3);
-            TabScreen<GUI_DailyShowdown_Level>(gui, 3);
+            TabScreen<GUI_Story>(2);
+            TabScreen<GUI_Store>(5);
+            TabScreen<GUI_Inventory2>(4);
+            TabScreen<GUI_Settings>(4);
+            TabScreen<GUI_MyProfile>(4);
+            TabScreen<GUI_Events>(3);
+            TabScreen<GUI_PVP>(2);
+            TabScreen<GUI_PVP_ArenaInfo>(3);
+            TabScreen<GUI_Chat>(3);
+            TabScreen<GUI_Guild>(3);
+            TabScreen<GUI_MyGuild>(5);
+            TabScreen<GUI_GuildWarEvent>(4);
+            TabScreen<GUI_GuildWarEventResults>(3);
+            TabScreen<GUI_DailyShowdown_Level>(3);
             gui.AddComponent<GUI_2D>();
         }
 
-        static void TabScreen<T>(GameObject gui, int tabs) where T : GUI_TabBase
+        static void TabScreen<T>(int tabs) where T : GUI_TabBase
         {
-            GameObject go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            go.transform.SetParent(gui.transform, false);
-            go.AddComponent<T>();
-            GUI_TabManager manager = go.AddComponent<GUI_TabManager>();
+            T screen = Prefab<T>();
+            if (screen.GetComponent<GUI_TabManager>() != null)
+                return;
+            GUI_TabManager manager = screen.gameObject.AddComponent<GUI_TabManager>();
             for (int i = 0; i < tabs; i++)
             {
-                GUI_Tab tab = new GameObject("tab" + i, typeof(BoxCollider2D)).AddComponent<GUI_Tab>();
-                tab.transform.SetParent(go.transform, false);
+                GUI_Tab tab = Resources.Load<GUI_Tab>(typeof(T).Name + "_tab" + i);
+                tab.name = "tab" + i;
+                tab.gameObject.AddComponent<BoxCollider2D>();
+                tab.transform.SetParent(screen.transform, false);
                 tab.goLocked.SetActive(false);
                 manager.tabs.Add(tab);
             }

@@ -43,7 +43,6 @@ public class GUI_Weapons : GUI_TabPage
 		gameObject.SetActive(true);
 		OnCloseAction = OnClose;
 
-		User.Me.CheckWeapon();
 		if (isFirstVisit)
 		{
 			isFirstVisit = false;
