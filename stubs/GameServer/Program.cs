@@ -497,6 +497,8 @@ namespace GameServer
                     return LeagueScores(me, form, cmd == 1002);
                 case 5006: // GUILDWAR_EVENT_GetAllEventInfo: the one event, running.
                     return new JsonObject { ["actual"] = WarEvent(), ["last"] = null, ["next"] = null };
+                case 5003: // GUILDWAR_EVENT_GetActualEventInfo
+                    return new JsonObject { ["actual"] = WarEvent() };
                 case 5001: // GUILDWAR_EVENT_GetGuildWarEventGuildInfo
                     return new JsonObject { ["actual"] = EventGuildInfo(Int(form["guildID"])) };
                 case 5010: // GetLeaderboard
