@@ -12,36 +12,11 @@ namespace Brirario.Tests.Gui
         [Fact]
         public void TheGuildButtonOpensTheInfoPageWithTheGuildAndItsLeader()
         {
-            TestWorld.StartServer();
-            TestWorld.NewEngine();
             // A new player's start, as the start test makes it, to the main menu.
-            User.LoadData();
-            User.IsloggedIn = false;
-            User.IsLogInFinished = false;
-            ServerCommunication.Instance.IsLoggedIn = false;
-            ServerCommunication.Instance.IsGameplayEnabled = false;
-            QuestSystem.isQuestLoaded = false;
-            GuildWarManager.Reset();
-            GuildWarEventManager.Reset();
-            Brirario.Game.ResourceManaging.AssetBundleManager.initied = false;
-            GuildManager.IsUsersGuildInited = false;
-            Scenes.Register();
-            FrameStep frame = new FrameStep(null, 0);
-            foreach (string path in new[] {
-                "GUI_2D/GUI_AgeVerification/btn_ok",
-                "GUI_2D/GUI_ServerConnection/goLoaded/btn_login_guest",
-                "GUI_2D/GUI_ServerConnection/goGuestLoginAttention/btn_login_guest_ok",
-                "GUI_2D/GUI_AvatarSelection/btn_ok",
-                "GUI_IntroSubtitle",
-                "GUI_IntroSubtitle",
-                "GUI_2D/GUI_GDPRPopup/btn_ok",
-                "GUI_2D/GUI_DailyBonus/goRewardAvailable/btn_claim",
-                "GUI_2D/GUI_WelcomePopup/btn_ok",
-                "GUI_2D/GUI_GetReward/btn_ok" })
-                frame.Tap(path);
+            FrameStep frame = Start.StartTests.Run(Start.StartTests.ToMainMenu, f => DailyBonus.isActualBonusClaimed && f.Screen == "GUI_2D/GUI_MainMenu", 3000);
             try
             {
-                Assert.True(Until(frame, () => DailyBonus.isActualBonusClaimed && frame.Screen == "GUI_2D/GUI_MainMenu"), "main menu");
+                Assert.Equal("GUI_2D/GUI_MainMenu", frame.Screen);
                 string name = Guild.GuildTests.UniqueName("Page");
                 GuildManager.CreateGuild(name, "PAG", "", 0, 0, null);
                 Assert.True(Until(frame, () => User.IsInGuild));

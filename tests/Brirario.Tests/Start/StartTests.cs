@@ -10,7 +10,7 @@ namespace Brirario.Tests.Start
     public class StartTests
     {
         // A new player's taps from Splash to the main menu (the README's).
-        static readonly string[] ToMainMenu = {
+        internal static readonly string[] ToMainMenu = {
             "GUI_2D/GUI_AgeVerification/btn_ok",
             "GUI_2D/GUI_ServerConnection/goLoaded/btn_login_guest",
             "GUI_2D/GUI_ServerConnection/goGuestLoginAttention/btn_login_guest_ok",
@@ -23,7 +23,7 @@ namespace Brirario.Tests.Start
             "GUI_2D/GUI_GetReward/btn_ok" };
 
         // A new player's start through the program's scenes and its touchscreen, with these taps, until the condition holds.
-        static FrameStep Run(string[] taps, Func<FrameStep, bool> until, int frames)
+        internal static FrameStep Run(string[] taps, Func<FrameStep, bool> until, int frames)
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
@@ -58,7 +58,7 @@ namespace Brirario.Tests.Start
             }
             finally
             {
-                // What the other tests start from: blank references two levels deep, the menu not reached yet.
+                // What the other tests start from: the placeholder depth they set, the menu not reached yet.
                 EngineHost.PlaceholderDepth = depth;
                 GUI_MainMenu.isMainMenuReached = false;
             }
