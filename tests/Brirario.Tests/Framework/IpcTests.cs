@@ -33,6 +33,7 @@ namespace Brirario.Tests.Framework
             host.RootLocation = Path.GetTempPath().TrimEnd('/');
             host.ServiceName = "brirario-test-" + System.Environment.ProcessId;
             var path = host.RootLocation + "/" + host.ServiceName + ".sock";
+            File.Delete(path); // an earlier run's socket under a reused process id
             File.WriteAllText(path, "stale");
             host.SetBehaviour<Echo>();
             host.Start();
