@@ -45,10 +45,11 @@ namespace Start
             Game(null);
         }
 
-        static void Endless(string scene)
+        public static void Endless(string scene)
         {
             Loaded(scene);
-            MainCamera(false);
+            // The main camera holds the run's post effect.
+            MainCamera(false).AddComponent<ZZPostEffect>();
             Screens();
             Gui();
             Sound();
@@ -67,6 +68,9 @@ namespace Start
                 hud.goMissionFailed = Objects(hud, "goMissionFailed", 3);
                 hud.progressBars = Parts<Progressbar>(hud, "progressBar", 3);
                 hud.anim_extrascore.clip = hud.anim_mission_completed.clip = new AnimationClip();
+                // A challenge's three stars, each with the burst it plays when it goes out.
+                hud.r_stars = Parts<MeshRenderer>(hud, "r_star", 3).ToList<Renderer>();
+                hud.r_stars_particle = Parts<ParticleSystem>(hud, "r_star_particle", 3).ToList();
             }
             Shadows(run);
             Game(run);
@@ -100,6 +104,8 @@ namespace Start
             CGame game = go.AddComponent<CGame>();
             EngineHost.PlaceholderDepth = depth;
             Prefabs(storage);
+            // A colour for each challenge difficulty's label.
+            storage.challengeDifficultyTextColors = new Color[GMChallenge.levelNames.Length];
             // Each tier's look names its background texture and title.
             foreach (eTier tier in Enum.GetValues(typeof(eTier)))
                 storage.tierDatas.Add(new TierData { id = tier, localizeID = tier.ToString(), TierBgTextureString = tier.ToString() });
@@ -371,10 +377,11 @@ namespace Start
             Console.WriteLine("start: scene " + scene + " loaded");
         }
 
-        static void MainCamera(bool orthographic)
+        static GameObject MainCamera(bool orthographic)
         {
             GameObject go = new GameObject("Main Camera") { tag = "MainCamera" };
             go.AddComponent<Camera>().orthographic = orthographic;
+            return go;
         }
 
         /// <summary>

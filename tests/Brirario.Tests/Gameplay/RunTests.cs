@@ -10,31 +10,6 @@ namespace Brirario.Tests.Gameplay
     // energy and GUI_2D.StartGame loads the mission scene, whose CGame starts the run.
     public class RunTests
     {
-        // What a scene with CGame held: the main camera, CGame with the run's prefab and the car prefab in its storage.
-        internal static CGame SceneObjects()
-        {
-            GameObject cam = new GameObject("Main Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>();
-            cam.AddComponent<ZZPostEffect>();
-            GameObject scene = new GameObject("CGame");
-            scene.SetActive(false);
-            CGame game = scene.AddComponent<CGame>();
-            game.p_Gamelogic = Resources.Load<GameLogic>("Gamelogic");
-            Vehicle car = Resources.Load<Vehicle>("Vehicle2");
-            if (car.vehicleID != 2)
-            {
-                car.vehicleID = 2;
-                car.gameObject.AddComponent<Rigidbody>();
-                car.gameObject.AddComponent<VehiclePhysics>();
-            }
-            game.storage.vehicles.Add(car);
-            global::Start.Scenes.Prefabs(game.storage);
-            game.storage.challengeDifficultyTextColors = new Color[GMChallenge.levelNames.Length];
-            scene.SetActive(true);
-            return game;
-        }
-
         // Connected, with the objects the menus run on; a player whose in-run tutorials (which stop
         // time until tapped) are done.
         internal static void Connect()
@@ -44,16 +19,16 @@ namespace Brirario.Tests.Gameplay
             TestWorld.StepUntil(() => false, 25);
             TestWorld.NewEngine();
             GameLogic.Instance = null;  // an earlier test's run went with its engine
-            EngineHost.RegisterScene((int)eLevel.Mission, "Endless", s => SceneObjects());
-            global::Start.Scenes.Gui();
-            new GameObject("SoundManager").AddComponent<SoundManager>();
-            CGame game = SceneObjects();
+            // The start's scenes; the mission scene's objects stand as the first scene (no Splash, no run started).
+            global::Start.Scenes.Register();
+            EngineHost.RegisterScene(0, "Splash", null);
+            global::Start.Scenes.Endless("Endless");
             // A new player on this fresh device.
             User.LoadData();
             User.IsLogInFinished = false;
             ServerCommunication.Instance.IsLoggedIn = false;
             bool done = false;
-            game.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
+            CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
             Assert.True(TestWorld.StepUntil(() => done, 2000));
             // A new account's starting items have been taken by the server (a later reply would undo a reward given now).
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
@@ -203,7 +178,7 @@ namespace Brirario.Tests.Gameplay
             Resources.Load<GameObject>("turret_gun").AddComponent<WeaponTurretArena>();
             GameObject dummy = new GameObject("weapon_dummy");
             dummy.AddComponent<PartDummy>().placement = ePartPlacement.Weapon;
-            dummy.transform.SetParent(Resources.Load<Vehicle>("Vehicle2").vehicleModel.transform, false);
+            dummy.transform.SetParent(CGame.Instance.storage.GetVehicle(User.Me.SelectedVehicle).vehicleModel.transform, false);
             GMTurret gm = (GMTurret)MissionSystem.GetLevel(eTier.gm_turret, 40001);
             int energy = User.Energy_Turret.GetEnergies();
             int prestige = User.Me.Inventory.Get(eItemID.prestigePoint);

@@ -56,14 +56,6 @@ namespace Brirario.Tests.Gameplay
         public void CarSeriesListsTheSeriesOfItsCarAndStartsItsLevel()
         {
             RunTests.Connect();
-            // What the prefabs held: the level list's touch area, a level card's animation, a gun card's sockets.
-            GUI_Story_Tier tierScreen = Resources.Load<GUI_Story_Tier>("GUI_Story_Tier");
-            tierScreen.scrollList.gameObject.AddComponent<BoxCollider2D>();
-            tierScreen.pStoryLevel.gameObject.AddComponent<Animation>();
-            GUI_BattleCard_Weapon gunCard = CGame.Instance.storage.pBattleCardWeapon;
-            gunCard.weaponSocketSlots = new GUI_ItemDisplaySlot[3];
-            for (int i = 0; i < gunCard.weaponSocketSlots.Length; i++)
-                gunCard.weaponSocketSlots[i] = new GameObject("socket" + i).AddComponent<GUI_ItemDisplaySlot>();
             // A player who reached the car series owns a gun.
             User.Me.Inventory.AddWeapon(2001);
             GUI_Story_CarChaptersPage page = RunTests.Page<GUI_Story_CarChaptersPage>();
@@ -119,11 +111,6 @@ namespace Brirario.Tests.Gameplay
         // A story run whose tank is emptied: the car stops and the revive screen offers its options.
         static GameLogic RunOutOfFuel()
         {
-            // The screen's prefab named its option buttons apart.
-            GUI_Revive screen = Resources.Load<GUI_Revive>("GUI_Revive");
-            screen.compVideo.btn.name = "btn_video";
-            screen.compGold.btn.name = "btn_gold";
-            screen.compTut.btn.name = "btn_tut";
             GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
             run.vehicle._actualFuel = 0;
             Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Revive>() != null, 300));
