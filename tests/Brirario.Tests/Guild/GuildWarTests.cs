@@ -151,19 +151,10 @@ namespace Brirario.Tests.Guild
             Assert.True(TestWorld.StepUntil(() => MessageSystem.Instance.GetMessages<ServerMessage_GuildWarEnded>() != null
                 && MessageSystem.Instance.GetMessages<ServerMessage_GuildWarEnded>().Exists(m => m.WarID == warID)));
             ServerMessage_GuildWarEnded ended = MessageSystem.Instance.GetMessages<ServerMessage_GuildWarEnded>().Find(m => m.WarID == warID);
-            // The finished screen as the scene held it: guild flags drawn on their mesh from the Storage's atlases, a member
-            // row with its top-3 marks.
             GUI_2D gui = GUI_2D.Instance;
-            foreach (var atlases in new[] { CGame.Instance.storage.PatternAtlases, CGame.Instance.storage.BorderAtlases, CGame.Instance.storage.LogoAtlases })
-                atlases.Add(new FlagAtlas());
-            GUI_GuildWar_Finished finished = new GameObject("GUI_GuildWar_Finished").AddComponent<GUI_GuildWar_Finished>();
-            finished.transform.SetParent(gui.transform);
-            finished.go_guild1_flag.gameObject.AddComponent<MeshRenderer>();
-            finished.go_guild2_flag.gameObject.AddComponent<MeshRenderer>();
-            finished.go_memberInfoRowPrefab.go_positions = new[] { new GameObject("1"), new GameObject("2"), new GameObject("3") };
-            finished.gameObject.SetActive(false);
             gui.StartCoroutine(ended.OnReadButton());
-            Assert.True(TestWorld.StepUntil(() => finished.inputEnabled));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_Finished>() != null && gui.Get<GUI_GuildWar_Finished>().inputEnabled));
+            GUI_GuildWar_Finished finished = gui.Get<GUI_GuildWar_Finished>();
             Assert.True(finished.go_win.activeSelf);
             Assert.Equal(war.lastGuildWar_results.WarPoints2, war.lastGuildWar_results.GetPlayer(User.Me.ID).WarPoints);
 
