@@ -34,7 +34,8 @@ namespace Start
                 var frame = new FrameStep(runner, frames);
                 ServiceLocator.Find<Scheduler>().Schedule(frame);
                 // The touchscreen's stand-in: each line typed names the object to tap, by its path
-                // ("GUI_2D/GUI_AgeVerification/btn_ok"). At the end of input nothing more is read.
+                // ("GUI_2D/GUI_AgeVerification/btn_ok"), or is text for the on-screen keyboard
+                // ("text Some Name"). At the end of input nothing more is read.
                 new Thread(() =>
                 {
                     string line;
@@ -91,7 +92,8 @@ namespace Start
             _limit = limit;
         }
 
-        /// <summary>Queues a tap on the object at this path ("GUI_2D/GUI_AgeVerification/btn_ok").</summary>
+        /// <summary>Queues a tap on the object at this path ("GUI_2D/GUI_AgeVerification/btn_ok"; "row#2" is the second
+        /// child named row), or text to type ("text Some Name").</summary>
         public void Tap(string path)
         {
             lock (_taps)
@@ -128,7 +130,19 @@ namespace Start
                 for (int i = 0; i < _taps.Count; i++)
                 {
                     string path = _taps[i].Key;
-                    GameObject target = GameObject.Find(path);
+                    // Text is typed into the keyboard the game opened, and closes it as done.
+                    TouchScreenKeyboard keyboard = TouchScreenKeyboard.current;
+                    if (path.StartsWith("text ") && keyboard != null && keyboard.active)
+                    {
+                        _taps.RemoveAt(i);
+                        Console.WriteLine("start: frame " + Count + ", " + path);
+                        keyboard.text = path.Substring(5);
+                        keyboard.done = true;
+                        keyboard.active = false;
+                        _shownAt = Count;
+                        return;
+                    }
+                    GameObject target = path.StartsWith("text ") ? null : GameObject.Find(path);
                     // Under a tutorial's highlight the objects it brings in front of it are shown too.
                     if (target != null && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)
                         || top is GUI_MenuHighlight && target.GetComponentInParent<GUI_HighlightObject>() != null))

@@ -175,7 +175,7 @@ namespace UnityEngine
                 foreach (var g in objects)
                 {
                     if (g.destroyed || g.transform.parent != null || g.name != root || !g.activeInHierarchy) continue;
-                    var t = rest.Length == 0 ? g.transform : g.transform.Find(rest);
+                    var t = Walk(g.transform, rest);
                     if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
                 }
                 return null;
@@ -191,10 +191,24 @@ namespace UnityEngine
             foreach (var g in objects)
             {
                 if (g.destroyed || g.transform.parent != null || g.name != root) continue;
-                var t = rest.Length == 0 ? g.transform : g.transform.Find(rest);
+                var t = Walk(g.transform, rest);
                 if (t != null) return t.gameObject;
             }
             return null;
+        }
+        /// <summary>A path below an object, as Transform.Find; a part "name#2" is the second child of that name (rows that share one).</summary>
+        static Transform Walk(Transform t, string path)
+        {
+            foreach (var part in path.Split('/'))
+            {
+                if (part.Length == 0) continue;
+                int hash = part.LastIndexOf('#'), n;
+                if (hash < 0 || !int.TryParse(part.Substring(hash + 1), out n)) { t = t.Find(part); if (t == null) return null; continue; }
+                string name = part.Substring(0, hash);
+                t = t.children.Where(c => !c.destroyed && c.gameObject.name == name).Skip(n - 1).FirstOrDefault();
+                if (t == null) return null;
+            }
+            return t;
         }
         internal static int LayerOf(string name)
         {
