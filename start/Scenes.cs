@@ -259,6 +259,26 @@ namespace Start
             rig.AddComponent<Brirario.Game.GuildWar.CutSceneManager>();
         }
 
+        // ---- the main menu's inbox, like offer and quest rows (helper menus17) ----
+
+        /// <summary>
+        /// The inbox popup's rows, each its own button with its title ("GUI_2D/GUI_MessagesPopup/btn_row0"); the main
+        /// menu's like button in the panel that offers it; a quest row's claim button in its to-be-claimed panel.
+        /// </summary>
+        public static void Menus()
+        {
+            GUI_MessagesPopup inbox = Prefab<GUI_MessagesPopup>();
+            if (inbox.btn_rows.Length == 0)
+            {
+                inbox.lbl_rows = Parts<TextMesh>(inbox, "btn_row", 5);
+                inbox.btn_rows = inbox.lbl_rows.Select(row => row.transform).ToArray();
+            }
+            GUI_MainMenu menu = Prefab<GUI_MainMenu>();
+            In(menu.go_facebook_like, menu.btnFacebookLike);
+            GUI_QuestPanel quest = Prefab<GUI_Quests>().pQuestPanel;
+            In(quest.goToBeClaim, quest.btnClaim);
+        }
+
         /// <summary>
         /// The screens of the start path whose buttons sit in panels that the screen shows one at
         /// a time: each button in its panel, so only what the screen shows can be tapped.
@@ -309,6 +329,7 @@ namespace Start
             GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
             weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[] { Prefab<GUI_Weapons_GunSelection>(), Prefab<GUI_Weapons_GunUpgrade>(),
                 Prefab<GUI_Weapons_GunSockets>(), Prefab<GUI_Weapons_GunStats>(), Prefab<GUI_Weapons_BuyGun>() };
+            Menus();
         }
 
         /// <summary>A car's soft shadow is a mesh.</summary>

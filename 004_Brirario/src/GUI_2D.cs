@@ -883,12 +883,22 @@ public class GUI_2D : MonoBehaviour
 
 	public IEnumerator ShowReward3D(DMysteryBox mysteryBox, int count, bool isFree)
 	{
+		OnMysteryBoxesOpened(count, isFree);
 		yield return StartCoroutine(ShowIE<GUI_GetReward>(mysteryBox, count, isFree));
 	}
 
 	public IEnumerator ShowReward3D(DMysteryBox mysteryBox, DReward reward, int count, bool isFree)
 	{
+		OnMysteryBoxesOpened(count, isFree);
 		yield return StartCoroutine(ShowIE<GUI_GetReward>(reward, isFree, mysteryBox, count));
+	}
+
+	/// <summary>Opened boxes count for the quests; those paid for in gold count as bought too.</summary>
+	static void OnMysteryBoxesOpened(int count, bool isFree)
+	{
+		QuestSystem.OnEvent(Mission.eType.OpenMysteryBox, count, true);
+		if (!isFree)
+			QuestSystem.OnEvent(Mission.eType.OpenMysteryBoxForGold, count, true);
 	}
 
 	/// <summary>

@@ -12,8 +12,8 @@ public class GUI_AgeVerification : GUI_Base
 	public TextMesh lbl_age;
 	public GameObject go_anim;
 
-	const int MIN_AGE = 1;
-	const int MAX_AGE = 99;
+	const int MIN_AGE = 1; // chosen: the youngest age the gate offers
+	const int MAX_AGE = 99; // chosen: the oldest age the gate offers
 	int age = 18;
 
 	public override IEnumerator Show(params object[] values)
@@ -79,6 +79,7 @@ public class GUI_AgeVerification : GUI_Base
 			inputEnabled = false;
 			SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
 			User.Me.Age = age;
+			User.Me.AddAgeToBulk();
 			User.SaveData();
 			yield return GUI_2D.Instance.CloseIE(this);
 		}

@@ -10,6 +10,8 @@ public class GUI_ItemList_Component : MonoBehaviour
 {
 	public GUI_ScrollList_Simple scrollList;
 	public Transform btnUse;
+	/// <summary>Sells the selected item (the inventory's sell popup).</summary>
+	public Transform btnSell;
 	public float itemSpacing = 120f;
 	public int columns = 5;
 
@@ -112,6 +114,10 @@ public class GUI_ItemList_Component : MonoBehaviour
 		if (btnUse != null && GUI_2D.Instance.tappedObject == btnUse)
 		{
 			GUI_2D.Instance.StartCoroutine(OnForgeItem());
+		}
+		if (btnSell != null && GUI_2D.Instance.tappedObject == btnSell && selected != null)
+		{
+			GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_Inventory_SellItemPopup>(selected.Item));
 		}
 	}
 }

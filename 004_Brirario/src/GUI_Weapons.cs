@@ -71,6 +71,11 @@ public class GUI_Weapons : GUI_TabPage
 			GUI_2D.Instance.StartCoroutine(OnCloseAction());
 			return;
 		}
+		if (btnUpgradeAmmo != null && GUI_2D.Instance.tappedObject == btnUpgradeAmmo.btn)
+		{
+			GUI_2D.Instance.StartCoroutine(OnUpgradeAmmo());
+			return;
+		}
 		for (int i = 0; i < btnBottomMenus.Length; i++)
 		{
 			if (btnBottomMenus[i] != null && GUI_2D.Instance.tappedObject == btnBottomMenus[i])
@@ -109,6 +114,9 @@ public class GUI_Weapons : GUI_TabPage
 			WeaponDatas wd = WeaponDatas.GetDatas(User.Me.SelectedWeapon);
 			lbl_weapon_name.SetText(wd != null ? wd.Name() : string.Empty);
 		}
+		// Ammo is offered for a gun the player has.
+		if (btnUpgradeAmmo != null)
+			btnUpgradeAmmo.gameObject.SetActive(User.Me.Inventory.HasWeapon(User.Me.SelectedWeapon));
 		if ((refreshMenu || onlyForceRefresh) && selectedBottomMenuGUI != null)
 		{
 			onlyForceRefresh = false;
@@ -143,6 +151,16 @@ public class GUI_Weapons : GUI_TabPage
 			pos.x = btnBottomMenus[(int)menu].position.x;
 			goMenuSelection.transform.position = pos;
 		}
+	}
+
+	/// <summary>
+	/// The ammo button: more ammo for the selected gun, offered as the start screens offer it.
+	/// </summary>
+	IEnumerator OnUpgradeAmmo()
+	{
+		var ammoLogic = GUI_Upgrade_Component.UpgradeLogic.Get(GUI_Upgrade_Component.eUpgradeType.ammo) as GUI_Upgrade_Component.UpgradeLogic_Ammo;
+		yield return GUI_2D.Instance.ShowGetMore(new DItem(ammoLogic.GetWeaponDatas().ammoID));
+		RefreshWeapon();
 	}
 
 	/// <summary>

@@ -355,6 +355,9 @@ public class User : UserInfo
         AchievementSystem.Load();
         DailyBonus.CheckActualBonus();
 
+        GuildWarEventManager.Instance.GuildWarEvent_GetAllEventInfo();
+        MessageSystem.Instance.MessageSystem_GetMessages(100);
+
         if (isNewAccount)
         {
             Me.SendMyOldFullInfo();

@@ -118,12 +118,17 @@ namespace UnityEngine
         public static int levelCount { get { return SceneManagement.SceneManager.sceneCountInBuildSettings; } }
         /// <summary>Set by Quit; the start ends its loop when it sees it.</summary>
         public static bool quitRequested { get; private set; }
-        /// <summary>The last address given to OpenURL (nothing is opened).</summary>
+        /// <summary>The last address given to OpenURL (nothing is opened, but the app goes to the background and, as
+        /// when the player comes back from the page, to the foreground again: OnApplicationPause true, then false).</summary>
         public static string lastOpenedURL { get; private set; }
 
         internal static void ResetState() { quitRequested = false; lastOpenedURL = null; }
         public static void Quit() { quitRequested = true; EngineHost.SendToAll("OnApplicationQuit", null); }
-        public static void OpenURL(string url) { lastOpenedURL = url; }
+        public static void OpenURL(string url)
+        {
+            lastOpenedURL = url;
+            EngineHost.Post(() => { EngineHost.SendToAll("OnApplicationPause", true); EngineHost.Post(() => EngineHost.SendToAll("OnApplicationPause", false)); });
+        }
         public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
         public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) { }

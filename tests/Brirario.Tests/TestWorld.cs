@@ -35,6 +35,19 @@ namespace Brirario.Tests
                 _server = GameServer.Server.Listen(Port.ToString(), null);
         }
 
+        /// <summary>Puts a message in a player's inbox on the stand-in, as its data file (players.json) holds one.</summary>
+        public static void PlaceMessage(GameServer.InboxMessage message)
+        {
+            StartServer();
+            const System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var state = (GameServer.State)typeof(GameServer.Server).GetField("_state", own).GetValue(_server);
+            lock (typeof(GameServer.Server).GetField("_lock", own).GetValue(_server))
+            {
+                message.ID = state.NextMessageID++;
+                state.Messages.Add(message);
+            }
+        }
+
         /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath).</summary>
         public static void NewEngine()
         {

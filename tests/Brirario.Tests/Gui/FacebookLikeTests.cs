@@ -3,7 +3,8 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G39: the main menu's like button opens the game's Facebook page; back in the game the like is rewarded once.
+    // G39: the main menu's like button opens the game's Facebook page, which takes the app to the background; back in
+    // the game the like is rewarded once.
     public class FacebookLikeTests
     {
         [Fact]
@@ -47,17 +48,11 @@ namespace Brirario.Tests.Gui
             TestWorld.Tap(menu.btnFacebookLike);
             TestWorld.Step(2);
             Assert.StartsWith("http://www.facebook.com/", Application.lastOpenedURL);
-
-            EngineHost.SendToAll("OnApplicationPause", true);
-            EngineHost.SendToAll("OnApplicationPause", false);
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.gold) == gold + GameDatas.FACEBOOK_LIKE_GOLD));
             Assert.True(User.Me.FacebookLike);
             ToTheMenu(gui); // past the reward shown
 
             TestWorld.Tap(menu.btnFacebookLike);
-            TestWorld.Step(2);
-            EngineHost.SendToAll("OnApplicationPause", true);
-            EngineHost.SendToAll("OnApplicationPause", false);
             TestWorld.Step(30);
             Assert.NotNull(gui.Get<GUI_MainMenu>());
             Assert.Equal(gold + GameDatas.FACEBOOK_LIKE_GOLD, User.Me.Inventory.Get(eItemID.gold));

@@ -1,53 +1,35 @@
-using System.Collections;
 using UnityEngine;
 using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G37: the inbox opened from the main menu lists the unread messages; tapping one reads it on the server, which
-    // takes it out of the inbox.
+    // G37: the login fetches the player's inbox; the inbox popup lists the unread messages, and tapping one reads it
+    // on the server, which pays its rewards and takes it out of the inbox.
     public class InboxTests
     {
-        static ServerMessage Message(int id, ServerMessage.eType type, string readDate)
-        {
-            var ht = new Hashtable { { "msgid", id }, { "type", (int)type }, { "title", "Message " + id }, { "arrive_date", "2026-12-01 10:00:00" } };
-            if (readDate != null) ht["read_date"] = readDate;
-            return new ServerMessage_Gifts(ht, ZZSpriteData.eZZSprite.icon_daily);
-        }
-
         [Fact]
-        public void TappingAMessageReadsItAndTakesItOutOfTheInbox()
+        public void AGiftPlacedInTheInboxArrivesAtLoginAndPaysWhenRead()
         {
-            GUI_2D gui = ProfileTests.NewPlayer();
+            int id = 900000 + new System.Random().Next(99999);
+            TestWorld.PlaceMessage(new GameServer.InboxMessage { UserID = id, Type = (int)ServerMessage.eType.gifts, Title = "A gift",
+                Arrive = "2026-12-01 10:00:00", Rewards = (int)eItemID.gold + ",100" });
             MessageSystem.Instance.Messages.Clear();
-            // What the server's message list (2501) held: a gift and one already read.
-            MessageSystem.Instance.AddMessage(Message(7, ServerMessage.eType.gifts, null));
-            MessageSystem.Instance.AddMessage(Message(8, ServerMessage.eType.gifts, "2026-12-02 10:00:00"));
+            Server.ServerJobTests.Connected(id);
+            Assert.True(TestWorld.StepUntil(() => MessageSystem.Instance.GetMessages<ServerMessage_Gifts>() != null));
+            int gold = User.Me.Inventory.Get(eItemID.gold);
 
-            // The popup as the scene held it, with its rows.
-            GameObject go = new GameObject("GUI_MessagesPopup");
-            go.transform.SetParent(gui.transform);
-            GUI_MessagesPopup popup = go.AddComponent<GUI_MessagesPopup>();
-            popup.btn_rows = new Transform[2];
-            popup.lbl_rows = new TextMesh[2];
-            for (int i = 0; i < 2; i++)
-            {
-                popup.btn_rows[i] = new GameObject("row" + i).transform;
-                popup.btn_rows[i].SetParent(go.transform);
-                popup.lbl_rows[i] = popup.btn_rows[i].gameObject.AddComponent<TextMesh>();
-            }
-            go.SetActive(false);
-
+            // The popup as the scene holds it, with its rows.
+            global::Start.Scenes.Menus();
+            GUI_2D gui = GUI_2D.Instance;
             gui.StartCoroutine(gui.ShowIE<GUI_MessagesPopup>());
-            Assert.True(TestWorld.StepUntil(() => popup.inputEnabled));
-            Assert.True(popup.btn_rows[0].gameObject.activeSelf);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MessagesPopup>() != null && gui.Get<GUI_MessagesPopup>().inputEnabled));
+            GUI_MessagesPopup popup = gui.Get<GUI_MessagesPopup>();
+            Assert.Equal("A gift", popup.lbl_rows[0].text);
             Assert.False(popup.btn_rows[1].gameObject.activeSelf);
-            Assert.Equal("Message 7", popup.lbl_rows[0].text);
 
             TestWorld.Tap(popup.btn_rows[0]);
-            Assert.True(TestWorld.StepUntil(() => MessageSystem.Instance.GetMessage(7) == null && gui.GetActualGUI() == popup && popup.inputEnabled));
-            Assert.Null(gui.Get<GUI_Validating>());
-            Assert.False(popup.btn_rows[0].gameObject.activeSelf);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.gold) == gold + 100));
+            Assert.True(TestWorld.StepUntil(() => MessageSystem.Instance.Messages.Count == 0 && gui.Get<GUI_Validating>() == null));
             Assert.Empty(TestWorld.Exceptions);
         }
     }

@@ -45,7 +45,7 @@ namespace Brirario.Tests.Gui
         }
 
         [Fact]
-        public void AShortNameIsRefusedAndANewOneAsksForANameChanger()
+        public void AShortNameIsRefusedAndANewOneIsPaidWithANameChanger()
         {
             GUI_2D gui = NewPlayer();
             string name = User.Me.Name;
@@ -56,14 +56,15 @@ namespace Brirario.Tests.Gui
 
             TestWorld.Tap(gui.Get<GUI_MyProfile_ProfilePage>().btn_change_name);
             Assert.True(TestWorld.StepUntil(() => TouchScreenKeyboard.current != null));
-            TouchScreenKeyboard.current.text = "  ";
+            TouchScreenKeyboard.current.text = " A ";
             TouchScreenKeyboard.current.active = false;
 
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() != null && gui.Get<GUI_InfoPopup>().inputEnabled));
             Assert.Null(gui.Get<GUI_NameChanger_Popup>());
             Assert.Equal(name, User.Me.Name);
 
-            // A new name asks for a name changer item, and stays unchanged until one is spent.
+            // A new name asks for a name changer item, and stays unchanged until one is spent: the player gets one for
+            // gold and uses it.
             TestWorld.Tap(gui.Get<GUI_InfoPopup>().btn_ok);
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_InfoPopup>() == null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled));
             TestWorld.Tap(gui.Get<GUI_MyProfile_ProfilePage>().btn_change_name);
@@ -72,6 +73,13 @@ namespace Brirario.Tests.Gui
             TouchScreenKeyboard.current.active = false;
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NameChanger_Popup>() != null && gui.Get<GUI_NameChanger_Popup>().inputEnabled));
             Assert.Equal(name, User.Me.Name);
+            TestWorld.Tap(gui.Get<GUI_NameChanger_Popup>().btnGetMore);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughPopup>() != null && gui.Get<GUI_NotEnoughPopup>().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_NotEnoughPopup>().btnBuyInstant.btn);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.nameChanger) == 1 && gui.GetActualGUI() is GUI_NameChanger_Popup && gui.GetActualGUI().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_NameChanger_Popup>().btnUseItem);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Name == "Alexander the Gr"));
+            Assert.Equal(0, User.Me.Inventory.Get(eItemID.nameChanger));
             Assert.Empty(TestWorld.Exceptions);
         }
 
@@ -111,6 +119,17 @@ namespace Brirario.Tests.Gui
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_AgeVerification>() == null));
             Assert.Equal(12, User.Me.Age);
             Assert.Empty(TestWorld.Exceptions);
+
+            // The server keeps it: the player leaves (the game sends what it keeps), and the next start's login on a
+            // device with nothing kept reads it back.
+            EngineHost.SendToAll("OnApplicationPause", true);
+            for (int i = 0; i < 30; i++)
+            {
+                TestWorld.Step();
+                System.Threading.Thread.Sleep(5);
+            }
+            Server.ServerJobTests.Connected(User.Me.ID);
+            Assert.Equal(12, User.Me.Age);
         }
 
         [Fact]

@@ -239,6 +239,47 @@ namespace Brirario.Tests.Player
         }
 
         [Fact]
+        public void TheWeaponsPagesAmmoButtonBuysAmmoForTheOwnedGun()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            Grant(Of(new DWeapon(2001, 0, 0, 0, new Dictionary<int, DSocketable>()), 1));
+            User.Me.SelectedWeapon = 2001;
+            eItemID ammoID = WeaponDatas.GetDatas(2001).ammoID;
+            int ammo = Inventory.Get(ammoID), gold = Inventory.Get(eItemID.gold);
+            gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null && gui.Get<GUI_Weapons>().inputEnabled));
+
+            // More ammo for the gun, bought at once for gold.
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Weapons>().btnUpgradeAmmo.btn));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughPopup>() != null && gui.Get<GUI_NotEnoughPopup>().inputEnabled));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_NotEnoughPopup>().btnBuyInstant.btn));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(ammoID) == ammo + 1));
+            Assert.Equal(gold - 1, Inventory.Get(eItemID.gold));
+        }
+
+        [Fact]
+        public void TheItemsPageSellsTheSelectedItemAndItsPriceIsPaid()
+        {
+            ProgressJobTests.NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            Grant(Of(eItemID.token_vehicle_bronze, 2));
+            int coins = Inventory.Get(eItemID.coin);
+            gui.StartCoroutine(gui.OnInventory());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_ItemsPage>() != null && gui.Get<GUI_Inventory_ItemsPage>().inputEnabled));
+            GUI_ItemList_Component list = gui.Get<GUI_Inventory_ItemsPage>().itemListComp;
+
+            // The token picked on the list, then its sell button: one sold, at the balance's price.
+            EngineHost.Tap(ProgressJobTests.Path(list.GetItemComponent(new DItem(eItemID.token_vehicle_bronze)).btn));
+            TestWorld.Step(2);
+            EngineHost.Tap(ProgressJobTests.Path(list.btnSell));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_SellItemPopup>() != null && gui.Get<GUI_Inventory_SellItemPopup>().inputEnabled));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Inventory_SellItemPopup>().btn_sell));
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.token_vehicle_bronze) == 1));
+            Assert.Equal(coins + 100, Inventory.Get(eItemID.coin)); // balance: token_vehicle_bronze sells for 100
+        }
+
+        [Fact]
         public void ACarEvolvesOnlyWithItsUpgradesMaxedAndThePricePaid()
         {
             ProgressJobTests.NewPlayer();

@@ -114,6 +114,26 @@ namespace Brirario.Tests.Player
         }
 
         [Fact]
+        public void ALootBoxOpenedInTheStoreFinishesTheDailyQuestThatCountsThem()
+        {
+            NewPlayer();
+            GUI_2D gui = GUI_2D.Instance;
+            Quest quest = QuestSystem.GetDailyQuests().Find(q => q.MissionType == Mission.eType.OpenMysteryBox);
+            bool granted = false;
+            Inventory.AddReward(MysteryBoxDatas.GetMysteryBoxData(1).Price, 0, 0, p => Done(() => granted = true), null, eRewardType.GamelogicReward);
+            Assert.True(TestWorld.StepUntil(() => granted));
+
+            // The quest row's go button: the store's loot boxes, where the first box is opened for gold.
+            gui.StartCoroutine(quest.OnGoThere());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Store_LootboxPage>() != null && gui.Get<GUI_Store>().inputEnabled
+                && gui.Get<GUI_Store_LootboxPage>().goScrollListMysteryItems.Count > 0));
+            EngineHost.Tap(Path(gui.Get<GUI_Store_LootboxPage>().goScrollListMysteryItems[0].btnOpen.btn));
+            Assert.True(TestWorld.StepUntil(() => quest.IsCompleted()));
+            CGame.Instance.StartCoroutine(quest.Claim());
+            Assert.True(TestWorld.StepUntil(() => quest.IsClaimed()));
+        }
+
+        [Fact]
         public void AnAchievementPaysOnceWhileItsClaimIsUnderWay()
         {
             NewPlayer();
