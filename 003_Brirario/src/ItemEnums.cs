@@ -217,8 +217,8 @@ public enum eItemID
     modifier_battle_criticalChance_afterDodge,
     modifier_battle_hitPointsAdd_afterEnemyDodge,
     modifier_battle_counterChance_whenEnemyCrits,
-    // Fighter's immediate dodge / critical / counter chance items; the server's ids are not in the
-    // code, so these take the next free values of this range.
+    // chosen: the fighter's immediate dodge / critical / counter chance items; the server's ids are
+    // not in the code, so these take the next free values of this range.
     debuff_0 = 2018,
     debuff_1 = 2019,
     debuff_2 = 2020,

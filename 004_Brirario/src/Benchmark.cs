@@ -8,7 +8,7 @@ using UnityEngine;
 public static class Benchmark
 {
     public const string PREFS_KEY = "BenchmarkQuality";
-    public const int LOW_MEMORY_MB = 2048;
+    public const int LOW_MEMORY_MB = 2048; // chosen: low-memory line
 
     /// <summary>Applies the kept quality; true once a result is kept.</summary>
     public static bool LoadSettings()

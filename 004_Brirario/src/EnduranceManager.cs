@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public class EnduranceManager
 {
-    public const float RELOAD_TIME = 60f;
+    public const float RELOAD_TIME = 60f; // chosen: seconds
 
     private static EnduranceManager _instance = null;
 

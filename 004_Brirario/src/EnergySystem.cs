@@ -22,9 +22,9 @@ public class EnergySystem
     public static Action OnGetEnergy;
 
     // Base maximum, recharge seconds and refill price per pool, indexed by eType.
-    private static readonly int[] BASE_MAX_ENERGY = new int[] { 10, 5, 5, 5, 5, 5 };
-    private static readonly int[] RECHARGE_SECONDS = new int[] { 600, 1800, 1800, 1200, 1800, 1200 };
-    private static readonly int[] REFILL_GOLD_PRICE = new int[] { 20, 20, 20, 20, 20, 20 };
+    private static readonly int[] BASE_MAX_ENERGY = new int[] { 10, 5, 5, 5, 5, 5 }; // chosen: pool sizes
+    private static readonly int[] RECHARGE_SECONDS = new int[] { 600, 1800, 1800, 1200, 1800, 1200 }; // chosen: recharge times
+    private static readonly int[] REFILL_GOLD_PRICE = new int[] { 20, 20, 20, 20, 20, 20 }; // chosen: refill prices
 
     public readonly eType Type;
     private int energies;

@@ -5,7 +5,7 @@
 public class GameAchievement
 {
     /// <summary>Gold given for a claimed achievement, by its reward level.</summary>
-    public static readonly int[] REWARD_GOLD = new int[] { 10, 25, 50 };
+    public static readonly int[] REWARD_GOLD = new int[] { 10, 25, 50 }; // chosen: gold per reward level
 
     public readonly int level;
     public readonly eAchievement type;

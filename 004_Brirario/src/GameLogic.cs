@@ -33,15 +33,15 @@ public class GameLogic : MonoBehaviour
     /// <summary>
     /// Cash per point of score, per kill and per coin picked up.
     /// </summary>
-    public const float CASH_PER_SCORE = 0.01f;
-    public const int CASH_PER_KILL = 5;
-    public const int CASH_PER_COIN = 10;
+    public const float CASH_PER_SCORE = 0.01f; // chosen: cash per point
+    public const int CASH_PER_KILL = 5; // chosen: cash per kill
+    public const int CASH_PER_COIN = 10; // chosen: cash per coin
     /// <summary>
     /// Seconds a dead car may coast before the revive is offered anyway.
     /// </summary>
-    public const float END_DELAY = 3f;
+    public const float END_DELAY = 3f; // chosen: seconds
     /// <summary>Gold a revive costs (the revive screen's gold option), no balance row giving one.</summary>
-    public const int REVIVE_GOLD = 10;
+    public const int REVIVE_GOLD = 10; // chosen: gold
 
     public static GameLogic Instance;
 

@@ -16,7 +16,7 @@ public static class PvPManager
 	/// <summary>
 	/// Top players and positions are read again at most this often unless reset.
 	/// </summary>
-	public const float REFRESH_SECONDS = 60f;
+	public const float REFRESH_SECONDS = 60f; // chosen: seconds
 
 	public static List<PVPTournamentData> tournaments = new List<PVPTournamentData>();
 	public static PvPPlayer selectedOpponent;

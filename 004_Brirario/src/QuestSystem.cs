@@ -11,7 +11,7 @@ using UnityEngine;
 public static class QuestSystem
 {
     /// <summary>How many tutorial quests are offered at a time, in ID order.</summary>
-    public const int ACTIVE_TUTORIAL_QUEST_COUNT = 3;
+    public const int ACTIVE_TUTORIAL_QUEST_COUNT = 3; // chosen: tutorial quests at a time
 
     public static Action<Quest> OnQuestCompleted;
     public static bool isQuestLoaded;

@@ -28,6 +28,6 @@ public static class TimerManager
         double seconds = Math.Min(remainingSeconds, Math.Max(maxTime, 0f));
         if (seconds <= 0)
             seconds = remainingSeconds;
-        return Mathf.Max(1, Mathf.CeilToInt((float)(Math.Ceiling(seconds / 60.0) * multiplier)));
+        return Mathf.Max(1, Mathf.CeilToInt((float)(Math.Ceiling(seconds / 60.0) * multiplier))); // chosen: 1 gold a minute, at least 1
     }
 }

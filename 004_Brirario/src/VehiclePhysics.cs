@@ -10,13 +10,13 @@ using UnityEngine;
 /// </summary>
 public class VehiclePhysics : MonoBehaviour
 {
-    public const float BEAST_MODE_DURATION = 5f;
-    public const float REVIVE_PROTECTION = 3f;
-    public const float DEFAULT_SPEED = 30f;
-    public const float DEFAULT_ACCELERATION = 10f;
-    public const float DEFAULT_TURN_SPEED = 10f;
-    public const float DEFAULT_TURN_ANGLE = 30f;
-    public const float BRAKE = 20f;
+    public const float BEAST_MODE_DURATION = 5f; // chosen: seconds
+    public const float REVIVE_PROTECTION = 3f; // chosen: seconds
+    public const float DEFAULT_SPEED = 30f; // chosen: a car's default speed
+    public const float DEFAULT_ACCELERATION = 10f; // chosen: default acceleration
+    public const float DEFAULT_TURN_SPEED = 10f; // chosen: default turn speed
+    public const float DEFAULT_TURN_ANGLE = 30f; // chosen: default turn angle
+    public const float BRAKE = 20f; // chosen: braking
 
     private Vehicle vehicle;
     private bool isGarage;

@@ -229,8 +229,8 @@ namespace DradeLix{
 			ERROR_WWW = -10001,
 			ERROR_Server_maintenance = -10002,
 			ERROR_DB = -10003,
-			// The client's own failures below are named by the client code only; their values
-			// are picked next in this range.
+			// chosen: the client's own failures below are named by the client code only; their
+			// values are the next in this range.
 			ERROR_Connection = -10004,
 			ERROR_MISSING_CLIENT_TIME = -10005,
 			ERROR_WRONG_CLIENT_TIME = -10006,
@@ -276,7 +276,7 @@ namespace DradeLix{
 			AlreadyAMemberOfAGuild = 105,
 			GuildMembershipRequestExpired = 106,
 			GuildNameTaken = 107,
-			// Named by the client code only; values picked next in this range.
+			// chosen: named by the client code only; values the next in this range.
 			CantEquipMore = 108,
 			InsufficientResources = 109,
 			GuildCashLimitReached = 110,
