@@ -883,13 +883,14 @@ public class GUI_2D : MonoBehaviour
 
 	public IEnumerator ShowReward3D(DMysteryBox mysteryBox, int count, bool isFree)
 	{
-		OnMysteryBoxesOpened(count, isFree);
-		yield return StartCoroutine(ShowIE<GUI_GetReward>(mysteryBox, count, isFree));
+		yield return StartCoroutine(ShowReward3D(mysteryBox, mysteryBox.GetReward(count, null), count, isFree));
 	}
 
+	/// <summary>What the opened boxes held (rolled on the client) becomes the player's, quietly, and is shown here.</summary>
 	public IEnumerator ShowReward3D(DMysteryBox mysteryBox, DReward reward, int count, bool isFree)
 	{
 		OnMysteryBoxesOpened(count, isFree);
+		User.Me.Inventory.AddReward(reward, 0, 0, null, null, eRewardType.MysteryBox);
 		yield return StartCoroutine(ShowIE<GUI_GetReward>(reward, isFree, mysteryBox, count));
 	}
 

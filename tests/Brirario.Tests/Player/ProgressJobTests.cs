@@ -127,8 +127,11 @@ namespace Brirario.Tests.Player
             gui.StartCoroutine(quest.OnGoThere());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Store_LootboxPage>() != null && gui.Get<GUI_Store>().inputEnabled
                 && gui.Get<GUI_Store_LootboxPage>().goScrollListMysteryItems.Count > 0));
+            int coins = Inventory.Get(eItemID.coin), tokens = Inventory.Get(new DItem(eItemID.token_vehicle_bronze));
             EngineHost.Tap(Path(gui.Get<GUI_Store_LootboxPage>().goScrollListMysteryItems[0].btnOpen.btn));
             Assert.True(TestWorld.StepUntil(() => quest.IsCompleted()));
+            // What the box held (500 coins or two tokens) is the player's.
+            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.coin) == coins + 500 || Inventory.Get(new DItem(eItemID.token_vehicle_bronze)) == tokens + 2));
             CGame.Instance.StartCoroutine(quest.Claim());
             Assert.True(TestWorld.StepUntil(() => quest.IsClaimed()));
         }
