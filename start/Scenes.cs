@@ -33,13 +33,16 @@ namespace Start
         static void Garage(string scene)
         {
             Loaded(scene);
-            MainCamera(false);
+            GameObject camera = MainCamera(false);
             Screens();
             Gui();
             Sound();
             new GameObject("GarageLogic").AddComponent<GarageLogic>();
             new GameObject("Garage3D").AddComponent<Garage3D>();
-            new GameObject("GarageCamera").AddComponent<GarageCamera>();
+            // The garage camera's rig turns the main camera, its child.
+            GarageCamera rig = new GameObject("GarageCamera").AddComponent<GarageCamera>();
+            camera.transform.SetParent(rig.transform, false);
+            rig.cam = camera.GetComponent<Camera>();
             Particles();
             new GameObject("ParticleManagerLoader").AddComponent<ParticleManagerLoader>();
             Game(null);
@@ -120,6 +123,7 @@ namespace Start
                     car.gameObject.AddComponent<VehiclePhysics>();
                 }
                 Shadows(car);
+                PartDummies(car);
                 storage.vehicles.Add(car);
             }
             game.storage = storage;
@@ -263,7 +267,7 @@ namespace Start
         /// The screens of the start path whose buttons sit in panels that the screen shows one at
         /// a time: each button in its panel, so only what the screen shows can be tapped.
         /// </summary>
-        static void Screens()
+        public static void Screens()
         {
             GUI_ServerConnection connection = Resources.Load<GUI_ServerConnection>("GUI_ServerConnection");
             In(connection.goLoaded, connection.btn_login_fb, connection.btn_login_guest);
@@ -309,6 +313,184 @@ namespace Start
             GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
             weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[] { Prefab<GUI_Weapons_GunSelection>(), Prefab<GUI_Weapons_GunUpgrade>(),
                 Prefab<GUI_Weapons_GunSockets>(), Prefab<GUI_Weapons_GunStats>(), Prefab<GUI_Weapons_BuyGun>() };
+        }
+
+        // ---- the menus' rows, cards, bottom menus and states (helper scenes15) ----
+
+        /// <summary>
+        /// What the menu screens' prefabs held as rows, cards, bottom menus and states: the garage's and the weapons
+        /// page's bottom menus with their pages, the store's gold and coin packs, the rows that screens fill, and the
+        /// profile page as a release scene holds it.
+        /// </summary>
+        static void Menus()
+        {
+            GarageMenus();
+            WeaponMenus();
+            StorePacks();
+            Rows();
+            // The profile page's developer buttons are held inactive, as a release scene holds them.
+            GUI_MyProfile_ProfilePage profile = (GUI_MyProfile_ProfilePage)Resources.Load<GUI_TabPage>(typeof(GUI_MyProfile_ProfilePage).FullName);
+            foreach (Transform developer in new[] { profile.btn_completeLevel, profile.btn_magic, profile.btn_timeTravel })
+                developer.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// The gold and coin pages of the store: a pack for each gold or coin product, named after it, and the page's
+        /// video pack.
+        /// </summary>
+        static void StorePacks()
+        {
+            foreach (var page in new[] { new { type = typeof(GUI_Store_GoldPage), packs = "gold_pack", video = Brirario.Game.DVideo.eType.gold },
+                new { type = typeof(GUI_Store_CoinPage), packs = "coin_pack", video = Brirario.Game.DVideo.eType.coin } })
+            {
+                GUI_TabPage prefab = Resources.Load<GUI_TabPage>(page.type.FullName);
+                if (prefab.GetComponentInChildren<GUI_Store_IAP_Pack>(true) != null)
+                    continue;
+                foreach (DIAP iap in IAPDatas.iaps.Where(i => i.IapID.ToString().StartsWith(page.packs)))
+                    Part<GUI_Store_IAP_Pack>(prefab, iap.IapID.ToString()).type = iap.IapID;
+                Part<GUI_Store_Video_Pack>(prefab, "video_" + page.video).type = page.video;
+            }
+        }
+
+        /// <summary>
+        /// Rows that screens fill: the inbox's message rows (each with its label), the achievements page's row per
+        /// achievement family (its label and claim button), the bounty card's title and count in each of its three
+        /// frames, a notification topic's three states (off, in game, push), the story start screen's three mission rows
+        /// (text, done mark, skip button that its skip screen highlights).
+        /// </summary>
+        static void Rows()
+        {
+            GUI_MessagesPopup inbox = Prefab<GUI_MessagesPopup>();
+            if (inbox.btn_rows.Length > 0)
+                return;
+            inbox.btn_rows = Numbered<Transform>(inbox, "btn_row", 5); // chosen: five messages shown at a time
+            inbox.lbl_rows = inbox.btn_rows.Select(row => Part<TextMesh>(row, "lbl_row")).ToArray();
+
+            GUI_MyProfile_AchievementsPage achievements = (GUI_MyProfile_AchievementsPage)Resources.Load<GUI_TabPage>(typeof(GUI_MyProfile_AchievementsPage).FullName);
+            achievements.lbl_rows = Numbered<TextMesh>(achievements, "lbl_row", Enum.GetNames(typeof(eAchievement)).Count(a => a.EndsWith("_Level1")));
+            achievements.btn_claims = achievements.lbl_rows.Select(row => Part<Transform>(row, "btn_claim")).ToArray();
+
+            GUI_Bounty bounty = Prefab<GUI_Bounty>();
+            GUI_Bounty_Item card = bounty.pBountyItem = Prefab<GUI_Bounty_Item>();
+            card.lblTitles = new[] { card.goFirst, card.goSilver, card.goGold }.Select(frame => Part<TextMesh>(frame.transform, "lbl_title")).ToArray();
+            card.lblCounts = new[] { card.goFirst, card.goSilver, card.goGold }.Select(frame => Part<TextMesh>(frame.transform, "lbl_count")).ToArray();
+
+            GUI_Notification_Button topic = ((GUI_Settings_NotificationsPage)Resources.Load<GUI_TabPage>(typeof(GUI_Settings_NotificationsPage).FullName)).btn_Button;
+            topic.btn_state = new[] { "state_off", "state_ingame", "state_push" }.Select(state => Part<Transform>(topic, state).gameObject).ToList();
+
+            GUI_MissionDatas missions = Prefab<GUI_StartGame_Story>().guiMissionDatas;
+            missions.lbl_missions = Numbered<TextMesh>(missions, "lbl_mission", 3);
+            missions.go_completed = NumberedObjects(missions, "go_completed", 3);
+            missions.btn_skip = Numbered<GUI_HighlightObject>(missions, "btn_skip", 3).Select(skip => skip.transform).ToArray();
+        }
+
+        /// <summary>
+        /// The garage's bottom menus, in eBottomMenu's order: change car, upgrade, sockets, customize, battle (no page
+        /// and no button of its own), stats, buy (chosen for a car not owned, no button). Change car sits on the left
+        /// bar, the menus of an owned car on the right one; each button has its lock and its badge.
+        /// </summary>
+        static void GarageMenus()
+        {
+            GUI_Garage garage = (GUI_Garage)Resources.Load<GUI_TabPage>(typeof(GUI_Garage).FullName);
+            if (garage.bottomMenuPrefabs.Length > 0)
+                return;
+            GUI_Garage_CarStats stats = Prefab<GUI_Garage_CarStats>();
+            garage.pStats = stats;
+            garage.bottomMenuPrefabs = new GUI_Garage_MenuBase[] { Prefab<GUI_Garage_CarSelection>(), Prefab<GUI_Garage_CarUpgrade>(),
+                Prefab<GUI_Garage_CarSockets>(), Prefab<GUI_Garage_CarCustomize>(), null, stats, Prefab<GUI_Garage_BuyCar>() };
+            garage.btnBottomMenus = BottomButtons(garage, typeof(GUI_Garage.eBottomMenu), "battle", "buy");
+            garage.btnBottomMenus[0].SetParent(garage.goBottomMenusLeft.transform, false);
+            foreach (Transform button in garage.btnBottomMenus.Skip(1).Where(b => b != null))
+                button.SetParent(garage.goBottomMenusRight.transform, false);
+            garage.goBottomMenuLocks = garage.btnBottomMenus.Select(b => b == null ? null : Part<Transform>(b, "goLock").gameObject).ToArray();
+            garage.goBottomMenuBadges = garage.btnBottomMenus.Select(b => b == null ? null : Part<Transform>(b, "goBadge").gameObject).ToArray();
+
+            // The stats page shows the car's battle card, a row per special ability and a bar per eStatGui stat.
+            stats.pBattleCard = Prefab<GUI_BattleCard_Vehicle>();
+            stats.go_spec_ability = NumberedObjects(stats, "go_spec_ability", 4);
+            stats.lbl_carStat_spec_ability = stats.go_spec_ability.Select(go => Part<TextMesh>(go.transform, "lbl_ability")).ToArray();
+            stats.go_stats = NumberedObjects(stats, "go_stat", Enum.GetValues(typeof(VehicleParameters.eStatGui)).Length);
+            foreach (GameObject stat in stats.go_stats)
+            {
+                Part<TextMesh>(stat.transform, "lbl_value");
+                foreach (string bar in new[] { "go_progressbar", "go_progressbar_higher", "go_progressbar_lower", "go_progressbar_vip" })
+                    Part<Progressbar>(stat.transform, bar);
+            }
+            // The upgrade page's five level pips of fuel and of armour; the sockets page's slots.
+            GUI_Garage_CarUpgrade upgrade = Prefab<GUI_Garage_CarUpgrade>();
+            upgrade.fuelSprites = Numbered<ZZSprite>(upgrade, "fuelSprite", 5).ToList();
+            upgrade.armorSprites = Numbered<ZZSprite>(upgrade, "armorSprite", 5).ToList();
+            GUI_Garage_CarSockets sockets = Prefab<GUI_Garage_CarSockets>();
+            sockets.vehicleSocketSlots = Numbered<GUI_ItemDisplaySlot>(sockets, "vehicleSocketSlot", 4);
+            // The customize page holds the customization view: a button per placement, in its order, each with its
+            // disabled cover, its badge and its material; a line between two buttons; a row of the placement's parts.
+            GUI_Garage_CarCustomize customize = Prefab<GUI_Garage_CarCustomize>();
+            GUI_CarCustomization parts = customize.guiCarCustomization = Part<GUI_CarCustomization>(customize, "guiCarCustomization");
+            string[] placements = { "FrontBumper", "BackBumper", "Roof", "Side", "Window", "Wheel", "Paint" };
+            parts.menuButtons = placements.Select(placement => Part<BoxCollider2D>(parts, "btn_" + placement).transform).ToArray();
+            parts.menuButtonsDisabled = parts.menuButtons.Select(button => Part<Transform>(button, "goDisabled")).ToArray();
+            parts.menuNotifications = parts.menuButtons.Select(button => Part<Transform>(button, "goBadge")).ToArray();
+            parts.menuLines = Numbered<Transform>(parts, "menuLine", placements.Length - 1);
+            parts.menuButtonMaterials = placements.Select(placement => Resources.Load<Material>(placement)).ToArray();
+            parts.p_guiCarCustomizationPart = Prefab<GUI_CarCustomizationPart>();
+        }
+
+        /// <summary>A car's model has a dummy for each placement of a part but the guns', where the customization's camera looks at it.</summary>
+        static void PartDummies(Vehicle car)
+        {
+            VehicleModel model = car.vehicleModel;
+            if (model.partDummies.Length == 0)
+                model.partDummies = Enum.GetNames(typeof(ePartPlacement)).Where(placement => placement != "Weapon")
+                    .Select(placement => { PartDummy dummy = Part<PartDummy>(model, placement); dummy.placement = (ePartPlacement)Enum.Parse(typeof(ePartPlacement), placement); return dummy; }).ToArray();
+        }
+
+        /// <summary>
+        /// The weapons page's bottom buttons, in its eBottomMenu's order (buy has none: it opens for a gun not
+        /// owned); the upgrade page's five level pips of damage and of reload; the stats page's ability rows and the
+        /// sockets page's slots.
+        /// </summary>
+        static void WeaponMenus()
+        {
+            GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
+            if (weapons.btnBottomMenus.Length > 0)
+                return;
+            weapons.btnBottomMenus = BottomButtons(weapons, typeof(GUI_Weapons.eBottomMenu), "buy");
+            GUI_Weapons_GunUpgrade upgrade = Prefab<GUI_Weapons_GunUpgrade>();
+            upgrade.damageSprites = Numbered<ZZSprite>(upgrade, "damageSprite", 5).ToList();
+            upgrade.reloadSprites = Numbered<ZZSprite>(upgrade, "reloadSprite", 5).ToList();
+            GUI_Weapons_GunStats stats = Prefab<GUI_Weapons_GunStats>();
+            stats.go_spec_ability = NumberedObjects(stats, "go_spec_ability", 4);
+            stats.lbl_carStat_spec_ability = stats.go_spec_ability.Select(go => Part<TextMesh>(go.transform, "lbl_ability")).ToArray();
+            GUI_Weapons_GunSockets sockets = Prefab<GUI_Weapons_GunSockets>();
+            sockets.weaponSocketSlots = Numbered<GUI_ItemDisplaySlot>(sockets, "weaponSocketSlot", 4);
+        }
+
+        /// <summary>A page's bottom buttons named "btn_&lt;menu&gt;", one per menu of its enum; the menus named have none.</summary>
+        static Transform[] BottomButtons(Component page, Type menus, params string[] without)
+        {
+            return Enum.GetNames(menus).Select(menu => without.Contains(menu) ? null : Part<Transform>(page, "btn_" + menu)).ToArray();
+        }
+
+        /// <summary>The numbered parts of a prefab, blank, as children of the part given ("name0", "name1", ...).</summary>
+        static T[] Numbered<T>(Component owner, string name, int count) where T : Component
+        {
+            return Enumerable.Range(0, count).Select(i => Part<T>(owner, name + i)).ToArray();
+        }
+
+        static GameObject[] NumberedObjects(Component owner, string name, int count)
+        {
+            return Numbered<Transform>(owner, name, count).Select(t => t.gameObject).ToArray();
+        }
+
+        /// <summary>A blank part of a prefab, named as the scene named it, as a child of the part given.</summary>
+        static T Part<T>(Component owner, string name) where T : Component
+        {
+            string path = name;
+            for (Transform t = owner.transform; t != null; t = t.parent)
+                path = t.name + "/" + path;
+            T part = Resources.Load<T>(path);
+            part.transform.SetParent(owner.transform, false);
+            return part;
         }
 
         /// <summary>A car's soft shadow is a mesh.</summary>
@@ -406,6 +588,7 @@ namespace Start
             TabScreen<GUI_GuildWarEvent>(4);
             TabScreen<GUI_GuildWarEventResults>(3);
             TabScreen<GUI_DailyShowdown_Level>(3);
+            Menus();
             gui.AddComponent<GUI_2D>();
         }
 

@@ -743,6 +743,9 @@ public class GUI_2D : MonoBehaviour
 	/// </summary>
 	public IEnumerator OnStartGame(GameMode gameMode)
 	{
+		// The chosen level is the selected one: the start screen's missions and their skip read it.
+		User.LastSelectedTier = gameMode.tier;
+		User.LastSelectedLevelId = gameMode.levelID;
 		if (gameMode.LevelMode == eLevelMode.level)
 		{
 			yield return StartCoroutine(ShowIE<GUI_StartGame_Story>(gameMode.tier, gameMode.levelID));

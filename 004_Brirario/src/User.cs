@@ -354,6 +354,8 @@ public class User : UserInfo
         QuestSystem.LoadQuests(null);
         AchievementSystem.Load();
         DailyBonus.CheckActualBonus();
+        // The inbox comes with each login, as the Facebook login's reply fetches it (UserInfo).
+        MessageSystem.Instance.MessageSystem_GetMessages(100);
 
         if (isNewAccount)
         {

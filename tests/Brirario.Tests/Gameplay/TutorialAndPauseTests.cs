@@ -220,26 +220,12 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal(0, run._reviveCount);
             Assert.Equal(gold, User.Me.Inventory.Get(eItemID.gold));
         }
-        // The story start screen of tier 1 level 1 with its missions' rows (texts, done marks and skip buttons, as its prefab held them).
+        // The story start screen of tier 1 level 1, chosen as a player chooses it, with its missions' rows.
         static GUI_MissionDatas MissionRows()
         {
-            GUI_MissionDatas rows = Resources.Load<GUI_StartGame_Story>("GUI_StartGame_Story").guiMissionDatas;
-            rows.lbl_missions = new TextMesh[3];
-            rows.go_completed = new GameObject[3];
-            rows.btn_skip = new Transform[3];
-            for (int i = 0; i < 3; i++)
-            {
-                rows.lbl_missions[i] = new GameObject("lbl_mission" + i).AddComponent<TextMesh>();
-                rows.go_completed[i] = new GameObject("go_completed" + i);
-                rows.btn_skip[i] = new GameObject("btn_skip" + i).transform;
-                rows.btn_skip[i].gameObject.AddComponent<GUI_HighlightObject>();
-                rows.btn_skip[i].SetParent(rows.transform, false);
-            }
-            User.LastSelectedTier = eTier.tier1;
-            User.LastSelectedLevelId = 1;
             // The levels are shared by every test's player: this one has done none of its missions.
             System.Array.Clear(MissionSystem.GetLevel(eTier.tier1, 1).missionParams);
-            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1));
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.OnStartGame(MissionSystem.GetLevel(eTier.tier1, 1)));
             TestWorld.Step(30);
             return GUI_2D.Instance.Get<GUI_StartGame_Story>().guiMissionDatas;
         }

@@ -18,28 +18,17 @@ namespace Brirario.Tests.Gui
         [Fact]
         public void TappingAMessageReadsItAndTakesItOutOfTheInbox()
         {
-            GUI_2D gui = ProfileTests.NewPlayer();
+            Server.ServerJobTests.Connected();
+            GUI_2D gui = GUI_2D.Instance;
             MessageSystem.Instance.Messages.Clear();
             // What the server's message list (2501) held: a gift and one already read.
             MessageSystem.Instance.AddMessage(Message(7, ServerMessage.eType.gifts, null));
             MessageSystem.Instance.AddMessage(Message(8, ServerMessage.eType.gifts, "2026-12-02 10:00:00"));
-
-            // The popup as the scene held it, with its rows.
-            GameObject go = new GameObject("GUI_MessagesPopup");
-            go.transform.SetParent(gui.transform);
-            GUI_MessagesPopup popup = go.AddComponent<GUI_MessagesPopup>();
-            popup.btn_rows = new Transform[2];
-            popup.lbl_rows = new TextMesh[2];
-            for (int i = 0; i < 2; i++)
-            {
-                popup.btn_rows[i] = new GameObject("row" + i).transform;
-                popup.btn_rows[i].SetParent(go.transform);
-                popup.lbl_rows[i] = popup.btn_rows[i].gameObject.AddComponent<TextMesh>();
-            }
-            go.SetActive(false);
+            TestWorld.Exceptions.Clear();
 
             gui.StartCoroutine(gui.ShowIE<GUI_MessagesPopup>());
-            Assert.True(TestWorld.StepUntil(() => popup.inputEnabled));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MessagesPopup>() != null && gui.Get<GUI_MessagesPopup>().inputEnabled));
+            GUI_MessagesPopup popup = gui.Get<GUI_MessagesPopup>();
             Assert.True(popup.btn_rows[0].gameObject.activeSelf);
             Assert.False(popup.btn_rows[1].gameObject.activeSelf);
             Assert.Equal("Message 7", popup.lbl_rows[0].text);

@@ -8,11 +8,18 @@ namespace Brirario.Tests.Gui
     // G41: the settings screen's options, kept in PlayerPrefs when the page closes.
     public class SettingsTests
     {
+        /// <summary>A connected player on the start's GUI root, whose settings screen has its tabs and pages.</summary>
+        static GUI_2D Screen()
+        {
+            Server.ServerJobTests.Connected();
+            TestWorld.Exceptions.Clear();
+            return GUI_2D.Instance;
+        }
+
         [Fact]
         public void OptionsChosenOnThePageAreKeptWhenItCloses()
         {
-            GUI_2D gui = ProfileTests.NewPlayer();
-            GUI_Settings settings = ProfileTests.TabScreen<GUI_Settings>(gui, 4);
+            GUI_2D gui = Screen();
             gui.StartCoroutine(gui.ShowIE<GUI_Settings>());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Settings_OptionsPage>() != null && gui.Get<GUI_Settings_OptionsPage>().inputEnabled));
             GUI_Settings_OptionsPage page = gui.Get<GUI_Settings_OptionsPage>();
@@ -27,7 +34,7 @@ namespace Brirario.Tests.Gui
             Assert.Equal(eQuality.high, User.Quality);
             Assert.Equal(1, PlayerPrefs.GetInt("IsSoundEnabled", 1));
 
-            TestWorld.Tap(settings.btnClose);
+            TestWorld.Tap(gui.Get<GUI_Settings>().btnClose);
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Settings>() == null));
 
             Assert.Equal(0, PlayerPrefs.GetInt("IsSoundEnabled", 1));
@@ -39,12 +46,7 @@ namespace Brirario.Tests.Gui
         [Fact]
         public void ATopicsButtonCyclesInGameOnlyPushAndOff()
         {
-            GUI_2D gui = ProfileTests.NewPlayer();
-            // The page as its prefab holds it: one topic button with its three states (off, in game, push).
-            GUI_Settings_NotificationsPage prefab = Resources.Load<GUI_TabPage>("GUI_Settings_NotificationsPage") as GUI_Settings_NotificationsPage;
-            for (int i = 0; i < 3; i++)
-                prefab.btn_Button.btn_state.Add(new GameObject("state" + i));
-            ProfileTests.TabScreen<GUI_Settings>(gui, 4);
+            GUI_2D gui = Screen();
             gui.StartCoroutine(gui.ShowIE<GUI_Settings>(1));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Settings_NotificationsPage>() != null && gui.Get<GUI_Settings_NotificationsPage>().inputEnabled));
             GUI_Notification_Button general = gui.Get<GUI_Settings_NotificationsPage>().GetComponentsInChildren<GUI_Notification_Button>()

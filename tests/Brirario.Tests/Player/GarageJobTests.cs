@@ -108,9 +108,7 @@ namespace Brirario.Tests.Player
             Assert.False(Inventory.HasWeapon(gun.partID));
             int prestige = Inventory.Get(eItemID.prestigePoint);
             // The inventory's weapons tab: picking a gun the player lacks shows its buy menu.
-            GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
-            weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[5];
-            weapons.bottomMenuPrefabs[(int)GUI_Weapons.eBottomMenu.buy] = Resources.Load<GUI_Weapons_BuyGun>("GUI_Weapons_BuyGun");
+            global::Start.Scenes.Screens();
             gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null));
             TestWorld.Step(2);
@@ -248,19 +246,9 @@ namespace Brirario.Tests.Player
             int prestige = Inventory.Get(eItemID.prestigePoint);
             foreach (KeyValuePair<DItem, int> item in price.Items)
                 Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
-            GameObject pageObject = new GameObject("GUI_Garage_CarUpgrade");
-            pageObject.SetActive(false);
-            GUI_Garage_CarUpgrade page = pageObject.AddComponent<GUI_Garage_CarUpgrade>();
-            // The five level pips of fuel and of armour.
-            page.fuelSprites = new List<ZZSprite>();
-            page.armorSprites = new List<ZZSprite>();
-            for (int i = 0; i < 5; i++)
-            {
-                page.fuelSprites.Add(new GameObject("fuel" + i).AddComponent<ZZSprite>());
-                page.armorSprites.Add(new GameObject("armor" + i).AddComponent<ZZSprite>());
-            }
-            pageObject.SetActive(true);
-            page.inputEnabled = true;
+            // The garage's upgrade menu, as the garage makes it from its bottom menu's prefab.
+            GUI_Garage garage = (GUI_Garage)Resources.Load<GUI_TabPage>(typeof(GUI_Garage).FullName);
+            GUI_Garage_CarUpgrade page = (GUI_Garage_CarUpgrade)Object.Instantiate(garage.bottomMenuPrefabs[(int)GUI_Garage.eBottomMenu.upgrade], gui.transform);
             TestWorld.Step();
 
             // Locked while fuel and armour are below their last level: only the explaining popup.
@@ -298,42 +286,38 @@ namespace Brirario.Tests.Player
         }
 
         [Fact]
-        public void AGunsDamageUpgradeIsPaidAndItEvolvesOnlyMaxedAndPaid()
+        public void AGunsDamageUpgradesArePaidInTurnAndItEvolvesOnlyMaxedAndPaid()
         {
             ProgressJobTests.NewPlayer();
             GUI_2D gui = GUI_2D.Instance;
             Grant(Of(DWeapon.GetStock(2001), 1));
             User.Me.SelectedWeapon = 2001;
             DWeapon gun = User.Me.Weapon;
-            DReward damagePrice = gun.Data.GetDamageUpgradeRequirement(0)[1];
             DReward evolvePrice = gun.Data.GetEvolveRequirement(0);
             int prestige = Inventory.Get(eItemID.prestigePoint);
-            GameObject pageObject = new GameObject("GUI_Weapons_GunUpgrade");
-            pageObject.transform.SetParent(gui.transform);
-            pageObject.SetActive(false);
-            GUI_Weapons_GunUpgrade page = pageObject.AddComponent<GUI_Weapons_GunUpgrade>();
-            // The five level pips of damage and of reload.
-            page.damageSprites = new List<ZZSprite>();
-            page.reloadSprites = new List<ZZSprite>();
-            for (int i = 0; i < 5; i++)
-            {
-                page.damageSprites.Add(new GameObject("damage" + i).AddComponent<ZZSprite>());
-                page.reloadSprites.Add(new GameObject("reload" + i).AddComponent<ZZSprite>());
-            }
-            pageObject.SetActive(true);
-            TestWorld.Step();
+            // The weapons page's upgrade menu, chosen with its bottom button.
+            global::Start.Scenes.Screens();
+            gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null && gui.Get<GUI_Weapons>().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_Weapons>().btnBottomMenus[(int)GUI_Weapons.eBottomMenu.upgrade]);
+            TestWorld.Step(2);
+            Assert.True(gui.Get<GUI_Weapons>().SelectedBottomMenuGUI is GUI_Weapons_GunUpgrade);
+            GUI_Weapons_GunUpgrade page = (GUI_Weapons_GunUpgrade)gui.Get<GUI_Weapons>().SelectedBottomMenuGUI;
 
-            // The damage upgrade is paid and kept through the weapon's own update, with its prestige.
-            foreach (KeyValuePair<DItem, int> item in damagePrice.Items)
-                Hold(item.Key.ItemID, item.Value);
-            EngineHost.Tap(ProgressJobTests.Path(page.btnUpgradeDamage.btn));
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Upgrade_Completed>() != null && gui.Get<GUI_Upgrade_Completed>().inputEnabled));
-            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Upgrade_Completed>().btn_continue));
-            Assert.True(TestWorld.StepUntil(() => !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress));
-            Assert.Equal(1, User.Me.Weapon.damageLevel);
-            Assert.Equal(0, Inventory.Get(eItemID.coin));
-            prestige += gun.Data.GetDamageUpgradePrestigePoint(0, 1);
-            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige));
+            // Two damage upgrades, each paid and kept through the weapon's own update, with its prestige.
+            for (int level = 1; level <= 2; level++)
+            {
+                foreach (KeyValuePair<DItem, int> item in gun.Data.GetDamageUpgradeRequirement(0)[level].Items)
+                    Hold(item.Key.ItemID, item.Value);
+                EngineHost.Tap(ProgressJobTests.Path(page.btnUpgradeDamage.btn));
+                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Upgrade_Completed>() != null && gui.Get<GUI_Upgrade_Completed>().inputEnabled));
+                EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Upgrade_Completed>().btn_continue));
+                Assert.True(TestWorld.StepUntil(() => !GUI_Upgrade_Component.UpgradeLogic.isUpgradeInProgress && gui.Get<GUI_Upgrade_Completed>() == null));
+                Assert.Equal(level, User.Me.Weapon.damageLevel);
+                Assert.Equal(0, Inventory.Get(eItemID.coin));
+                prestige += gun.Data.GetDamageUpgradePrestigePoint(0, level);
+                Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige));
+            }
 
             // Evolving: locked below the last damage and reload levels, refused one coin short, then paid.
             gui.StartCoroutine(page.OnEvolve());

@@ -164,20 +164,17 @@ namespace Brirario.Tests.Player
         public void ABountyIsBoughtWithSkullsOnlyWhenThePlayerHoldsThePrice()
         {
             NewPlayer();
+            // The bounty shop's first card (the shop rolls its offers when it opens), once the shop's tip is closed.
+            global::Start.Scenes.Screens();
+            GUI_2D gui = GUI_2D.Instance;
+            gui.StartCoroutine(gui.ShowIE<GUI_Bounty>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NewMenuTutorial>() != null && gui.Get<GUI_NewMenuTutorial>().inputEnabled));
+            EngineHost.Tap(Path(gui.Get<GUI_NewMenuTutorial>().btnClose));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Bounty>().inputEnabled));
+            string buy = Path(gui.Get<GUI_Bounty>().guiBounties[0].btn_buy.btn);
             DBounty bounty = BountySystem.GetBountyByIndex(1);
             KeyValuePair<DItem, int> price = bounty.Price.GetFirstItem();
             KeyValuePair<DItem, int> reward = bounty.Reward.GetFirstItem();
-            GUI_Bounty_Item card = new GameObject("GUI_Bounty_Item").AddComponent<GUI_Bounty_Item>();
-            // The card's three frames (first, silver, gold) each have a title and a count label.
-            card.lblTitles = new TextMesh[3];
-            card.lblCounts = new TextMesh[3];
-            for (int i = 0; i < 3; i++)
-            {
-                card.lblTitles[i] = new GameObject("lbl_title" + i).AddComponent<TextMesh>();
-                card.lblCounts[i] = new GameObject("lbl_count" + i).AddComponent<TextMesh>();
-            }
-            card.Refresh(bounty);
-            string buy = Path(card.btn_buy.btn);
             int owned = Inventory.Get(reward.Key);
 
             // Without the skulls the tap does nothing.

@@ -17,6 +17,14 @@ namespace Brirario.Tests.Plugins
             TestWorld.Step(2);
         }
 
+        /// <summary>The store opened on a page, with the packs its scene placed there.</summary>
+        static void StorePage(GUI_Store.eOpenType page)
+        {
+            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_Store>((int)page));
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Store>() != null && GUI_2D.Instance.Get<GUI_Store>().GetActualPage != null
+                && GUI_2D.Instance.Get<GUI_Store>().GetActualPage.inputEnabled));
+        }
+
         [Fact]
         public void FirstLaunchFacebookSignInIsRefusedAndGuestGoesOn()
         {
@@ -51,9 +59,8 @@ namespace Brirario.Tests.Plugins
             PluginManager.iap.ValidateReceiptMethod = (receipt, signature, product, iap, bundleID, rec2) => validations++;
             try
             {
-                DIAP pack = IAPDatas.GetIAPData(eIAP.gold_pack_1);
-                new GameObject("pack").AddComponent<GUI_Store_IAP_Pack>().Set(pack, false, pack);
-                Tap("pack");
+                StorePage(GUI_Store.eOpenType.golds);
+                Tap("GUI_2D/GUI_Store/GUI_Store_GoldPage(Clone)/gold_pack_1");
 
                 Assert.True(TestWorld.StepUntil(() => failed.Count > 0));
                 Assert.Equal(new[] { PurchaseFailureReason.PaymentDeclined }, failed);
@@ -81,8 +88,8 @@ namespace Brirario.Tests.Plugins
             Assert.True(amount > 0);
             try
             {
-                new GameObject("pack").AddComponent<GUI_Store_IAP_Pack>().Set(pack, false, pack);
-                Tap("pack");
+                StorePage(GUI_Store.eOpenType.golds);
+                Tap("GUI_2D/GUI_Store/GUI_Store_GoldPage(Clone)/gold_pack_1");
 
                 Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.gold) == gold + amount));
             }
@@ -98,9 +105,9 @@ namespace Brirario.Tests.Plugins
             ServerJobTests.Connected();
             int coins = User.Me.Inventory.Get(eItemID.coin);
             CGame.LastVideoAction = null;
-            new GameObject("video").AddComponent<GUI_Store_Video_Pack>().Set(IAPDatas.GetVideo(Brirario.Game.DVideo.eType.coin), false);
+            StorePage(GUI_Store.eOpenType.coins);
 
-            Tap("video");
+            Tap("GUI_2D/GUI_Store/GUI_Store_CoinPage(Clone)/video_coin");
 
             Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_InfoPopup>() != null));
             Assert.Null(CGame.LastVideoAction);
