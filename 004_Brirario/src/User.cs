@@ -354,7 +354,7 @@ public class User : UserInfo
         QuestSystem.LoadQuests(null);
         AchievementSystem.Load();
         DailyBonus.CheckActualBonus();
-
+        // The guild-war events and the inbox come with each login, as the Facebook login's reply fetches them (UserInfo).
         GuildWarEventManager.Instance.GuildWarEvent_GetAllEventInfo();
         MessageSystem.Instance.MessageSystem_GetMessages(100);
 

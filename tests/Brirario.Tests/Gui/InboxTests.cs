@@ -18,8 +18,6 @@ namespace Brirario.Tests.Gui
             Assert.True(TestWorld.StepUntil(() => MessageSystem.Instance.GetMessages<ServerMessage_Gifts>() != null));
             int gold = User.Me.Inventory.Get(eItemID.gold);
 
-            // The popup as the scene holds it, with its rows.
-            global::Start.Scenes.Menus();
             GUI_2D gui = GUI_2D.Instance;
             gui.StartCoroutine(gui.ShowIE<GUI_MessagesPopup>());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MessagesPopup>() != null && gui.Get<GUI_MessagesPopup>().inputEnabled));
