@@ -144,7 +144,9 @@ namespace Start
                     }
                     GameObject target = path.StartsWith("text ") ? null : GameObject.Find(path);
                     // Under a tutorial's highlight the objects it brings in front of it are shown too.
-                    if (target != null && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)
+                    // A tab page's object waits, as the screen's do, until the page takes input.
+                    GUI_TabPage page = target != null ? target.GetComponentInParent<GUI_TabPage>() : null;
+                    if (target != null && (page == null || page.inputEnabled) && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)
                         || top is GUI_MenuHighlight && target.GetComponentInParent<GUI_HighlightObject>() != null))
                     {
                         _taps.RemoveAt(i);

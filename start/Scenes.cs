@@ -122,6 +122,7 @@ namespace Start
                 Shadows(car);
                 storage.vehicles.Add(car);
             }
+            TurretGun(storage);
             game.storage = storage;
             game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
             game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
@@ -309,6 +310,7 @@ namespace Start
             GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
             weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[] { Prefab<GUI_Weapons_GunSelection>(), Prefab<GUI_Weapons_GunUpgrade>(),
                 Prefab<GUI_Weapons_GunSockets>(), Prefab<GUI_Weapons_GunStats>(), Prefab<GUI_Weapons_BuyGun>() };
+            ModeCards();
         }
 
         /// <summary>A car's soft shadow is a mesh.</summary>
@@ -424,6 +426,43 @@ namespace Start
                 tab.goLocked.SetActive(false);
                 manager.tabs.Add(tab);
             }
+        }
+
+        // ---- the play modes' cards and the turret's gun (helper modes16) ----
+
+        /// <summary>
+        /// A challenge card's three rewards (sprite, count, prestige), as many as a challenge has; the arena list's two
+        /// cards for running tournaments ("GUI_2D/GUI_PVP/GUI_PVP_ArenaListPage(Clone)/pvpPanel0/btnBgr").
+        /// </summary>
+        static void ModeCards()
+        {
+            GUI_Challenge_Panel card = ((GUI_Challenge)Resources.Load<GUI_TabPage>(typeof(GUI_Challenge).FullName)).pChallengePanel;
+            if (card.reward_count.Count == 0)
+            {
+                card.reward_sprite = Parts<ZZSprite>(card, "reward_sprite", 3).ToList();
+                card.reward_count = Parts<TextMesh>(card, "reward_count", 3).ToList();
+                card.prestige_count = Parts<TextMesh>(card, "prestige_count", 3).ToList();
+            }
+            GUI_PVP_ArenaListPage arenas = (GUI_PVP_ArenaListPage)Resources.Load<GUI_TabPage>(typeof(GUI_PVP_ArenaListPage).FullName);
+            if (arenas.pvpPanels.Count == 0)
+                arenas.pvpPanels = Parts<GUI_PVP_Panel>(arenas, "pvpPanel", 2).ToList();
+            // An arena card shows an icon for each car tier (1-4) its tournament lets race.
+            foreach (GUI_PVP_Panel panel in arenas.pvpPanels.Where(p => p.zz_cartiers.Count == 0))
+                panel.zz_cartiers = Parts<ZZSprite>(panel, panel.name + "/zz_cartier", 4).ToList();
+        }
+
+        /// <summary>
+        /// The turret gun (part 2011 of the start's partList) is a WeaponTurretArena with its spotlight; each car
+        /// has a dummy where its gun sits.
+        /// </summary>
+        static void TurretGun(Storage storage)
+        {
+            GameObject gun = Resources.Load<GameObject>("turret_gun");
+            if (gun.GetComponent<WeaponTurretArena>() == null)
+                gun.AddComponent<WeaponTurretArena>().spotlight = Parts<Light>(gun.transform, "spotlight", 1)[0];
+            foreach (Vehicle car in storage.vehicles)
+                if (car.vehicleModel.GetComponentInChildren<PartDummy>() == null)
+                    Parts<PartDummy>(car.vehicleModel, car.name + "/weapon_dummy", 1)[0].placement = ePartPlacement.Weapon;
         }
     }
 }

@@ -23,6 +23,8 @@ public class CatmullRomMover : MonoBehaviour
 
     void Init()
     {
+        // With no road pattern (level content) there is no spline: the car stays where it stands.
+        if (spline == null) return;
         t = 0;
         transform.position = spline.GetPoint(t);
         prevPos = transform.position;
@@ -46,7 +48,7 @@ public class CatmullRomMover : MonoBehaviour
 
     void Update()
     {
-        if (!isMoving) return;
+        if (!isMoving || spline == null) return;
         
         float desiredDistance = Time.deltaTime * speed;
         // Each frame restarts from maxStep; too short moves halve it, too long ones grow it by

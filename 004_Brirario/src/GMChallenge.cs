@@ -33,6 +33,8 @@ public class GMChallenge : GameMode
         this.LevelMode = eLevelMode.challenge;
         this.IsBeastModeEnabled = true;
         this.missions = new List<Mission>();
+        // Every car tier may play (an empty list is widened to tiers 1-4), as in GMGuild.
+        this.AvailableCarTier = new List<eTier>();
     }
 
     /// <summary>

@@ -40,6 +40,8 @@ public class GMEndurance : GameMode
     {
         this.LevelMode = eLevelMode.endurance;
         this.missions = new List<Mission>();
+        // Every car tier may play (an empty list is widened to tiers 1-4), as in GMGuild.
+        this.AvailableCarTier = new List<eTier>();
     }
 
     public override bool IsAvailable()

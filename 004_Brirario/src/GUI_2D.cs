@@ -253,9 +253,10 @@ public class GUI_2D : MonoBehaviour
 	/// </summary>
 	public IEnumerator CloseIE(GUI_Base gui)
 	{
-		if (gui == null || !guis.Contains(gui)) yield break;
+		if (!guis.Contains(gui)) yield break;
 
-		yield return StartCoroutine(gui.Hide());
+		// A screen destroyed meanwhile is only taken off the list.
+		if (gui != null) yield return StartCoroutine(gui.Hide());
 
 		Remove(gui);
 	}
@@ -279,7 +280,12 @@ public class GUI_2D : MonoBehaviour
 	{
 		bool wasTop = GetActualGUI() == gui;
 		guis.Remove(gui);
-		if (gui != null) Destroy(gui.gameObject);
+		// Taken out of the GUI first: until the end of the frame Create would find it and show it again.
+		if (gui != null)
+		{
+			gui.transform.SetParent(null, false);
+			Destroy(gui.gameObject);
+		}
 
 		CheckBackgrounds();
 		Check3DCamera();
@@ -738,15 +744,36 @@ public class GUI_2D : MonoBehaviour
 	}
 
 	/// <summary>
-	/// After the car (and gun) is chosen: a story or car-series level opens its start screen, whose
-	/// Start spends the energy; the other modes start at once.
+	/// After the car (and gun) is chosen: a story or car-series level, endurance, a challenge or a
+	/// turret level opens its start screen, whose Start spends the mode's energy; a PvP race (its
+	/// energy checked by the arena's race page) spends its energy and starts; the others start at once.
 	/// </summary>
 	public IEnumerator OnStartGame(GameMode gameMode)
 	{
-		if (gameMode.LevelMode == eLevelMode.level)
+		switch (gameMode.LevelMode)
 		{
-			yield return StartCoroutine(ShowIE<GUI_StartGame_Story>(gameMode.tier, gameMode.levelID));
-			yield break;
+			case eLevelMode.level:
+				yield return StartCoroutine(ShowIE<GUI_StartGame_Story>(gameMode.tier, gameMode.levelID));
+				yield break;
+			case eLevelMode.endurance:
+				yield return StartCoroutine(ShowIE<GUI_Endurance_Info>(gameMode));
+				yield break;
+			case eLevelMode.challenge:
+			case eLevelMode.turret:
+				// The events screen's tab of the mode (1 challenge, 0 turret) shows the level's start page.
+				int tab = gameMode.LevelMode == eLevelMode.challenge ? 1 : 0;
+				if (Get<GUI_Events>() == null)
+					yield return StartCoroutine(ShowIE<GUI_Events>(tab));
+				if (tab == 1)
+					Get<GUI_Events>().OnChallengeStart(gameMode.tier, gameMode.levelID);
+				else
+					Get<GUI_Events>().OnTurretStart(gameMode.tier, gameMode.levelID);
+				Get<GUI_Events>().GetManager.SelectTab(tab);
+				yield break;
+			case eLevelMode.pvp:
+				if (!User.Me.HasIAP_UnlimitedPVPEnergy)
+					User.Energy_PVP.ConsumeEnergy(gameMode.Energy);
+				break;
 		}
 		yield return StartCoroutine(StartGame(gameMode));
 	}

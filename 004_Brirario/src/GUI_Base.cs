@@ -126,6 +126,8 @@ public abstract class GUI_Base : MonoBehaviour
 	public virtual void OnReactivate()
 	{
 		inputEnabled = true;
+		// The screen's buttons take taps again (the main menu stops them while a button's screen opens).
+		isCloseActionAvailable = true;
 	}
 
 	public virtual void PrepareShowAnim()

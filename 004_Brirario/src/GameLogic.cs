@@ -426,7 +426,9 @@ public class GameLogic : MonoBehaviour
                 ScoreManager.Instance.OnDistanceTaken(distanceReal - previous);
             ScoreManager.Instance.Update();
 
-            if (gameMode.FuelEnabled)
+            // A turret level's car burns the tank its level gives it (TurretArena), though no gauge shows it.
+            bool burnsFuel = gameMode.FuelEnabled || gameMode.LevelMode == eLevelMode.turret;
+            if (burnsFuel)
             {
                 float used = Mathf.Min(vehicle._actualFuel, GameDatas.FUEL_CONSUMPTION_PER_SEC * Time.deltaTime);
                 vehicle._actualFuel -= used;
@@ -451,7 +453,7 @@ public class GameLogic : MonoBehaviour
             {
                 ChangeState(eState.endedArmor);
             }
-            else if (gameMode.FuelEnabled && vehicle._actualFuel <= 0)
+            else if (burnsFuel && vehicle._actualFuel <= 0)
             {
                 ChangeState(eState.endedFuel);
             }
@@ -701,6 +703,17 @@ public class GameLogic : MonoBehaviour
             User.Me.BestScore = result.Score;
         if (result.Distance > User.Me.BestDistance)
             User.Me.BestDistance = result.Distance;
+        User.Me.BestKills = Mathf.Max(User.Me.BestKills, result.Kills);
+        User.Me.BestCombo = Mathf.Max(User.Me.BestCombo, result.Combo);
+        User.Me.TotalKills += result.Kills;
+        User.Me.TotalDistance += result.Distance;
+        // The server keeps what the next start reads back (s1-s6).
+        User.Me.AddBestScoreToBulk();
+        User.Me.AddBestDistaceToBulk();
+        User.Me.AddBestKillsToBulk();
+        User.Me.AddBestComboToBulk();
+        User.Me.AddTotalKillsToBulk();
+        User.Me.AddTotalDistanceToBulk();
         CGame.needToSaveUserData = true;
 
         if (hud != null)

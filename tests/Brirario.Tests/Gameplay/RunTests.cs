@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Brirario.Game.ResourceManaging;
 using UnityEngine;
 using Xunit;
 
@@ -101,6 +100,27 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal(coins + result.CashReward + result.CashRewardVIP, User.Me.Inventory.Get(eItemID.coin));
         }
 
+        // The run's best score and distance go to the server when the player leaves, and a login on another device
+        // reads them back.
+        [Fact]
+        public void StoryRunsBestScoreAndDistanceReachTheServerForTheNextLogin()
+        {
+            Connect();
+            GameLogic run = Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+            TestWorld.Step(60);
+            run.vehicle._actualFuel = 0.1f;
+            Assert.True(Drive(() => GUI_2D.Instance.Get<GUI_Results>() != null));
+            int id = User.Me.ID, score = User.Me.BestScore;
+            float distance = User.Me.BestDistance;
+            Assert.True(score > 0 && distance > 0);
+            EngineHost.SendToAll("OnApplicationPause", true);
+            TestWorld.StepUntil(() => false, 30);
+
+            Server.ServerJobTests.Connected(id);
+            Assert.Equal(score, User.Me.BestScore);
+            Assert.Equal((int)distance, (int)User.Me.BestDistance);
+        }
+
         [Fact]
         public void CarsHitUntilTheArmourIsGoneEndTheRun()
         {
@@ -173,12 +193,6 @@ namespace Brirario.Tests.Gameplay
         public void TurretRunPaysTheRewardsOfItsMissionsAtTheFinish()
         {
             Connect();
-            // What the weapons' asset bundle held: the turret gun's part row and its prefab; the car has a weapon dummy.
-            PartResourceData.LoadDatas("partID;placement;vehicleID;prefab;particle;texture\n2011;Weapon;0;turret_gun;null;null");
-            Resources.Load<GameObject>("turret_gun").AddComponent<WeaponTurretArena>();
-            GameObject dummy = new GameObject("weapon_dummy");
-            dummy.AddComponent<PartDummy>().placement = ePartPlacement.Weapon;
-            dummy.transform.SetParent(CGame.Instance.storage.GetVehicle(User.Me.SelectedVehicle).vehicleModel.transform, false);
             GMTurret gm = (GMTurret)MissionSystem.GetLevel(eTier.gm_turret, 40001);
             int energy = User.Energy_Turret.GetEnergies();
             int prestige = User.Me.Inventory.Get(eItemID.prestigePoint);
