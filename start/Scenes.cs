@@ -444,9 +444,10 @@ namespace Start
                 card.prestige_count = Parts<TextMesh>(card, "prestige_count", 3).ToList();
             }
             GUI_PVP_ArenaListPage arenas = (GUI_PVP_ArenaListPage)Resources.Load<GUI_TabPage>(typeof(GUI_PVP_ArenaListPage).FullName);
+            // chosen: two cards (the page moves a lone card down, so the scene held more than one)
             if (arenas.pvpPanels.Count == 0)
                 arenas.pvpPanels = Parts<GUI_PVP_Panel>(arenas, "pvpPanel", 2).ToList();
-            // An arena card shows an icon for each car tier (1-4) its tournament lets race.
+            // An arena card shows an icon for each car tier its tournament lets race (chosen: four, tiers 1-4).
             foreach (GUI_PVP_Panel panel in arenas.pvpPanels.Where(p => p.zz_cartiers.Count == 0))
                 panel.zz_cartiers = Parts<ZZSprite>(panel, panel.name + "/zz_cartier", 4).ToList();
         }
@@ -457,7 +458,7 @@ namespace Start
         /// </summary>
         static void TurretGun(Storage storage)
         {
-            GameObject gun = Resources.Load<GameObject>("turret_gun");
+            GameObject gun = Resources.Load<GameObject>("turret_gun");  // chosen: the prefab's name in partList
             if (gun.GetComponent<WeaponTurretArena>() == null)
                 gun.AddComponent<WeaponTurretArena>().spotlight = Parts<Light>(gun.transform, "spotlight", 1)[0];
             foreach (Vehicle car in storage.vehicles)
