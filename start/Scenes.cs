@@ -126,6 +126,7 @@ namespace Start
                 PartDummies(car);
                 storage.vehicles.Add(car);
             }
+            TurretGun(storage);
             game.storage = storage;
             game.GarageCubemap = Resources.Load<Texture>("GarageCubemap");
             game.WorldCubemap = Resources.Load<Texture>("WorldCubemap");
@@ -325,6 +326,7 @@ namespace Start
             weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[] { Prefab<GUI_Weapons_GunSelection>(), Prefab<GUI_Weapons_GunUpgrade>(),
                 Prefab<GUI_Weapons_GunSockets>(), Prefab<GUI_Weapons_GunStats>(), Prefab<GUI_Weapons_BuyGun>() };
             MenuPanels();
+            ModeCards();
         }
 
         // ---- the menus' rows, cards, bottom menus and states (helper scenes15) ----
@@ -619,6 +621,44 @@ namespace Start
                 tab.goLocked.SetActive(false);
                 manager.tabs.Add(tab);
             }
+        }
+
+        // ---- the play modes' cards and the turret's gun (helper modes16) ----
+
+        /// <summary>
+        /// A challenge card's three rewards (sprite, count, prestige), as many as a challenge has; the arena list's two
+        /// cards for running tournaments ("GUI_2D/GUI_PVP/GUI_PVP_ArenaListPage(Clone)/pvpPanel0/btnBgr").
+        /// </summary>
+        static void ModeCards()
+        {
+            GUI_Challenge_Panel card = ((GUI_Challenge)Resources.Load<GUI_TabPage>(typeof(GUI_Challenge).FullName)).pChallengePanel;
+            if (card.reward_count.Count == 0)
+            {
+                card.reward_sprite = Parts<ZZSprite>(card, "reward_sprite", 3).ToList();
+                card.reward_count = Parts<TextMesh>(card, "reward_count", 3).ToList();
+                card.prestige_count = Parts<TextMesh>(card, "prestige_count", 3).ToList();
+            }
+            GUI_PVP_ArenaListPage arenas = (GUI_PVP_ArenaListPage)Resources.Load<GUI_TabPage>(typeof(GUI_PVP_ArenaListPage).FullName);
+            // chosen: two cards (the page moves a lone card down, so the scene held more than one)
+            if (arenas.pvpPanels.Count == 0)
+                arenas.pvpPanels = Parts<GUI_PVP_Panel>(arenas, "pvpPanel", 2).ToList();
+            // An arena card shows an icon for each car tier its tournament lets race (chosen: four, tiers 1-4).
+            foreach (GUI_PVP_Panel panel in arenas.pvpPanels.Where(p => p.zz_cartiers.Count == 0))
+                panel.zz_cartiers = Parts<ZZSprite>(panel, panel.name + "/zz_cartier", 4).ToList();
+        }
+
+        /// <summary>
+        /// The turret gun (part 2011 of the start's partList) is a WeaponTurretArena with its spotlight; each car
+        /// has a dummy where its gun sits.
+        /// </summary>
+        static void TurretGun(Storage storage)
+        {
+            GameObject gun = Resources.Load<GameObject>("turret_gun");  // chosen: the prefab's name in partList
+            if (gun.GetComponent<WeaponTurretArena>() == null)
+                gun.AddComponent<WeaponTurretArena>().spotlight = Parts<Light>(gun.transform, "spotlight", 1)[0];
+            foreach (Vehicle car in storage.vehicles)
+                if (!car.vehicleModel.GetComponentsInChildren<PartDummy>().Any(dummy => dummy.placement == ePartPlacement.Weapon))
+                    Parts<PartDummy>(car.vehicleModel, car.name + "/weapon_dummy", 1)[0].placement = ePartPlacement.Weapon;
         }
     }
 }
