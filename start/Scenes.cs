@@ -155,6 +155,76 @@ namespace Start
             storage.pGuildWarBuildingVFX = Prefab<GUI_GuildWar_Building_VFX>();
             storage.pModifierItem = Prefab<GUI_ItemDisplay>();
             GuildWar(storage);
+            GuildScreens();
+        }
+
+        // ---- the guild screens, the war map's buildings and the event ranking (helper guilds18) ----
+
+        /// <summary>
+        /// What the guild screens held: the create and edit pages' region row, the guild chat's line rows, the token
+        /// request buttons, the recommended guilds' cards, the event ranking's top rows and tier buttons, the war map's
+        /// building slots and the building popup's defender cards.
+        /// </summary>
+        static void GuildScreens()
+        {
+            foreach (GUI_CountrySelector regions in new[] { Page<GUI_Guild_CreatePage>().countrySelector, Page<GUI_MyGuild_EditPage>().countrySelector })
+                if (regions.go_regionPrefab.GetComponent<GUI_Country>() == null)
+                    regions.go_regionPrefab.AddComponent<GUI_Country>();
+            GUI_MyGuild_ChatPage chat = Page<GUI_MyGuild_ChatPage>();
+            if (chat.goChatLinePrefab.GetComponent<GUI_ChatLine>() == null)
+            {
+                chat.goChatLinePrefab.AddComponent<GUI_ChatLine>();
+                chat.goDonatePrefab.AddComponent<GUI_ChatLineDonate>();
+                chat.goItemPrefab.AddComponent<GUI_ChatLineItem>();
+            }
+            // A button, name, amount and icon for each of the five tokens the popup offers.
+            GUI_MyGuild_RequestItemsPopup tokens = Prefab<GUI_MyGuild_RequestItemsPopup>();
+            if (tokens.btn_tokens.Length == 0)
+            {
+                tokens.btn_tokens = Parts<Transform>(tokens, tokens.name + "/btn_token", 5);
+                tokens.tokenNames = Parts<TextMesh>(tokens, tokens.name + "/tokenName", 5);
+                tokens.tokenAmounts = Parts<TextMesh>(tokens, tokens.name + "/tokenAmount", 5);
+                tokens.tokenIcons = Parts<ZZSprite>(tokens, tokens.name + "/tokenIcon", 5);
+            }
+            // A profile's guild buttons sit in the panel that shows them: an applicant's, a member's.
+            GUI_UserInfoPopup profile = Prefab<GUI_UserInfoPopup>();
+            In(profile.go_applicant, profile.btn_accept, profile.btn_refuse);
+            In(profile.go_member, profile.btn_promote, profile.btn_demote, profile.btn_kick);
+            // chosen: three cards, as many guilds as the stand-in recommends.
+            GUI_Guild_RecommendationPage offers = Page<GUI_Guild_RecommendationPage>();
+            if (offers.guildCards.Length == 0)
+                offers.guildCards = Parts<GUI_Guild_InfoCard>(offers, offers.name + "/guildCard", 3);
+            foreach (GUI_Guild_InfoCard card in offers.guildCards)
+                if (card.guildFlag.GetComponent<MeshRenderer>() == null)
+                    card.guildFlag.gameObject.AddComponent<MeshRenderer>();
+            // The first three guilds' rows, and a button for each of the eight reward tiers (GuildRankInfo.GetTier).
+            GUI_GuildWarEvent_Ranking ranking = Page<GUI_GuildWarEvent_Ranking>();
+            if (ranking.btn_Tiers.Length == 0)
+            {
+                ranking.topGuilds = Parts<GUI_GuildWarEvent_Ranking_RowItem>(ranking, ranking.name + "/topGuild", 3);
+                ranking.btn_Tiers = Parts<Transform>(ranking, ranking.name + "/btn_Tier", 8);
+            }
+            // Three buildings a side (GuildWarManager's building sprites), and a card for each defender of a building,
+            // chosen: ten, a full guild's thirty members in its three buildings.
+            GUI_GuildWar_Map map = Prefab<GUI_GuildWar_Map>();
+            if (map.go_buildingSlots1.Length == 0)
+            {
+                map.go_buildingSlots1 = Parts<GUI_GuildWar_BuildingCompSlot>(map, map.name + "/buildingSlot1_", 3);
+                map.go_buildingSlots2 = Parts<GUI_GuildWar_BuildingCompSlot>(map, map.name + "/buildingSlot2_", 3);
+                foreach (GUI_GuildWar_BuildingCompSlot slot in map.go_buildingSlots2)
+                    slot.isLeft = false;
+            }
+            GUI_GuildWar_BuildingPopup building = Prefab<GUI_GuildWar_BuildingPopup>();
+            if (building.defenders.Length == 0)
+                building.defenders = Parts<GUI_GuildWar_Defender>(building, building.name + "/defender", 10);
+            foreach (GUI_GuildWar_Defender defender in building.defenders)
+                defender.p_battleCard = Prefab<GUI_BattleCard_Combined>();
+        }
+
+        /// <summary>A tab page's prefab, loaded by its base type.</summary>
+        static T Page<T>() where T : GUI_TabPage
+        {
+            return (T)Resources.Load<GUI_TabPage>(typeof(T).FullName);
         }
 
         // ---- the guild war's screens and the guild battle's rig (helper guildbattle) ----

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -54,9 +55,9 @@ public class GUI_ItemList_Component : MonoBehaviour
 		if (categories == null) return;
 
 		List<KeyValuePair<DItem, int>> items = new List<KeyValuePair<DItem, int>>();
-		foreach (KeyValuePair<DItem, int> kvp in User.Me.Inventory.Items.Items)
+		foreach (KeyValuePair<DItem, int> kvp in IsGuildStore() ? GuildStoreItems() : User.Me.Inventory.Items.Items)
 		{
-			if (kvp.Value > 0 && categories.Contains(kvp.Key.Category)) items.Add(kvp);
+			if ((kvp.Value > 0 || IsGuildStore()) && categories.Contains(kvp.Key.Category)) items.Add(kvp);
 		}
 		// The item asked for comes first.
 		items.Sort((a, b) => (b.Key.ItemID == firstItemID).CompareTo(a.Key.ItemID == firstItemID));
@@ -67,7 +68,7 @@ public class GUI_ItemList_Component : MonoBehaviour
 			GUI_ItemDisplay d = GUI_ItemDisplay.Spawn(parent);
 			d.transform.localPosition = new Vector3((i % columns) * itemSpacing, -(i / columns) * itemSpacing, 0);
 			d.Set(items[i].Key, items[i].Value, false, true, showName, false);
-			d.SetTapAction(OnTapItem);
+			d.SetTapAction(IsGuildStore() ? OnTapGuildItem : OnTapItem);
 			d.SetTapParams(d);
 			displays.Add(d);
 			if (selectedItem != null && items[i].Key.Equals(selectedItem)) SelectItem(d);
@@ -105,6 +106,34 @@ public class GUI_ItemList_Component : MonoBehaviour
 		{
 			yield return GUI_2D.Instance.StartCoroutine(onUse(selected.Item, slot));
 		}
+	}
+
+	/// <summary>
+	/// Guild categories with no use action are the guild's store: each of their items on sale, with the amount the
+	/// guild holds; a tap offers to buy more with the guild's cash.
+	/// </summary>
+	bool IsGuildStore()
+	{
+		return onUse == null && User.Me.guildData != null && categories.All(c => c > eItemCategory.guildItems_MIN && c < eItemCategory.guildItems_MAX);
+	}
+
+	Dictionary<DItem, int> GuildStoreItems()
+	{
+		Dictionary<DItem, int> items = new Dictionary<DItem, int>();
+		foreach (ItemDatas data in ItemDatas.datas)
+		{
+			DItem item = new DItem(data.ItemID, data.SpecialID);
+			if (data.IsAvailable() && data.GetBuyPrice() != null && data.GetBuyPrice().Items.Count > 0 && !items.ContainsKey(item))
+				items.Add(item, User.Me.guildData.Inventory.Get(item));
+		}
+		return items;
+	}
+
+	void OnTapGuildItem(object[] p)
+	{
+		OnTapItem(p);
+		if (selected != null)
+			GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_Inventory_BuyItemPopup>(selected.Item));
 	}
 
 	void Update()

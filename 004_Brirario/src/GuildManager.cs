@@ -136,6 +136,7 @@ public static class GuildManager
 		if (ht == null)
 			return;
 		SetUsersGuild(ht["id"] != null ? new Guild(ht) : null, ht["myr"]);
+		IsUsersGuildInited = true;
 		if (GerUserGuildCallback != null)
 			GerUserGuildCallback();
 		Done(msg, User.Me.guildData);
