@@ -78,6 +78,7 @@ namespace Start
         readonly AppRunner<GCZAppContext> _runner;
         readonly int _limit;
         readonly List<KeyValuePair<string, int>> _taps = new List<KeyValuePair<string, int>>();
+        readonly Dictionary<string, int> _shownSince = new Dictionary<string, int>();
         GUI_Base _top;
         int _shownAt;
 
@@ -143,11 +144,20 @@ namespace Start
                         return;
                     }
                     GameObject target = path.StartsWith("text ") ? null : GameObject.Find(path);
+                    // An object on none of the GUI's screens (the run's battle screen) has no screen that takes input:
+                    // the finger waits until it has been shown for half a second.
+                    if (target == null || target.GetComponentInParent<GUI_Base>() != null)
+                        _shownSince.Remove(path);
+                    else if (!_shownSince.ContainsKey(path))
+                        _shownSince[path] = Count;
+                    if (_shownSince.ContainsKey(path) && Count - _shownSince[path] < 15)
+                        continue;
                     // Under a tutorial's highlight the objects it brings in front of it are shown too.
                     if (target != null && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)
                         || top is GUI_MenuHighlight && target.GetComponentInParent<GUI_HighlightObject>() != null))
                     {
                         _taps.RemoveAt(i);
+                        _shownSince.Remove(path);
                         Console.WriteLine("start: frame " + Count + ", tap " + path);
                         EngineHost.Tap(path);
                         // The finger waits as long again before the next tap.

@@ -190,6 +190,27 @@ namespace Start
             GUI_UserInfoPopup profile = Prefab<GUI_UserInfoPopup>();
             In(profile.go_applicant, profile.btn_accept, profile.btn_refuse);
             In(profile.go_member, profile.btn_promote, profile.btn_demote, profile.btn_kick);
+            // The war event page's buttons in the panels of its states: ready to declare, matching, at war.
+            GUI_GuildWarEvent_ActiveInfoPage war = Page<GUI_GuildWarEvent_ActiveInfoPage>();
+            In(war.go_ready, war.go_ready_hasPermission.transform);
+            In(war.go_ready_hasPermission, war.btn_declareWar);
+            In(war.go_matching, war.go_matching_hasPermission.transform);
+            In(war.go_matching_hasPermission, war.btn_cancel);
+            In(war.go_inWar, war.btn_join);
+            // The battle screen's fight button sits on the guild panel, hidden until the battle can start.
+            GUI_GuildWar_BattleScreen battle = Prefab<GameLogic>().battleScreen;
+            In(battle.go_guildInfo, battle.btn_fight);
+            battle.go_guildInfo.SetActive(false);
+            // Its show and hide are blank zero-length clips (art).
+            foreach (string clip in new[] { "GUI_Battle_Screen_Show", "GUI_Battle_Screen_Hide" })
+                battle.anim.AddClip(new AnimationClip { name = clip, length = 0f }, clip);
+            // chosen: five rows in the inbox, each with its title.
+            GUI_MessagesPopup inbox = Prefab<GUI_MessagesPopup>();
+            if (inbox.btn_rows.Length == 0)
+            {
+                inbox.btn_rows = Parts<Transform>(inbox, inbox.name + "/btn_row", 5);
+                inbox.lbl_rows = inbox.btn_rows.Select(row => row.gameObject.AddComponent<TextMesh>()).ToArray();
+            }
             // chosen: three cards, as many guilds as the stand-in recommends.
             GUI_Guild_RecommendationPage offers = Page<GUI_Guild_RecommendationPage>();
             if (offers.guildCards.Length == 0)
@@ -217,8 +238,14 @@ namespace Start
             GUI_GuildWar_BuildingPopup building = Prefab<GUI_GuildWar_BuildingPopup>();
             if (building.defenders.Length == 0)
                 building.defenders = Parts<GUI_GuildWar_Defender>(building, building.name + "/defender", 10);
+            // A defender card's buttons sit in the panel that shows them: to attack, to defend, to occupy.
             foreach (GUI_GuildWar_Defender defender in building.defenders)
+            {
                 defender.p_battleCard = Prefab<GUI_BattleCard_Combined>();
+                In(defender.go_attack, defender.btn_attack);
+                In(defender.go_defend, defender.btn_change, defender.btn_useItem);
+                In(defender.go_occupying, defender.btn_occupying);
+            }
         }
 
         /// <summary>A tab page's prefab, loaded by its base type.</summary>

@@ -32,6 +32,8 @@ public class GUI_GuildWar_BuildingPopup : GUI_Base
 		OnCloseAction = OnClose;
 
 		buildingInfo = (GuildWar_BuildingInfo)values[0];
+		// A defender's attack asks for the player's info; the reply goes to that defender's card.
+		GuildWarManager.Instance.OnPlayerInfoArrived = OnPlayerInfoArrived;
 		Refresh();
 
 		yield return base.Show();
@@ -48,6 +50,13 @@ public class GUI_GuildWar_BuildingPopup : GUI_Base
 			defenders[i].Refresh(buildingInfo, i < players.Count ? players[i] : null);
 		}
 		btn_repair.gameObject.SetActive(IsUserDefendingThisBuilding() && !buildingInfo.IsDestroyed() && buildingInfo.GetProgress() < 1.0f);
+	}
+
+	void OnPlayerInfoArrived(GuildWar_PlayerInfo playerInfo)
+	{
+		GUI_GuildWar_Defender defender = Array.Find(defenders, d => d.PlayerInfo != null && d.PlayerInfo.ID == playerInfo.ID);
+		if (defender != null)
+			defender.OnPlayerInfoArrived(playerInfo);
 	}
 
 	public bool IsUserDefendingThisBuilding()

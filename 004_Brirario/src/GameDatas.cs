@@ -40,7 +40,8 @@ public static partial class GameDatas
 
 	// Items always written into the server's item strings, whatever their category.
 	public static List<eItemID> SERVER_USER_SAVED_ITEMS = new List<eItemID>();
-	public static List<eItemID> SERVER_GUILD_SAVED_ITEMS = new List<eItemID>();
+	// The guild's cash is kept by the server (its store's coin, which pays the guild's items).
+	public static List<eItemID> SERVER_GUILD_SAVED_ITEMS = new List<eItemID> { eItemID.coin };
 
 	// Switches of the store and the game's features.
 	public static bool USE_REQUIREMENT = true;

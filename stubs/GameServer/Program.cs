@@ -512,6 +512,8 @@ namespace GameServer
                     return BuildingInfo(me, form);
                 case 6003: // BattleSim
                     return Battle(me, form);
+                case 6010: // GetPlayerInfo: a player standing in a building of the player's war
+                    return PlayerInfo(me, Int(form["userID2"]), Int(form["guildID"]), Int(form["bid"]));
                 case 6006: // GetWarLog
                     return WarLog(Int(form["gid"]), form["maxid"]);
                 case 6012: // GetWarResult
@@ -1297,6 +1299,16 @@ namespace GameServer
                     pl[p.Key.ToString()] = PlayerInWar(war, p.Key);
             }
             return new JsonObject { ["pl"] = pl, ["bi"] = BuildingJson(war, b) };
+        }
+
+        JsonNode PlayerInfo(Player me, int userID, int guildID, int bid)
+        {
+            GuildRec mine = GuildOf(me.ID), g = GuildOf(userID);
+            War war = mine != null ? WarOf(mine.ID) : null;
+            int at;
+            if (war == null || g == null || g.ID != guildID || !war.PlayerBuilding.TryGetValue(userID, out at) || at != bid)
+                return new JsonObject { ["error"] = ErrPermissionDenied };
+            return new JsonObject { ["PlayerInfo"] = PlayerInWar(war, userID) };
         }
 
         void AddWarLog(War war, int type, int guildID, int[] ip, string sp2)
