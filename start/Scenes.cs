@@ -162,8 +162,9 @@ namespace Start
 
         /// <summary>
         /// What the guild screens held: the create and edit pages' region row, the guild chat's line rows, the token
-        /// request buttons, the recommended guilds' cards, the event ranking's top rows and tier buttons, the war map's
-        /// building slots and the building popup's defender cards.
+        /// request buttons, the buttons in the panels that show them, the inbox's rows, the recommended guilds' cards,
+        /// the event ranking's top rows and tier buttons, the war map's building slots and the building popup's defender
+        /// cards.
         /// </summary>
         static void GuildScreens()
         {

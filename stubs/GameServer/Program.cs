@@ -425,10 +425,13 @@ namespace GameServer
                     return GuildRows(Consume(Guild(form["guildID"]), form["items"], out _));
                 case 3042: // GUILD_AddItem
                     return new JsonObject { ["git"] = GuildRows(Add(Guild(form["guildID"]), form["it"])) };
-                case 3044: // GUILD_BuyGuildItem: the guild pays the price, then gets the items.
+                case 3044: // GUILD_BuyGuildItem: the guild pays the price, then gets the items (the rows of both).
                     bool paid;
                     JsonArray price = Consume(Guild(form["guildID"]), form["price"], out paid);
-                    return new JsonObject { ["git"] = GuildRows(paid ? Add(Guild(form["guildID"]), form["items"]) : price) };
+                    if (paid)
+                        foreach (JsonNode row in Add(Guild(form["guildID"]), form["items"]))
+                            price.Add(row.DeepClone());
+                    return new JsonObject { ["git"] = GuildRows(price) };
                 case 4001: // IAP_StartPurchase
                     string trid = Guid.NewGuid().ToString("N");
                     _state.Transactions[trid] = new Transaction { UserID = me.ID, IapID = Int(form["iapID"]), BundleID = Int(form["bundleID"]) };

@@ -36,6 +36,27 @@ namespace Brirario.Tests.Gui
             }
         }
 
+        [Fact]
+        public void TheGuildWarButtonOpensTheGuildMenuOnceThePlayersGuildHasArrived()
+        {
+            FrameStep frame = Start.StartTests.Run(Start.StartTests.ToMainMenu, f => DailyBonus.isActualBonusClaimed && f.Screen == "GUI_2D/GUI_MainMenu", 3000);
+            try
+            {
+                GuildManager.CreateGuild(Guild.GuildTests.UniqueName("Wars"), "WAR", "", 0, 0, null);
+                Assert.True(Until(frame, () => User.IsInGuild && frame.Screen == "GUI_2D/GUI_MainMenu"));
+                // What the main menu asks for a player whose guilds are unlocked; the button waits until it is read.
+                GuildManager.IsUsersGuildInited = false;
+                GuildManager.GetUsersGuild(true);
+                Assert.True(Until(frame, () => GuildManager.IsUsersGuildInited));
+                frame.Tap("GUI_2D/GUI_MainMenu/btnGuilds/btn");
+                Assert.True(Until(frame, () => frame.Screen == "GUI_2D/GUI_GuildMenu"));
+            }
+            finally
+            {
+                GUI_MainMenu.isMainMenuReached = false;
+            }
+        }
+
         static bool Until(FrameStep frame, Func<bool> condition)
         {
             for (int i = 0; i < 3000 && !condition(); i++)

@@ -46,6 +46,17 @@ namespace Brirario.Tests.Guild
             return me;
         }
 
+        /// <summary>Coins for the player; answers the player's coins then.</summary>
+        static int GiveCoins(int amount)
+        {
+            DReward coins = new DReward();
+            coins.AddItem(new DItem(eItemID.coin), amount);
+            int after = User.Me.Inventory.Get(eItemID.coin) + amount;
+            User.Me.Inventory.AddReward(coins, 0, 0, null, null, eRewardType.none);
+            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == after));
+            return after;
+        }
+
         static bool Read()
         {
             GuildManager.GetUsersGuild(true, true);
@@ -73,11 +84,12 @@ namespace Brirario.Tests.Guild
         {
             LogIn();
             int coins = User.Me.Inventory.Get(eItemID.coin);
-            GUI_Guild_CreatePage page = new GameObject("Create", typeof(GUI_Guild_CreatePage)).GetComponent<GUI_Guild_CreatePage>();
-            // The scene's region list row.
-            page.countrySelector.go_regionPrefab = new GameObject("RegionRow", typeof(GUI_Country));
-            GUI_2D.Instance.StartCoroutine(page.Show());
-            TestWorld.Step(2);
+            // The guild screen's create tab, as the scene holds it, with its region list.
+            GUI_2D gui = GUI_2D.Instance;
+            gui.StartCoroutine(gui.ShowIE<GUI_Guild>(2));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Guild_CreatePage>() != null && gui.Get<GUI_Guild>().inputEnabled));
+            GUI_Guild_CreatePage page = gui.Get<GUI_Guild_CreatePage>();
+            Assert.DoesNotContain(TestWorld.Exceptions, e => e.Contains("GUI_CountrySelector"));
 
             Type(page.btn_name, "ab");
             Type(page.btn_tag, "TAG");
@@ -112,6 +124,11 @@ namespace Brirario.Tests.Guild
             int guildID = CreateGuild(name).id;
 
             int member = LogIn();
+            // The guild screen's first tab shows the guilds the server recommends on its cards.
+            GUI_2D gui = GUI_2D.Instance;
+            gui.StartCoroutine(gui.ShowIE<GUI_Guild>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Guild_RecommendationPage>() != null && gui.Get<GUI_Guild_RecommendationPage>().guildCards[0].gameObject.activeSelf));
+            Assert.NotEqual("", gui.Get<GUI_Guild_RecommendationPage>().guildCards[0].lbl_guildName.text);
             GuildManager.searchGuilds = null;
             GuildManager.SearchForGuild(name.Substring(0, 10), 0, 10, 0, "name", 0);
             Assert.True(TestWorld.StepUntil(() => GuildManager.searchGuilds != null));
@@ -125,17 +142,15 @@ namespace Brirario.Tests.Guild
         }
 
         [Fact]
-        public void ChatPageSendsNoEmptyLineAndALongLineCutTo128IsReadBack()
+        public void ChatPageSendsNoEmptyLineAndALongLineCutTo128IsReadBackAndItsButtonAsksForTokens()
         {
             LogIn();
             CreateGuild(UniqueName("Chat"));
-            GUI_MyGuild_ChatPage page = new GameObject("Chat", typeof(GUI_MyGuild_ChatPage)).GetComponent<GUI_MyGuild_ChatPage>();
-            // The scene's chat line rows.
-            page.goChatLinePrefab = new GameObject("ChatLine", typeof(GUI_ChatLine));
-            page.goDonatePrefab = new GameObject("DonateLine", typeof(GUI_ChatLineDonate));
-            page.goItemPrefab = new GameObject("ItemLine", typeof(GUI_ChatLineItem));
-            GUI_2D.Instance.StartCoroutine(page.Show());
-            TestWorld.Step(2);
+            // The guild screen's chat tab, as the scene holds it.
+            GUI_2D gui = GUI_2D.Instance;
+            gui.StartCoroutine(gui.ShowIE<GUI_MyGuild>(1));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyGuild_ChatPage>() != null && gui.Get<GUI_MyGuild>().inputEnabled));
+            GUI_MyGuild_ChatPage page = gui.Get<GUI_MyGuild_ChatPage>();
             long last = ChatManager.GetLastChatMessageID(eChatChannel.guild);
 
             Tap(page.btn_Send);
@@ -147,6 +162,18 @@ namespace Brirario.Tests.Guild
             Tap(page.btn_Send);
             Assert.True(TestWorld.StepUntil(() => ChatManager.GetChannel(eChatChannel.guild).Exists(m => m.message == line.Substring(0, 128))));
             Assert.Equal(User.Me.ID, ChatManager.GetChannel(eChatChannel.guild).Find(m => m.message == line.Substring(0, 128)).userID);
+            Assert.True(TestWorld.StepUntil(() => page.scrollList.container.GetComponentsInChildren<GUI_ChatLine>().Length > 0));
+
+            // The request button offers the five tokens; the fourth is the weapon token, asked for the guild.
+            Assert.True(TestWorld.StepUntil(() => page.btn_tokenRequest.gameObject.activeSelf));
+            Tap(page.btn_tokenRequest);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyGuild_RequestItemsPopup>() != null && gui.Get<GUI_MyGuild_RequestItemsPopup>().inputEnabled));
+            GUI_MyGuild_RequestItemsPopup popup = gui.Get<GUI_MyGuild_RequestItemsPopup>();
+            Tap(popup.btn_tokens[3]);
+            Tap(popup.btn_send);
+            GuildManager.GetUsersGuild(false, false, true);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData.tokenRequests != null && User.Me.guildData.tokenRequests.Exists(t => t.requesterID == User.Me.ID
+                && t.type == eItemID.token_weapon_bronze)));
         }
 
         [Fact]
@@ -154,11 +181,7 @@ namespace Brirario.Tests.Guild
         {
             LogIn();
             global::Guild guild = CreateGuild(UniqueName("Cash"));
-            DReward coins = new DReward();
-            coins.AddItem(new DItem(eItemID.coin), 500);
-            int before = User.Me.Inventory.Get(eItemID.coin) + 500;
-            User.Me.Inventory.AddReward(coins, 0, 0, null, null, eRewardType.none);
-            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == before));
+            int before = GiveCoins(500);
 
             DReward gift = new DReward();
             gift.AddItem(new DItem(eItemID.coin), 200);
@@ -172,6 +195,32 @@ namespace Brirario.Tests.Guild
             Assert.True(TestWorld.StepUntil(() => refused));
             Assert.Equal(before - 200, User.Me.Inventory.Get(eItemID.coin));
             Assert.Equal(200, User.Me.guildData.Inventory.Get(eItemID.coin));
+        }
+
+        [Fact]
+        public void GuildStoreListsTheGuildsItemsForSaleAndATapBuysOneWithTheGuildsCash()
+        {
+            LogIn();
+            global::Guild guild = CreateGuild(UniqueName("Shop"));
+            GiveCoins(1000);
+            DReward coins = new DReward();
+            coins.AddItem(new DItem(eItemID.coin), 1000);
+            User.Me.Inventory.DonateToGuild(guild.id, coins, null, null);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData.Inventory.Get(eItemID.coin) == 1000));
+
+            GUI_2D gui = GUI_2D.Instance;
+            gui.StartCoroutine(gui.ShowIE<GUI_MyGuild>(2));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyGuild_StorePage>() != null && gui.Get<GUI_MyGuild>().inputEnabled));
+            // The balance's guild-war items cost 1000 coins each; the guild holds none yet. The first listed:
+            DItem item = new DItem(eItemID.guild_war_defensePercentage, 1);
+            GUI_ItemDisplay shown = gui.Get<GUI_MyGuild_StorePage>().slot.itemListComp.GetItemComponent(item);
+            Assert.NotNull(shown);
+            Tap(shown.btn);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_BuyItemPopup>() != null && gui.Get<GUI_Inventory_BuyItemPopup>().inputEnabled));
+            Tap(gui.Get<GUI_Inventory_BuyItemPopup>().btn_buy.btn);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_BuyItemPopup>() == null));
+            GuildManager.GetUsersGuild(false);
+            Assert.True(TestWorld.StepUntil(() => User.Me.guildData.Inventory.Get(item) == 1 && User.Me.guildData.Inventory.Get(eItemID.coin) == 0));
         }
 
         [Fact]

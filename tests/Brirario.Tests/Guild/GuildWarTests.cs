@@ -76,14 +76,16 @@ namespace Brirario.Tests.Guild
                 WarMap(secondGuild);
                 Assert.Equal(firstGuild, war.actualGuildWar_WarInfo.GuildID1);
                 Assert.Equal(secondGuild, war.actualGuildWar_guildInfos[0].GuildID);
+                // The other guild's building on the map (its side is the right one) shows its defender, whom the card attacks.
                 building = war.actualGuildWar_buildingInfos.Find(b => b.GuildID == firstGuild);
-                war.GuildWar_GetBuildingInfo(war.actualGuildWar_WarInfo.WarID, firstGuild, building.BuildingID);
-                Assert.True(TestWorld.StepUntil(() => war.actualGuildWar_playerInfos != null && war.actualGuildWar_playerInfos.Exists(p => p.ID == first)));
-                GuildWar_PlayerInfo defender = war.actualGuildWar_playerInfos.Find(p => p.ID == first);
-                Assert.Equal(building.BuildingID, defender.BuildingID);
+                TestWorld.Tap(gui.Get<GUI_GuildWar_Map>().go_buildingSlots2[building.BuildingID - 1].buildingComp);
+                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_BuildingPopup>() != null && gui.Get<GUI_GuildWar_BuildingPopup>().inputEnabled));
+                GUI_GuildWar_Defender defender = gui.Get<GUI_GuildWar_BuildingPopup>().defenders[0];
+                Assert.Equal(first, defender.PlayerInfo.ID);
+                Assert.Equal(building.BuildingID, defender.PlayerInfo.BuildingID);
 
                 battle = GuildManager.gameMode.BattleInfo;
-                gui.StartCoroutine(gui.ShowIE<GUI_GuildWar_AttackPopup>(defender.ID, firstGuild, building.BuildingID));
+                TestWorld.Tap(defender.btn_attack);
                 Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_AttackPopup>() != null && gui.Get<GUI_GuildWar_AttackPopup>().inputEnabled));
                 TestWorld.Tap(gui.Get<GUI_GuildWar_AttackPopup>().btn_attack);
                 Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.guildintro));
@@ -110,6 +112,13 @@ namespace Brirario.Tests.Guild
             events.OnLeaderboardArrived = null;
             Assert.True(ranking.GetGuildRankInfo(secondGuild).Rank < ranking.GetGuildRankInfo(firstGuild).Rank);
             Assert.Equal(battle.TotalWarPoints, ranking.GetGuildRankInfo(secondGuild).Points);
+
+            // The event screen's ranking tab lists the guilds in its top rows and marks the tier of the player's guild.
+            gui.StartCoroutine(gui.ShowIE<GUI_GuildWarEvent>(events.actualGuildWarEvent.ID, 1));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWarEvent_Ranking>() != null && gui.Get<GUI_GuildWarEvent_Ranking>().go_TierSelection.activeSelf));
+            Assert.Equal(ranking.guildInfos[0].Name, gui.Get<GUI_GuildWarEvent_Ranking>().topGuilds[0].lbl_Name.text);
+            TestWorld.Step(10);
+            Assert.Null(gui.Get<GUI_InfoPopup>());
 
             war.GuildWar_GetWarLog();
             Assert.True(TestWorld.StepUntil(() => war.warLog != null && war.warLog.Exists(e => e.WarID == war.actualGuildWar_WarInfo.WarID
