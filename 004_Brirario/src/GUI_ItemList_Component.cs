@@ -55,7 +55,7 @@ public class GUI_ItemList_Component : MonoBehaviour
 		if (categories == null) return;
 
 		List<KeyValuePair<DItem, int>> items = new List<KeyValuePair<DItem, int>>();
-		foreach (KeyValuePair<DItem, int> kvp in IsGuildStore() ? GuildStoreItems() : User.Me.Inventory.Items.Items)
+		foreach (KeyValuePair<DItem, int> kvp in GuildItems() ?? User.Me.Inventory.Items.Items)
 		{
 			if ((kvp.Value > 0 || IsGuildStore()) && categories.Contains(kvp.Key.Category)) items.Add(kvp);
 		}
@@ -109,16 +109,26 @@ public class GUI_ItemList_Component : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Guild categories with no use action are the guild's store: each of their items on sale, with the amount the
-	/// guild holds; a tap offers to buy more with the guild's cash.
+	/// Guild categories list the guild's items (the war map's list is refreshed when the guild's store arrives); with no
+	/// use action they are the guild's store: each of their items on sale, with the amount the guild holds, and a tap
+	/// offers to buy more with the guild's cash.
 	/// </summary>
 	bool IsGuildStore()
 	{
-		return onUse == null && User.Me.guildData != null && categories.All(c => c > eItemCategory.guildItems_MIN && c < eItemCategory.guildItems_MAX);
+		return onUse == null && IsGuildList();
 	}
 
-	Dictionary<DItem, int> GuildStoreItems()
+	bool IsGuildList()
 	{
+		return User.Me.guildData != null && categories.All(c => c > eItemCategory.guildItems_MIN && c < eItemCategory.guildItems_MAX);
+	}
+
+	Dictionary<DItem, int> GuildItems()
+	{
+		if (!IsGuildList())
+			return null;
+		if (!IsGuildStore())
+			return User.Me.guildData.Inventory.Items.Items;
 		Dictionary<DItem, int> items = new Dictionary<DItem, int>();
 		foreach (ItemDatas data in ItemDatas.datas)
 		{

@@ -57,6 +57,12 @@ namespace Brirario.Tests.Guild
             return after;
         }
 
+        static bool TapRow(GUI_ItemDisplay row)
+        {
+            TestWorld.Tap(row.btn);
+            return false;
+        }
+
         static bool Read()
         {
             GuildManager.GetUsersGuild(true, true);
@@ -213,10 +219,12 @@ namespace Brirario.Tests.Guild
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyGuild_StorePage>() != null && gui.Get<GUI_MyGuild>().inputEnabled));
             // The balance's guild-war items cost 1000 coins each; the guild holds none yet. The first listed:
             DItem item = new DItem(eItemID.guild_war_defensePercentage, 1);
-            GUI_ItemDisplay shown = gui.Get<GUI_MyGuild_StorePage>().slot.itemListComp.GetItemComponent(item);
-            Assert.NotNull(shown);
-            Tap(shown.btn);
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_BuyItemPopup>() != null && gui.Get<GUI_Inventory_BuyItemPopup>().inputEnabled));
+            GUI_ItemList_Component list = gui.Get<GUI_MyGuild_StorePage>().slot.itemListComp;
+            Assert.NotNull(list.GetItemComponent(item));
+            // The list is laid out again when the guild's store arrives, so a row tapped as that happens is tapped again.
+            int frame = 0;
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_BuyItemPopup>() != null && gui.Get<GUI_Inventory_BuyItemPopup>().inputEnabled
+                || gui.Get<GUI_Inventory_BuyItemPopup>() == null && frame++ % 30 == 0 && TapRow(list.GetItemComponent(item))));
             Tap(gui.Get<GUI_Inventory_BuyItemPopup>().btn_buy.btn);
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_BuyItemPopup>() == null));
             GuildManager.GetUsersGuild(false);
