@@ -48,11 +48,17 @@ namespace Brirario.Tests
             }
         }
 
-        /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath).</summary>
+        /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath), and
+        /// what a new process starts without: the game's flags that an earlier test left set, or whose clearing
+        /// coroutine went with the engine (a menu tip's guard, a tutorial's step, the main menu reached).</summary>
         public static void NewEngine()
         {
             EngineHost.Reset();
             Exceptions.Clear();
+            typeof(GUI_NewMenuTutorial).GetField("isTutorialShown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+            MenuTutorial.ActualTutorialIdx = 0;
+            MenuTutorial.freezescrollers = false;
+            GUI_MainMenu.isMainMenuReached = false;
             string folder = Path.Combine(Path.GetTempPath(), "brirario-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             EngineHost.DataFolder = folder;

@@ -22,8 +22,6 @@ namespace Brirario.Tests.Server
                 User.Me.ID = userID;
             User.IsLogInFinished = false;
             ServerCommunication.Instance.IsLoggedIn = false;
-            // A fresh device has not reached the main menu yet (an earlier test's menu leaves this set).
-            GUI_MainMenu.isMainMenuReached = false;
             TestWorld.Step();
             bool connected = false;
             CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));
