@@ -57,9 +57,10 @@ public class GUI_ItemList_Component : MonoBehaviour
 		if (categories == null) return;
 
 		List<KeyValuePair<DItem, int>> items = new List<KeyValuePair<DItem, int>>();
-		foreach (KeyValuePair<DItem, int> kvp in GuildItems() ?? User.Me.Inventory.Items.Items)
+		bool guildStore = IsGuildStore();
+		foreach (KeyValuePair<DItem, int> kvp in GuildItems(guildStore) ?? User.Me.Inventory.Items.Items)
 		{
-			if ((kvp.Value > 0 || IsGuildStore()) && categories.Contains(kvp.Key.Category)) items.Add(kvp);
+			if ((kvp.Value > 0 || guildStore) && categories.Contains(kvp.Key.Category)) items.Add(kvp);
 		}
 		// The item asked for comes first.
 		items.Sort((a, b) => (b.Key.ItemID == firstItemID).CompareTo(a.Key.ItemID == firstItemID));
@@ -70,7 +71,7 @@ public class GUI_ItemList_Component : MonoBehaviour
 			GUI_ItemDisplay d = GUI_ItemDisplay.Spawn(parent);
 			d.transform.localPosition = new Vector3((i % columns) * itemSpacing, -(i / columns) * itemSpacing, 0);
 			d.Set(items[i].Key, items[i].Value, false, true, showName, false);
-			d.SetTapAction(IsGuildStore() ? OnTapGuildItem : OnTapItem);
+			d.SetTapAction(guildStore ? OnTapGuildItem : OnTapItem);
 			d.SetTapParams(d);
 			displays.Add(d);
 			if (selectedItem != null && items[i].Key.Equals(selectedItem)) SelectItem(d);
@@ -125,17 +126,18 @@ public class GUI_ItemList_Component : MonoBehaviour
 		return User.Me.guildData != null && categories.All(c => c > eItemCategory.guildItems_MIN && c < eItemCategory.guildItems_MAX);
 	}
 
-	Dictionary<DItem, int> GuildItems()
+	Dictionary<DItem, int> GuildItems(bool guildStore)
 	{
 		if (!IsGuildList())
 			return null;
-		if (!IsGuildStore())
+		if (!guildStore)
 			return User.Me.guildData.Inventory.Items.Items;
 		Dictionary<DItem, int> items = new Dictionary<DItem, int>();
 		foreach (ItemDatas data in ItemDatas.datas)
 		{
 			DItem item = new DItem(data.ItemID, data.SpecialID);
-			if (data.IsAvailable() && data.GetBuyPrice() != null && data.GetBuyPrice().Items.Count > 0 && !items.ContainsKey(item))
+			DReward price = data.GetBuyPrice();
+			if (data.IsAvailable() && price != null && price.Items.Count > 0 && !items.ContainsKey(item))
 				items.Add(item, User.Me.guildData.Inventory.Get(item));
 		}
 		return items;
