@@ -477,8 +477,9 @@ namespace Start
 
             GUI_Bounty bounty = Prefab<GUI_Bounty>();
             GUI_Bounty_Item card = bounty.pBountyItem = Prefab<GUI_Bounty_Item>();
-            card.lblTitles = new[] { card.goFirst, card.goSilver, card.goGold }.Select(frame => Part<TextMesh>(frame.transform, "lbl_title")).ToArray();
-            card.lblCounts = new[] { card.goFirst, card.goSilver, card.goGold }.Select(frame => Part<TextMesh>(frame.transform, "lbl_count")).ToArray();
+            GameObject[] frames = { card.goFirst, card.goSilver, card.goGold };
+            card.lblTitles = frames.Select(frame => Part<TextMesh>(frame.transform, "lbl_title")).ToArray();
+            card.lblCounts = frames.Select(frame => Part<TextMesh>(frame.transform, "lbl_count")).ToArray();
 
             GUI_Notification_Button topic = ((GUI_Settings_NotificationsPage)Resources.Load<GUI_TabPage>(typeof(GUI_Settings_NotificationsPage).FullName)).btn_Button;
             topic.btn_state = new[] { "state_off", "state_ingame", "state_push" }.Select(state => Part<Transform>(topic, state).gameObject).ToList();
@@ -576,26 +577,32 @@ namespace Start
             return Enum.GetNames(menus).Select(menu => without.Contains(menu) ? null : Part<Transform>(page, "btn_" + menu)).ToArray();
         }
 
-        /// <summary>The numbered parts of a prefab, blank, as children of the part given ("name0", "name1", ...).</summary>
+        /// <summary>The numbered parts of a prefab, blank, as children of the part given ("name0", "name1", ...), loaded by
+        /// their path in it.</summary>
         static T[] Numbered<T>(Component owner, string name, int count) where T : Component
         {
-            return Enumerable.Range(0, count).Select(i => Part<T>(owner, name + i)).ToArray();
+            return Parts<T>(owner, PathOf(owner, name), count);
         }
 
         static GameObject[] NumberedObjects(Component owner, string name, int count)
         {
-            return Numbered<Transform>(owner, name, count).Select(t => t.gameObject).ToArray();
+            return Objects(owner, PathOf(owner, name), count);
         }
 
         /// <summary>A blank part of a prefab, named as the scene named it, as a child of the part given.</summary>
         static T Part<T>(Component owner, string name) where T : Component
         {
-            string path = name;
-            for (Transform t = owner.transform; t != null; t = t.parent)
-                path = t.name + "/" + path;
-            T part = Resources.Load<T>(path);
+            T part = Resources.Load<T>(PathOf(owner, name));
             part.transform.SetParent(owner.transform, false);
             return part;
+        }
+
+        /// <summary>A part's path in its prefab ("GUI_Garage_CarStats/go_stat"): parts of one name under two owners stay two.</summary>
+        static string PathOf(Component owner, string name)
+        {
+            for (Transform t = owner.transform; t != null; t = t.parent)
+                name = t.name + "/" + name;
+            return name;
         }
 
         /// <summary>A car's soft shadow is a mesh.</summary>
