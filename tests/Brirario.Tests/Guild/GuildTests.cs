@@ -49,12 +49,8 @@ namespace Brirario.Tests.Guild
         /// <summary>Coins for the player; answers the player's coins then.</summary>
         static int GiveCoins(int amount)
         {
-            DReward coins = new DReward();
-            coins.AddItem(new DItem(eItemID.coin), amount);
-            int after = User.Me.Inventory.Get(eItemID.coin) + amount;
-            User.Me.Inventory.AddReward(coins, 0, 0, null, null, eRewardType.none);
-            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == after));
-            return after;
+            Player.GarageJobTests.Grant(Player.GarageJobTests.Of(eItemID.coin, amount));
+            return User.Me.Inventory.Get(eItemID.coin);
         }
 
         static bool TapRow(GUI_ItemDisplay row)
@@ -209,9 +205,7 @@ namespace Brirario.Tests.Guild
             LogIn();
             global::Guild guild = CreateGuild(UniqueName("Shop"));
             GiveCoins(1000);
-            DReward coins = new DReward();
-            coins.AddItem(new DItem(eItemID.coin), 1000);
-            User.Me.Inventory.DonateToGuild(guild.id, coins, null, null);
+            User.Me.Inventory.DonateToGuild(guild.id, Player.GarageJobTests.Of(eItemID.coin, 1000), null, null);
             Assert.True(TestWorld.StepUntil(() => User.Me.guildData.Inventory.Get(eItemID.coin) == 1000));
 
             GUI_2D gui = GUI_2D.Instance;

@@ -14,7 +14,7 @@ namespace Brirario.Tests.Player
             get { return User.Me.Inventory; }
         }
 
-        static DReward Of(eItemID item, int amount)
+        internal static DReward Of(eItemID item, int amount)
         {
             return Of(new DItem(item), amount);
         }
@@ -47,7 +47,7 @@ namespace Brirario.Tests.Player
         }
 
         /// <summary>Grants a reward as the server grants it and waits for the new amounts.</summary>
-        static void Grant(DReward reward)
+        internal static void Grant(DReward reward)
         {
             bool granted = false;
             Inventory.AddReward(reward, 0, 0, p => Done(() => granted = true), null, eRewardType.GamelogicReward);
