@@ -701,6 +701,7 @@ namespace Start
             TabScreen<GUI_GuildWarEventResults>(3);
             TabScreen<GUI_DailyShowdown_Level>(3);
             Menus();
+            ForgeAndVip();
             gui.AddComponent<GUI_2D>();
         }
 
@@ -757,6 +758,53 @@ namespace Start
             foreach (Vehicle car in storage.vehicles)
                 if (!car.vehicleModel.GetComponentsInChildren<PartDummy>().Any(dummy => dummy.placement == ePartPlacement.Weapon))
                     Parts<PartDummy>(car.vehicleModel, car.name + "/weapon_dummy", 1)[0].placement = ePartPlacement.Weapon;
+        }
+
+        // ---- the forge page's slots and the VIP screens (helper i23a) ----
+
+        /// <summary>
+        /// The forge page's slots, one per forge timer ("GUI_2D/GUI_Inventory2/GUI_Inventory_ForgePage(Clone)/slot0"), each
+        /// button in the state that shows it (locked: unlock; empty: select an item; forging: speed-ups; completed: claim),
+        /// and its no-slot popup, hidden, with its close button; the VIP level-up's clip and the VIP page's level buttons.
+        /// </summary>
+        static void ForgeAndVip()
+        {
+            GUI_Inventory_ForgePage forge = Page<GUI_Inventory_ForgePage>();
+            if (forge.slots.Length == 0)
+            {
+                System.Collections.Generic.List<eTimerType> timers = TimerManager.timerCategories[eTimerType.forge];
+                forge.slots = Numbered<GUI_InventoryForgeSlot>(forge, "slot", timers.Count);
+                for (int i = 0; i < timers.Count; i++)
+                {
+                    GUI_InventoryForgeSlot slot = forge.slots[i];
+                    slot.type = timers[i];
+                    slot.idx = i;
+                    In(slot.goLocked, slot.btnUnlockSlot.transform);
+                    In(slot.goEmpty, slot.btnSelectItem);
+                    In(slot.goForgeInProgress, slot.goTimer.transform, slot.goCompleted.transform);
+                    In(slot.goTimer, slot.btnSpeedUpGold.transform, slot.btnSpeedUpVideo);
+                    In(slot.goCompleted, slot.btnClaim);
+                }
+                In(forge.goPopupNoSlot, forge.btnCloseNoSlot);
+                forge.goPopupNoSlot.SetActive(false);
+            }
+            // The level-up's show is a blank zero-length clip (art).
+            GUI_VIPLevelUp levelUp = Prefab<GUI_VIPLevelUp>();
+            if (levelUp.GetComponent<Animation>() == null)
+                levelUp.gameObject.AddComponent<Animation>().AddClip(new AnimationClip { name = "GUI_VipLevelUP", length = 0f }, "GUI_VipLevelUP");
+            // A button per VIP level (button i opens level i + 1), each with its lock and title; the benefits popup's close
+            // button in it. chosen: five, the balance's VIP levels 1-5 (the balance comes after the scene is made).
+            GUI_MyProfile_VIPPage vip = Page<GUI_MyProfile_VIPPage>();
+            if (vip.vipButtons.Length == 0)
+            {
+                vip.vipButtons = NumberedObjects(vip, "vipButton", 5);
+                foreach (GameObject button in vip.vipButtons)
+                {
+                    Part<Transform>(button.transform, "bgr_locked");
+                    Part<TextMesh>(button.transform, "lbl_title");
+                }
+                In(vip.goBenefits, vip.btnBenefitsClose);
+            }
         }
     }
 }

@@ -490,7 +490,8 @@ public class GUI_2D : MonoBehaviour
 
 	public IEnumerator OnForge()
 	{
-		yield return StartCoroutine(OnInventory());
+		SetSelectionTopBar(GUI_TopBar.eIndex.inventory);
+		yield return StartCoroutine(Open<GUI_Inventory2>(3));
 	}
 
 	public IEnumerator OnCustomize()

@@ -104,7 +104,7 @@ public class GUI_ForgeStart : GUI_Base
 	IEnumerator OnPaid(params object[] p)
 	{
 		int time = isFree ? 0 : forgeable.GetTimeToForge();
-		User.Me.AddTimer(new TimerSaveData(forgeTimers[Mathf.Clamp(slot, 0, forgeTimers.Length - 1)],
+		User.Me.AddTimer(new TimerSaveData(forgeTimers[slot],
 			(int)forgeable.GetItemID(),
 			forgeable.GetSpecialID(),
 			time,

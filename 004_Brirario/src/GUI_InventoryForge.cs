@@ -18,11 +18,20 @@ public class GUI_InventoryForge : MonoBehaviour
 		/// </summary>
 		public IEnumerator OnBgr()
 		{
-			IForgeableItem forgeable = ItemDatas.GetForgeableItemByFromItem(new DItem(itemID));
-			if (forgeable != null && forgeable.IsForgeable())
-			{
-				yield return GUI_2D.Instance.ShowIE<GUI_ForgeStart>(forgeable, User.Me.GetForgeFreeSlot());
-			}
+			return Forge(new DItem(itemID));
+		}
+	}
+
+	/// <summary>
+	/// Forges the item in the first free slot, on the forge page: its no-slot popup when every slot is busy or locked.
+	/// </summary>
+	public static IEnumerator Forge(DItem item)
+	{
+		IForgeableItem forgeable = ItemDatas.GetForgeableItemByFromItem(item);
+		if (forgeable != null && forgeable.IsForgeable())
+		{
+			yield return GUI_2D.Instance.OnForge();
+			yield return GUI_2D.Instance.Get<GUI_Inventory_ForgePage>().OnForgeItem(forgeable, User.Me.GetForgeFreeSlot());
 		}
 	}
 

@@ -101,13 +101,18 @@ public class GUI_ItemList_Component : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hands the selected item to the use action (forge, socket, guild-war item).
+	/// Hands the selected item to the use action (forge, socket, guild-war item); with none (the items page), forges it in
+	/// the first free forge slot.
 	/// </summary>
 	public IEnumerator OnForgeItem()
 	{
 		if (selected != null && onUse != null)
 		{
 			yield return GUI_2D.Instance.StartCoroutine(onUse(selected.Item, slot));
+		}
+		else if (selected != null)
+		{
+			yield return GUI_InventoryForge.Forge(selected.Item);
 		}
 	}
 
