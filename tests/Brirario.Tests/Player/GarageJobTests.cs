@@ -144,6 +144,7 @@ namespace Brirario.Tests.Player
         {
             ProgressJobTests.NewPlayer();
             GUI_2D gui = GUI_2D.Instance;
+            User.Me.ActualMissionLevel[eTier.tier1] = GameDatas.FORGE_TUTORIAL_LEVEL + 1;
             IForgeableItem forgeable = ItemDatas.GetForgeableItemByFromItem(new DItem(eItemID.token_vehicle_bronze));
             KeyValuePair<DItem, int> from = forgeable.GetConvertFrom().GetFirstItem();
             KeyValuePair<DItem, int> to = forgeable.GetConvertTo().GetFirstItem();
@@ -151,9 +152,24 @@ namespace Brirario.Tests.Player
             Hold(eItemID.coin, forgeable.GetPriceCoin());
             int prestige = Inventory.Get(eItemID.prestigePoint);
 
-            // One token short: the warning, nothing paid and no forge timer.
-            gui.StartCoroutine(gui.ShowIE<GUI_ForgeStart>(forgeable, 0));
+            // The items screen's forge tab (its tip closed first), the first slot, the token on its list and its use button.
+            global::Start.Scenes.Screens();
+            gui.StartCoroutine(gui.OnInventory());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory2>() != null && gui.Get<GUI_Inventory2>().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_Inventory2>().GetManager.GetTab(3));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NewMenuTutorial>() != null && gui.Get<GUI_NewMenuTutorial>().inputEnabled));
+            EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_NewMenuTutorial>().btnClose));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_ForgePage>() != null && gui.Get<GUI_Inventory_ForgePage>().inputEnabled));
+            GUI_InventoryForgeSlot slot = gui.Get<GUI_Inventory_ForgePage>().slots[0];
+            EngineHost.Tap(ProgressJobTests.Path(slot.btnSelectItem));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_ItemList_Popup>() != null && gui.Get<GUI_ItemList_Popup>().inputEnabled));
+            GUI_ItemList_Component list = gui.Get<GUI_ItemList_Popup>().GetComponentInChildren<GUI_ItemList_Component>();
+            EngineHost.Tap(ProgressJobTests.Path(list.GetItemComponent(from.Key).btn));
+            TestWorld.Step(2);
+            EngineHost.Tap(ProgressJobTests.Path(list.btnUse));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_ForgeStart>() != null && gui.Get<GUI_ForgeStart>().inputEnabled));
+
+            // One token short: the warning, nothing paid and no forge timer.
             EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_ForgeStart>().btn_forge_start));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughPopup>() != null));
             Assert.Null(User.GetTimerSaveData(eTimerType.forge));
@@ -162,17 +178,40 @@ namespace Brirario.Tests.Player
 
             Grant(Of(from.Key.ItemID, 1));
             EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_ForgeStart>().btn_forge_start));
-            Assert.True(TestWorld.StepUntil(() => User.GetTimerSaveData(eTimerType.forge) != null));
+            Assert.True(TestWorld.StepUntil(() => User.GetTimerSaveData(eTimerType.forge) != null && gui.Get<GUI_ForgeStart>() == null));
             Assert.Equal(0, Inventory.Get(from.Key.ItemID));
             Assert.Equal(0, Inventory.Get(eItemID.coin));
 
-            // The slot's claim once the time is up.
+            // The slot's claim once the time is up (the forge page was opened anew for the forge).
+            slot = gui.Get<GUI_Inventory_ForgePage>().slots[0];
             int owned = Inventory.Get(to.Key);
             User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(forgeable.GetTimeToForge() + 1));
-            gui.StartCoroutine(User.CompleteTimer(User.GetTimerSaveData(eTimerType.forge), true));
+            Assert.True(TestWorld.StepUntil(() => slot.btnClaim.gameObject.activeInHierarchy));
+            EngineHost.Tap(ProgressJobTests.Path(slot.btnClaim));
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(to.Key) == owned + to.Value));
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.prestigePoint) == prestige + forgeable.GetPrestigePoint()));
             Assert.Null(User.GetTimerSaveData(eTimerType.forge));
+        }
+
+        [Fact]
+        public void ForgingFromTheItemsPageWithEverySlotBusyShowsTheNoSlotPopup()
+        {
+            ProgressJobTests.NewPlayer();
+            User.Me.ActualMissionLevel[eTier.tier1] = GameDatas.FORGE_TUTORIAL_LEVEL + 1;
+            Hold(eItemID.token_vehicle_bronze, GameDatas.FORGE_TOKEN_BRONZE_TO_SILVER);
+            // The one open slot is forging; the other two are locked.
+            User.AddTimer(new TimerSaveData(eTimerType.forge, (int)eItemID.token_vehicle_silver, 0, 60f, System.DateTime.Now.AddSeconds(60).Ticks), false);
+            TimerSaveData forging = User.GetTimerSaveData(eTimerType.forge);
+
+            // The token picked on the items page, then its use button: the forge page's no-slot popup, no forge started.
+            EngineHost.Tap(ProgressJobTests.Path(PickOnTheItemsPage(eItemID.token_vehicle_bronze).btnUse));
+            GUI_2D gui = GUI_2D.Instance;
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_ForgePage>() != null && gui.Get<GUI_Inventory_ForgePage>().goPopupNoSlot.activeSelf));
+            TestWorld.Step(30);
+            Assert.Null(gui.Get<GUI_ForgeStart>());
+            Assert.Same(forging, User.GetTimerSaveData(eTimerType.forge));
+            Assert.Equal(GameDatas.FORGE_TOKEN_BRONZE_TO_SILVER, Inventory.Get(eItemID.token_vehicle_bronze));
+            Assert.Empty(TestWorld.Exceptions);
         }
 
         [Fact]
@@ -263,18 +302,26 @@ namespace Brirario.Tests.Player
             GUI_2D gui = GUI_2D.Instance;
             Grant(Of(eItemID.token_vehicle_bronze, 2));
             int coins = Inventory.Get(eItemID.coin);
-            gui.StartCoroutine(gui.OnInventory());
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_ItemsPage>() != null && gui.Get<GUI_Inventory_ItemsPage>().inputEnabled));
-            GUI_ItemList_Component list = gui.Get<GUI_Inventory_ItemsPage>().itemListComp;
 
             // The token picked on the list, then its sell button: one sold, at the balance's price.
-            EngineHost.Tap(ProgressJobTests.Path(list.GetItemComponent(new DItem(eItemID.token_vehicle_bronze)).btn));
-            TestWorld.Step(2);
-            EngineHost.Tap(ProgressJobTests.Path(list.btnSell));
+            EngineHost.Tap(ProgressJobTests.Path(PickOnTheItemsPage(eItemID.token_vehicle_bronze).btnSell));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_SellItemPopup>() != null && gui.Get<GUI_Inventory_SellItemPopup>().inputEnabled));
             EngineHost.Tap(ProgressJobTests.Path(gui.Get<GUI_Inventory_SellItemPopup>().btn_sell));
             Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.token_vehicle_bronze) == 1));
             Assert.Equal(coins + 100, Inventory.Get(eItemID.coin)); // balance: token_vehicle_bronze sells for 100
+        }
+
+        /// <summary>The items screen, with the item picked on its list.</summary>
+        static GUI_ItemList_Component PickOnTheItemsPage(eItemID item)
+        {
+            GUI_2D gui = GUI_2D.Instance;
+            global::Start.Scenes.Screens();
+            gui.StartCoroutine(gui.OnInventory());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_ItemsPage>() != null && gui.Get<GUI_Inventory_ItemsPage>().inputEnabled));
+            GUI_ItemList_Component list = gui.Get<GUI_Inventory_ItemsPage>().itemListComp;
+            EngineHost.Tap(ProgressJobTests.Path(list.GetItemComponent(new DItem(item)).btn));
+            TestWorld.Step(2);
+            return list;
         }
 
         [Fact]
