@@ -15,6 +15,7 @@ public class User : UserInfo
     private const string PREFS_INFO = "PlayerData";
     private const string PREFS_INVENTORY = "PlayerInventory";
     private const string PREFS_WHATSNEW = "ShowedWhatsNew";
+    private const string PREFS_BOXES = "MysteryBoxes";
 
     private static UserInfo _me;
 
@@ -191,6 +192,9 @@ public class User : UserInfo
         _me = me;
         me.Reset();
         me.LoadFromString(PlayerPrefs.GetString(PREFS_INFO, string.Empty));
+        // A saved loot box is made from its balance row, and the balance arrives only after connecting: the last
+        // balance's boxes are kept for it.
+        MysteryBoxDatas.LoadMysteryBoxDatas(PlayerPrefs.GetString(PREFS_BOXES, string.Empty));
         me.Inventory.LoadMyInventory(PlayerPrefs.GetString(PREFS_INVENTORY, string.Empty));
 
         IsSoundEnabled = PlayerPrefs.GetInt("IsSoundEnabled", 1) == 1;
@@ -284,7 +288,7 @@ public class User : UserInfo
                 case CGame.eBalanceType.level: MissionSystem.LoadBalance(Balance.Instance.BalanceString); break;
                 case CGame.eBalanceType.parts: PartDatas.LoadPartDatas(section); break;
                 case CGame.eBalanceType.bundles: BundleDatas.LoadBundleDatas(section); break;
-                case CGame.eBalanceType.mysteryboxes: MysteryBoxDatas.LoadMysteryBoxDatas(section); break;
+                case CGame.eBalanceType.mysteryboxes: MysteryBoxDatas.LoadMysteryBoxDatas(section); PlayerPrefs.SetString(PREFS_BOXES, section); break;
                 case CGame.eBalanceType.vipSystem: VIPSystem.LoadVipSystemDatas(section); break;
                 case CGame.eBalanceType.metascore: Metascore.LoadMetascoreDatas(section); break;
                 case CGame.eBalanceType.quests: QuestSystem.LoadBalance(section); break;
