@@ -746,7 +746,8 @@ public class GUI_2D : MonoBehaviour
 	/// <summary>
 	/// After the car (and gun) is chosen: a story or car-series level, endurance, a challenge or a
 	/// turret level opens its start screen, whose Start spends the mode's energy; a PvP race (its
-	/// energy checked by the arena's race page) spends its energy and starts; the others start at once.
+	/// energy checked by the arena's race page) spends its energy and starts; a guild battle's card
+	/// goes back to its attack popup; the others start at once.
 	/// </summary>
 	public IEnumerator OnStartGame(GameMode gameMode)
 	{
@@ -774,16 +775,21 @@ public class GUI_2D : MonoBehaviour
 				Get<GUI_Events>().GetManager.SelectTab(tab);
 				yield break;
 			case eLevelMode.pvp:
-				if (!User.Me.HasIAP_UnlimitedPVPEnergy)
-					User.Energy_PVP.ConsumeEnergy(gameMode.Energy);
+				User.Energy_PVP.ConsumeEnergy(gameMode.Energy);
 				break;
+			case eLevelMode.guild:
+				// The attacking card is chosen: the attack popup starts the battle once the server has simulated it.
+				yield break;
 		}
 		yield return StartCoroutine(StartGame(gameMode));
 	}
 
+	/// <summary>
+	/// A replay from the results: the level's own start screen, as after the car and gun are chosen.
+	/// </summary>
 	public IEnumerator ShowStartGame(eTier tier, int levelID)
 	{
-		yield return StartCoroutine(ShowIE<GUI_StartGame>(tier, levelID));
+		yield return StartCoroutine(OnStartGame(MissionSystem.GetLevel(tier, levelID)));
 	}
 
 	public IEnumerator CloseStartGame()
