@@ -426,9 +426,7 @@ public class GameLogic : MonoBehaviour
                 ScoreManager.Instance.OnDistanceTaken(distanceReal - previous);
             ScoreManager.Instance.Update();
 
-            // A turret level's car burns the tank its level gives it (TurretArena), though no gauge shows it.
-            bool burnsFuel = gameMode.FuelEnabled || gameMode.LevelMode == eLevelMode.turret;
-            if (burnsFuel)
+            if (gameMode.FuelEnabled)
             {
                 float used = Mathf.Min(vehicle._actualFuel, GameDatas.FUEL_CONSUMPTION_PER_SEC * Time.deltaTime);
                 vehicle._actualFuel -= used;
@@ -453,7 +451,7 @@ public class GameLogic : MonoBehaviour
             {
                 ChangeState(eState.endedArmor);
             }
-            else if (burnsFuel && vehicle._actualFuel <= 0)
+            else if (gameMode.FuelEnabled && vehicle._actualFuel <= 0)
             {
                 ChangeState(eState.endedFuel);
             }
@@ -772,11 +770,15 @@ public class GameLogic : MonoBehaviour
     private void PayReward(Result r)
     {
         int cash = r.CashReward + r.CashRewardVIP;
-        if (cash <= 0)
+        if (cash <= 0 && gameMode.skullCount <= 0)
             return;
 
         DReward reward = new DReward();
-        reward.AddItem(new DItem(eItemID.coin, 0), cash);
+        if (cash > 0)
+            reward.AddItem(new DItem(eItemID.coin, 0), cash);
+        // The skulls the mode added (a PvP race's, GameMode.AddSkull) come with the cash.
+        if (gameMode.skullCount > 0)
+            reward.AddItem(new DItem(eItemID.bounty_skull_1, 0), gameMode.skullCount);
         User.Me.Inventory.AddReward(reward, 0, 0, User.Me.Inventory.OnAddRewardSuccess, User.Me.Inventory.OnAddRewardFailed, eRewardType.GamelogicReward);
     }
 
