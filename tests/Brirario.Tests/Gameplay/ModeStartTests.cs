@@ -25,7 +25,7 @@ namespace Brirario.Tests.Gameplay
         }
 
         // A tap as a finger makes it: once the object shows and its screen (and page) take input.
-        static void Tap(string path)
+        internal static void Tap(string path)
         {
             Assert.True(TestWorld.StepUntil(() =>
             {
@@ -90,10 +90,10 @@ namespace Brirario.Tests.Gameplay
             StartSpending("GUI_2D/GUI_Events/GUI_StartGame_Challenge(Clone)/btn_start", User.Energy_Challenge, gm);
         }
 
-        // The turret level has no road pattern (content): the car stays put, fires its turret gun and, its tank
-        // empty, the run ends on the turret's results.
+        // The turret level has no road pattern (content): the car stays put with its turret gun and burns no fuel (the
+        // mode has none), so the run goes on until the road's turret_finish.
         [Fact]
-        public void TurretStartPageSpendsTurretEnergyAndTheRunWithItsGunEndsOnItsResults()
+        public void TurretStartPageSpendsTurretEnergyAndTheRunGoesOnWithItsGun()
         {
             Player();
             GMTurret gm = (GMTurret)MissionSystem.GetLevel(eTier.gm_turret, 40001);
@@ -105,16 +105,20 @@ namespace Brirario.Tests.Gameplay
             TestWorld.Step(30);
             Assert.IsType<WeaponTurretArena>(run.vehicle.GetEquipedWeapon());
             float fuel = run.vehicle._actualFuel;
-            TestWorld.Step(30);
-            Assert.True(run.vehicle._actualFuel < fuel);
-            run.vehicle._actualFuel = 0.1f;
-            Assert.True(RunTests.Drive(() => GUI_2D.Instance.Get<GUI_Results_Turret>() != null));
-            Assert.Equal(GameLogic.eState.endedFuel, run.State);
+            TestWorld.Step(60);
+            Assert.Equal(fuel, run.vehicle._actualFuel);
+            Assert.Equal(GameLogic.eState.inprogress, run.State);
             Assert.Empty(TestWorld.Exceptions);
         }
 
         [Fact]
         public void ArenaCardsRaceTheLoadedOpponentAndTheRaceSpendsPvpEnergy()
+        {
+            Race();
+        }
+
+        // The arena's first card, its race page's Start and the car and gun: the race under way.
+        internal static GMPvP Race()
         {
             Player();
             PVPTournamentData td = PvPManager.GetTournamentData(1);
@@ -144,6 +148,7 @@ namespace Brirario.Tests.Gameplay
             Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.inprogress, 300));
             Assert.Same(gm, GameLogic.Instance.gameMode);
             Assert.Equal(full - gm.Energy, User.Energy_PVP.GetEnergies());
+            return gm;
         }
 
         // The main menu takes taps again after a mode's screen over it closes; explore's screen stays after Start.

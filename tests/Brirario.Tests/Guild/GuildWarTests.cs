@@ -8,7 +8,7 @@ namespace Brirario.Tests.Guild
     public class GuildWarTests
     {
         /// <summary>The player's first gun, as the tutorial's purchase gives it.</summary>
-        static void Armed()
+        internal static void Armed()
         {
             DReward gun = new DReward();
             gun.AddItem(new DWeapon(2001, 0, 0, 0, new System.Collections.Generic.Dictionary<int, DSocketable>()), 1);
@@ -20,7 +20,7 @@ namespace Brirario.Tests.Guild
 
         /// <summary>The war map in the start's mission scene (the objects made so far standing as its first scene, no
         /// Splash): the event as the guild-war screen read it, then the map with the player's war against the guild.</summary>
-        static void WarMap(int guildID)
+        internal static void WarMap(int guildID)
         {
             depth = EngineHost.PlaceholderDepth;
             global::Start.Scenes.Register();
@@ -34,7 +34,7 @@ namespace Brirario.Tests.Guild
         }
 
         /// <summary>Back to the blank references the other tests start from, the map's war channel closed.</summary>
-        static void LeaveWarMap()
+        internal static void LeaveWarMap()
         {
             EngineHost.PlaceholderDepth = depth;
             ServerSocketCommunication.Instance.CloseAllConnections();

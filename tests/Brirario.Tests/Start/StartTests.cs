@@ -22,11 +22,14 @@ namespace Brirario.Tests.Start
             "GUI_2D/GUI_WelcomePopup/btn_ok",
             "GUI_2D/GUI_GetReward/btn_ok" };
 
-        // A new player's start through the program's scenes and its touchscreen, with these taps, until the condition holds.
-        internal static FrameStep Run(string[] taps, Func<FrameStep, bool> until, int frames)
+        // A new player's start through the program's scenes and its touchscreen, with these taps, until the condition holds
+        // (or the player of that data folder starting again).
+        internal static FrameStep Run(string[] taps, Func<FrameStep, bool> until, int frames, string data = null)
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
+            if (data != null)
+                EngineHost.DataFolder = data;
             // A new player, as a first start on a device loads one from the empty PlayerPrefs, and nothing of an
             // earlier test's session (what CGame.RestartAll clears when the game starts again, and what a new
             // process starts without: a run, a tutorial step).
