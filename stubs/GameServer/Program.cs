@@ -503,6 +503,7 @@ namespace GameServer
                 case 5003: // GUILDWAR_EVENT_GetActualEventInfo
                     return new JsonObject { ["actual"] = WarEvent() };
                 case 5001: // GUILDWAR_EVENT_GetGuildWarEventGuildInfo
+                case 5002: // GUILDWAR_EVENT_GetGuildWarStatus: the guild's status, read from the same info.
                     return new JsonObject { ["actual"] = EventGuildInfo(Int(form["guildID"])) };
                 case 5010: // GetLeaderboard
                     return new JsonObject { ["lead"] = Leaderboard(Int(form["gid"]), Int(form["pre"]), Int(form["post"])) };
@@ -797,7 +798,7 @@ namespace GameServer
             {
                 ["id"] = g.ID, ["n"] = g.Name, ["ab"] = g.Abbrev, ["desc"] = g.Description, ["motd"] = g.Motd, ["reg"] = g.Region,
                 ["logo"] = g.Logo, ["pres"] = Prestige(g), ["mp"] = g.MinPrestige, ["mc"] = g.Members.Count, ["ml"] = GuildMemberLimit,
-                ["pos"] = ranking.IndexOf(g) + 1, ["ww"] = 0, ["tw"] = 0, ["wf"] = 0, ["cl"] = GuildCashLimit, ["rc"] = g.Requests.Count,
+                ["pos"] = ranking.IndexOf(g) + 1, ["ww"] = WarsWon(g.ID), ["tw"] = WarsPlayed(g.ID), ["wf"] = 0, ["cl"] = GuildCashLimit, ["rc"] = g.Requests.Count,
                 ["app"] = g.Requests.Contains(me.ID) ? 1 : 0,
             };
             JsonArray git = new JsonArray();
@@ -1164,11 +1165,21 @@ namespace GameServer
             return _state.Wars.FindLast(w => (w.GuildID1 == guildID || w.GuildID2 == guildID) && DateTime.Parse(w.End) > DateTime.UtcNow);
         }
 
+        /// <summary>The wars the guild has taken part in (the running one too) and those it has won.</summary>
+        int WarsPlayed(int guildID)
+        {
+            return _state.Wars.FindAll(w => w.GuildID1 == guildID || w.GuildID2 == guildID).Count;
+        }
+
+        int WarsWon(int guildID)
+        {
+            return _state.Wars.FindAll(w => w.Winner == guildID).Count;
+        }
+
         JsonObject EventGuildInfo(int guildID)
         {
             War war = WarOf(guildID);
-            int played = _state.Wars.FindAll(w => w.GuildID1 == guildID || w.GuildID2 == guildID).Count;
-            int won = _state.Wars.FindAll(w => w.Winner == guildID).Count;
+            int played = WarsPlayed(guildID), won = WarsWon(guildID);
             long points = won * WarWinPoints;
             foreach (War w in _state.Wars)
                 if (w.GuildPoints.ContainsKey(guildID)) points += w.GuildPoints[guildID];
