@@ -163,7 +163,7 @@ namespace Start
             GuildScreens();
         }
 
-        // ---- the guild screens, the war map's buildings and the event ranking (helper guilds18) ----
+        // ---- the guild screens, the war map's buildings and the event ranking ----
 
         /// <summary>
         /// What the guild screens held: the create and edit pages' region row, the guild chat's line rows, the token
@@ -187,10 +187,10 @@ namespace Start
             GUI_MyGuild_RequestItemsPopup tokens = Prefab<GUI_MyGuild_RequestItemsPopup>();
             if (tokens.btn_tokens.Length == 0)
             {
-                tokens.btn_tokens = Parts<Transform>(tokens, tokens.name + "/btn_token", 5);
-                tokens.tokenNames = Parts<TextMesh>(tokens, tokens.name + "/tokenName", 5);
-                tokens.tokenAmounts = Parts<TextMesh>(tokens, tokens.name + "/tokenAmount", 5);
-                tokens.tokenIcons = Parts<ZZSprite>(tokens, tokens.name + "/tokenIcon", 5);
+                tokens.btn_tokens = Numbered<Transform>(tokens, "btn_token", 5);
+                tokens.tokenNames = Numbered<TextMesh>(tokens, "tokenName", 5);
+                tokens.tokenAmounts = Numbered<TextMesh>(tokens, "tokenAmount", 5);
+                tokens.tokenIcons = Numbered<ZZSprite>(tokens, "tokenIcon", 5);
             }
             // A profile's guild buttons sit in the panel that shows them: an applicant's, a member's.
             GUI_UserInfoPopup profile = Prefab<GUI_UserInfoPopup>();
@@ -213,7 +213,7 @@ namespace Start
             // chosen: three cards, as many guilds as the stand-in recommends.
             GUI_Guild_RecommendationPage offers = Page<GUI_Guild_RecommendationPage>();
             if (offers.guildCards.Length == 0)
-                offers.guildCards = Parts<GUI_Guild_InfoCard>(offers, offers.name + "/guildCard", 3);
+                offers.guildCards = Numbered<GUI_Guild_InfoCard>(offers, "guildCard", 3);
             foreach (GUI_Guild_InfoCard card in offers.guildCards)
                 if (card.guildFlag.GetComponent<MeshRenderer>() == null)
                     card.guildFlag.gameObject.AddComponent<MeshRenderer>();
@@ -221,22 +221,22 @@ namespace Start
             GUI_GuildWarEvent_Ranking ranking = Page<GUI_GuildWarEvent_Ranking>();
             if (ranking.btn_Tiers.Length == 0)
             {
-                ranking.topGuilds = Parts<GUI_GuildWarEvent_Ranking_RowItem>(ranking, ranking.name + "/topGuild", 3);
-                ranking.btn_Tiers = Parts<Transform>(ranking, ranking.name + "/btn_Tier", 8);
+                ranking.topGuilds = Numbered<GUI_GuildWarEvent_Ranking_RowItem>(ranking, "topGuild", 3);
+                ranking.btn_Tiers = Numbered<Transform>(ranking, "btn_Tier", 8);
             }
             // Three buildings a side (GuildWarManager's building sprites), and a card for each defender of a building,
             // chosen: ten, a full guild's thirty members in its three buildings.
             GUI_GuildWar_Map map = Prefab<GUI_GuildWar_Map>();
             if (map.go_buildingSlots1.Length == 0)
             {
-                map.go_buildingSlots1 = Parts<GUI_GuildWar_BuildingCompSlot>(map, map.name + "/buildingSlot1_", 3);
-                map.go_buildingSlots2 = Parts<GUI_GuildWar_BuildingCompSlot>(map, map.name + "/buildingSlot2_", 3);
+                map.go_buildingSlots1 = Numbered<GUI_GuildWar_BuildingCompSlot>(map, "buildingSlot1_", 3);
+                map.go_buildingSlots2 = Numbered<GUI_GuildWar_BuildingCompSlot>(map, "buildingSlot2_", 3);
                 foreach (GUI_GuildWar_BuildingCompSlot slot in map.go_buildingSlots2)
                     slot.isLeft = false;
             }
             GUI_GuildWar_BuildingPopup building = Prefab<GUI_GuildWar_BuildingPopup>();
             if (building.defenders.Length == 0)
-                building.defenders = Parts<GUI_GuildWar_Defender>(building, building.name + "/defender", 10);
+                building.defenders = Numbered<GUI_GuildWar_Defender>(building, "defender", 10);
             // A defender card's buttons sit in the panel that shows them: to attack, to defend, to occupy.
             foreach (GUI_GuildWar_Defender defender in building.defenders)
             {
@@ -253,7 +253,7 @@ namespace Start
             return (T)Resources.Load<GUI_TabPage>(typeof(T).FullName);
         }
 
-        // ---- the guild war's screens and the guild battle's rig (helper guildbattle) ----
+        // ---- the guild war's screens and the guild battle's rig ----
 
         /// <summary>What the guild war's screens held: guild flags, the war map, the battle card, the finished screen's row, a crate's item.</summary>
         static void GuildWar(Storage storage)
@@ -301,13 +301,12 @@ namespace Start
             GUI_BattleCard_Combined card = Prefab<GUI_BattleCard_Combined>();
             if (card.vehicleSocketSlots.Length == 0)
             {
-                string path = card.name + "/";
-                card.vehicle_basic_abilities = Parts<TextMesh>(card, path + "vehicle_basic_ability", 4);
-                card.vehicle_item_abilities = Parts<TextMesh>(card, path + "vehicle_item_ability", 4);
-                card.weapon_basic_abilities = Parts<TextMesh>(card, path + "weapon_basic_ability", 4);
-                card.weapon_item_abilities = Parts<TextMesh>(card, path + "weapon_item_ability", 4);
-                card.vehicleSocketSlots = Parts<GUI_ItemDisplaySlot>(card, path + "vehicleSocketSlot", 4);
-                card.weaponSocketSlots = Parts<GUI_ItemDisplaySlot>(card, path + "weaponSocketSlot", 4);
+                card.vehicle_basic_abilities = Numbered<TextMesh>(card, "vehicle_basic_ability", 4);
+                card.vehicle_item_abilities = Numbered<TextMesh>(card, "vehicle_item_ability", 4);
+                card.weapon_basic_abilities = Numbered<TextMesh>(card, "weapon_basic_ability", 4);
+                card.weapon_item_abilities = Numbered<TextMesh>(card, "weapon_item_ability", 4);
+                card.vehicleSocketSlots = Numbered<GUI_ItemDisplaySlot>(card, "vehicleSocketSlot", 4);
+                card.weaponSocketSlots = Numbered<GUI_ItemDisplaySlot>(card, "weaponSocketSlot", 4);
             }
             Prefab<GUI_GuildWar_AttackPopup>().pBattleCardCombined = card;
             Prefab<GameLogic>().battleScreen.p_battleCard = card;
@@ -318,7 +317,7 @@ namespace Start
         {
             GUI_GuildWar_MemberInfoRow_Results row = Prefab<GUI_GuildWar_Finished>().go_memberInfoRowPrefab;
             if (row.go_positions.Length == 0)
-                row.go_positions = Parts<Transform>(row, row.name + "/position", 3).Select(t => t.gameObject).ToArray();
+                row.go_positions = NumberedObjects(row, "position", 3);
         }
 
         /// <summary>
@@ -330,10 +329,10 @@ namespace Start
             GUI_GuildWar_Map map = Prefab<GUI_GuildWar_Map>();
             if (map.activeItemSlots.Length == 0)
             {
-                map.activeItemSlots = Parts<GUI_ItemDisplaySlot>(map, map.name + "/activeItemSlot", 15);
-                map.activeItemSlots2 = Parts<GUI_ItemDisplaySlot>(map, map.name + "/activeItemSlot2_", 15);
-                map.guildItemStats = Parts<TextMesh>(map, map.name + "/guildItemStat", 5);
-                map.guildItemStats2 = Parts<TextMesh>(map, map.name + "/guildItemStat2_", 5);
+                map.activeItemSlots = Numbered<GUI_ItemDisplaySlot>(map, "activeItemSlot", 15);
+                map.activeItemSlots2 = Numbered<GUI_ItemDisplaySlot>(map, "activeItemSlot2_", 15);
+                map.guildItemStats = Numbered<TextMesh>(map, "guildItemStat", 5);
+                map.guildItemStats2 = Numbered<TextMesh>(map, "guildItemStat2_", 5);
             }
         }
 
@@ -355,7 +354,7 @@ namespace Start
             rig.AddComponent<Brirario.Game.GuildWar.CutSceneManager>();
         }
 
-        // ---- the main menu's like offer and quest rows (helper menus17) ----
+        // ---- the main menu's like offer and quest rows ----
 
         /// <summary>The main menu's like button in the panel that offers it; a quest row's claim button in its to-be-claimed panel.</summary>
         static void MenuPanels()
@@ -388,7 +387,7 @@ namespace Start
             In(bonus.goRewardNoMore, bonus.btn_closeNoMore);
 
             // The story page's card for each tier of the story.
-            GUI_Story_TierChaptersPage story = (GUI_Story_TierChaptersPage)Resources.Load<GUI_TabPage>(typeof(GUI_Story_TierChaptersPage).FullName);
+            GUI_Story_TierChaptersPage story = Page<GUI_Story_TierChaptersPage>();
             if (story.storyTiers.Count == 0)
                 foreach (eTier tier in new[] { eTier.tier1, eTier.tier2, eTier.tier3, eTier.tier4 })
                 {
@@ -413,14 +412,14 @@ namespace Start
             if (tips.objTypes.Count == 0)
                 tips.objTypes = Objects(tips, "objType", Enum.GetValues(typeof(GUI_NewMenuTutorial.eType)).Length).ToList();
             // The weapons page's bottom menus, in eBottomMenu's order (change gun, upgrade, sockets, stats, buy).
-            GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
+            GUI_Weapons weapons = Page<GUI_Weapons>();
             weapons.bottomMenuPrefabs = new GUI_Weapons_MenuBase[] { Prefab<GUI_Weapons_GunSelection>(), Prefab<GUI_Weapons_GunUpgrade>(),
                 Prefab<GUI_Weapons_GunSockets>(), Prefab<GUI_Weapons_GunStats>(), Prefab<GUI_Weapons_BuyGun>() };
             MenuPanels();
             ModeCards();
         }
 
-        // ---- the menus' rows, cards, bottom menus and states (helper scenes15) ----
+        // ---- the menus' rows, cards, bottom menus and states ----
 
         /// <summary>
         /// What the menu screens' prefabs held as rows, cards, bottom menus and states: the garage's and the weapons
@@ -434,7 +433,7 @@ namespace Start
             StorePacks();
             Rows();
             // The profile page's developer buttons are held inactive, as a release scene holds them.
-            GUI_MyProfile_ProfilePage profile = (GUI_MyProfile_ProfilePage)Resources.Load<GUI_TabPage>(typeof(GUI_MyProfile_ProfilePage).FullName);
+            GUI_MyProfile_ProfilePage profile = Page<GUI_MyProfile_ProfilePage>();
             foreach (Transform developer in new[] { profile.btn_completeLevel, profile.btn_magic, profile.btn_timeTravel })
                 developer.gameObject.SetActive(false);
         }
@@ -471,7 +470,7 @@ namespace Start
             inbox.btn_rows = Numbered<Transform>(inbox, "btn_row", 5); // chosen: five messages shown at a time
             inbox.lbl_rows = inbox.btn_rows.Select(row => Part<TextMesh>(row, "lbl_row")).ToArray();
 
-            GUI_MyProfile_AchievementsPage achievements = (GUI_MyProfile_AchievementsPage)Resources.Load<GUI_TabPage>(typeof(GUI_MyProfile_AchievementsPage).FullName);
+            GUI_MyProfile_AchievementsPage achievements = Page<GUI_MyProfile_AchievementsPage>();
             achievements.lbl_rows = Numbered<TextMesh>(achievements, "lbl_row", Enum.GetNames(typeof(eAchievement)).Count(a => a.EndsWith("_Level1")));
             achievements.btn_claims = achievements.lbl_rows.Select(row => Part<Transform>(row, "btn_claim")).ToArray();
 
@@ -481,7 +480,7 @@ namespace Start
             card.lblTitles = frames.Select(frame => Part<TextMesh>(frame.transform, "lbl_title")).ToArray();
             card.lblCounts = frames.Select(frame => Part<TextMesh>(frame.transform, "lbl_count")).ToArray();
 
-            GUI_Notification_Button topic = ((GUI_Settings_NotificationsPage)Resources.Load<GUI_TabPage>(typeof(GUI_Settings_NotificationsPage).FullName)).btn_Button;
+            GUI_Notification_Button topic = Page<GUI_Settings_NotificationsPage>().btn_Button;
             topic.btn_state = new[] { "state_off", "state_ingame", "state_push" }.Select(state => Part<Transform>(topic, state).gameObject).ToList();
 
             GUI_MissionDatas missions = Prefab<GUI_StartGame_Story>().guiMissionDatas;
@@ -497,7 +496,7 @@ namespace Start
         /// </summary>
         static void GarageMenus()
         {
-            GUI_Garage garage = (GUI_Garage)Resources.Load<GUI_TabPage>(typeof(GUI_Garage).FullName);
+            GUI_Garage garage = Page<GUI_Garage>();
             if (garage.bottomMenuPrefabs.Length > 0)
                 return;
             GUI_Garage_CarStats stats = Prefab<GUI_Garage_CarStats>();
@@ -557,7 +556,7 @@ namespace Start
         /// </summary>
         static void WeaponMenus()
         {
-            GUI_Weapons weapons = (GUI_Weapons)Resources.Load<GUI_TabPage>(typeof(GUI_Weapons).FullName);
+            GUI_Weapons weapons = Page<GUI_Weapons>();
             if (weapons.btnBottomMenus.Length > 0)
                 return;
             weapons.btnBottomMenus = BottomButtons(weapons, typeof(GUI_Weapons.eBottomMenu), "buy");
@@ -721,7 +720,7 @@ namespace Start
             }
         }
 
-        // ---- the play modes' cards and the turret's gun (helper modes16) ----
+        // ---- the play modes' cards and the turret's gun ----
 
         /// <summary>
         /// A challenge card's three rewards (sprite, count, prestige), as many as a challenge has; the arena list's two
@@ -729,20 +728,20 @@ namespace Start
         /// </summary>
         static void ModeCards()
         {
-            GUI_Challenge_Panel card = ((GUI_Challenge)Resources.Load<GUI_TabPage>(typeof(GUI_Challenge).FullName)).pChallengePanel;
+            GUI_Challenge_Panel card = Page<GUI_Challenge>().pChallengePanel;
             if (card.reward_count.Count == 0)
             {
                 card.reward_sprite = Parts<ZZSprite>(card, "reward_sprite", 3).ToList();
                 card.reward_count = Parts<TextMesh>(card, "reward_count", 3).ToList();
                 card.prestige_count = Parts<TextMesh>(card, "prestige_count", 3).ToList();
             }
-            GUI_PVP_ArenaListPage arenas = (GUI_PVP_ArenaListPage)Resources.Load<GUI_TabPage>(typeof(GUI_PVP_ArenaListPage).FullName);
+            GUI_PVP_ArenaListPage arenas = Page<GUI_PVP_ArenaListPage>();
             // chosen: two cards (the page moves a lone card down, so the scene held more than one)
             if (arenas.pvpPanels.Count == 0)
                 arenas.pvpPanels = Parts<GUI_PVP_Panel>(arenas, "pvpPanel", 2).ToList();
             // An arena card shows an icon for each car tier its tournament lets race (chosen: four, tiers 1-4).
             foreach (GUI_PVP_Panel panel in arenas.pvpPanels.Where(p => p.zz_cartiers.Count == 0))
-                panel.zz_cartiers = Parts<ZZSprite>(panel, panel.name + "/zz_cartier", 4).ToList();
+                panel.zz_cartiers = Numbered<ZZSprite>(panel, "zz_cartier", 4).ToList();
         }
 
         /// <summary>
@@ -753,10 +752,10 @@ namespace Start
         {
             GameObject gun = Resources.Load<GameObject>("turret_gun");  // chosen: the prefab's name in partList
             if (gun.GetComponent<WeaponTurretArena>() == null)
-                gun.AddComponent<WeaponTurretArena>().spotlight = Parts<Light>(gun.transform, "spotlight", 1)[0];
+                gun.AddComponent<WeaponTurretArena>().spotlight = Part<Light>(gun.transform, "spotlight");
             foreach (Vehicle car in storage.vehicles)
                 if (!car.vehicleModel.GetComponentsInChildren<PartDummy>().Any(dummy => dummy.placement == ePartPlacement.Weapon))
-                    Parts<PartDummy>(car.vehicleModel, car.name + "/weapon_dummy", 1)[0].placement = ePartPlacement.Weapon;
+                    Part<PartDummy>(car.vehicleModel, "weapon_dummy").placement = ePartPlacement.Weapon;
         }
     }
 }
