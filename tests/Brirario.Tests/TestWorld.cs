@@ -21,11 +21,21 @@ namespace Brirario.Tests
         /// <summary>What the engine logged as exceptions (a script's message or coroutine that threw) since NewEngine.</summary>
         public static readonly List<string> Exceptions = new List<string>();
 
+        /// <summary>The server commands whose replies the client has taken since NewEngine, as it logs each one
+        /// ("WWW request finished: … cmd = GAME_Login").</summary>
+        public static readonly List<string> Replies = new List<string>();
+
         [ModuleInitializer]
         internal static void PointTheClientAtTheStandIn()
         {
             Environment.SetEnvironmentVariable("BRIRARIO_SERVER", "http://127.0.0.1:" + Port);
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) Exceptions.Add(text); };
+            Application.logMessageReceived += (text, stack, type) =>
+            {
+                if (type == LogType.Exception)
+                    Exceptions.Add(text);
+                else if (text.StartsWith("WWW request finished"))
+                    Replies.Add(text.Substring(text.IndexOf("cmd = ") + 6));
+            };
         }
 
         /// <summary>Starts the game-server stand-in once for the whole test run.</summary>
@@ -55,6 +65,7 @@ namespace Brirario.Tests
         {
             EngineHost.Reset();
             Exceptions.Clear();
+            Replies.Clear();
             typeof(GUI_NewMenuTutorial).GetField("isTutorialShown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
             MenuTutorial.ActualTutorialIdx = 0;
             MenuTutorial.freezescrollers = false;

@@ -23,22 +23,9 @@ namespace Brirario.Tests.Gameplay
             EngineHost.RegisterScene(0, "Splash", null);
             global::Start.Scenes.Endless("Endless");
             // A new player on this fresh device.
-            User.LoadData();
-            User.IsLogInFinished = false;
-            ServerCommunication.Instance.IsLoggedIn = false;
-            bool done = false;
-            CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => done = true));
-            Assert.True(TestWorld.StepUntil(() => done, 2000));
-            // A new account's starting items have been taken by the server (a later reply would undo a reward given now).
-            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > 0));
+            Server.ServerJobTests.LogIn();
             foreach (MenuTutorial.eID id in new[] { MenuTutorial.eID.controls, MenuTutorial.eID.beastmodeHelp, MenuTutorial.eID.weaponHelp, MenuTutorial.eID.combo, MenuTutorial.eID.turretMode, MenuTutorial.eID.revive })
                 User.Me.ForceCompleteTutorial(id);
-        }
-
-        static IEnumerator Then(IEnumerator inner, Action then)
-        {
-            yield return inner;
-            then();
         }
 
         // The start screen shows, then its Start button's handler runs; the run is then under way.

@@ -17,6 +17,15 @@ namespace Brirario.Tests.Server
             global::Start.Scenes.Gui();
             new GameObject("SoundManager").AddComponent<SoundManager>();
             global::Start.Scenes.Prefabs(new GameObject("Game").AddComponent<CGame>().storage);
+            LogIn(userID);
+        }
+
+        /// <summary>The program's connect chain to the end on the scene made so far, for a new player (or the player of that
+        /// ID again) on this fresh device, until what the login sent has been answered: the inbox, the guild-war events and,
+        /// for a new account, its local profile and inventory uploaded. The server answers requests in any order, and the
+        /// upload's reply sets the amounts it was sent with, so a test's own request waits until it is through.</summary>
+        internal static void LogIn(int userID = -1)
+        {
             User.LoadData();
             if (userID > 0)
                 User.Me.ID = userID;
@@ -25,15 +34,10 @@ namespace Brirario.Tests.Server
             TestWorld.Step();
             bool connected = false;
             CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));
-            Assert.True(TestWorld.StepUntil(() => connected));
-            // A new account uploads its local inventory after the login has finished; the server answers requests
-            // in any order, so a test's own request waits until that upload is through.
-            Assert.True(TestWorld.StepUntil(() => Inventory.Get(eItemID.gold) > 0));
-            for (int i = 0; i < 50; i++)
-            {
-                TestWorld.Step();
-                System.Threading.Thread.Sleep(5);
-            }
+            Assert.True(TestWorld.StepUntil(() => connected, 2000));
+            string[] sent = userID > 0 ? new[] { "MESSAGESYSTEM_GetMessages", "GUILDWAR_EVENT_GetAllEventInfo" }
+                : new[] { "MESSAGESYSTEM_GetMessages", "GUILDWAR_EVENT_GetAllEventInfo", "GAME_UpdateUser", "GAME_SendMyOldFullInventory" };
+            Assert.True(TestWorld.StepUntil(() => System.Array.TrueForAll(sent, TestWorld.Replies.Contains)), string.Join(", ", TestWorld.Replies));
         }
 
         static IEnumerator Then(IEnumerator first, System.Action done)
