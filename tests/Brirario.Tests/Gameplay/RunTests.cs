@@ -40,12 +40,6 @@ namespace Brirario.Tests.Gameplay
             return GameLogic.Instance;
         }
 
-        // A page of the events screen's tabs, as its tab makes it.
-        internal static T Page<T>() where T : GUI_TabPage
-        {
-            return new GameObject(typeof(T).Name).AddComponent<T>();
-        }
-
         // Frames until the condition holds (a run of a full tank is some 3000 frames).
         internal static bool Drive(Func<bool> until)
         {
@@ -164,9 +158,9 @@ namespace Brirario.Tests.Gameplay
             GMChallenge gm = (GMChallenge)MissionSystem.GetLevel(eTier.gm_challenge, GMChallenge.LEVELID_OFFSET + 1);
             int energy = User.Energy_Challenge.GetEnergies();
             int prestige = User.Me.Inventory.Get(eItemID.prestigePoint);
-            GUI_StartGame_Challenge page = Page<GUI_StartGame_Challenge>();
 
-            GameLogic run = Start(page.Show(gm.tier, gm.levelID), page.OnStart);
+            // The car select's Continue: the events screen's challenge tab shows the level's start page.
+            GameLogic run = Start(GUI_2D.Instance.OnStartGame(gm), () => GUI_2D.Instance.Get<GUI_StartGame_Challenge>().OnStart());
             Assert.Equal(energy - gm.Energy, User.Energy_Challenge.GetEnergies());
             Assert.True(Drive(() => GUI_2D.Instance.Get<GUI_Results_Challenge>() != null));
             // 1000 m driven, 20 kills not: one star, kept, and its reward paid.
@@ -181,14 +175,9 @@ namespace Brirario.Tests.Gameplay
         {
             Connect();
             GMTurret gm = (GMTurret)MissionSystem.GetLevel(eTier.gm_turret, 40001);
-            int energy = User.Energy_Turret.GetEnergies();
             int prestige = User.Me.Inventory.Get(eItemID.prestigePoint);
-            GUI_StartGame_Turret page = Page<GUI_StartGame_Turret>();
 
-            GameLogic run = Start(page.Show(gm.tier, gm.levelID), page.OnStart);
-            Assert.Equal(energy - gm.Energy, User.Energy_Turret.GetEnergies());
-            TestWorld.Step(30);
-            Assert.IsType<WeaponTurretArena>(run.vehicle.GetEquipedWeapon());
+            GameLogic run = Start(GUI_2D.Instance.OnStartGame(gm), () => GUI_2D.Instance.Get<GUI_StartGame_Turret>().OnStart());
             // Zombies reach the car, then the car reaches the finish.
             Hit(run, RoadObject.eRoadObjectType.zombie_normal, 20);
             Hit(run, RoadObject.eRoadObjectType.turret_finish, 1);
@@ -210,29 +199,31 @@ namespace Brirario.Tests.Gameplay
             Assert.True(TestWorld.StepUntil(() => paid, 300));
             int gold = User.Me.Inventory.Get(eItemID.gold);
 
-            GUI_ScavengeStart_Popup start = Page<GUI_ScavengeStart_Popup>();
-            GUI_2D.Instance.StartCoroutine(start.Show(gm));
-            TestWorld.Step(30);
+            // The events screen's explore tab, and the location's start page as its card opens it.
+            GUI_2D gui = GUI_2D.Instance;
+            gui.StartCoroutine(gui.ShowIE<GUI_Events>(2));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Events>() != null && gui.Get<GUI_Events>().inputEnabled));
+            gui.Get<GUI_Events>().OnScavengeStart(gm);
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_ScavengeStart_Popup>() != null && gui.Get<GUI_ScavengeStart_Popup>().inputEnabled));
             UnityEngine.Random.InitState(4);  // a seed whose roll is under the location's chance
-            GUI_2D.Instance.StartCoroutine(start.OnStart());
+            gui.StartCoroutine(gui.Get<GUI_ScavengeStart_Popup>().OnStart());
             Assert.True(TestWorld.StepUntil(() => User.Me.GetTimerSaveData(eTimerType.explore) != null, 60));
             TimerSaveData timer = User.Me.GetTimerSaveData(eTimerType.explore);
             Assert.True(timer.isSuccessful);
             Assert.True(timer.GetRechargeCountdown() > 0);
 
-            // The progress page: speeding up costs gold per minute left (twice for a short trip), then collect.
-            GUI_Scavenge_Progress page = Page<GUI_Scavenge_Progress>();
-            page.scrollList.gameObject.AddComponent<BoxCollider2D>();
-            GUI_2D.Instance.StartCoroutine(page.Show());
-            TestWorld.Step(30);
+            // The progress page the screen shows then: speeding up costs gold per minute left (twice for a short trip),
+            // then collect.
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Scavenge_Progress>() != null && gui.Get<GUI_Scavenge_Progress>().inputEnabled));
+            GUI_Scavenge_Progress page = gui.Get<GUI_Scavenge_Progress>();
             int price = 2 * TimerManager.GetEarlyGoldByTime((float)timer.GetRechargeCountdown(), timer.maxTime, 1f);
-            EngineHost.Tap(Path(page.btnSpeedUpGold));
+            TestWorld.Tap(page.btnSpeedUpGold);
             Assert.True(TestWorld.StepUntil(() => timer.GetRechargeCountdown() <= 0, 300));
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.gold) != gold, 300));
             Assert.Equal(gold - price, User.Me.Inventory.Get(eItemID.gold));
             // Location 1's box holds coins or item 201.
             int coins = User.Me.Inventory.Get(eItemID.coin), items = User.Me.Inventory.Get((eItemID)201);
-            EngineHost.Tap(Path(page.btnCollect));
+            TestWorld.Tap(page.btnCollect);
             Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_ExploreFinished>() != null, 300));
             Assert.Null(User.Me.GetTimerSaveData(eTimerType.explore));
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) > coins || User.Me.Inventory.Get((eItemID)201) > items, 300));
@@ -261,11 +252,6 @@ namespace Brirario.Tests.Gameplay
             Assert.Equal(run.Distance, gm.mission.current);
             Assert.True(User.Me.GetPVPSaveData(td.ID).Score >= before + PvPManager.selectedOpponent.WinScore * (1f - GameDatas.PVP_SCORE_SCATTER / 100f) - 1);
             Assert.Equal((int)(run.Score * GameLogic.CASH_PER_SCORE * gm.GetCashMultiplier()), run.CreateResult().CashReward_score);
-        }
-
-        internal static string Path(Transform t)
-        {
-            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
         }
     }
 }

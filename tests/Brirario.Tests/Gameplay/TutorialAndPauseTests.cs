@@ -56,12 +56,17 @@ namespace Brirario.Tests.Gameplay
         public void CarSeriesListsTheSeriesOfItsCarAndStartsItsLevel()
         {
             RunTests.Connect();
-            // A player who reached the car series owns a gun.
+            // A player who reached the car series (past its unlock stage and the welcome) owns a gun.
+            User.Me.SetActualMissionLevel(GameDatas.CARSERIES_UNLOCK_LEVEL.tier, GameDatas.CARSERIES_UNLOCK_LEVEL.levelID + 1);
+            User.Me.ForceCompleteTutorial(MenuTutorial.eID.welcome);
             User.Me.Inventory.AddWeapon(2001);
-            GUI_Story_CarChaptersPage page = RunTests.Page<GUI_Story_CarChaptersPage>();
-            GUI_2D.Instance.StartCoroutine(page.Show());
-            TestWorld.Step(30);
-            GUI_Story_Tier_Panel card = page.GetPanel((eTier)203);
+            // The story screen's car series tab.
+            GUI_2D gui = GUI_2D.Instance;
+            gui.StartCoroutine(gui.ShowIE<GUI_Story>());
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Story>() != null && gui.Get<GUI_Story>().inputEnabled));
+            TestWorld.Tap(gui.Get<GUI_Story>().GetManager.GetTab(1));
+            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Story_CarChaptersPage>() != null && gui.Get<GUI_Story_CarChaptersPage>().inputEnabled));
+            GUI_Story_Tier_Panel card = gui.Get<GUI_Story_CarChaptersPage>().GetPanel((eTier)203);
             Assert.NotNull(card);
 
             TestWorld.Tap(card.btnBgr);

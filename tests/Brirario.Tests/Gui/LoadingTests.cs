@@ -15,7 +15,6 @@ namespace Brirario.Tests.Gui
             GUI_2D gui = ProfileTests.NewPlayer();
             new GameObject("Garage3D").AddComponent<Garage3D>();
             EngineHost.RegisterScene(3, "Intro", scene => new GameObject("Intro"));
-            ProfileTests.TabScreen<GUI_Settings>(gui, 4);
             gui.StartCoroutine(gui.ShowIE<GUI_Settings>());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Settings_OptionsPage>() != null && gui.Get<GUI_Settings_OptionsPage>().inputEnabled));
 

@@ -6,42 +6,13 @@ namespace Brirario.Tests.Gui
     // G40: the profile page, opened as the main menu opens it.
     public class ProfileTests
     {
-        /// <summary>A fresh player connected to the stand-in (balance and login), on a scene with the game root and the GUI
-        /// root.</summary>
+        /// <summary>A fresh player connected to the stand-in on the scene's GUI root (its screens as the start's scenes hold
+        /// them), with no exception logged yet.</summary>
         internal static GUI_2D NewPlayer()
         {
-            TestWorld.StartServer();
-            TestWorld.NewEngine();
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            GUI_2D gui = new GameObject("GUI", typeof(GUI_2D)).GetComponent<GUI_2D>();
-            new GameObject("SoundManager", typeof(SoundManager));
-            new GameObject("Game", typeof(CGame));
-            User.LoadData();
-            User.IsLogInFinished = false;
-            ServerCommunication.Instance.IsLoggedIn = false;
-            CGame.Instance.StartCoroutine(ServerCommunication.Instance.Connect());
-            Assert.True(TestWorld.StepUntil(() => User.IsLogInFinished));
+            Server.ServerJobTests.Connected();
             TestWorld.Exceptions.Clear();
-            return gui;
-        }
-
-        /// <summary>A tab screen as the scene held it under the GUI root: hidden, with its tab manager and tabs.</summary>
-        internal static T TabScreen<T>(GUI_2D gui, int tabs) where T : GUI_TabBase
-        {
-            GameObject go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(gui.transform);
-            T screen = go.AddComponent<T>();
-            GUI_TabManager manager = go.AddComponent<GUI_TabManager>();
-            for (int i = 0; i < tabs; i++)
-            {
-                GameObject tab = new GameObject("tab" + i, typeof(BoxCollider2D));
-                tab.transform.SetParent(go.transform);
-                GUI_Tab guiTab = tab.AddComponent<GUI_Tab>();
-                guiTab.goLocked.SetActive(false);
-                manager.tabs.Add(guiTab);
-            }
-            go.SetActive(false);
-            return screen;
+            return GUI_2D.Instance;
         }
 
         [Fact]
@@ -49,7 +20,6 @@ namespace Brirario.Tests.Gui
         {
             GUI_2D gui = NewPlayer();
             string name = User.Me.Name;
-            TabScreen<GUI_MyProfile>(gui, 4);
             gui.StartCoroutine(gui.ShowIE<GUI_MyProfile>());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile>() != null), "profile");
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile_ProfilePage>() != null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled), "page");
@@ -87,7 +57,6 @@ namespace Brirario.Tests.Gui
         public void AvatarAndAgeChosenFromTheProfileAreTheProfiles()
         {
             GUI_2D gui = NewPlayer();
-            TabScreen<GUI_MyProfile>(gui, 4);
             gui.StartCoroutine(gui.ShowIE<GUI_MyProfile>());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile_ProfilePage>() != null && gui.Get<GUI_MyProfile_ProfilePage>().inputEnabled));
             GUI_MyProfile_ProfilePage page = gui.Get<GUI_MyProfile_ProfilePage>();
@@ -136,7 +105,6 @@ namespace Brirario.Tests.Gui
         public void ThePrestigeButtonOpensTheProfileOnItsPrestigeTab()
         {
             GUI_2D gui = NewPlayer();
-            TabScreen<GUI_MyProfile>(gui, 4);
             gui.StartCoroutine(gui.OnPrestige());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile>() != null && gui.Get<GUI_MyProfile>().inputEnabled));
             Assert.IsType<GUI_MyProfile_PrestigePage>(gui.Get<GUI_MyProfile>().GetActualPage);

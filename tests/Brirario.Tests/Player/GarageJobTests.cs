@@ -108,7 +108,6 @@ namespace Brirario.Tests.Player
             Assert.False(Inventory.HasWeapon(gun.partID));
             int prestige = Inventory.Get(eItemID.prestigePoint);
             // The inventory's weapons tab: picking a gun the player lacks shows its buy menu.
-            global::Start.Scenes.Screens();
             gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null));
             TestWorld.Step(2);
@@ -337,7 +336,6 @@ namespace Brirario.Tests.Player
             DReward evolvePrice = gun.Data.GetEvolveRequirement(0);
             int prestige = Inventory.Get(eItemID.prestigePoint);
             // The weapons page's upgrade menu, chosen with its bottom button.
-            global::Start.Scenes.Screens();
             gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null && gui.Get<GUI_Weapons>().inputEnabled));
             TestWorld.Tap(gui.Get<GUI_Weapons>().btnBottomMenus[(int)GUI_Weapons.eBottomMenu.upgrade]);

@@ -188,7 +188,6 @@ namespace Brirario.Tests.Player
         {
             NewPlayer();
             // The bounty shop's first card (the shop rolls its offers when it opens), once the shop's tip is closed.
-            global::Start.Scenes.Screens();
             GUI_2D gui = GUI_2D.Instance;
             gui.StartCoroutine(gui.ShowIE<GUI_Bounty>());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NewMenuTutorial>() != null && gui.Get<GUI_NewMenuTutorial>().inputEnabled));

@@ -36,12 +36,12 @@ namespace Brirario.Tests.Plugins
             GUI_ServerConnection screen = GUI_2D.Instance.Get<GUI_ServerConnection>();
             Assert.Equal(GUI_ServerConnection.eState.loaded, screen.State);
 
-            Tap("GUI_2D/GUI_ServerConnection/btn_login_fb");
+            Tap("GUI_2D/GUI_ServerConnection/goLoaded/btn_login_fb");
             Assert.False(PluginManager.social.IsLoggedIn(eSocialAdapter.Facebook));
             Assert.Equal(GUI_ServerConnection.eState.loaded, screen.State);
             Assert.True(User.WaitForUserSelection);
 
-            Tap("GUI_2D/GUI_ServerConnection/btn_login_guest");
+            Tap("GUI_2D/GUI_ServerConnection/goLoaded/btn_login_guest");
             Assert.False(User.WaitForUserSelection);
             Assert.Equal(GUI_ServerConnection.eState.login_guest_attention, screen.State);
         }

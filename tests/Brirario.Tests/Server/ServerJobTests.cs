@@ -7,13 +7,14 @@ namespace Brirario.Tests.Server
     // The client's server steps against the game-server stand-in: connect, then what grants, spends, sells and donates.
     public class ServerJobTests
     {
-        /// <summary>A new player (or the player of that ID again) on a fresh device: the scene's camera, GUI, sounds and
-        /// game root as the scene holds them, then the program's connect chain to the end.</summary>
+        /// <summary>A new player (or the player of that ID again) on a fresh device: the scene's camera, GUI (its screens as
+        /// the start's scenes hold them), sounds and game root, then the program's connect chain to the end.</summary>
         internal static void Connected(int userID = -1)
         {
             TestWorld.StartServer();
             TestWorld.NewEngine();
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            global::Start.Scenes.Screens();
             global::Start.Scenes.Gui();
             new GameObject("SoundManager").AddComponent<SoundManager>();
             global::Start.Scenes.Prefabs(new GameObject("Game").AddComponent<CGame>().storage);
