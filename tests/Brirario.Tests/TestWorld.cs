@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using UnityEngine;
 
 namespace Brirario.Tests
@@ -17,6 +18,7 @@ namespace Brirario.Tests
     {
         static readonly int Port = FreePort();
         static GameServer.Server _server;
+        static string _serverData = NewFolder();
 
         /// <summary>What the engine logged as exceptions (a script's message or coroutine that threw) since NewEngine.</summary>
         public static readonly List<string> Exceptions = new List<string>();
@@ -38,24 +40,26 @@ namespace Brirario.Tests
             };
         }
 
-        /// <summary>Starts the game-server stand-in once for the whole test run.</summary>
+        /// <summary>Starts the game-server stand-in once for the whole test run, keeping its players in a data folder of its own.</summary>
         public static void StartServer()
         {
             if (_server == null)
-                _server = GameServer.Server.Listen(Port.ToString(), null);
+                _server = GameServer.Server.Listen(Port.ToString(), _serverData);
         }
 
-        /// <summary>Puts a message in a player's inbox on the stand-in, as its data file (players.json) holds one.</summary>
+        /// <summary>Puts a message in a player's inbox as the README does: the stand-in stopped, the message added to the
+        /// players.json it saved, the stand-in started again on that file (in a folder of its own, so nothing the stopped one
+        /// still answers is written over it).</summary>
         public static void PlaceMessage(GameServer.InboxMessage message)
         {
             StartServer();
-            const System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            var state = (GameServer.State)typeof(GameServer.Server).GetField("_state", own).GetValue(_server);
-            lock (typeof(GameServer.Server).GetField("_lock", own).GetValue(_server))
-            {
-                message.ID = state.NextMessageID++;
-                state.Messages.Add(message);
-            }
+            _server.Stop();
+            GameServer.State state = JsonSerializer.Deserialize<GameServer.State>(File.ReadAllText(Path.Combine(_serverData, "players.json")));
+            message.ID = state.NextMessageID++;
+            state.Messages.Add(message);
+            _serverData = NewFolder();
+            File.WriteAllText(Path.Combine(_serverData, "players.json"), JsonSerializer.Serialize(state));
+            _server = GameServer.Server.Listen(Port.ToString(), _serverData);
         }
 
         /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath), and
@@ -70,9 +74,14 @@ namespace Brirario.Tests
             MenuTutorial.ActualTutorialIdx = 0;
             MenuTutorial.freezescrollers = false;
             GUI_MainMenu.isMainMenuReached = false;
+            EngineHost.DataFolder = NewFolder();
+        }
+
+        static string NewFolder()
+        {
             string folder = Path.Combine(Path.GetTempPath(), "brirario-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            EngineHost.DataFolder = folder;
+            return folder;
         }
 
         public static void Step(int frames = 1)

@@ -10,7 +10,9 @@ namespace Brirario.Tests.Gui
         [Fact]
         public void AGiftPlacedInTheInboxArrivesAtLoginAndPaysWhenRead()
         {
-            int id = 900000 + new System.Random().Next(99999);
+            // A fresh player; a gift placed in its inbox while the stand-in is stopped; the player's next login.
+            Server.ServerJobTests.Connected();
+            int id = User.Me.ID;
             TestWorld.PlaceMessage(new GameServer.InboxMessage { UserID = id, Type = (int)ServerMessage.eType.gifts, Title = "A gift",
                 Arrive = "2026-12-01 10:00:00", Rewards = (int)eItemID.gold + ",100" });
             MessageSystem.Instance.Messages.Clear();
