@@ -1,5 +1,6 @@
+using System;
 using System.Collections.Generic;
-using UnityEngine;
+using Start;
 using Xunit;
 
 namespace Brirario.Tests.Gameplay
@@ -8,10 +9,14 @@ namespace Brirario.Tests.Gameplay
     // which refuses to start without the mode's energy and with it spends it and starts the run.
     public class ModeStartTests
     {
+        // The start's touchscreen for this test's taps.
+        static FrameStep finger;
+
         // A player past tier-1 stage 7 (every mode unlocked) who owns the first gun and the turret gun.
         static void Player()
         {
             RunTests.Connect();
+            finger = new FrameStep(null, 0);
             User.Me.SetActualMissionLevel(eTier.tier1, 8);
             // Past the welcome, explore's tutorial and the privacy question.
             User.Me.ForceCompleteTutorial(MenuTutorial.eID.welcome);
@@ -24,43 +29,50 @@ namespace Brirario.Tests.Gameplay
             Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.HasWeapon(2001) && User.Me.Inventory.HasWeapon(2011)));
         }
 
-        // A tap as a finger makes it: once the object shows and its screen (and page) take input.
-        static void Tap(string path)
+        // Taps as the start's touchscreen makes them (each waits, as a finger does, until its object shows on the screen on
+        // top and that screen has taken input for half a second), frames going on until the condition holds.
+        static void Tap(Func<bool> until, params string[] paths)
         {
-            Assert.True(TestWorld.StepUntil(() =>
-            {
-                GameObject target = GameObject.Find(path);
-                GUI_Base screen = target != null ? target.GetComponentInParent<GUI_Base>() : null;
-                GUI_TabPage page = target != null ? target.GetComponentInParent<GUI_TabPage>() : null;
-                return target != null && (screen == null || screen.inputEnabled) && (page == null || page.inputEnabled);
-            }, 300), "nothing to tap at " + path);
-            EngineHost.Tap(path);
-            TestWorld.Step(2);
+            foreach (string path in paths)
+                finger.Tap(path);
+            Assert.True(Gui.MyGuildTests.Until(finger, until), "taps at " + string.Join(", ", paths));
         }
 
-        // The mode's tip, shown the first time its screen opens (unless another tip has just been shown).
-        static void Tip()
-        {
-            const string close = "GUI_2D/GUI_NewMenuTutorial/btnClose";
-            if (TestWorld.StepUntil(() => GameObject.Find(close) != null, 30))
-                Tap(close);
-        }
+        // The mode's tip, shown the first time its screen opens (unless another tip has just been shown): its close
+        // waits with the other taps until it shows.
+        const string Tip = "GUI_2D/GUI_NewMenuTutorial/btnClose";
 
-        // Start without energy: the out-of-energy popup and no run; then Start with the pool full spends the mode's energy.
-        static GameLogic StartSpending(string start, EnergySystem energy, GameMode gm)
+        // Start without energy: the out-of-energy popup and no run; the pool filled again. Answers the full pool.
+        static int Refused(string start, EnergySystem energy)
         {
             energy.ConsumeEnergy(energy.GetEnergies());
-            Tap(start);
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_OutOfEnergy_Popup>() != null, 60));
+            Tap(() => GUI_2D.Instance.Get<GUI_OutOfEnergy_Popup>() != null, start);
             Assert.Null(GameLogic.Instance);
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_OutOfEnergy_Popup>());
             energy.RefillEnergies();
-            int full = energy.GetEnergies();
-            Tap(start);
-            Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.inprogress, 300));
+            return energy.GetEnergies();
+        }
+
+        // The taps, then the run under way on the mode's level, the mode's energy spent from the full pool.
+        static GameLogic Started(EnergySystem energy, GameMode gm, int full, params string[] taps)
+        {
+            Tap(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.inprogress, taps);
             Assert.Same(gm, GameLogic.Instance.gameMode);
             Assert.Equal(full - gm.Energy, energy.GetEnergies());
             return GameLogic.Instance;
+        }
+
+        // Start refused without energy; then Start with the pool full spends the mode's energy.
+        static GameLogic StartSpending(string start, EnergySystem energy, GameMode gm)
+        {
+            return Started(energy, gm, Refused(start, energy), start);
+        }
+
+        // One more tap queued, for a condition that taps again until what it waits for shows.
+        static bool Tapped(string path)
+        {
+            finger.Tap(path);
+            return false;
         }
 
         [Fact]
@@ -69,11 +81,8 @@ namespace Brirario.Tests.Gameplay
             Player();
             GMEndurance gm = (GMEndurance)MissionSystem.GetLevel(eTier.gm_endurance, GMEndurance.LEVELID_OFFSET + 1);
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_Endurance>());
-            Tip();
-            Tap("GUI_2D/GUI_Endurance/scrollList/container/pEndurancePanel(Clone)/btnBgr");
-            Tap("GUI_2D/GUI_CarSelect_Popup/btnContinueBig");
-            Tap("GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.GetActualGUI() is GUI_Endurance_Info));
+            Tap(() => GUI_2D.Instance.GetActualGUI() is GUI_Endurance_Info, Tip, "GUI_2D/GUI_Endurance/scrollList/container/pEndurancePanel(Clone)/btnBgr",
+                "GUI_2D/GUI_CarSelect_Popup/btnContinueBig", "GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
             StartSpending("GUI_2D/GUI_Endurance_Info/btnJoinAndPlay", User.Energy_Endurance, gm);
         }
 
@@ -83,10 +92,8 @@ namespace Brirario.Tests.Gameplay
             Player();
             GMChallenge gm = (GMChallenge)MissionSystem.GetLevel(eTier.gm_challenge, GMChallenge.LEVELID_OFFSET + 1);
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_Events>(1));
-            Tip();
-            Tap("GUI_2D/GUI_Events/GUI_Challenge(Clone)/scrollList/container/pChallengePanel(Clone)/btnBgr");
-            Tap("GUI_2D/GUI_CarSelect_Popup/btnContinueBig");
-            Tap("GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
+            Tap(() => GUI_2D.Instance.Get<GUI_StartGame_Challenge>() != null, Tip, "GUI_2D/GUI_Events/GUI_Challenge(Clone)/scrollList/container/pChallengePanel(Clone)/btnBgr",
+                "GUI_2D/GUI_CarSelect_Popup/btnContinueBig", "GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
             StartSpending("GUI_2D/GUI_Events/GUI_StartGame_Challenge(Clone)/btn_start", User.Energy_Challenge, gm);
         }
 
@@ -98,9 +105,8 @@ namespace Brirario.Tests.Gameplay
             Player();
             GMTurret gm = (GMTurret)MissionSystem.GetLevel(eTier.gm_turret, 40001);
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_Events>(0));
-            Tip();
-            Tap("GUI_2D/GUI_Events/GUI_Turret(Clone)/scrollList/container/pStoryLevel(Clone)/btnBgr");
-            Tap("GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
+            Tap(() => GUI_2D.Instance.Get<GUI_StartGame_Turret>() != null, Tip, "GUI_2D/GUI_Events/GUI_Turret(Clone)/scrollList/container/pStoryLevel(Clone)/btnBgr",
+                "GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
             GameLogic run = StartSpending("GUI_2D/GUI_Events/GUI_StartGame_Turret(Clone)/btn_start", User.Energy_Turret, gm);
             TestWorld.Step(30);
             Assert.IsType<WeaponTurretArena>(run.vehicle.GetEquipedWeapon());
@@ -123,27 +129,17 @@ namespace Brirario.Tests.Gameplay
                 PvPManager.SendMyLastScore(td.ID, mission.type, 100f, User.Me.Vehicle, User.Me.Weapon, User.Me.Parts, User.Me.AvatarID, 0, "{}");
             TestWorld.Step(10);
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_PVP>());
-            Tip();
-            Tap("GUI_2D/GUI_PVP/GUI_PVP_ArenaListPage(Clone)/pvpPanel0/btnBgr");
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.GetActualGUI() is GUI_PVP_ArenaInfo));
+            Tap(() => GUI_2D.Instance.GetActualGUI() is GUI_PVP_ArenaInfo, Tip, "GUI_2D/GUI_PVP/GUI_PVP_ArenaListPage(Clone)/pvpPanel0/btnBgr");
             GMPvP gm = PvPManager.gameMode;
             Assert.Same(td, gm.tournamentData);
             Assert.Empty(TestWorld.Exceptions);
 
             const string start = "GUI_2D/GUI_PVP_ArenaInfo/GUI_PVP_ArenaInfo_RacePage(Clone)/btnStart";
-            User.Energy_PVP.ConsumeEnergy(User.Energy_PVP.GetEnergies());
-            Tap(start);
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_OutOfEnergy_Popup>() != null, 60));
-            GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_OutOfEnergy_Popup>());
-            User.Energy_PVP.RefillEnergies();
-            int full = User.Energy_PVP.GetEnergies();
-            // Start does nothing until the opponent has loaded.
-            Assert.True(TestWorld.StepUntil(() => { Tap(start); return GUI_2D.Instance.Get<GUI_CarSelect_Popup>() != null; }));
-            Tap("GUI_2D/GUI_CarSelect_Popup/btnContinueBig");
-            Tap("GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
-            Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.inprogress, 300));
-            Assert.Same(gm, GameLogic.Instance.gameMode);
-            Assert.Equal(full - gm.Energy, User.Energy_PVP.GetEnergies());
+            int full = Refused(start, User.Energy_PVP);
+            // Start does nothing until the opponent has loaded: tapped again each second until the car choice shows.
+            int frame = 0;
+            Tap(() => GUI_2D.Instance.Get<GUI_CarSelect_Popup>() != null || frame++ % 30 == 0 && Tapped(start));
+            Started(User.Energy_PVP, gm, full, "GUI_2D/GUI_CarSelect_Popup/btnContinueBig", "GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
         }
 
         // The main menu takes taps again after a mode's screen over it closes; explore's screen stays after Start.
@@ -151,20 +147,16 @@ namespace Brirario.Tests.Gameplay
         public void MainMenuTakesTapsAfterAModeScreenClosesAndExpeditionStartKeepsItsScreen()
         {
             Player();
+            // Past the endurance and turret tutorials too, whose highlights on the main menu would take its taps.
+            User.Me.ForceCompleteTutorial(MenuTutorial.eID.showGameModeEndurance);
+            User.Me.ForceCompleteTutorial(MenuTutorial.eID.showGameModeTurret);
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_MainMenu>());
-            Tap("GUI_2D/GUI_DailyBonus/goRewardAvailable/btn_claim");
-            Tap("GUI_2D/GUI_GetReward/btn_ok");
-            Tap("GUI_2D/GUI_WhatsNew/btnClose");
-            Tap("GUI_2D/GUI_MainMenu/btnTournament/btn");
-            Tip();
-            Tap("GUI_2D/GUI_Endurance/btnClose");
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.GetActualGUI() is GUI_MainMenu));
+            Tap(() => GUI_2D.Instance.Get<GUI_Endurance>() != null, "GUI_2D/GUI_DailyBonus/goRewardAvailable/btn_claim", "GUI_2D/GUI_GetReward/btn_ok",
+                "GUI_2D/GUI_WhatsNew/btnClose", "GUI_2D/GUI_MainMenu/btnTournament/btn");
+            Tap(() => GUI_2D.Instance.GetActualGUI() is GUI_MainMenu, Tip, "GUI_2D/GUI_Endurance/btnClose");
 
-            Tap("GUI_2D/GUI_MainMenu/btnExplore/btn");
-            Tip();
-            Tap("GUI_2D/GUI_Events/GUI_Scavenge(Clone)/scrollList/container/pScavengePanel(Clone)/btnBgr");
-            Tap("GUI_2D/GUI_Events/GUI_ScavengeStart_Popup(Clone)/btnStart");
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Scavenge_Progress>() != null));
+            Tap(() => GUI_2D.Instance.Get<GUI_Scavenge_Progress>() != null, "GUI_2D/GUI_MainMenu/btnExplore/btn", Tip,
+                "GUI_2D/GUI_Events/GUI_Scavenge(Clone)/scrollList/container/pScavengePanel(Clone)/btnBgr", "GUI_2D/GUI_Events/GUI_ScavengeStart_Popup(Clone)/btnStart");
             Assert.NotNull(User.Me.GetTimerSaveData(eTimerType.explore));
             TestWorld.Step(30);
             Assert.IsType<GUI_Events>(GUI_2D.Instance.GetActualGUI());

@@ -57,7 +57,7 @@ namespace Brirario.Tests.Gui
             }
         }
 
-        static bool Until(FrameStep frame, Func<bool> condition)
+        internal static bool Until(FrameStep frame, Func<bool> condition)
         {
             for (int i = 0; i < 3000 && !condition(); i++)
             {

@@ -107,10 +107,7 @@ namespace Brirario.Tests.Guild
             TestWorld.Step(10);
             Assert.Null(User.Me.guildData);
 
-            DReward cash = new DReward();
-            cash.AddItem(new DItem(eItemID.coin), GameDatas.GUILD_CREATION_COIN_PRICE);
-            User.Me.Inventory.AddReward(cash, 0, 0, null, null, eRewardType.none);
-            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.coin) == coins + GameDatas.GUILD_CREATION_COIN_PRICE));
+            GiveCoins(GameDatas.GUILD_CREATION_COIN_PRICE);
             Tap(page.btn_create.btn);
             Assert.True(TestWorld.StepUntil(() => User.Me.guildData != null && User.Me.Inventory.Get(eItemID.coin) == coins));
             Assert.Equal(name, User.Me.guildData.name);
@@ -230,10 +227,7 @@ namespace Brirario.Tests.Guild
         {
             int leader = LogIn();
             int guildID = CreateGuild(UniqueName("Tokn")).id;
-            DReward tokens = new DReward();
-            tokens.AddItem(new DItem(eItemID.token_weapon_bronze), 10);
-            User.Me.Inventory.AddReward(tokens, 0, 0, null, null, eRewardType.none);
-            Assert.True(TestWorld.StepUntil(() => User.Me.Inventory.Get(eItemID.token_weapon_bronze) == 10));
+            Player.GarageJobTests.Grant(Player.GarageJobTests.Of(eItemID.token_weapon_bronze, 10));
 
             LogIn();
             int member = Join(leader, guildID);
