@@ -38,7 +38,7 @@ namespace Brirario.Tests.Server
             Assert.True(TestWorld.StepUntil(() => connected, 2000));
             string[] sent = userID > 0 ? new[] { "MESSAGESYSTEM_GetMessages", "GUILDWAR_EVENT_GetAllEventInfo" }
                 : new[] { "MESSAGESYSTEM_GetMessages", "GUILDWAR_EVENT_GetAllEventInfo", "GAME_UpdateUser", "GAME_SendMyOldFullInventory" };
-            Assert.True(TestWorld.StepUntil(() => System.Array.TrueForAll(sent, TestWorld.Replies.Contains)), string.Join(", ", TestWorld.Replies));
+            Assert.True(TestWorld.StepUntil(() => System.Array.TrueForAll(sent, TestWorld.Replies.Contains), 2000), string.Join(", ", TestWorld.Replies));
         }
 
         static IEnumerator Then(IEnumerator first, System.Action done)
