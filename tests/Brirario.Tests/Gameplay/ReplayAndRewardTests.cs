@@ -54,11 +54,11 @@ namespace Brirario.Tests.Gameplay
             first.vehicle._actualFuel = 0.1f;
             Assert.True(RunTests.Drive(() => GUI_2D.Instance.Get<GUI_Results>() != null));
 
-            ModeStartTests.Tap("GUI_2D/GUI_Results/btn_continue");
-            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.GetActualGUI() is GUI_StartGame_Story));
+            ModeStartTests.finger = new global::Start.FrameStep(null, 0);
+            ModeStartTests.Tap(() => GUI_2D.Instance.GetActualGUI() is GUI_StartGame_Story, "GUI_2D/GUI_Results/btn_continue");
             int energy = User.Energy_Story.GetEnergies();
-            ModeStartTests.Tap("GUI_2D/GUI_StartGame_Story/btn_start");
-            Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance != first && GameLogic.Instance.State == GameLogic.eState.inprogress));
+            ModeStartTests.Tap(() => GameLogic.Instance != null && GameLogic.Instance != first && GameLogic.Instance.State == GameLogic.eState.inprogress,
+                "GUI_2D/GUI_StartGame_Story/btn_start");
             Assert.Same(level, GameLogic.Instance.gameMode);
             Assert.Equal(energy - level.Energy, User.Energy_Story.GetEnergies());
         }
@@ -97,14 +97,14 @@ namespace Brirario.Tests.Gameplay
                 TestWorld.Tap(gui.Get<GUI_GuildWar_Map>().go_buildingSlots2[building.BuildingID - 1].buildingComp);
                 Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_GuildWar_BuildingPopup>() != null && gui.Get<GUI_GuildWar_BuildingPopup>().inputEnabled));
                 TestWorld.Tap(gui.Get<GUI_GuildWar_BuildingPopup>().defenders[0].btn_attack);
-                ModeStartTests.Tap("GUI_2D/GUI_GuildWar_AttackPopup/btn_change_battle_card");
-                ModeStartTests.Tap("GUI_2D/GUI_CarSelect_Popup/btnContinueBig");
-                ModeStartTests.Tap("GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
-                Assert.True(TestWorld.StepUntil(() => gui.GetActualGUI() is GUI_GuildWar_AttackPopup));
+                ModeStartTests.finger = new global::Start.FrameStep(null, 0);
+                ModeStartTests.Tap(() => gui.Get<GUI_WeaponSelect_Popup>() != null, "GUI_2D/GUI_GuildWar_AttackPopup/btn_change_battle_card",
+                    "GUI_2D/GUI_CarSelect_Popup/btnContinueBig");
+                ModeStartTests.Tap(() => gui.Get<GUI_WeaponSelect_Popup>() == null && gui.GetActualGUI() is GUI_GuildWar_AttackPopup,
+                    "GUI_2D/GUI_WeaponSelect_Popup/btnContinueBig");
                 TestWorld.Step(30);
                 Assert.True(GameLogic.Instance == null);
-                ModeStartTests.Tap("GUI_2D/GUI_GuildWar_AttackPopup/btn_attack");
-                Assert.True(TestWorld.StepUntil(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.guildintro));
+                ModeStartTests.Tap(() => GameLogic.Instance != null && GameLogic.Instance.State == GameLogic.eState.guildintro, "GUI_2D/GUI_GuildWar_AttackPopup/btn_attack");
             }
             finally
             {

@@ -108,7 +108,6 @@ namespace Brirario.Tests.Player
             Assert.False(Inventory.HasWeapon(gun.partID));
             int prestige = Inventory.Get(eItemID.prestigePoint);
             // The inventory's weapons tab: picking a gun the player lacks shows its buy menu.
-            global::Start.Scenes.Screens();
             gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null));
             TestWorld.Step(2);
@@ -153,7 +152,6 @@ namespace Brirario.Tests.Player
             int prestige = Inventory.Get(eItemID.prestigePoint);
 
             // The items screen's forge tab (its tip closed first), the first slot, the token on its list and its use button.
-            global::Start.Scenes.Screens();
             gui.StartCoroutine(gui.OnInventory());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory2>() != null && gui.Get<GUI_Inventory2>().inputEnabled));
             TestWorld.Tap(gui.Get<GUI_Inventory2>().GetManager.GetTab(3));
@@ -315,7 +313,6 @@ namespace Brirario.Tests.Player
         static GUI_ItemList_Component PickOnTheItemsPage(eItemID item)
         {
             GUI_2D gui = GUI_2D.Instance;
-            global::Start.Scenes.Screens();
             gui.StartCoroutine(gui.OnInventory());
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Inventory_ItemsPage>() != null && gui.Get<GUI_Inventory_ItemsPage>().inputEnabled));
             GUI_ItemList_Component list = gui.Get<GUI_Inventory_ItemsPage>().itemListComp;
@@ -384,7 +381,6 @@ namespace Brirario.Tests.Player
             DReward evolvePrice = gun.Data.GetEvolveRequirement(0);
             int prestige = Inventory.Get(eItemID.prestigePoint);
             // The weapons page's upgrade menu, chosen with its bottom button.
-            global::Start.Scenes.Screens();
             gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
             Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null && gui.Get<GUI_Weapons>().inputEnabled));
             TestWorld.Tap(gui.Get<GUI_Weapons>().btnBottomMenus[(int)GUI_Weapons.eBottomMenu.upgrade]);
