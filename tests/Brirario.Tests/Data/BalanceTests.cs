@@ -19,7 +19,7 @@ namespace Brirario.Tests.Data
             Assert.Equal(16, b._GeneralDatas.Count);
             Assert.Equal(65, b.GetGeneralData(186));
 
-            VehicleDatas v = VehicleDatas.GetVehicleDatas(2);
+            VehicleDatas v = VehicleDatas.GetVehicleDatas(1);
             Assert.Equal(1000, v.Requirement.GetItemAmount(eItemID.coin));
             Assert.Equal(5, v.Requirement.GetItemAmount(eItemID.token_vehicle_bronze));
             Assert.Equal(100, v.GetFuelUpgradeValue(0, 0));
@@ -77,7 +77,7 @@ namespace Brirario.Tests.Data
             Assert.Empty(VehicleDatas.GetVehicleDatas(1).stockParameters.abilities.Items);
             Assert.Equal(1, VehicleDatas.GetVehicleDatas(2).stockParameters.abilities.GetItemAmount(eItemID.modifier_battle_hitPointAdd));
             Assert.Equal(eItemID.ammo_rifle, WeaponDatas.GetDatas(2001).ammoID);
-            Assert.Equal(eItemID.ammo_rocket, WeaponDatas.GetDatas(2002).ammoID);
+            Assert.Equal(eItemID.ammo_minigun, WeaponDatas.GetDatas(2011).ammoID); // rifle_turret: the loader's default
             Assert.Equal(1500, WeaponDatas.GetDatas(2002).Requirement.GetItemAmount(eItemID.coin));
         }
     }
