@@ -431,6 +431,7 @@ namespace Start
         {
             GarageMenus();
             WeaponMenus();
+            BuyMenus();
             StorePacks();
             Rows();
             // The profile page's developer buttons are held inactive, as a release scene holds them.
@@ -569,6 +570,20 @@ namespace Start
             stats.lbl_carStat_spec_ability = stats.go_spec_ability.Select(go => Part<TextMesh>(go.transform, "lbl_ability")).ToArray();
             GUI_Weapons_GunSockets sockets = Prefab<GUI_Weapons_GunSockets>();
             sockets.weaponSocketSlots = Numbered<GUI_ItemDisplaySlot>(sockets, "weaponSocketSlot", 4);
+        }
+
+        /// <summary>
+        /// The car's and the gun's buy menus: each buy button is the panel that the menu shows or hides (hidden for a gift-
+        /// or purchase-only car or gun, and for a gun still locked), so only a buy the menu offers can be tapped.
+        /// </summary>
+        static void BuyMenus()
+        {
+            GUI_Garage_BuyCar car = Prefab<GUI_Garage_BuyCar>();
+            car.goBuy = car.btn_buy.gameObject;
+            car.goBuyGold = car.btn_buy_gold.gameObject;
+            GUI_Weapons_BuyGun gun = Prefab<GUI_Weapons_BuyGun>();
+            gun.goBuy = gun.btn_buy.gameObject;
+            gun.goBuyGold = gun.btn_buy_gold.gameObject;
         }
 
         /// <summary>A page's bottom buttons named "btn_&lt;menu&gt;", one per menu of its enum; the menus named have none.</summary>
