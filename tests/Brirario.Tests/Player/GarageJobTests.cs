@@ -27,7 +27,7 @@ namespace Brirario.Tests.Player
         }
 
         /// <summary>Brings what the player holds of an item to the amount, spent or granted as the server does it.</summary>
-        static void Hold(eItemID item, int amount)
+        internal static void Hold(eItemID item, int amount)
         {
             int held = Inventory.Get(item);
             if (held < amount)
@@ -107,34 +107,44 @@ namespace Brirario.Tests.Player
             WeaponDatas gun = WeaponDatas.GetDatas(2002);
             Assert.False(Inventory.HasWeapon(gun.partID));
             int prestige = Inventory.Get(eItemID.prestigePoint);
-            // The inventory's weapons tab: picking a gun the player lacks shows its buy menu.
-            global::Start.Scenes.Screens();
-            gui.StartCoroutine(gui.ShowIE<GUI_Inventory2>(1));
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Weapons>() != null));
-            TestWorld.Step(2);
-            gui.Get<GUI_Weapons>().SelectWeapon(gun.partID);
-            GUI_Weapons_BuyGun buy = (GUI_Weapons_BuyGun)gui.Get<GUI_Weapons>().SelectedBottomMenuGUI;
-
-            // One coin short of the price: the not-enough-cash popup, nothing paid and no timer.
             foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
                 Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
-            gui.StartCoroutine(buy.OnBuy());
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            // The weapons page's gun list (a first visit) has the gun's card; a tap on it opens its buy menu, whose buy
+            // button shows once the stage that unlocks the gun is done.
+            global::Start.FrameStep taps = GarageBuyTests.Garage(GUI_TopBar.eIndex.weapon);
+            const string weapons = "GUI_2D/GUI_Inventory2/GUI_Weapons(Clone)/";
+            string card = weapons + "GUI_Weapons_GunSelection(Clone)/scrollList/container/GUI_BattleCard_Weapon(Clone)#2";
+            string buy = weapons + "GUI_Weapons_BuyGun(Clone)/btn_buy/btn";
+            taps.Tap(card);
+            Assert.True(GarageBuyTests.Until(taps, () => gui.Get<GUI_Weapons>() != null && gui.Get<GUI_Weapons>().SelectedBottomMenuGUI is GUI_Weapons_BuyGun));
+            Assert.Equal(gun.partID, User.Me.SelectedWeapon);
+            Assert.False(((GUI_Weapons_BuyGun)gui.Get<GUI_Weapons>().SelectedBottomMenuGUI).btn_buy.btn.gameObject.activeInHierarchy);
+            User.Me.SetActualMissionLevel(gun.requiredTier, gun.requiredLevelId + 1);
+            taps.Tap(weapons + "btn_changegun");
+            taps.Tap(card);
+
+            // One coin short of the price: the not-enough-cash popup, nothing paid and no timer.
+            taps.Tap(buy);
+            Assert.True(GarageBuyTests.Until(taps, () => gui.Get<GUI_NotEnoughCashPopup>() != null));
             Assert.Null(User.GetTimerSaveData(eTimerType.weapon));
             Assert.Equal(gun.Requirement.GetItemAmount(eItemID.coin) - 1, Inventory.Get(eItemID.coin));
-            gui.StartCoroutine(gui.CloseIE<GUI_NotEnoughCashPopup>());
+            taps.Tap("GUI_2D/GUI_NotEnoughCashPopup/btn_close");
+            Assert.True(GarageBuyTests.Until(taps, () => gui.Get<GUI_NotEnoughCashPopup>() == null));
 
             Grant(Of(eItemID.coin, 1));
-            gui.StartCoroutine(buy.OnBuy());
-            Assert.True(TestWorld.StepUntil(() => User.GetTimerSaveData(eTimerType.weapon) != null));
+            taps.Tap(buy);
+            Assert.True(GarageBuyTests.Until(taps, () => User.GetTimerSaveData(eTimerType.weapon) != null));
             foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
                 Assert.Equal(0, Inventory.Get(item.Key.ItemID));
             Assert.False(Inventory.HasWeapon(gun.partID));
 
-            // The timer runs out: the weapon arrives with its prestige, and the timer ends.
+            // The timer runs out: the weapon arrives with its prestige, and the timer ends once its popups are closed.
             User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(gun.timer + 1));
-            Assert.True(TestWorld.StepUntil(() => Inventory.HasWeapon(gun.partID) && User.GetTimerSaveData(eTimerType.weapon) == null));
+            taps.Tap("GUI_2D/GUI_Buy_Weapon/btn_ok");
+            taps.Tap("GUI_2D/GUI_GetReward/btn_ok");
+            Assert.True(GarageBuyTests.Until(taps, () => Inventory.HasWeapon(gun.partID) && User.GetTimerSaveData(eTimerType.weapon) == null));
             Assert.Equal(prestige + gun.prestigePoint, Inventory.Get(eItemID.prestigePoint));
+            Assert.Equal(gun.partID, User.Me.SelectedWeapon);
             Server.ServerJobTests.Connected(User.Me.ID);
             Assert.True(Inventory.HasWeapon(gun.partID));
         }
