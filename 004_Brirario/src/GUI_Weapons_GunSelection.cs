@@ -130,8 +130,7 @@ public class GUI_Weapons_GunSelection : GUI_Weapons_MenuBase
 
 		goScrollListItems.Clear();
 
-		// Every gun of the class, owned or not (a tap on one not owned opens its buy menu), as the car list lists cars.
-		List<WeaponDatas> weaponsOfTier = User.Me.GetAvailableWeaponsForClass(new List<eWeaponCollection>() { selectedTier }, false);
+		List<WeaponDatas> weaponsOfTier = User.Me.GetAvailableWeaponsForClass(new List<eWeaponCollection>() { selectedTier });
 
 		for (int i = 0; i < weaponsOfTier.Count; i++)
 		{
