@@ -128,7 +128,8 @@ public class GUI_Weapons : GUI_TabPage
 	{
 		if (selectedBottomMenuGUI != null)
 		{
-			DestroyImmediate(selectedBottomMenuGUI.gameObject);
+			// At the frame's end: the gun list's tap loop, which chose a gun here, goes on over its cards.
+			Destroy(selectedBottomMenuGUI.gameObject);
 			selectedBottomMenuGUI = null;
 		}
 
