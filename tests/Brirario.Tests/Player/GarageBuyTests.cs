@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
+using Brirario.Tests.Gameplay;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Brirario.Tests.Player
 {
-    // G13 and G18 from the garage's lists, in the start's garage scene with its touchscreen: a car or gun not owned is
-    // chosen by a tap on its card and bought with its buy menu's button, paid on the server, and arrives when its timer
-    // runs out.
+    // G13 from the garage's car list, in the start's garage scene with its touchscreen: a car not owned is chosen by a
+    // tap on its card and bought with its buy menu's button, paid on the server, and arrives when its timer runs out.
     public class GarageBuyTests
     {
         /// <summary>The player back in the start's garage scene (age, avatar and intro behind, a first visit of the garage
-        /// and weapons pages), which reopens the top bar's page the player left; the start's touchscreen for the taps.</summary>
-        internal static global::Start.FrameStep Garage(GUI_TopBar.eIndex page)
+        /// and weapons pages), which reopens the top bar's page the player left; a new finger for the start's touchscreen.</summary>
+        internal static void Garage(GUI_TopBar.eIndex page)
         {
             // What was made so far stands as the first scene, which the garage scene replaces (the GUI root stays).
             global::Start.Scenes.Register();
@@ -26,18 +26,7 @@ namespace Brirario.Tests.Player
             GUI_Garage.isFirstVisit = GUI_Weapons.isFirstVisit = true;
             GUI_TopBar.lastSelected = page;
             SceneManager.LoadScene("Garage");
-            return new global::Start.FrameStep(null, 0);
-        }
-
-        /// <summary>Frames with the taps made as the start makes them, until the condition holds.</summary>
-        internal static bool Until(global::Start.FrameStep taps, Func<bool> condition, int frames = 600)
-        {
-            for (int i = 0; i < frames && !condition(); i++)
-            {
-                taps.Update(1f / 30f);
-                System.Threading.Thread.Sleep(2);
-            }
-            return condition();
+            ModeStartTests.finger = new global::Start.FrameStep(null, 0);
         }
 
         [Fact]
@@ -49,12 +38,10 @@ namespace Brirario.Tests.Player
             Assert.False(User.Me.Inventory.HasVehicle(car.vehicleID));
             foreach (KeyValuePair<DItem, int> item in car.Requirement.Items)
                 GarageJobTests.Hold(item.Key.ItemID, item.Value);
-            global::Start.FrameStep taps = Garage(GUI_TopBar.eIndex.garage);
+            Garage(GUI_TopBar.eIndex.garage);
             const string garage = "GUI_2D/GUI_Inventory2/GUI_Garage(Clone)/";
-            taps.Tap("GUI_2D/GUI_NewMenuTutorial/btnClose");
-            taps.Tap(garage + "GUI_Garage_CarSelection(Clone)/scrollList/container/GUI_BattleCard_Vehicle(Clone)");
-            taps.Tap(garage + "GUI_Garage_BuyCar(Clone)/btn_buy/btn");
-            Assert.True(Until(taps, () => User.GetTimerSaveData(eTimerType.car, car.vehicleID) != null));
+            ModeStartTests.Tap(() => User.GetTimerSaveData(eTimerType.car, car.vehicleID) != null, "GUI_2D/GUI_NewMenuTutorial/btnClose",
+                garage + "GUI_Garage_CarSelection(Clone)/scrollList/container/GUI_BattleCard_Vehicle(Clone)", garage + "GUI_Garage_BuyCar(Clone)/btn_buy/btn");
             // The amounts left are the server's answer to the purchase.
             foreach (KeyValuePair<DItem, int> item in car.Requirement.Items)
                 Assert.Equal(0, User.Me.Inventory.Get(item.Key.ItemID));
@@ -62,9 +49,8 @@ namespace Brirario.Tests.Player
 
             // The timer runs out: the car arrives and is chosen; the timer ends once its popups are closed.
             User.DEBUG_TimeTravel(TimeSpan.FromSeconds(car.timer + 1));
-            taps.Tap("GUI_2D/GUI_Buy_Car/btn_ok");
-            taps.Tap("GUI_2D/GUI_GetReward/btn_ok");
-            Assert.True(Until(taps, () => User.Me.Inventory.HasVehicle(car.vehicleID) && User.GetTimerSaveData(eTimerType.car) == null));
+            ModeStartTests.Tap(() => User.Me.Inventory.HasVehicle(car.vehicleID) && User.GetTimerSaveData(eTimerType.car) == null,
+                "GUI_2D/GUI_Buy_Car/btn_ok", "GUI_2D/GUI_GetReward/btn_ok");
             Assert.Equal(car.vehicleID, User.Me.SelectedVehicle);
 
             Server.ServerJobTests.Connected(User.Me.ID);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Brirario.Tests.Gameplay;
 using UnityEngine;
 using Xunit;
 
@@ -106,45 +107,47 @@ namespace Brirario.Tests.Player
             GUI_2D gui = GUI_2D.Instance;
             WeaponDatas gun = WeaponDatas.GetDatas(2002);
             Assert.False(Inventory.HasWeapon(gun.partID));
+            // A returning player with the story path's first gun, past the stage that unlocks the second.
+            Grant(Of(DWeapon.GetStock(2001), 1));
+            User.Me.SetActualMissionLevel(gun.requiredTier, gun.requiredLevelId + 1);
+            User.Me.GDPR_consent = 1;
+            // The returning player's day bonus and welcome, then the price one coin short.
+            GarageBuyTests.Garage(GUI_TopBar.eIndex.none);
+            ModeStartTests.Tap(() => DailyBonus.isActualBonusClaimed && gui.GetActualGUI() is GUI_MainMenu,
+                "GUI_2D/GUI_DailyBonus/goRewardAvailable/btn_claim", "GUI_2D/GUI_WelcomePopup/btn_ok", "GUI_2D/GUI_GetReward/btn_ok");
             int prestige = Inventory.Get(eItemID.prestigePoint);
             foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
                 Hold(item.Key.ItemID, item.Key.ItemID == eItemID.coin ? item.Value - 1 : item.Value);
-            // The weapons page's gun list (a first visit) has the gun's card; a tap on it opens its buy menu, whose buy
-            // button shows once the stage that unlocks the gun is done.
-            global::Start.FrameStep taps = GarageBuyTests.Garage(GUI_TopBar.eIndex.weapon);
-            const string weapons = "GUI_2D/GUI_Inventory2/GUI_Weapons(Clone)/";
-            string card = weapons + "GUI_Weapons_GunSelection(Clone)/scrollList/container/GUI_BattleCard_Weapon(Clone)#2";
-            string buy = weapons + "GUI_Weapons_BuyGun(Clone)/btn_buy/btn";
-            taps.Tap(card);
-            Assert.True(GarageBuyTests.Until(taps, () => gui.Get<GUI_Weapons>() != null && gui.Get<GUI_Weapons>().SelectedBottomMenuGUI is GUI_Weapons_BuyGun));
-            Assert.Equal(gun.partID, User.Me.SelectedWeapon);
-            Assert.False(((GUI_Weapons_BuyGun)gui.Get<GUI_Weapons>().SelectedBottomMenuGUI).btn_buy.btn.gameObject.activeInHierarchy);
-            User.Me.SetActualMissionLevel(gun.requiredTier, gun.requiredLevelId + 1);
-            taps.Tap(weapons + "btn_changegun");
-            taps.Tap(card);
 
-            // One coin short of the price: the not-enough-cash popup, nothing paid and no timer.
-            taps.Tap(buy);
-            Assert.True(GarageBuyTests.Until(taps, () => gui.Get<GUI_NotEnoughCashPopup>() != null));
+            // The mission's gun choice lists every gun, the owned first: the gun's card, then its buy button, opens the
+            // weapons page on the gun's buy menu. One coin short: the not-enough-cash popup, nothing paid and no timer.
+            const string weapons = "GUI_2D/GUI_Inventory2/GUI_Weapons(Clone)/";
+            string buy = weapons + "GUI_Weapons_BuyGun(Clone)/btn_buy/btn";
+            ModeStartTests.Tap(() => gui.Get<GUI_NotEnoughCashPopup>() != null, "GUI_2D/GUI_MainMenu/btnStory/btn",
+                "GUI_2D/GUI_Story/GUI_Story_TierChaptersPage(Clone)/tier1/btnBgr", "GUI_2D/GUI_Story_Tier/scrollList/container/pStoryLevel(Clone)#3/btnBgr",
+                "GUI_2D/GUI_CarSelect_Popup/btnContinueBig", "GUI_2D/GUI_WeaponSelect_Popup/scrollList/container/GUI_BattleCard_Weapon(Clone)#2/btnBgr",
+                "GUI_2D/GUI_WeaponSelect_Popup/btnBuyWeapon", buy);
+            Assert.Equal(gun.partID, User.Me.SelectedWeapon);
             Assert.Null(User.GetTimerSaveData(eTimerType.weapon));
             Assert.Equal(gun.Requirement.GetItemAmount(eItemID.coin) - 1, Inventory.Get(eItemID.coin));
-            taps.Tap("GUI_2D/GUI_NotEnoughCashPopup/btn_close");
-            Assert.True(GarageBuyTests.Until(taps, () => gui.Get<GUI_NotEnoughCashPopup>() == null));
+            ModeStartTests.Tap(() => gui.Get<GUI_NotEnoughCashPopup>() == null, "GUI_2D/GUI_NotEnoughCashPopup/btn_close");
 
             Grant(Of(eItemID.coin, 1));
-            taps.Tap(buy);
-            Assert.True(GarageBuyTests.Until(taps, () => User.GetTimerSaveData(eTimerType.weapon) != null));
+            ModeStartTests.Tap(() => User.GetTimerSaveData(eTimerType.weapon) != null, buy);
             foreach (KeyValuePair<DItem, int> item in gun.Requirement.Items)
                 Assert.Equal(0, Inventory.Get(item.Key.ItemID));
             Assert.False(Inventory.HasWeapon(gun.partID));
 
             // The timer runs out: the weapon arrives with its prestige, and the timer ends once its popups are closed.
             User.DEBUG_TimeTravel(System.TimeSpan.FromSeconds(gun.timer + 1));
-            taps.Tap("GUI_2D/GUI_Buy_Weapon/btn_ok");
-            taps.Tap("GUI_2D/GUI_GetReward/btn_ok");
-            Assert.True(GarageBuyTests.Until(taps, () => Inventory.HasWeapon(gun.partID) && User.GetTimerSaveData(eTimerType.weapon) == null));
+            ModeStartTests.Tap(() => Inventory.HasWeapon(gun.partID) && User.GetTimerSaveData(eTimerType.weapon) == null,
+                "GUI_2D/GUI_Buy_Weapon/btn_ok", "GUI_2D/GUI_GetReward/btn_ok");
             Assert.Equal(prestige + gun.prestigePoint, Inventory.Get(eItemID.prestigePoint));
-            Assert.Equal(gun.partID, User.Me.SelectedWeapon);
+
+            // Owned, it is on the gun list (the owned guns of its class) after the first: each card chooses its gun.
+            string card = weapons + "GUI_Weapons_GunSelection(Clone)/scrollList/container/GUI_BattleCard_Weapon(Clone)";
+            ModeStartTests.Tap(() => User.Me.SelectedWeapon == 2001, weapons + "btn_changegun", card);
+            ModeStartTests.Tap(() => User.Me.SelectedWeapon == gun.partID, weapons + "btn_changegun", card + "#2");
             Server.ServerJobTests.Connected(User.Me.ID);
             Assert.True(Inventory.HasWeapon(gun.partID));
         }
