@@ -47,6 +47,16 @@ namespace Brirario.Tests
                 _server = GameServer.Server.Listen(Port.ToString(), _serverData);
         }
 
+        /// <summary>A stand-in of the test's own, with no players yet (in a data folder of its own), for a test that reads
+        /// what all players share, such as the arena's recorded runs that a race draws its opponent from.</summary>
+        public static void NewServer()
+        {
+            if (_server != null)
+                _server.Stop();
+            _serverData = NewFolder();
+            _server = GameServer.Server.Listen(Port.ToString(), _serverData);
+        }
+
         /// <summary>Puts a message in a player's inbox as the README does: the stand-in stopped, the message added to the
         /// players.json it saved, the stand-in started again on that file (in a folder of its own, so nothing the stopped one
         /// still answers is written over it).</summary>
@@ -64,7 +74,9 @@ namespace Brirario.Tests
 
         /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath), and
         /// what a new process starts without: the game's flags that an earlier test left set, or whose clearing
-        /// coroutine went with the engine (a menu tip's guard, a tutorial's step, the main menu reached).</summary>
+        /// coroutine went with the engine (a menu tip's guard, a tutorial's step, the main menu reached, a sign-in's
+        /// wait for the player's choice, a race's opponent), and what CGame.RestartAll clears when the game starts again
+        /// (the login, the run, the guild-war managers with the war they read and the dropped screens listening to them).</summary>
         public static void NewEngine()
         {
             EngineHost.Reset();
@@ -74,6 +86,18 @@ namespace Brirario.Tests
             MenuTutorial.ActualTutorialIdx = 0;
             MenuTutorial.freezescrollers = false;
             GUI_MainMenu.isMainMenuReached = false;
+            User.WaitForUserSelection = false;
+            User.IsloggedIn = false;
+            User.IsLogInFinished = false;
+            ServerCommunication.Instance.IsLoggedIn = false;
+            ServerCommunication.Instance.IsGameplayEnabled = false;
+            QuestSystem.isQuestLoaded = false;
+            GuildWarManager.Reset();
+            GuildWarEventManager.Reset();
+            Brirario.Game.ResourceManaging.AssetBundleManager.initied = false;
+            GuildManager.IsUsersGuildInited = false;
+            GameLogic.Instance = null;
+            PvPManager.selectedOpponent = null;
             EngineHost.DataFolder = NewFolder();
         }
 

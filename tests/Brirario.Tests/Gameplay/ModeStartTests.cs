@@ -131,7 +131,7 @@ namespace Brirario.Tests.Gameplay
             // A recorded run of each of the tournament's mission types to race.
             foreach (Mission_PVP mission in td.Missions)
                 PvPManager.SendMyLastScore(td.ID, mission.type, 100f, User.Me.Vehicle, User.Me.Weapon, User.Me.Parts, User.Me.AvatarID, 0, "{}");
-            TestWorld.Step(10);
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.FindAll(r => r == "GAME_PVP_SendScore").Count == td.Missions.Count));
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.ShowIE<GUI_PVP>());
             Tap(() => GUI_2D.Instance.GetActualGUI() is GUI_PVP_ArenaInfo, Tip, "GUI_2D/GUI_PVP/GUI_PVP_ArenaListPage(Clone)/pvpPanel0/btnBgr");
             GMPvP gm = PvPManager.gameMode;

@@ -79,12 +79,12 @@ namespace Brirario.Tests.Gameplay
         [Fact]
         public void AGuildBattleAfterTheCardChangeStartsFromTheAttackPopup()
         {
-            GuildWarEventManager events = GuildWarEventManager.Instance;
             int[] guilds = new int[2];
             for (int i = 0; i < guilds.Length; i++)
             {
                 GuildTests.LogIn();
                 GuildWarTests.Armed();
+                GuildWarEventManager events = GuildWarEventManager.Instance;
                 guilds[i] = GuildTests.CreateGuild(GuildTests.UniqueName("Card")).id;
                 events.DeclacreWar(guilds[i]);
                 Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == guilds[i]));

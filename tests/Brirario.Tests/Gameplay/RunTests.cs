@@ -17,7 +17,6 @@ namespace Brirario.Tests.Gameplay
             // An earlier test's run finishes what it sent the server before this player starts.
             TestWorld.StepUntil(() => false, 25);
             TestWorld.NewEngine();
-            GameLogic.Instance = null;  // an earlier test's run went with its engine
             // The start's scenes; the mission scene's objects stand as the first scene (no Splash, no run started).
             global::Start.Scenes.Register();
             EngineHost.RegisterScene(0, "Splash", null);
@@ -238,7 +237,7 @@ namespace Brirario.Tests.Gameplay
             PvPManager.gameMode = gm;  // the arena's panel, tapped
             // The opponent: the player's own recorded run of 100 m.
             PvPManager.SendMyLastScore(td.ID, gm.mission.type, 100f, User.Me.Vehicle, User.Me.Weapon, User.Me.Parts, User.Me.AvatarID, 0, "{}");
-            TestWorld.Step(10);
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.Contains("GAME_PVP_SendScore")));
             float before = User.Me.GetPVPSaveData(td.ID).Score;
             GUI_PVP_ArenaInfo_Race race = new GameObject("Race").AddComponent<GUI_PVP_ArenaInfo_Race>();
             race.Init(gm);

@@ -170,6 +170,7 @@ namespace Brirario.Tests.Guild
             GUI_MyGuild_RequestItemsPopup popup = gui.Get<GUI_MyGuild_RequestItemsPopup>();
             Tap(popup.btn_tokens[3]);
             Tap(popup.btn_send);
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.Contains("GUILD_RequestResource")));
             GuildManager.GetUsersGuild(false, false, true);
             Assert.True(TestWorld.StepUntil(() => User.Me.guildData.tokenRequests != null && User.Me.guildData.tokenRequests.Exists(t => t.requesterID == User.Me.ID
                 && t.type == eItemID.token_weapon_bronze)));
@@ -294,7 +295,7 @@ namespace Brirario.Tests.Guild
             CreateGuild(UniqueName("Glob"));
             string line = "all " + Guid.NewGuid().ToString("N");
             ChatManager.SendChatMessage(line, eChatMessageType.normal, false, eChatChannel.global);
-            TestWorld.Step(20);
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.Contains("GUILD_ChatSendMessage")));
 
             LogIn();
             CreateGuild(UniqueName("Othr"));

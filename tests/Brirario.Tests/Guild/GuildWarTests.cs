@@ -43,9 +43,10 @@ namespace Brirario.Tests.Guild
         [Fact]
         public void DeclaredWarIsFoughtAndTheBattleIsInTheLog()
         {
-            GuildWarEventManager events = GuildWarEventManager.Instance;
             int first = GuildTests.LogIn();
             Armed();
+            // Each device's own managers: a login is a new process.
+            GuildWarEventManager events = GuildWarEventManager.Instance;
             int firstGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Red")).id;
             events.DeclacreWar(firstGuild);
             Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == firstGuild));
@@ -59,6 +60,7 @@ namespace Brirario.Tests.Guild
 
             GuildTests.LogIn();
             Armed();
+            events = GuildWarEventManager.Instance;
             int secondGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Blue")).id;
             events.DeclacreWar(secondGuild);
             Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == secondGuild));
@@ -128,13 +130,14 @@ namespace Brirario.Tests.Guild
         [Fact]
         public void WarEndsWhenASideHasNoBuildingAndTheWinnersWarBoxPaysAndCountsInTheEvent()
         {
-            GuildWarEventManager events = GuildWarEventManager.Instance;
-            GuildWarManager war = GuildWarManager.Instance;
             GuildTests.LogIn();
+            GuildWarEventManager events = GuildWarEventManager.Instance;
             int firstGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Gold")).id;
             events.DeclacreWar(firstGuild);
             Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == firstGuild));
             GuildTests.LogIn();
+            events = GuildWarEventManager.Instance;
+            GuildWarManager war = GuildWarManager.Instance;
             int secondGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Iron")).id;
             events.DeclacreWar(secondGuild);
             Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == secondGuild));

@@ -33,15 +33,17 @@ namespace Brirario.Tests.Guild
         [Fact]
         public void WinningTheRaceRaisesTheScoreAndThePlace()
         {
+            // A stand-in of its own: the recorded run is the only one of its mission type (a racer is handed up to three
+            // runs of others, of the closest scores, and races one of them).
+            TestWorld.NewServer();
             int recorded = GuildTests.LogIn();
             GUI_PVP_ArenaInfo_Race race;
             GMPvP gm = Arena(out race);
             PvPManager.SendMyLastScore(gm.tournamentData.ID, gm.mission.type, 100f, User.Me.Vehicle, User.Me.Weapon, User.Me.Parts, User.Me.AvatarID, 0, "{}");
-            TestWorld.Step(20);
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.Contains("GAME_PVP_SendScore")));
 
             GuildTests.LogIn();
             gm = Arena(out race);
-            PvPManager.selectedOpponent = null;
             PvPManager.LoadOpponents(gm.tournamentData.ID, gm.mission.type);
             Assert.True(TestWorld.StepUntil(() => TapStart(race)));
             PvPPlayer opponent = PvPManager.selectedOpponent;
@@ -67,17 +69,17 @@ namespace Brirario.Tests.Guild
         [Fact]
         public void StartWaitsForAnOpponentAndALostRaceNeverTakesTheScoreBelowZero()
         {
+            TestWorld.NewServer();
             GuildTests.LogIn();
             GUI_PVP_ArenaInfo_Race race;
             GMPvP gm = Arena(out race);
-            PvPManager.selectedOpponent = null;
             GUI_2D.Instance.StartCoroutine(race.OnStart());
             TestWorld.Step(5);
             Assert.Null(PvPManager.selectedOpponent);
 
             // With no one else's run of this mission type, the player's own earlier run is the opponent.
             PvPManager.SendMyLastScore(gm.tournamentData.ID, gm.mission.type, 100f, User.Me.Vehicle, User.Me.Weapon, User.Me.Parts, User.Me.AvatarID, 0, "{}");
-            TestWorld.Step(10);
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.Contains("GAME_PVP_SendScore")));
             PvPManager.LoadOpponents(gm.tournamentData.ID, gm.mission.type);
             Assert.True(TestWorld.StepUntil(() => TapStart(race)));
             Assert.True(PvPManager.selectedOpponent.LoseScore < 0);

@@ -9,21 +9,24 @@ namespace Brirario.Tests.Guild
         [Fact]
         public void GuildScreensPollTellsAWaitingGuildItsWarBeganAndTheWonWarShowsInItsInfo()
         {
-            GuildWarEventManager events = GuildWarEventManager.Instance;
-            GuildWarManager war = GuildWarManager.Instance;
             int first = GuildTests.LogIn();
+            // Each device's own managers: a login is a new process.
+            GuildWarEventManager events = GuildWarEventManager.Instance;
             int firstGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Wait")).id;
             events.DeclacreWar(firstGuild);
             Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == firstGuild));
             GuildWarEvent_GuildInfo waiting = events.actualGuildWarEventGuildInfo;
             Assert.Equal(eGuildWarEvent_GuildStatus.maching, waiting.Status);
             GuildTests.LogIn();
+            events = GuildWarEventManager.Instance;
             int secondGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Meet")).id;
             events.DeclacreWar(secondGuild);
-            Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo.GuildID == secondGuild));
+            Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == secondGuild));
 
             // The first player's device again, which last heard its guild was waiting: the guild screen's poll tells it the war began.
             GuildTests.LogIn(first);
+            events = GuildWarEventManager.Instance;
+            GuildWarManager war = GuildWarManager.Instance;
             events.actualGuildWarEventGuildInfo = waiting;
             int failed = 0;
             System.Action<int> onFailed = e => failed++;

@@ -50,9 +50,11 @@ namespace Brirario.Tests.Player
             Assert.True(User.GetTimerSaveData(eTimerType.bounty).isJustCompleted);
             Assert.Equal(1, User.completeTimerCount);
 
-            // Pausing uploads the progress: the same player on another device gets the day and the timer back.
+            // Pausing uploads the progress (the changes kept, the progress, the car and the gun, each answered): the same
+            // player on another device gets the day and the timer back.
+            int uploads = TestWorld.Replies.FindAll(r => r == "GAME_UpdateUser").Count;
             EngineHost.SendToAll("OnApplicationPause", true);
-            TestWorld.Step();
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.FindAll(r => r == "GAME_UpdateUser").Count == uploads + 4));
             Server.ServerJobTests.Connected(id);
             Assert.Equal(1, DailyBonus.GetActualDay());
             Assert.Equal(ended.Ticks, User.GetTimerSaveData(eTimerType.bounty).EndDate.Ticks);

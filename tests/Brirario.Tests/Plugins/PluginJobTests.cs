@@ -30,7 +30,6 @@ namespace Brirario.Tests.Plugins
         {
             ServerJobTests.Connected();
             User.Me.Age = 20;
-            User.WaitForUserSelection = false;
             GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CheckConnection());
             Assert.True(TestWorld.StepUntil(() => User.WaitForUserSelection));
             GUI_ServerConnection screen = GUI_2D.Instance.Get<GUI_ServerConnection>();

@@ -30,8 +30,6 @@ namespace Brirario.Tests.Server
             User.LoadData();
             if (userID > 0)
                 User.Me.ID = userID;
-            User.IsLogInFinished = false;
-            ServerCommunication.Instance.IsLoggedIn = false;
             TestWorld.Step();
             bool connected = false;
             CGame.Instance.StartCoroutine(Then(ServerCommunication.Instance.Connect(), () => connected = true));

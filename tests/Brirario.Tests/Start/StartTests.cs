@@ -30,21 +30,8 @@ namespace Brirario.Tests.Start
             TestWorld.NewEngine();
             if (data != null)
                 EngineHost.DataFolder = data;
-            // A new player, as a first start on a device loads one from the empty PlayerPrefs, and nothing of an
-            // earlier test's session (what CGame.RestartAll clears when the game starts again, and what a new
-            // process starts without: a run, a tutorial step).
+            // A new player, as a first start on a device loads one from the empty PlayerPrefs.
             User.LoadData();
-            User.IsloggedIn = false;
-            User.IsLogInFinished = false;
-            ServerCommunication.Instance.IsLoggedIn = false;
-            ServerCommunication.Instance.IsGameplayEnabled = false;
-            QuestSystem.isQuestLoaded = false;
-            GuildWarManager.Reset();
-            GuildWarEventManager.Reset();
-            Brirario.Game.ResourceManaging.AssetBundleManager.initied = false;
-            GuildManager.IsUsersGuildInited = false;
-            GameLogic.Instance = null;
-            MenuTutorial.ActualTutorialIdx = 0;
             int depth = EngineHost.PlaceholderDepth;
             try
             {
