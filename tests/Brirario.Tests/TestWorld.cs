@@ -75,7 +75,7 @@ namespace Brirario.Tests
         /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath), and
         /// what a new process starts without: the game's flags that an earlier test left set, or whose clearing
         /// coroutine went with the engine (a menu tip's guard, a tutorial's step, the main menu reached, a sign-in's
-        /// wait for the player's choice, a race's opponent), and what CGame.RestartAll clears when the game starts again
+        /// wait for the player's choice, the guild timers read, a race's opponent), and what CGame.RestartAll clears when the game starts again
         /// (the login, the run, the guild-war managers with the war they read and the dropped screens listening to them).</summary>
         public static void NewEngine()
         {
@@ -96,6 +96,7 @@ namespace Brirario.Tests
             GuildWarEventManager.Reset();
             Brirario.Game.ResourceManaging.AssetBundleManager.initied = false;
             GuildManager.IsUsersGuildInited = false;
+            GuildManager.guildTimers = null;
             GameLogic.Instance = null;
             PvPManager.selectedOpponent = null;
             EngineHost.DataFolder = NewFolder();

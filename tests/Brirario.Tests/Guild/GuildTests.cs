@@ -232,7 +232,6 @@ namespace Brirario.Tests.Guild
 
             LogIn();
             int member = Join(leader, guildID);
-            GuildManager.guildTimers = null;
             GuildManager.RequestResource(eItemID.token_weapon_bronze, guildID, 3);
             // The next request waits for the token timer (the chat page's request button is off until it runs out).
             Assert.True(TestWorld.StepUntil(() => GuildManager.guildTimers != null && GuildManager.guildTimers.Exists(t => t.type == eGuildTimer.token && !t.Expired())));
