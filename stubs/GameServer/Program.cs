@@ -1173,7 +1173,7 @@ namespace GameServer
 
         int WarsWon(int guildID)
         {
-            return _state.Wars.FindAll(w => w.Winner == guildID).Count;
+            return _state.Wars.FindAll(w => w.Ended && w.Winner == guildID).Count;
         }
 
         JsonObject EventGuildInfo(int guildID)

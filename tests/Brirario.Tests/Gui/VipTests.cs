@@ -1,3 +1,4 @@
+using Brirario.Tests.Gameplay;
 using Xunit;
 using static Brirario.Tests.Player.GarageJobTests;
 
@@ -12,22 +13,22 @@ namespace Brirario.Tests.Gui
         {
             Player.ProgressJobTests.NewPlayer();
             GUI_2D gui = GUI_2D.Instance;
+            // The returning player's day bonus and welcome to the main menu; then the VIP points of level 1.
+            User.Me.GDPR_consent = 1;
+            Player.GarageBuyTests.Garage(GUI_TopBar.eIndex.none);
+            ModeStartTests.Tap(() => DailyBonus.isActualBonusClaimed && gui.GetActualGUI() is GUI_MainMenu,
+                "GUI_2D/GUI_DailyBonus/goRewardAvailable/btn_claim", "GUI_2D/GUI_WelcomePopup/btn_ok", "GUI_2D/GUI_GetReward/btn_ok");
             Grant(Of(eItemID.vipPoint, (int)VIPSystem.GetVIPLevelInfo(1).pointRequirement));
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_VIPLevelUp>() != null && gui.Get<GUI_VIPLevelUp>().inputEnabled));
+            ModeStartTests.Tap(() => gui.Get<GUI_VIPLevelUp>() != null && gui.Get<GUI_VIPLevelUp>().inputEnabled);
             Assert.Empty(TestWorld.Exceptions);
-            TestWorld.Tap(gui.Get<GUI_VIPLevelUp>().btn_ok);
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_VIPLevelUp>() == null));
 
             // The profile's VIP tab: level 1's button open, level 2's locked; a tap on level 2's shows its benefits.
-            gui.StartCoroutine(gui.ShowIE<GUI_MyProfile>());
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile>() != null && gui.Get<GUI_MyProfile>().inputEnabled));
-            TestWorld.Tap(gui.Get<GUI_MyProfile>().GetManager.GetTab(3));
-            Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_MyProfile_VIPPage>() != null && gui.Get<GUI_MyProfile_VIPPage>().inputEnabled));
+            ModeStartTests.Tap(() => gui.Get<GUI_MyProfile_VIPPage>() != null && gui.Get<GUI_MyProfile_VIPPage>().inputEnabled,
+                "GUI_2D/GUI_VIPLevelUp/btn_ok", "GUI_2D/GUI_MainMenu/btnProfile/btn", "GUI_2D/GUI_MyProfile/tab3");
             GUI_MyProfile_VIPPage vip = gui.Get<GUI_MyProfile_VIPPage>();
             Assert.False(vip.vipButtons[0].transform.Find("bgr_locked").gameObject.activeSelf);
             Assert.True(vip.vipButtons[1].transform.Find("bgr_locked").gameObject.activeSelf);
-            TestWorld.Tap(vip.vipButtons[1].transform);
-            Assert.True(TestWorld.StepUntil(() => vip.goBenefits.activeSelf));
+            ModeStartTests.Tap(() => vip.goBenefits.activeSelf, "GUI_2D/GUI_MyProfile/GUI_MyProfile_VIPPage(Clone)/vipButton1");
             Assert.Equal(VIPSystem.GetVIPLevelInfo(2).ToString(), vip.lblBenefitsDesc.text);
             Assert.Empty(TestWorld.Exceptions);
         }
