@@ -124,6 +124,7 @@ namespace Start
                 }
                 Shadows(car);
                 PartDummies(car);
+                SnapshotRig(car);
                 storage.vehicles.Add(car);
             }
             TurretGun(storage);
@@ -550,6 +551,16 @@ namespace Start
                     .Select(placement => { PartDummy dummy = Part<PartDummy>(model, placement); dummy.placement = (ePartPlacement)Enum.Parse(typeof(ePartPlacement), placement); return dummy; }).ToArray();
         }
 
+        /// <summary>A car's snapshot rig for its card picture (CarShot): its camera with the post effect, off until a shot; its lights blank.</summary>
+        static void SnapshotRig(Vehicle car)
+        {
+            if (car.GetComponentInChildren<CarShot>(true) != null)
+                return;
+            Camera camera = Part<CarShot>(car, "CarShot").camera;
+            camera.gameObject.AddComponent<ZZPostEffect>();
+            camera.gameObject.SetActive(false);
+        }
+
         /// <summary>
         /// The weapons page's bottom buttons, in its eBottomMenu's order (buy has none: it opens for a gun not
         /// owned); the upgrade page's five level pips of damage and of reload; the stats page's ability rows and the
@@ -573,7 +584,8 @@ namespace Start
 
         /// <summary>
         /// The car's and the gun's buy menus: each buy button is the panel that the menu shows or hides (hidden for a gift-
-        /// or purchase-only car or gun, and for a gun still locked), so only a buy the menu offers can be tapped.
+        /// or purchase-only car or gun, and for a gun still locked), so only a buy the menu offers can be tapped. The bought
+        /// car's screen draws its car's picture on its icon's renderer.
         /// </summary>
         static void BuyMenus()
         {
@@ -583,6 +595,9 @@ namespace Start
             GUI_Weapons_BuyGun gun = Prefab<GUI_Weapons_BuyGun>();
             gun.goBuy = gun.btn_buy.gameObject;
             gun.goBuyGold = gun.btn_buy_gold.gameObject;
+            GameObject icon = Prefab<GUI_Buy_Car>().car_icon;
+            if (icon.GetComponent<MeshRenderer>() == null)
+                icon.AddComponent<MeshRenderer>();
         }
 
         /// <summary>A page's bottom buttons named "btn_&lt;menu&gt;", one per menu of its enum; the menus named have none.</summary>

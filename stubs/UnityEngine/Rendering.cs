@@ -1,6 +1,10 @@
 // Stands in for the Unity engine: cameras, lights, renderers, materials, shaders, textures, meshes (plain data, nothing is drawn).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -112,6 +116,8 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; foreach (var kv in source.props) props[kv.Key] = kv.Value; keywords.UnionWith(source.keywords); name = source.name; }
         internal Material() { }
+        /// <summary>The renderer whose own copy this is (Renderer.material).</summary>
+        internal Renderer owner;
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
         public string[] shaderKeywords { get { return new List<string>(keywords).ToArray(); } set { keywords.Clear(); keywords.UnionWith(value); } }
@@ -211,7 +217,34 @@ namespace UnityEngine
             return false;
         }
         public bool LoadRawTextureData(byte[] data) { return true; }
-        public byte[] EncodeToPNG() { return Encode(); }
+        /// <summary>A real PNG (8-bit RGBA, top row first, unfiltered rows), so LoadImage reads its size back.</summary>
+        public byte[] EncodeToPNG()
+        {
+            var rows = new MemoryStream();
+            for (int y = height - 1; y >= 0; y--)
+            {
+                rows.WriteByte(0);
+                for (int x = 0; x < width; x++) { Color32 c = pixels[y * width + x]; rows.Write(new[] { c.r, c.g, c.b, c.a }, 0, 4); }
+            }
+            var packed = new MemoryStream();
+            using (var z = new ZLibStream(packed, CompressionLevel.Fastest, true)) rows.WriteTo(z);
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+            Chunk(png, "IHDR", BigEndian(width).Concat(BigEndian(height)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
+            Chunk(png, "IDAT", packed.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+        static byte[] BigEndian(int v) { return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
+        static void Chunk(MemoryStream png, string type, byte[] data)
+        {
+            byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in body) { crc ^= b; for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1; }
+            png.Write(BigEndian(data.Length), 0, 4);
+            png.Write(body, 0, body.Length);
+            png.Write(BigEndian((int)~crc), 0, 4);
+        }
         public byte[] EncodeToJPG() { return Encode(); }
         public byte[] EncodeToJPG(int quality) { return Encode(); }
         byte[] Encode()
@@ -282,9 +315,20 @@ namespace UnityEngine
         Material[] mats = { new Material((Shader)null) };
         public bool enabled { get; set; } = true;
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public Material material { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return mats; } set { mats = value ?? new Material[0]; } }
+        // As in Unity, material(s) are the renderer's own copies of its shared materials, made on first use, so the copies
+        // that Instantiate makes of one renderer (sharing its materials) each get their own.
+        public Material material { get { return materials.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
+        public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { material = value; } }
+        public Material[] materials
+        {
+            get
+            {
+                for (int i = 0; i < mats.Length; i++)
+                    if (mats[i] != null && mats[i].owner != this) mats[i] = new Material(mats[i]) { owner = this };
+                return mats;
+            }
+            set { mats = value ?? new Material[0]; }
+        }
         public Material[] sharedMaterials { get { return mats; } set { mats = value ?? new Material[0]; } }
         public bool receiveShadows { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
