@@ -145,18 +145,19 @@ namespace Start
                     }
                     GameObject target = path.StartsWith("text ") ? null : GameObject.Find(path);
                     // An object on none of the GUI's screens (the run's battle screen) has no screen that takes input:
-                    // the finger waits until it has been shown for half a second.
-                    if (target == null || target.GetComponentInParent<GUI_Base>() != null)
+                    // the finger waits until it has been shown for half a second. So does a notice shown over the screens.
+                    bool notice = target != null && target.GetComponentInParent<GUI_NotificationItem>() != null;
+                    if (target == null || target.GetComponentInParent<GUI_Base>() != null && !notice)
                         _shownSince.Remove(path);
                     else if (!_shownSince.ContainsKey(path))
                         _shownSince[path] = Count;
                     if (_shownSince.ContainsKey(path) && Count - _shownSince[path] < 15)
                         continue;
-                    // Under a tutorial's highlight the objects it brings in front of it are shown too.
-                    // A tab page's object waits, as the screen's do, until the page takes input.
+                    // Under a tutorial's highlight the objects it brings in front of it are shown too, and a notice lies
+                    // over whatever screen is below it. A tab page's object waits, as the screen's do, until the page takes input.
                     GUI_TabPage page = target != null ? target.GetComponentInParent<GUI_TabPage>() : null;
                     if (target != null && (page == null || page.inputEnabled) && (top == null || target.GetComponentInParent<GUI_Base>() == null || target.transform.IsChildOf(top.transform)
-                        || top is GUI_MenuHighlight && target.GetComponentInParent<GUI_HighlightObject>() != null))
+                        || top is GUI_MenuHighlight && target.GetComponentInParent<GUI_HighlightObject>() != null || notice))
                     {
                         _taps.RemoveAt(i);
                         _shownSince.Remove(path);

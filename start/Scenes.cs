@@ -717,6 +717,7 @@ namespace Start
             Menus();
             ForgeAndVip();
             gui.AddComponent<GUI_2D>();
+            Notices(gui.GetComponent<GUI_2D>().guiNotification);
         }
 
         static void TabScreen<T>(int tabs) where T : GUI_TabBase
@@ -818,6 +819,34 @@ namespace Start
                     Part<TextMesh>(button.transform, "lbl_title");
                 }
                 In(vip.goBenefits, vip.btnBenefitsClose);
+            }
+        }
+
+        // ---- the in-game notices ----
+
+        /// <summary>
+        /// The notification screen's notices, one per eType: the topic whose in-game setting lets it show, and its notice
+        /// prefab under Resources (value and reason labels, its button) with the screen a tap on it opens.
+        /// </summary>
+        static void Notices(GUI_Notification notices)
+        {
+            if (notices.IngameNotis.Count > 0)
+                return;
+            // chosen: the topics, the prefabs' paths and where each notice leads (the war's end leads nowhere: the guild
+            // war's own notice, which never navigates)
+            var none = GUI_NotificationItem.eNotificationNavigation.None;
+            var guild = GUI_NotificationItem.eNotificationNavigation.OpenGuildMenu;
+            foreach (var notice in new[] {
+                new { type = GUI_Notification.eType.vip, topic = eNotificationTopic.General, path = "GUI_NotificationItem_vip", to = none },
+                new { type = GUI_Notification.eType.prestige, topic = eNotificationTopic.General, path = "GUI_NotificationItem_prestige", to = none },
+                new { type = GUI_Notification.eType.warDeclared, topic = eNotificationTopic.GuildWar, path = "GUI_NotificationItem_warDeclared", to = guild },
+                new { type = GUI_Notification.eType.warStarts, topic = eNotificationTopic.GuildWar, path = "GUI_NotificationItem_warStarts", to = guild },
+                new { type = GUI_Notification.eType.warEnded, topic = eNotificationTopic.GuildWar, path = "GUI_NotificationItem_GuildWar", to = none },
+                new { type = GUI_Notification.eType.eventStartSoon, topic = eNotificationTopic.GuildWarEvent, path = "GUI_NotificationItem_eventStartSoon",
+                    to = GUI_NotificationItem.eNotificationNavigation.OpenEventInfo } })
+            {
+                notices.IngameNotis.Add(new GUI_Notification.NotificationIngame { NotificationType = notice.type, NotificationTopic = notice.topic, resourcePath = notice.path });
+                Resources.Load<GUI_NotificationItem>(notice.path).navigationTo = notice.to;
             }
         }
     }
