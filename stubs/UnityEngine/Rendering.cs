@@ -1,10 +1,7 @@
 // Stands in for the Unity engine: cameras, lights, renderers, materials, shaders, textures, meshes (plain data, nothing is drawn).
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
-using System.Linq;
-using System.Text;
+using SkiaSharp;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -217,33 +214,15 @@ namespace UnityEngine
             return false;
         }
         public bool LoadRawTextureData(byte[] data) { return true; }
-        /// <summary>A real PNG (8-bit RGBA, top row first, unfiltered rows), so LoadImage reads its size back.</summary>
+        /// <summary>A real PNG of the pixels (SkiaSharp encodes it), so LoadImage reads its size back.</summary>
         public byte[] EncodeToPNG()
         {
-            var rows = new MemoryStream();
-            for (int y = height - 1; y >= 0; y--)
+            using (var bitmap = new SKBitmap(width, height, SKColorType.Rgba8888, SKAlphaType.Unpremul))
             {
-                rows.WriteByte(0);
-                for (int x = 0; x < width; x++) { Color32 c = pixels[y * width + x]; rows.Write(new[] { c.r, c.g, c.b, c.a }, 0, 4); }
+                for (int y = 0; y < height; y++)
+                    for (int x = 0; x < width; x++) { Color32 c = pixels[y * width + x]; bitmap.SetPixel(x, height - 1 - y, new SKColor(c.r, c.g, c.b, c.a)); }
+                using (SKData png = bitmap.Encode(SKEncodedImageFormat.Png, 100)) return png.ToArray();
             }
-            var packed = new MemoryStream();
-            using (var z = new ZLibStream(packed, CompressionLevel.Fastest, true)) rows.WriteTo(z);
-            var png = new MemoryStream();
-            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-            Chunk(png, "IHDR", BigEndian(width).Concat(BigEndian(height)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
-            Chunk(png, "IDAT", packed.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-        static byte[] BigEndian(int v) { return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
-        static void Chunk(MemoryStream png, string type, byte[] data)
-        {
-            byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in body) { crc ^= b; for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1; }
-            png.Write(BigEndian(data.Length), 0, 4);
-            png.Write(body, 0, body.Length);
-            png.Write(BigEndian((int)~crc), 0, 4);
         }
         public byte[] EncodeToJPG() { return Encode(); }
         public byte[] EncodeToJPG(int quality) { return Encode(); }
