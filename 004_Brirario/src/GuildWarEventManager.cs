@@ -262,6 +262,8 @@ public class GuildWarEventManager
                 {
                     actualGuildWarEventGuildInfo = new GuildWarEvent_GuildInfo(data["actual"] as Hashtable);
                     AddGuildInfos(actualGuildWarEventGuildInfo);
+                    // From here the guild's event news (matchmaking, its war started or ended) come over the guild-war channel.
+                    ServerSocketCommunication.Instance.GuildWarEventListenOn();
                 }
                 if (OnGuildInfoArrived != null)
                 {

@@ -510,11 +510,11 @@ public class ServerSocketCommunication
 
     public void GuildWarEventListenOn()
     {
-        if (GW_Connection == null)
-            ConnectToGW();
-
         if (User.Me.GuildID != -1 && User.Me.GuildID != 0 && !GWEventListening)
         {
+            if (GW_Connection == null)
+                ConnectToGW();
+
             GWNeedListen |= 1;
 
             Brirario.Json.JObject dic = new Brirario.Json.JObject();

@@ -150,6 +150,23 @@ namespace GameServer
         public string Sp2 { get; set; } = "";
     }
 
+    /// <summary>A client on the guild-war channel and the guilds it listens on: their event news and their war.</summary>
+    public class Listener
+    {
+        public WebSocket Socket { get; set; }
+        public HashSet<int> Events { get; } = new HashSet<int>();
+        public HashSet<int> War { get; } = new HashSet<int>();
+        public SemaphoreSlim Sending { get; } = new SemaphoreSlim(1);
+    }
+
+    /// <summary>A frame for the listeners on a guild: cmd 6 (event news) or 4 (war).</summary>
+    public class SocketFrame
+    {
+        public int GuildID { get; set; }
+        public int Cmd { get; set; }
+        public string Frame { get; set; } = "";
+    }
+
     public class State
     {
         public int NextID { get; set; } = 1;
@@ -283,7 +300,7 @@ namespace GameServer
             {
                 if (ctx.Request.IsWebSocketRequest)
                 {
-                    await GuildWarSocket((await ctx.AcceptWebSocketAsync(null)).WebSocket);
+                    await GuildWarSocket(new Listener { Socket = (await ctx.AcceptWebSocketAsync(null)).WebSocket });
                     return;
                 }
 
@@ -300,12 +317,17 @@ namespace GameServer
                 NameValueCollection form = HttpUtility.ParseQueryString(body);
                 form.Add(ctx.Request.QueryString);
                 byte[] reply;
+                List<SocketFrame> pushes;
                 lock (_lock)
                 {
                     reply = Answer(form);
                     if (_saveFile != null)
                         File.WriteAllText(_saveFile, JsonSerializer.Serialize(_state));
+                    pushes = new List<SocketFrame>(_pushes);
+                    _pushes.Clear();
                 }
+                // Pushed before the reply, so what a request changed has gone to the listeners when its reply arrives.
+                await Send(pushes);
                 ctx.Response.StatusCode = reply == null ? 404 : 200;
                 if (reply != null)
                     ctx.Response.OutputStream.Write(reply, 0, reply.Length);
@@ -1216,13 +1238,19 @@ namespace GameServer
             if (g == null || g.ID != guildID || g.Members[me.ID] > 1)
                 return new JsonObject { ["error"] = DeclareNoRight };
             if (!declare)
-                _state.Matchmaking.Remove(g.ID);
+            {
+                if (_state.Matchmaking.Remove(g.ID))
+                    PushEvent(g.ID, EventMatchmakingCancelled, 1);
+            }
             else if (WarOf(g.ID) != null)
                 return new JsonObject { ["error"] = DeclareInWar };
             else if (_state.Matchmaking.Contains(g.ID))
                 return new JsonObject { ["error"] = DeclareMatching };
             else if (_state.Matchmaking.Count == 0)
+            {
                 _state.Matchmaking.Add(g.ID);
+                PushEvent(g.ID, EventMatchmaking, 1);
+            }
             else
             {
                 GuildRec other;
@@ -1241,6 +1269,8 @@ namespace GameServer
                         war.PlayerBuilding[member] = i++ % WarBuildings + 1;
                 }
                 _state.Wars.Add(war);
+                PushEvent(war.GuildID1, EventWarStart, war.ID);
+                PushEvent(war.GuildID2, EventWarStart, war.ID);
             }
             return new JsonObject { ["actual"] = EventGuildInfo(g.ID) };
         }
@@ -1340,6 +1370,8 @@ namespace GameServer
             if (b == null || b.HitPoints <= 0 || Battles(war, me.ID) >= BattleEnergy)
                 return new JsonObject { ["error"] = ErrPermissionDenied };
             war.PlayerBattles[me.ID] = Battles(war, me.ID) + 1;
+            int logged = war.Log.Count, at;
+            war.PlayerBuilding.TryGetValue(me.ID, out at);
             int damage = Math.Min(b.HitPoints, b.MaxHitPoints / 4);
             b.HitPoints -= damage;
             war.GuildPoints[mine.ID] += damage;
@@ -1350,6 +1382,17 @@ namespace GameServer
             // The client's eWarEndREsason elimination: with none of its buildings standing, the guild's war ends now.
             if (war.Buildings.TrueForAll(x => x.GuildID != target || x.HitPoints == 0))
                 war.End = Date(DateTime.UtcNow);
+            // Both sides' maps hear it: the building, the attacker's guild and the attacker ("guild$id$value$key:value|…"), the log's new rows.
+            foreach (int side in new[] { war.GuildID1, war.GuildID2 })
+            {
+                JsonArray rows = new JsonArray();
+                foreach (WarLogRow r in war.Log.GetRange(logged, war.Log.Count - logged))
+                    rows.Add(LogRow(war, r));
+                Push(side, SocketWarUpdate, new JsonObject { ["icmd"] = WarBuildingChanged, ["data"] = target + "$" + bid + "$" + b.HitPoints + "$mhp:" + b.MaxHitPoints },
+                    new JsonObject { ["icmd"] = WarGuildChanged, ["data"] = mine.ID + "$" + war.ID + "$" + war.GuildPoints[mine.ID] + "$" },
+                    new JsonObject { ["icmd"] = WarPlayerChanged, ["data"] = mine.ID + "$" + me.ID + "$" + at + "$wp:" + war.PlayerPoints[me.ID] + "|en:" + (BattleEnergy - Battles(war, me.ID)) },
+                    new JsonObject { ["icmd"] = WarLogArrived, ["data"] = rows });
+            }
             return new JsonObject
             {
                 ["battleResult"] = new JsonObject { ["win"] = 1, ["bhp"] = b.HitPoints, ["dmg"] = damage, ["twp"] = damage, ["dwp"] = damage, ["cw"] = 0, ["cwp"] = 0 },
@@ -1367,9 +1410,14 @@ namespace GameServer
             if (war != null)
                 foreach (WarLogRow r in war.Log)
                     if (r.ID > after)
-                        log.Add(new JsonObject { ["id"] = r.ID, ["warid"] = war.ID, ["date"] = r.Date, ["evid"] = r.Type, ["gid"] = r.GuildID,
-                            ["ip1"] = r.Ip[0], ["ip2"] = r.Ip[1], ["ip3"] = r.Ip[2], ["ip4"] = r.Ip[3], ["ip5"] = r.Ip[4], ["sp2"] = r.Sp2 });
+                        log.Add(LogRow(war, r));
             return log;
+        }
+
+        static JsonObject LogRow(War war, WarLogRow r)
+        {
+            return new JsonObject { ["id"] = r.ID, ["warid"] = war.ID, ["date"] = r.Date, ["evid"] = r.Type, ["gid"] = r.GuildID,
+                ["ip1"] = r.Ip[0], ["ip2"] = r.Ip[1], ["ip3"] = r.Ip[2], ["ip4"] = r.Ip[3], ["ip5"] = r.Ip[4], ["sp2"] = r.Sp2 };
         }
 
         /// <summary>Ends the wars whose time is up (or that ended by elimination) and puts a guild_war_ended message
@@ -1381,6 +1429,8 @@ namespace GameServer
                 if (war.Ended || DateTime.Parse(war.End) > DateTime.UtcNow)
                     continue;
                 war.Ended = true;
+                PushEvent(war.GuildID1, EventWarFinished, war.ID);
+                PushEvent(war.GuildID2, EventWarFinished, war.ID);
                 int winner = war.Winner = Winner(war);
                 string[] box = _boxes.Find(f => f.Length == 11 && Int(f[5]) == BoxWarReward);
                 foreach (int guildID in new[] { war.GuildID1, war.GuildID2 })
@@ -1617,24 +1667,87 @@ namespace GameServer
             return new JsonObject { ["pos"] = pos };
         }
 
-        /// <summary>The guild-war channel: the client connects (cmd 1), listens on or off per guild (2/3 events,
-        /// 7/8 war) and keeps alive (5). The stand-in reads them and pushes nothing: its wars are read over HTTP.</summary>
-        static async Task GuildWarSocket(WebSocket ws)
+        // The client's eServerSocketCommands, GuildWarEvent_Message and eGuildWarUpdateCommand.
+        const int SocketEventOn = 2, SocketEventOff = 3, SocketWarUpdate = 4, SocketEventUpdate = 6, SocketWarOn = 7, SocketWarOff = 8,
+            EventMatchmaking = 3, EventMatchmakingCancelled = 4, EventWarStart = 5, EventWarFinished = 6,
+            WarGuildChanged = 1, WarBuildingChanged = 3, WarPlayerChanged = 5, WarLogArrived = 8;
+        readonly List<Listener> _listeners = new List<Listener>();
+        /// <summary>What the request being answered changed, pushed once the lock is released.</summary>
+        readonly List<SocketFrame> _pushes = new List<SocketFrame>();
+
+        /// <summary>A frame {cmd, p: {"1": entry, "2": …}} for the guild's listeners, each entry {icmd, data}.</summary>
+        void Push(int guildID, int cmd, params JsonObject[] entries)
         {
+            JsonObject p = new JsonObject();
+            for (int i = 0; i < entries.Length; i++)
+                p[(i + 1).ToString()] = entries[i];
+            _pushes.Add(new SocketFrame { GuildID = guildID, Cmd = cmd, Frame = new JsonObject { ["cmd"] = cmd, ["p"] = p }.ToJsonString() });
+        }
+
+        /// <summary>Event news for the guild, as GuildWarEventManager reads it: "guild$date$event (the war for a war's start and end)$message".</summary>
+        void PushEvent(int guildID, int message, int id)
+        {
+            Push(guildID, SocketEventUpdate, new JsonObject { ["icmd"] = message, ["data"] = guildID + "$" + Date(DateTime.UtcNow) + "$" + id + "$" });
+        }
+
+        async Task Send(List<SocketFrame> pushes)
+        {
+            foreach (SocketFrame push in pushes)
+            {
+                List<Listener> to;
+                lock (_listeners)
+                    to = _listeners.FindAll(l => (push.Cmd == SocketEventUpdate ? l.Events : l.War).Contains(push.GuildID));
+                byte[] frame = Encoding.UTF8.GetBytes(push.Frame);
+                foreach (Listener l in to)
+                {
+                    await l.Sending.WaitAsync();
+                    try { await l.Socket.SendAsync(new ArraySegment<byte>(frame), WebSocketMessageType.Text, true, CancellationToken.None); }
+                    catch (Exception e) { Console.WriteLine("Guild-war socket: " + e.Message); }
+                    finally { l.Sending.Release(); }
+                }
+            }
+        }
+
+        /// <summary>The guild-war channel: the client connects (cmd 1), listens on or off per guild (2/3 events,
+        /// 7/8 war) and keeps alive (5); what the stand-in's answers change is pushed to the guild's listeners.</summary>
+        async Task GuildWarSocket(Listener listener)
+        {
+            WebSocket ws = listener.Socket;
             byte[] buffer = new byte[8192];
+            MemoryStream message = new MemoryStream();
+            lock (_listeners)
+                _listeners.Add(listener);
             try
             {
                 while (ws.State == WebSocketState.Open)
                 {
                     WebSocketReceiveResult res = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
                     if (res.MessageType == WebSocketMessageType.Close)
+                    {
                         await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+                        break;
+                    }
+                    message.Write(buffer, 0, res.Count);
+                    if (!res.EndOfMessage)
+                        continue;
+                    JsonNode msg = JsonNode.Parse(Encoding.UTF8.GetString(message.ToArray()));
+                    message.SetLength(0);
+                    int cmd = msg?["cmd"] != null ? (int)msg["cmd"] : 0, guildID = msg?["g"] != null ? (int)msg["g"] : 0;
+                    lock (_listeners)
+                    {
+                        if (cmd == SocketEventOn) listener.Events.Add(guildID);
+                        if (cmd == SocketEventOff) listener.Events.Remove(guildID);
+                        if (cmd == SocketWarOn) listener.War.Add(guildID);
+                        if (cmd == SocketWarOff) listener.War.Remove(guildID);
+                    }
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine("Guild-war socket: " + e.Message);
             }
+            lock (_listeners)
+                _listeners.Remove(listener);
         }
     }
 }

@@ -75,10 +75,13 @@ namespace Brirario.Tests
         /// <summary>Drops every engine object and scene, with an empty data folder (PlayerPrefs, persistentDataPath), and
         /// what a new process starts without: the game's flags that an earlier test left set, or whose clearing
         /// coroutine went with the engine (a menu tip's guard, a tutorial's step, the main menu reached, a sign-in's
-        /// wait for the player's choice, the guild timers read, a race's opponent), and what CGame.RestartAll clears when the game starts again
-        /// (the login, the run, the guild-war managers with the war they read and the dropped screens listening to them).</summary>
+        /// wait for the player's choice, the guild timers read, a race's opponent, the screen a war's end goes back to), and what
+        /// CGame.RestartAll clears when the game starts again (the login, the run, the guild-war managers with the war they read
+        /// and the dropped screens listening to them), the inbox with the dropped screens listening to it, and the guild-war
+        /// channel.</summary>
         public static void NewEngine()
         {
+            CloseGuildWarChannel();
             EngineHost.Reset();
             Exceptions.Clear();
             Replies.Clear();
@@ -86,6 +89,7 @@ namespace Brirario.Tests
             MenuTutorial.ActualTutorialIdx = 0;
             MenuTutorial.freezescrollers = false;
             GUI_MainMenu.isMainMenuReached = false;
+            GUI_TopBar.lastSelected = GUI_TopBar.eIndex.none;
             User.WaitForUserSelection = false;
             User.IsloggedIn = false;
             User.IsLogInFinished = false;
@@ -94,12 +98,31 @@ namespace Brirario.Tests
             QuestSystem.isQuestLoaded = false;
             GuildWarManager.Reset();
             GuildWarEventManager.Reset();
+            typeof(MessageSystem).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             Brirario.Game.ResourceManaging.AssetBundleManager.initied = false;
             GuildManager.IsUsersGuildInited = false;
             GuildManager.guildTimers = null;
             GameLogic.Instance = null;
             PvPManager.selectedOpponent = null;
             EngineHost.DataFolder = NewFolder();
+        }
+
+        /// <summary>The last process's guild-war channel goes with it: a connection under way is let open, then closed, before
+        /// the engine goes (what the channel receives is handed to the engine's main loop), and the next one starts anew.</summary>
+        static void CloseGuildWarChannel()
+        {
+            System.Reflection.FieldInfo last = typeof(ServerSocketCommunication).GetField("_serverSocketCommunication", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            SocketConnection channel = last.GetValue(null) != null ? ServerSocketCommunication.Instance.GW_Connection : null;
+            MyWebSocket socket = channel != null ? (MyWebSocket)typeof(SocketConnection).GetField("_socket", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(channel) : null;
+            // Opened once it has sent its first message (its open handler would otherwise set it to reconnect after the close).
+            if (socket != null)
+                System.Threading.SpinWait.SpinUntil(() => socket.ReadyState != WebSocketSharp.WebSocketState.Connecting
+                    && (socket.ReadyState != WebSocketSharp.WebSocketState.Open || socket.LastMessageTime != default(DateTime)), 2000);
+            if (channel != null)
+                channel.Close();
+            if (socket != null)
+                System.Threading.SpinWait.SpinUntil(() => socket.ReadyState == WebSocketSharp.WebSocketState.Closed, 2000);
+            last.SetValue(null, null);
         }
 
         static string NewFolder()

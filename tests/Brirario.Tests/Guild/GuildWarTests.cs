@@ -187,6 +187,68 @@ namespace Brirario.Tests.Guild
             Assert.Equal(war.lastGuildWar_results.WarPoints2 + GameDatas.GUILD_WAR_WARPOINT_FOR_WINNING_WAR, results.GuildInfo.WarsPoints);
         }
 
+        /// <summary>What another device sends the stand-in: a form post as the client's, its reply not read.</summary>
+        static bool Post(int userID, string fields)
+        {
+            using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+                http.PostAsync(System.Environment.GetEnvironmentVariable("BRIRARIO_SERVER"), new System.Net.Http.StringContent("userID=" + userID + "&" + fields,
+                    System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Wait();
+            return false;
+        }
+
+        [Fact]
+        public void AnOnlineMemberHearsTheWarStartTheOtherSidesAttackOnItsMapAndTheWarsEnd()
+        {
+            int leader = GuildTests.LogIn();
+            int guild = GuildTests.CreateGuild(GuildTests.UniqueName("Ears")).id;
+            int enemy = GuildTests.LogIn();
+            int enemyGuild = GuildTests.CreateGuild(GuildTests.UniqueName("Loud")).id;
+            GuildTests.LogIn();
+            GuildTests.Join(leader, guild);
+            // The member's device, online, reads its guild's event state once; the leader's declaration (another device's,
+            // taken back and made again until the channel has it) is heard as the guild's matchmaking.
+            GuildWarEventManager events = GuildWarEventManager.Instance;
+            Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo != null && events.actualGuildWarEventGuildInfo.GuildID == guild));
+            int frame = 0;
+            Assert.True(TestWorld.StepUntil(() => (frame++ % 60 == 0 && Post(leader, "cmd=5013&guildID=" + guild) | Post(leader, "cmd=5012&guildID=" + guild))
+                || events.actualGuildWarEventGuildInfo.Status == eGuildWarEvent_GuildStatus.maching));
+            // The other leader's declaration pairs the guilds: the member hears the war started, with no poll of the status.
+            TestWorld.Replies.Clear();
+            Post(enemy, "cmd=5012&guildID=" + enemyGuild);
+            Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo.Status == eGuildWarEvent_GuildStatus.in_war));
+            Assert.DoesNotContain(TestWorld.Replies, r => r.StartsWith("GUILDWAR_EVENT"));
+            try
+            {
+                // On the member's war map the other side's attack on the guild's first building shows, and the war log has it,
+                // with neither read again.
+                WarMap(enemyGuild);
+                GuildWarManager war = GuildWarManager.Instance;
+                GUI_GuildWar_BuildingComp building = GUI_2D.Instance.Get<GUI_GuildWar_Map>().go_buildingSlots1[0].buildingComp;
+                int warID = war.actualGuildWar_WarInfo.WarID;
+                // The map reads the war and its log as it is enabled and again as it shows.
+                Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.FindAll(r => r == "GUILDWAR_GetWarInfo").Count == 2
+                    && TestWorld.Replies.FindAll(r => r == "GUILDWAR_GetWarLog").Count == 2));
+                TestWorld.Replies.Clear();
+                Post(enemy, "cmd=6003&warid=" + warID + "&gid=" + guild + "&bid=1&uid2=" + leader);
+                Assert.True(TestWorld.StepUntil(() => building.go_animAttack.activeSelf));
+                Assert.Equal(750, building.BuildingInfo.HitPoints);
+                Assert.Contains(war.warLog, e => e.EventType == GuildWar_WarLogEntry.eLogType.battle && e.IntParam1 == enemy && e.IntParam5 == 1);
+                Assert.DoesNotContain(TestWorld.Replies, r => r.StartsWith("GUILDWAR_Get"));
+
+                // The other side brings the guild's three buildings down (eleven battles more): the stand-in ends the war, and
+                // the member hears it.
+                for (int i = 1; i < 12; i++)
+                    Post(enemy, "cmd=6003&warid=" + warID + "&gid=" + guild + "&bid=" + (i / 4 + 1));
+                Post(enemy, "cmd=1013");
+                Assert.True(TestWorld.StepUntil(() => events.actualGuildWarEventGuildInfo.Status == eGuildWarEvent_GuildStatus.ready));
+                Assert.DoesNotContain(TestWorld.Replies, r => r.StartsWith("GUILDWAR_EVENT"));
+            }
+            finally
+            {
+                LeaveWarMap();
+            }
+        }
+
         [Fact]
         public void GuildWarChannelOpensWhenTheMapListens()
         {
@@ -195,8 +257,6 @@ namespace Brirario.Tests.Guild
             bool opened = false;
             ServerSocketCommunication.Instance.OnGuildwarConnectionOpen = () => opened = true;
             ServerSocketCommunication.Instance.GuildWarListenOn();
-            // A channel an earlier test's map opened was closed, as when the app is paused; it opens again on return.
-            ServerSocketCommunication.Instance.OpenAllConnections();
             Assert.True(TestWorld.StepUntil(() => opened));
             ServerSocketCommunication.Instance.OnGuildwarConnectionOpen = null;
             ServerSocketCommunication.Instance.CloseAllConnections();
