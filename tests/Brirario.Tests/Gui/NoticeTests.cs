@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // Issue 27: the notification screen's in-game notices, one per type as the start's scene holds them. The login's
+    // The notification screen's in-game notices, one per type as the start's scene holds them. The login's
     // notice that the guild war event starts soon and a gift's VIP points are shown over the screens; a notice that leads
     // somewhere opens its screen when tapped.
     public class NoticeTests

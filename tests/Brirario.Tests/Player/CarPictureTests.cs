@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Brirario.Tests.Player
 {
-    // Issue 28: the garage's car cards get their cars' pictures, shot by each car's snapshot rig (CarShot) in the start's
+    // The garage's car cards get their cars' pictures, shot by each car's snapshot rig (CarShot) in the start's
     // scenes and kept on disk as the cards ask (OnlyDisk); a card made again takes its picture from the disk.
     public class CarPictureTests
     {
