@@ -18,7 +18,7 @@ namespace Brirario.Json
 	/// </summary>
 	public static class JsonParser
 	{
-		private static readonly Regex _unicodeRegex = new Regex( @"\\u([0-9a-fA-F]{4})" );
+		private static readonly Regex _unicodeRegex = new Regex( @"\\(?:u([0-9a-fA-F]{4})|(.))" );
 		private static readonly byte[] _unicodeBytes = new byte[ 2 ];
 
 		/// <summary>
@@ -285,7 +285,7 @@ namespace Brirario.Json
 			if( end <= start )
 				throw new JsonParseException( "Could not find closing '\"' for string." );
 
-			while( text[ end - 1 ] == '\\' )
+			while( IsEscaped( text, end ) )
 			{
 				//End is an escaped '"', so find next one
 				end = text.IndexOf( '"', end + 1 );
@@ -300,22 +300,44 @@ namespace Brirario.Json
 
 			pos = end + 1;
 
-			//Find UNICODE escaped chars: \u0000 and replace matches
+			//Find escaped chars such as \n and UNICODE \u0000 and replace matches
 			Match m = null;
-			while( ( m = _unicodeRegex.Match( value ) ).Success )
+			var next = 0;
+			while( ( m = _unicodeRegex.Match( value, next ) ).Success )
 			{
-				var val = m.Groups[ 1 ].Captures[ 0 ].Value;
+				string val;
+				if( m.Groups[ 1 ].Success )
+					val = ( (char)int.Parse( m.Groups[ 1 ].Value, NumberStyles.HexNumber ) ).ToString();
+				else
+					val = UnescapeChar( m.Groups[ 2 ].Value[ 0 ] ).ToString();
 
-				_unicodeBytes[ 1 ] = byte.Parse( val.Substring( 0, 2 ), NumberStyles.HexNumber );
-				_unicodeBytes[ 0 ] = byte.Parse( val.Substring( 2, 2 ), NumberStyles.HexNumber );
-				val = Encoding.Unicode.GetString( _unicodeBytes );
-
-				// Replaces every copy of this escape at once. The loop ends when no escape is
-				// left.
-				value = value.Replace( m.Value, val );
+				// Replaces only this escape. Decoded text is skipped, so it is never read again.
+				value = value.Substring( 0, m.Index ) + val + value.Substring( m.Index + m.Length );
+				next = m.Index + val.Length;
 			}
 
 			return value;
+		}
+
+		private static bool IsEscaped( string text, int index )
+		{
+			var count = 0;
+			while( text[ index - 1 - count ] == '\\' )
+				count++;
+			return count % 2 == 1;
+		}
+
+		private static char UnescapeChar( char c )
+		{
+			switch( c )
+			{
+				case 'b': return '\b';
+				case 'f': return '\f';
+				case 'n': return '\n';
+				case 'r': return '\r';
+				case 't': return '\t';
+				default: return c;
+			}
 		}
 
 		/// <summary>
