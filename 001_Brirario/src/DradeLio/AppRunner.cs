@@ -24,7 +24,7 @@ namespace DradeLio
         }
 
         readonly App _instance;
-        Lifecycle _lifeCycle;
+        volatile Lifecycle _lifeCycle;
         int _exitCode;
 
         public AppRunner(string configFilename)
@@ -80,8 +80,8 @@ namespace DradeLio
         }
 
         /// <summary>
-        /// This runs on a separate thread. It marks the runner terminated and shuts down while the
-        /// loop may still be running.
+        /// This runs on a separate thread. It marks the runner terminated; the Run thread then
+        /// shuts down after the loop ends.
         /// </summary>
         void OnCancelKey(object sender, ConsoleCancelEventArgs args)
         {
@@ -91,8 +91,6 @@ namespace DradeLio
             _lifeCycle = Lifecycle.Terminated;
             // Cancelling keeps the process alive so Run can return its exit code.
             args.Cancel = true;
-
-            DoShutdown();
         }
 
         void DoShutdown()
