@@ -113,7 +113,7 @@ namespace DradeLio
                     else
                         obj.Update(dt);
 
-                    cur = next;
+                    cur = cur.List != null ? cur.Next : next;
                 }
             }
 
@@ -276,13 +276,15 @@ namespace DradeLio
                     else
                     {
                         cur.Value.Elapsed += dt;
+                        cur.Value.Since += dt;
 
                         // At most one call per tick. A Time of 0 or less fires every tick.
                         if (cur.Value.Elapsed >= cur.Value.Time)
                         {
                             // The gathered time is passed in, not Time. For example, with Time 0.1
                             // and 0.033 ticks it fires at 0.132 and 0.032 carries over.
-                            obj.IntervalUpdate(cur.Value.Elapsed);
+                            obj.IntervalUpdate(cur.Value.Since);
+                            cur.Value.Since = 0;
                             // The leftover carries forward so the average rate follows Time. Large
                             // steps can keep a backlog.
                             cur.Value.Elapsed -= cur.Value.Time;
@@ -297,6 +299,7 @@ namespace DradeLio
                 public WeakReference<IIntervalUpdatable> Reference;
                 public float Time;
                 public float Elapsed;
+                public float Since;
             }
         }
     }

@@ -186,7 +186,7 @@ namespace DradeLio
                         _updatables.Remove(it);
                     }
 
-                    it = next;
+                    it = it.List != null ? it.Next : next;
                 }
 
                 // Queued actions run after the per-frame updates, and actions queued during this
