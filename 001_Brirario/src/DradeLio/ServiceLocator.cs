@@ -57,6 +57,7 @@ namespace DradeLio
             // "load" maps assembly-qualified type names to options. Names that Type.GetType cannot
             // resolve are skipped with a warning.
             var explicitTypes = config["load"].AsObject();
+            var explicitlyBoundTypes = new HashSet<Type>();
             foreach (var pair in explicitTypes)
             {
                 // A null returned here only triggers the warning. Bind still throws if the type is
@@ -76,6 +77,7 @@ namespace DradeLio
 
                 // Bind
                 Bind(type, bindType);
+                explicitlyBoundTypes.Add(type);
             }
 
             if (autoExported)
@@ -113,7 +115,7 @@ namespace DradeLio
                 foreach (var pair in typesAndAttributes)
                 {
                     // Skip the explicitly exported types.
-                    if (explicitTypes.ContainsKey(pair.Key.FullName))
+                    if (explicitTypes.ContainsKey(pair.Key.FullName) || explicitlyBoundTypes.Contains(pair.Key))
                         continue;
 
                     // Get the attribute.
