@@ -42,7 +42,12 @@ namespace DradeLio
             // Count is read each step, so listeners added during Raise are also called in the same
             // pass.
             for (int i = 0; i < _actions.Count; ++i)
-                _actions[i]();
+            {
+                var action = _actions[i];
+                action();
+                if (i < _actions.Count && !ReferenceEquals(_actions[i], action))
+                    --i;
+            }
         }
     }
 
@@ -106,7 +111,12 @@ namespace DradeLio
         public void Raise(T param0)
         {
             for (int i = 0; i < _actions.Count; ++i)
-                _actions[i](param0);
+            {
+                var action = _actions[i];
+                action(param0);
+                if (i < _actions.Count && !ReferenceEquals(_actions[i], action))
+                    --i;
+            }
         }
     }
     
@@ -136,7 +146,12 @@ namespace DradeLio
         public void Raise(T param0, U param1)
         {
             for (int i = 0; i < _actions.Count; ++i)
-                _actions[i](param0, param1);
+            {
+                var action = _actions[i];
+                action(param0, param1);
+                if (i < _actions.Count && !ReferenceEquals(_actions[i], action))
+                    --i;
+            }
         }
     }
 }

@@ -32,7 +32,12 @@ namespace DradeLio
             // same pass.
             for (int i = 0; i < _actions.Count; ++i)
             {
-                _actions[i].Invoke();
+                var action = _actions[i];
+                action.Invoke();
+                if (i < _actions.Count && !ReferenceEquals(_actions[i], action))
+                {
+                    --i;
+                }
             }
         }
 
@@ -87,7 +92,12 @@ namespace DradeLio
         {
             for (int i = 0; i < _actions.Count; ++i)
             {
-                _actions[i].Invoke(param0);
+                var action = _actions[i];
+                action.Invoke(param0);
+                if (i < _actions.Count && !ReferenceEquals(_actions[i], action))
+                {
+                    --i;
+                }
             }
         }
 
@@ -115,7 +125,12 @@ namespace DradeLio
         {
             for (int i = 0; i < _actions.Count; ++i)
             {
-                _actions[i].Invoke(param0, param1);
+                var action = _actions[i];
+                action.Invoke(param0, param1);
+                if (i < _actions.Count && !ReferenceEquals(_actions[i], action))
+                {
+                    --i;
+                }
             }
         }
 
