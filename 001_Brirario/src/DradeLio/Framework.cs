@@ -7,8 +7,9 @@ namespace DradeLio
     public static class Framework
     {
         static IAppContext _context;
+        static bool _initialized;
 
-        public static bool IsInitialized { get { return _context != null; } }
+        public static bool IsInitialized { get { return _initialized; } }
 
         /// <summary>
         /// Get whether this is a debug build or not.
@@ -55,6 +56,7 @@ namespace DradeLio
         public static void Initialize(IAppContext context, JObject config)
         {
             if (IsInitialized) return;
+            _initialized = true;
             _context = context;
             
             if (config == null)

@@ -12,12 +12,12 @@ namespace DradeLio
     public static class Framework
     {
         /// <summary>
-        /// Becomes true only after Initialize, even when a null context was passed, because only
-        /// the first Initialize call assigns the context.
+        /// Becomes true only after Initialize, even when a null context was passed, because it
+        /// tracks the first Initialize call rather than the context.
         /// </summary>
         public static bool IsInitialized
         {
-            get { return null != _context; }
+            get { return _initialized; }
         }
 
         public static JObject Config
@@ -41,7 +41,7 @@ namespace DradeLio
 
         public static float TimeSinceStartup
         {
-            // Measured from the second Initialize, so it counts from zero only after startup.
+            // Measured from the first Initialize, so it counts from zero only after startup.
             get { return (float)(DateTime.UtcNow - _startTime).TotalSeconds; }
         }
 
@@ -79,6 +79,7 @@ namespace DradeLio
                 return;
             }
 
+            _initialized = true;
             _startTime = DateTime.UtcNow;
             _context = context;
 
@@ -131,6 +132,7 @@ namespace DradeLio
         }
 
         static IAppContext _context;
+        static bool _initialized = false;
         static bool _isDebug = false;
         static DateTime _startTime;
         static string _productName;
