@@ -191,13 +191,23 @@ namespace DradeLio
 
                 // Queued actions run after the per-frame updates, and actions queued during this
                 // loop also run because the count is re-read.
-                for (int i = 0; i < _actions.Count; ++i)
+                for (int i = 0; ; ++i)
                 {
-                    _actions[i]();
-                }
+                    System.Action action;
+                    lock (_actions)
+                    {
+                        if (i >= _actions.Count)
+                        {
+                            // Cleared once the list is drained, so each action runs exactly once.
+                            _actions.Clear();
+                            break;
+                        }
 
-                // Cleared after the loop, so each action runs exactly once.
-                _actions.Clear();
+                        action = _actions[i];
+                    }
+
+                    action();
+                }
             }
 
             public void LateUpdate()
@@ -350,7 +360,10 @@ namespace DradeLio
             /// </summary>
             public void ExecuteOnMain(System.Action action)
             {
-                _actions.Add(action);
+                lock (_actions)
+                {
+                    _actions.Add(action);
+                }
             }
 
             public void ScheduleExecution(float time, System.Action action)
