@@ -168,6 +168,7 @@ public class DVehicle: DItem
     public void Set (DVehicle dv, bool needToSetModifier = true)
     {
         this._specialID1 = dv.SpecialID;
+        this._data = null;
         this._evolveLevel = dv.evolveLevel;
         this._fuelLevel = dv.fuelLevel;
         this._armorLevel = dv.armorLevel;
@@ -572,6 +573,7 @@ public class DWeapon : DItem
     public void Set (DWeapon dw, bool needToSetModifier = true)
     {
         this._specialID1 = dw.PartID;
+        this._data = null;
         this._evolveLevel = dw.evolveLevel;
         this._damageLevel = dw.damageLevel;
         this._reloadLevel = dw.reloadLevel;
