@@ -123,10 +123,10 @@ public class DMysteryBox : DItem {
             DMysteryItem mItem = null;
             foreach (DMysteryItem item in items) {
                 sum += item.Probability;
-                // Uses >= so an index of 0 picks the first item even if its weight is small;
+                // Uses > so each item covers as many indices as its weight;
                 // duplicates of the same item may be picked on separate rolls because items are
                 // not removed.
-                if (sum >= (float)indexValue) {
+                if (sum > (float)indexValue) {
                     mItem = item;
                     break;
                 }
