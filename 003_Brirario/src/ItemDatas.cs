@@ -337,11 +337,9 @@ public class ItemDatas
             foreach (string text in array2)
             {
                 string[] array3 = text.Split(new char[1] { '#' });
-                // Records with fewer than 6 fields are skipped silently, but the reads below go up
-                // to field 18. A record with 6 to 17 fields throws IndexOutOfRange, which aborts
-                // the whole load through the catch and leaves datas and forgeableItems partly
-                // filled.
-                if (array3.Length >= 6)
+                // Records with fewer than 18 fields are skipped silently, since the reads below go
+                // up to field 18.
+                if (array3.Length >= 18)
                 {
                     int num = 0;
                     eItemCategory itemCategory = (eItemCategory)Util_Server.Int_TryParse(array3[num++]); //1
