@@ -195,7 +195,10 @@ public class LiveOpsDatas
     {
         List<int> ids = new List<int>();
 
-        // Throws KeyNotFoundException when the type was never loaded.
+        // Returns an empty list when the type was never loaded.
+        if (!Datas.ContainsKey(type))
+            return ids;
+
         foreach (LiveOpsDatas item in Datas[type])
         {
             if (IsActiveNow(item, serverTimeNow))
