@@ -175,12 +175,10 @@ public class WeaponDatas
     {
         if(damageUpgradeValues != null)
         {
-            // This getter inserts a placeholder list for an unknown evolve level. That adds a
-            // dictionary key, which later changes the results of IsEvolveEnabled, GetMax* and
-            // GetEvolveLevels.
-            if(!damageUpgradeValues.ContainsKey(evolveLevel))
+            // An unknown evolve level has no table, so only its level 0 carry-over value exists.
+            if(!damageUpgradeValues.ContainsKey(evolveLevel) && level != 0)
             {
-                damageUpgradeValues.Add(evolveLevel, new List<float>{0f});
+                return 0;
             }
 
             if(level == 0)
@@ -340,9 +338,9 @@ public class WeaponDatas
     {
         if(cooldownUpgradeValues != null)
         {
-            if(!cooldownUpgradeValues.ContainsKey(evolveLevel))
+            if(!cooldownUpgradeValues.ContainsKey(evolveLevel) && level != 0)
             {
-                cooldownUpgradeValues.Add(evolveLevel, new List<float>{0f});
+                return 0;
             }
 
             if(level == 0)
