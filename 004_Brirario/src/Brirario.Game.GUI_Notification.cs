@@ -163,6 +163,7 @@ public class GUI_Notification : GUI_Base
 		{
 			yield break;
 		}
+		isShowing = true;
 		float actualTime = 3f;
 		GUI_NotificationItem trNoti = null;
 		NotificationIngame ni = GetNotificationIngamebyType(notis[0].type);
@@ -172,6 +173,7 @@ public class GUI_Notification : GUI_Base
 		trNoti.transform.localPosition = V3.zero;
 		if (trNoti == null)
 		{
+			isShowing = false;
 			yield break;
 		}
 		isShowing = true;
