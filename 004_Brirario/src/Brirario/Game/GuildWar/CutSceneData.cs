@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 
 namespace Brirario.Game.GuildWar
@@ -44,7 +45,7 @@ namespace Brirario.Game.GuildWar
         /// </summary>
         public CutSceneData(Hashtable htData)
         {
-            this.CutSceneID = (DradeLix.Enums.eCutScene)int.Parse(htData["cutSceneID"].ToString());
+            this.CutSceneID = (DradeLix.Enums.eCutScene)Convert.ToInt32(htData["cutSceneID"]);
             this.CarA_HP    = int.Parse(htData["carA_HP"].ToString());
             this.CarB_HP    = int.Parse(htData["carB_HP"].ToString());
         }
