@@ -85,7 +85,7 @@ namespace Brirario.Game.ResourceManaging
                     string particleName = (!(array2[4] == "null")) ? array2[4] : null;
                     // Only the last field keeps the "\r" of CRLF line endings, so only it is
                     // stripped.
-                    string textureName = (!(array2[5] == "null")) ? array2[5].Replace("\r", string.Empty) : null;
+                    string textureName = (!(array2[5].Replace("\r", string.Empty) == "null")) ? array2[5].Replace("\r", string.Empty) : null;
                     // This goes through Datas rather than _datas, so loading a pack first still
                     // pulls in the local table. Duplicate part IDs are kept, and lookups return
                     // the earliest one.
