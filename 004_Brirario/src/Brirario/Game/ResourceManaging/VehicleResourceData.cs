@@ -68,7 +68,7 @@ namespace Brirario.Game.ResourceManaging
                     int vehicleID = int.Parse(array2[0]);
                     // The "\r" left by CRLF endings is stripped here because this is the last
                     // field used.
-                    string prefabName = (!(array2[1] == "null")) ? array2[1].Replace("\r", string.Empty) : null;
+                    string prefabName = (!(array2[1].Replace("\r", string.Empty) == "null")) ? array2[1].Replace("\r", string.Empty) : null;
                     VehicleResourceData.Datas.Add(new VehicleResourceData(assetBundleName, prefabName, vehicleID));
                 }
             }
