@@ -61,6 +61,10 @@ namespace Brirario.Game.VehicleManaging
             lastCall = DateTime.Now;
             // Runs on GUI_2D, so the caller's coroutine returns without waiting for the image.
             co_r = GUI_2D.Instance.StartCoroutine(Load_Item(vehicleID, parts, imageResolution, vehicleSource, onImageLoaded, cacheMode));
+            if (!isLoading)
+            {
+                co_r = null;
+            }
         }
 
         static IEnumerator Load_Item(int vehicleID, List<DPart> parts, int imageResolution, eVehicleSource vehicleSource, Action<Sprite> onImageLoaded = null, eCacheMode cacheMode = eCacheMode.None)
@@ -75,7 +79,7 @@ namespace Brirario.Game.VehicleManaging
             Sprite result = null;
             result = LoadFromCache(vehicleID, strPartList, vehicleSource);
 
-            // A cache hit returns without clearing co_r, so later calls wait out the timeout.
+            // A cache hit returns the sprite right away without rendering.
             if (result != null)
             {
                 try
