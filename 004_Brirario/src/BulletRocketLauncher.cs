@@ -90,9 +90,9 @@ public class BulletRocketLauncher : Bullet
                                 rozs.OnHitByBullet(damage);
                                 Vector3 p = rch.point;
                                 p.y = -1.0f;
-                                // After hitting a striker the rocket explodes but has no break, so
-                                // it keeps flying and can hit again.
+                                // After hitting a striker the rocket explodes and stops flying.
                                 Explode(p);
+                                break;
                             }
                             else
                             {
