@@ -956,6 +956,12 @@ public class CGame : MonoBehaviour
         yield return GUI_2D.Instance.CloseIE<GUI_PurchaseLoading>();
         yield return GUI_2D.Instance.ShowIE<GUI_Validating>();
 
+        if (reward == null)
+        {
+            OnAddRewardFailed("no reward data");
+            yield break;
+        }
+
         reward = User.Me.Inventory.ReplaceOwnedItemsWithTokenRequirement(reward, false);
         // Everything after the reward has been granted is handed through this params list.
         // OnAddRewardSuccess reads it by position as bundle, iapId, data, bundleID, reward, so the
