@@ -67,8 +67,8 @@ public class ChatManager
 
 	/// <summary>
 	/// Moves the older per-guild history file and the older PlayerPrefs keys into the per-channel
-	/// format. This only happens once, because the older file is deleted and the IDs are no longer
-	/// -1.
+	/// format. This only happens once, because the older file is deleted and the per-channel keys
+	/// then exist.
 	/// </summary>
 	private static void LoadOldData()
 	{
@@ -85,20 +85,20 @@ public class ChatManager
 			}
 		}
 		// load old play pref chat IDs
-		if(GetLastChatMessageID(eChatChannel.guild) == -1)
+		if(!PlayerPrefs.HasKey("lastChatMessageID_"+eChatChannel.guild.ToString()))
 		{
 			// long.Parse throws if the stored string is not a number.
 			SetLastChatMessageID(eChatChannel.guild, long.Parse(PlayerPrefs.GetString("lastChatID", "0")));
 		}
-		if(GetLastSeenChatMessageID(eChatChannel.guild) == -1)
+		if(!PlayerPrefs.HasKey("lastSeenChatMessageID_"+eChatChannel.guild.ToString()))
 		{
 			SetLastSeenChatMessageID(eChatChannel.guild, long.Parse(PlayerPrefs.GetString("lastSeenChatID", "0")));
 		}
-		if(GetLastSavedChatMessageID(eChatChannel.guild) == -1)
+		if(!PlayerPrefs.HasKey("lastSavedChatMessageID_"+eChatChannel.guild.ToString()))
 		{
 			SetLastSavedChatMessageID(eChatChannel.guild, long.Parse(PlayerPrefs.GetString("LastSavedGuildChatMessageID", "0")));
 		}
-		if(GetLastSavedChatChannelID(eChatChannel.guild) == -1)
+		if(!PlayerPrefs.HasKey("lastSavedChatChannelID_"+eChatChannel.guild.ToString()))
 		{
 			SetLastSavedChatChannelID(eChatChannel.guild, User.Me.LastGuildID);
 		}
@@ -242,8 +242,9 @@ public class ChatManager
 		}
 		ServerCommunication.Instance.ClearParams();
 		ServerCommunication.Instance.AddParams("cmd", (int)ServerCommunication.eCommands.AddGuildMessage + "");
-		// Throws if the user has no guild, even on the global channel.
-		ServerCommunication.Instance.AddParams("gid", User.Me.guildData.id + ""); // senderGuildID
+		// The guild ID is sent only when the user has a guild.
+		if (User.Me.guildData != null)
+			ServerCommunication.Instance.AddParams("gid", User.Me.guildData.id + ""); // senderGuildID
 		ServerCommunication.Instance.AddParams("t", ((int)type).ToString()); // messageType
 		ServerCommunication.Instance.AddParams("s", (int)channel + ""); // channel
 		ServerCommunication.Instance.AddParams("w", warID.ToString()); // warID
