@@ -10,6 +10,7 @@ public class DIAP : DItem
 	public DIAP(eIAP iapId, string name, string desc, DReward reward, int vipTier) : base(eItemID.iap, 0,  name, null, 0)
 	{
 		_iapID = iapId;
+		_description = desc;
 		_reward = reward;
 		_vipTier = vipTier;
 	}
