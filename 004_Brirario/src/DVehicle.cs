@@ -96,6 +96,9 @@ public class DVehicle : DItem
 	/// </summary>
 	public void Set(DVehicle dv, bool needToSetModifier = true)
 	{
+		if (_specialID1 != dv.SpecialID) {
+			_data = null;
+		}
 		_specialID1 = dv.SpecialID;
 		_evolveLevel = dv.evolveLevel;
 		_fuelLevel = dv.fuelLevel;
@@ -103,6 +106,7 @@ public class DVehicle : DItem
 
 		if (needToSetModifier) {
 			_modifiers = dv.modifiers;
+			RefreshItemsString();
 		}
 	}
 
