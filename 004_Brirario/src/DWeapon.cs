@@ -88,6 +88,9 @@ public class DWeapon : DItem
 	/// </summary>
 	public void Set(DWeapon dw, bool needToSetModifier = true)
 	{
+		if (_specialID1 != dw.PartID) {
+			_data = null;
+		}
 		_specialID1 = dw.PartID;
 		_evolveLevel = dw.evolveLevel;
 		_damageLevel = dw.damageLevel;
@@ -95,6 +98,7 @@ public class DWeapon : DItem
 
 		if (needToSetModifier) {
 			_modifiers = dw.modifiers;
+			RefreshItemsString();
 		}
 	}
 
