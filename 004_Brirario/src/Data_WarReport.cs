@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class GuildWarEvent_WarReport
 {
@@ -71,9 +72,9 @@ public class GuildWarEvent_WarReportEntry
         if(ht != null)
         {
             WarID = ht["warid"] != null ? Util.Long_TryParse(ht["warid"].ToString()) : 0;
-            // DateTime.Parse throws on a malformed date and parses with the current culture, so
+            // DateTime.Parse throws on a malformed date and parses with the invariant culture, so
             // the server's date format must match it.
-            Date = ht["dt"] != null ? DateTime.Parse(ht["dt"].ToString()) : DateTime.MinValue;
+            Date = ht["dt"] != null ? DateTime.Parse(ht["dt"].ToString(), CultureInfo.InvariantCulture) : DateTime.MinValue;
             WinnerID = ht["wiid"] != null ? Util.Int_TryParse(ht["wiid"].ToString()) : 0;
 
             Guild1_ID = ht["gid1"] != null ? Util.Int_TryParse(ht["gid1"].ToString()) : 0;

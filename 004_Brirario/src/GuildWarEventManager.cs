@@ -342,7 +342,7 @@ public class GuildWarEventManager
             if (dataSplit.Length > 3)
             {
                 guildID = Util.Int_TryParse(dataSplit[0]);
-                dateTime = DateTime.Parse(dataSplit[1]);
+                dateTime = DateTime.Parse(dataSplit[1], System.Globalization.CultureInfo.InvariantCulture);
                 eventID = Util.Int_TryParse(dataSplit[2]);
                 msg = dataSplit[3];
             }

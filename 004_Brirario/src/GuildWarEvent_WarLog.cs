@@ -32,7 +32,7 @@ public class GuildWarEvent_WarLog
 			ID = (ht["ID"] != null) ? Util.Int_TryParse(ht["ID"].ToString()) : 0;
 			// DateTime.Parse throws on text it cannot read, unlike the integer fields, so one bad
 			// Date fails the whole record.
-			Date = (ht["Date"] != null) ? System.DateTime.Parse(ht["Date"].ToString()) : System.DateTime.MinValue;
+			Date = (ht["Date"] != null) ? System.DateTime.Parse(ht["Date"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
 			GuildID1 = (ht["GuildID1"] != null) ? Util.Int_TryParse(ht["GuildID1"].ToString()) : 0;
 			GuildID2 = (ht["GuildID2"] != null) ? Util.Int_TryParse(ht["GuildID2"].ToString()) : 0;
 			WarPoints1 = (ht["WarPoints1"] != null) ? Util.Int_TryParse(ht["WarPoints1"].ToString()) : 0;

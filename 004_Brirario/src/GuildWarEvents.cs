@@ -42,7 +42,7 @@ public class GuildWar_WarLogEntry
             // whether the key is missing or unreadable.
             Date = System.DateTime.MinValue;
             if (ht["date"] != null)
-                System.DateTime.TryParse(ht["date"].ToString(), out Date);
+                System.DateTime.TryParse(ht["date"].ToString(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out Date);
             // A missing "evid" maps to none, which ParseWarLogEntry turns into no notification.
             EventType = (eLogType)(ht["evid"] != null ? Util.Int_TryParse(ht["evid"].ToString()) : (int)eLogType.none);
             GuildID = ht["gid"] != null ? Util.Int_TryParse(ht["gid"].ToString()) : 0;

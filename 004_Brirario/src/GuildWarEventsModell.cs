@@ -26,8 +26,8 @@ public class GuildWarEvent_EventInfo
         if (ht != null)
         {
             ID = ht["ID"] != null ? Util.Int_TryParse(ht["ID"].ToString()) : 0;
-            StartDate = ht["StartDate"] != null ? System.DateTime.Parse(ht["StartDate"].ToString()) : System.DateTime.MinValue;
-            EndDate = ht["EndDate"] != null ? System.DateTime.Parse(ht["EndDate"].ToString()) : System.DateTime.MinValue;
+            StartDate = ht["StartDate"] != null ? System.DateTime.Parse(ht["StartDate"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
+            EndDate = ht["EndDate"] != null ? System.DateTime.Parse(ht["EndDate"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
             Status = (eGuildWarEvent_Status)(ht["Status"] != null ? Util.Int_TryParse(ht["Status"].ToString()) : 0);
             CurrentGuildCount = ht["gidcount"] != null ? Util.Int_TryParse(ht["gidcount"].ToString()) : 0;
             // Registers this event's dates with GuildWarEventDatas, so Data for this ID reflects
@@ -109,7 +109,7 @@ public class GuildWarEvent_GuildInfo
             GlobalRank = ht["GlobalRank"] != null ? Util.Int_TryParse(ht["GlobalRank"].ToString()) : 0;
             // A missing status is read as 1.
             Status = (eGuildWarEvent_GuildStatus)(ht["Status"] != null ? Util.Int_TryParse(ht["Status"].ToString()) : 1);
-            StatusChangedTime = ht["StatusChangedTime"] != null ? System.DateTime.Parse(ht["StatusChangedTime"].ToString()) : System.DateTime.MinValue;
+            StatusChangedTime = ht["StatusChangedTime"] != null ? System.DateTime.Parse(ht["StatusChangedTime"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
             WarServer = ht["WarServer"] != null ? Util.Int_TryParse(ht["WarServer"].ToString()) : 0;
             CurrentRank = ht["CurrentRank"] != null ? Util.Int_TryParse(ht["CurrentRank"].ToString()) : 0;
 

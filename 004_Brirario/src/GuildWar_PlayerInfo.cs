@@ -49,7 +49,7 @@ public class GuildWar_PlayerInfo : UserInfo
             Name = ht["name"] != null ? ht["name"].ToString() : string.Empty;
 
             // An absent or empty "lat" gives MinValue; any other text goes through DateTime.Parse.
-            LastAttackTime = ht["lat"] != null && !string.IsNullOrEmpty(ht["lat"].ToString()) ? System.DateTime.Parse(ht["lat"].ToString()) : System.DateTime.MinValue;
+            LastAttackTime = ht["lat"] != null && !string.IsNullOrEmpty(ht["lat"].ToString()) ? System.DateTime.Parse(ht["lat"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
 
             VIPPoints = ht["vip"] != null ? Util.Int_TryParse(ht["vip"].ToString()) : 0;
 

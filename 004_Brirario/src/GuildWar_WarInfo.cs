@@ -18,8 +18,8 @@ public class GuildWar_WarInfo
         {
             WarID = ht["warid"] != null ? Util.Int_TryParse(ht["warid"].ToString()) : 0;
             // Missing dates become MinValue; present ones go through DateTime.Parse.
-            StartDate = ht["startdate"] != null ? System.DateTime.Parse(ht["startdate"].ToString()) : System.DateTime.MinValue;
-            EndDate = ht["enddate"] != null ? System.DateTime.Parse(ht["enddate"].ToString()) : System.DateTime.MinValue;
+            StartDate = ht["startdate"] != null ? System.DateTime.Parse(ht["startdate"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
+            EndDate = ht["enddate"] != null ? System.DateTime.Parse(ht["enddate"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
             GuildID1 = ht["gid1"] != null ? Util.Int_TryParse(ht["gid1"].ToString()) : 0;
             GuildID2 = ht["gid2"] != null ? Util.Int_TryParse(ht["gid2"].ToString()) : 0;
         }

@@ -62,8 +62,8 @@ public class ServerMessage
 			Type = ht["type"] != null ? (eType)ht["type"].ToString().Int_TryParse() : 0;
 			Title = ht["title"] != null ? ht["title"].ToString() : string.Empty;
 			Message = ht["message"] != null ? ht["message"].ToString() : string.Empty;
-			ArriveDate = ht["arrive_date"] != null ? DateTime.Parse(ht["arrive_date"].ToString()) : DateTime.MinValue;
-			ReadDate = ht["read_date"] != null ? DateTime.Parse(ht["read_date"].ToString()) : DateTime.MinValue;
+			ArriveDate = ht["arrive_date"] != null ? DateTime.Parse(ht["arrive_date"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : DateTime.MinValue;
+			ReadDate = ht["read_date"] != null ? DateTime.Parse(ht["read_date"].ToString(), System.Globalization.CultureInfo.InvariantCulture) : DateTime.MinValue;
 			// A missing read_date leaves MinValue, so the message counts as unread.
 			IsRead = ReadDate != DateTime.MinValue;
 		}

@@ -1432,7 +1432,7 @@ public class UserInfo
             }
             if (ht["lo"] != null)
             {
-                DateTime.TryParse(ht["lo"].ToString(), out lastOnline);
+                DateTime.TryParse(ht["lo"].ToString(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out lastOnline);
             }
 
             // The inventory must exist before "inv" and "mf" are applied. It must also exist
