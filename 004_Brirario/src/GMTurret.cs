@@ -10,6 +10,7 @@ public class GMTurret : GameMode
     public List<DReward> rewards = new List<DReward>();
     private bool isAvailable = true;
     public List<int> prestigePoints = new List<int>();
+    private List<int> missionSlots = new List<int>();
     public int displayOrder = 0;
     public int cashPerZombie = 0;
     public GMTurret(eTier tier, int levelID, List<Road.eID> fixRoadList = null, TurretModeData turretModeData = null, bool isNight = false, float startPoint = 0, string name = "") : base(tier, levelID, 40000, 0, null, null, fixRoadList, null, null, isNight)
@@ -63,6 +64,7 @@ public class GMTurret : GameMode
                                 missions = new List<Mission>();
                             }
                             missions.Clear();
+                            missionSlots.Clear();
                             // Each mission block here is two fields wide: type and target.
                             for (int m = 0; m < 3; m++)
                             {
@@ -72,6 +74,7 @@ public class GMTurret : GameMode
                                 {
                                     Mission prepared = new Mission(type, paramReach, true, 0, 0, false);
                                     missions.Add(prepared);
+                                    missionSlots.Add(m);
                                 }
                             }
                             // Percent to multiplier; for example, 80 gives 0.8.
@@ -161,13 +164,13 @@ public class GMTurret : GameMode
     public override DReward GetReward()
     {
         DReward reward = new DReward();
-        // Missions with type None are not added, so mission indices can fall out of line with the
-        // three reward slots when an earlier slot is empty.
+        // Missions with type None are not added, so each mission index is mapped back to its
+        // reward slot.
         for (int i = 0; i < missions.Count; i++)
         {
             if (IsMissionFinished(i))
             {
-                reward += rewards[i];
+                reward += rewards[SlotOf(i)];
             }
         }
         // Returns null, not an empty reward, when no mission is finished.
@@ -180,7 +183,7 @@ public class GMTurret : GameMode
         {
             if (this.IsMissionFinished(i))
             {
-                points += prestigePoints[i];
+                points += prestigePoints[SlotOf(i)];
             }
         }
         return points;
@@ -196,6 +199,10 @@ public class GMTurret : GameMode
             }
         }
         return skullsCount;
+    }
+    public int SlotOf(int missionIndex)
+    {
+        return missionIndex < missionSlots.Count ? missionSlots[missionIndex] : missionIndex;
     }
     public List<DReward> GetRewards()
     {

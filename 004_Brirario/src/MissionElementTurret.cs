@@ -13,7 +13,7 @@ public class MissionElementTurret : MonoBehaviour
 	public void Refresh(GMTurret gm, int idx)
 	{
 		if (gm == null || idx >= gm.GetRewards().Count) return;
-		DReward reward = gm.GetRewards()[idx];
+		DReward reward = gm.GetRewards()[gm.SlotOf(idx)];
 		GUI_2D.Instance.SetRewardGUI(reward.GetFirstItem().Key, reward.GetFirstItem().Value, zzReward, lblReward);
 	}
 
