@@ -77,7 +77,8 @@ public class RankingSlot
         // rewards
         if ((goTest = go.transform.Find("goCoin")) != null)
         {
-            // With no rewards the coin object keeps its prior active state.
+            // With no rewards the coin object is hidden.
+            goTest.gameObject.SetActive(false);
             if (data.rewards != null && data.rewards.Items != null)
             {       
                 // Every reward entry writes to the same icon and label, so with several entries
