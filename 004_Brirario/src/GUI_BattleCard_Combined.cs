@@ -252,7 +252,7 @@ public class GUI_BattleCard_Combined : MonoBehaviour
             }
             else
             {
-                vehicleSocketSlots[i].gameObject.SetActive(i < vehicle.Data.socketSlotCount);
+                vehicleSocketSlots[i].gameObject.SetActive(vehicle != null && vehicle.Data != null && i < vehicle.Data.socketSlotCount);
                 vehicleSocketSlots[i].SetEmptySocket(true, false);
                 if (vehicle_item_abilities.Length > i) vehicle_item_abilities[i].SetText("-", eFont.Font1);
             }
@@ -264,7 +264,7 @@ public class GUI_BattleCard_Combined : MonoBehaviour
         }
 
         // Adjust Position, to center the row
-        int slotCount = vehicle.Data.socketSlotCount;
+        int slotCount = vehicle != null && vehicle.Data != null ? vehicle.Data.socketSlotCount : 0;
         if (slotCount > 0)
         {
             // Each slot gets a 55-unit cell, so widthPerSlot is always 55 here. For 3 slots the
@@ -292,7 +292,7 @@ public class GUI_BattleCard_Combined : MonoBehaviour
             }
             else
             {
-                weaponSocketSlots[i].gameObject.SetActive(i < weapon.Data.socketSlotCount);
+                weaponSocketSlots[i].gameObject.SetActive(weapon != null && weapon.Data != null && i < weapon.Data.socketSlotCount);
                 weaponSocketSlots[i].SetEmptySocket(true, false);
                 if (weapon_item_abilities.Length > i) weapon_item_abilities[i].SetText("-", eFont.Font1);
             }
@@ -303,7 +303,7 @@ public class GUI_BattleCard_Combined : MonoBehaviour
         }
 
         // Adjust Position, to center the row
-        slotCount = weapon.Data.socketSlotCount;
+        slotCount = weapon != null && weapon.Data != null ? weapon.Data.socketSlotCount : 0;
         if (slotCount > 0)
         {
             float totalWidth = slotCount * 55;
