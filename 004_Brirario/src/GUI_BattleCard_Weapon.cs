@@ -178,22 +178,22 @@ public class GUI_BattleCard_Weapon : MonoBehaviour
 				goIsRecommended.SetActive(fuelRequirement.param <= damage && armorRequirement.param <= reload && hasWeapon);
 				goIsNotRecommended.SetActive(!goIsRecommended.activeSelf && hasWeapon);
 				if (fuelRequirement.param > damage) {
-					lblReload.SetText(damage.FormatCash().Colorize(5), eFont.Font1, true);
+					lblDamage.SetText(damage.FormatCash().Colorize(5), eFont.Font1, true);
 				}
 				if (armorRequirement.param > reload) {
-					lblAttack.SetText(reload.FormatCash().Colorize(5), eFont.Font1, true);
+					lblReload.SetText(reload.FormatCash().Colorize(5), eFont.Font1, true);
 				}
 			} else if (fuelRequirement != null) {
 				goIsRecommended.SetActive(fuelRequirement.param <= damage && hasWeapon);
 				goIsNotRecommended.SetActive(!goIsRecommended.activeSelf && hasWeapon);
 				if (fuelRequirement.param > damage) {
-					lblReload.SetText(damage.FormatCash().Colorize(5), eFont.Font1, true);
+					lblDamage.SetText(damage.FormatCash().Colorize(5), eFont.Font1, true);
 				}
 			} else if (armorRequirement != null) {
 				goIsRecommended.SetActive(armorRequirement.param <= reload && hasWeapon);
 				goIsNotRecommended.SetActive(!goIsRecommended.activeSelf && hasWeapon);
 				if (armorRequirement.param > reload) {
-					lblAttack.SetText(reload.FormatCash().Colorize(5), eFont.Font1, true);
+					lblReload.SetText(reload.FormatCash().Colorize(5), eFont.Font1, true);
 				}
 			}
 		}
