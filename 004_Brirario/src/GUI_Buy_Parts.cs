@@ -136,7 +136,7 @@ public class GUI_Buy_Parts : GUI_Base
 		
 			bool hasCarChange = false;
 			
-			if( CGame.Instance.GetVehicle().vehicleID != vehicleId ) {
+			if( CGame.Instance.GetVehicle() == null || CGame.Instance.GetVehicle().vehicleID != vehicleId ) {
 				hasCarChange = true;
 			}
 			
