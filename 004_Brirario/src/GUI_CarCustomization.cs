@@ -883,7 +883,7 @@ public class GUI_CarCustomization : MonoBehaviour
 		
 		AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level1, 1);
 		AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
-		AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
+		AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level3, 1);
 	}
 
 	private void OnSpeedUpFailed(string message)
@@ -912,7 +912,7 @@ public class GUI_CarCustomization : MonoBehaviour
 			
 			AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level1, 1);
 			AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
-			AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
+			AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level3, 1);
 		}
 		else
 		{

@@ -209,7 +209,7 @@ public class GUI_TimerInProgress : GUI_Base
                 PluginManager.analytics.TrackEvent(eEvent.SpendGold, parameters);
                 AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level1, 1);
                 AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
-                AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
+                AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level3, 1);
                 AdminTool.Instance.AddTransactionToBulk(eItemID.gold, gold, "Speed up timer: " + timerSaveData.type.ToString());
             }
             else
@@ -250,7 +250,7 @@ public class GUI_TimerInProgress : GUI_Base
             PluginManager.analytics.TrackEvent(eEvent.RewardedVideo, parameters);
             AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level1, 1);
             AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
-            AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level2, 1);
+            AchievementSystem.IncreaseValue(eAchievement.UseTimerCards_Level3, 1);
         }
         else
         {
