@@ -215,6 +215,10 @@ public class GUI_CarSelect_Slot: MonoBehaviour
 			{
 				User.Me.TempAttackingVehicleID = vehicleData.vehicleID;
 			}
+			else if(selectCentralDefender)
+			{
+				User.Me.TempCentralDefensiveVehicleID = vehicleData.vehicleID;
+			}
 			else
 			{
 				yield return User.Me.SetSelectedVehicle(vehicleData.vehicleID);
