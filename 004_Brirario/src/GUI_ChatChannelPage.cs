@@ -170,6 +170,8 @@ public class GUI_ChatChannelPage : GUI_TabPage
             for (int i = 0; i < messages.Count; i++)
                 Destroy(messages[i].gameObject);
             messages.Clear();
+            lastShownChatMessageId = -1;
+            posY = 243;
         }
         ShowMessages();
     }
