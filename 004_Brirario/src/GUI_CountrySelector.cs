@@ -72,9 +72,8 @@ public class GUI_CountrySelector : MonoBehaviour
 
 				country = go_Spawned.GetComponent<GUI_Country>();
 
-				// The callback is bound at creation time, so only the first Init's callback
-				// reaches the rows.
-				country.Init(regions[i].id, regions[i].flag, regions[i].name, OnRegionSelected);
+				// The rows call through the field, so the latest Init's callback reaches them.
+				country.Init(regions[i].id, regions[i].flag, regions[i].name, id => this.OnRegionSelected(id));
 			}
 
 			// The scroll limit is the list height minus the view, e.g. 30 rows × 35 = 1050, minus
