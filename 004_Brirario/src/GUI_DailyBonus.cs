@@ -38,7 +38,7 @@ public class GUI_DailyBonus : GUI_Base
         isClaimed = DailyBonus.isActualBonusClaimed;
         // A null bonus means no more rewards, which shows the no-more text and makes close a plain
         // close.
-        actualDailyBonus = DailyBonus.GetDailyBonus(actualDay + 1);
+        actualDailyBonus = DailyBonus.GetDailyBonus(actualDay);
         if (!isClaimed && actualDailyBonus != null)
             OnCloseAction = OnClaimed;
         else
