@@ -175,6 +175,11 @@ public class GUI_Garage : GUI_TabPage
 			{
 				GUI_2D.Instance.StartCoroutine(OnViewCar(true));
 			}
+			else if (GUI_2D.Instance.tappedObject == btn_view_car_back)
+			{
+				SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_Close_01);
+				GUI_2D.Instance.StartCoroutine(OnViewCar(false));
+			}
 			else if (GUI_2D.Instance.tappedObject == btn_screenshot)
 			{
 				// The screenshot button hides itself; resume or focus brings it back.
