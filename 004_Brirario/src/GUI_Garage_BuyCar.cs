@@ -135,6 +135,7 @@ public class GUI_Garage_BuyCar : GUI_Garage_MenuBase
 			yield break;
 		}
 
+		buyEnabled = false;
 		yield return GUI_2D.Instance.CloseIE<GUI_MenuHighlight>();
 		// 2- price
 		DVehicle vehicle = User.Me.Vehicle;
@@ -154,6 +155,7 @@ public class GUI_Garage_BuyCar : GUI_Garage_MenuBase
 		}
 		else // set last popup name
 		{
+			buyEnabled = true;
 			SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
 			yield return GUI_2D.Instance.ShowWarining(price);
 		}
@@ -208,6 +210,7 @@ public class GUI_Garage_BuyCar : GUI_Garage_MenuBase
 			yield break;
 		}
 
+		buyEnabled = false;
 		yield return GUI_2D.Instance.CloseIE<GUI_MenuHighlight>();
 		// 2- price
 		DVehicle vehicle = User.Me.Vehicle;
@@ -227,6 +230,7 @@ public class GUI_Garage_BuyCar : GUI_Garage_MenuBase
 		}
 		else // set last popup name
 		{
+			buyEnabled = true;
 			SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
 			yield return GUI_2D.Instance.ShowWarining(price);
 		}
