@@ -33,6 +33,7 @@ public class GUI_GuildWarEvent_Ranking : GUI_TabPage
         // values[0] must be the event ID; an optional values[1] is a leaderboard that is already
         // loaded, which skips the request.
         eventID = (int)values[0];
+        leaderboard = null;
         if (values.Length > 1)
         {
             leaderboard = (GuildWarEvent_Leaderboard)values[1];
@@ -156,8 +157,15 @@ public class GUI_GuildWarEvent_Ranking : GUI_TabPage
 
         float posBase = -236f;
         float height = -50f;
-        // The list is rebuilt on every arrival, and rows from an earlier arrival are not destroyed
+        // The list is rebuilt on every arrival, and rows from an earlier arrival are destroyed
         // here.
+        if (otherGuilds != null)
+        {
+            foreach (var row in otherGuilds)
+            {
+                Destroy(row.gameObject);
+            }
+        }
         otherGuilds = new List<GUI_GuildWarEvent_Ranking_RowItem>();
         // Guilds from index 3 on go to the scroll list because the first three are shown in
         // topGuilds.
