@@ -110,7 +110,7 @@ public class GUI_GuildWar_AttackPopup : GUI_Base
         // an old one.
         if (playerInfo != null && player1_battleCard != null)
         {
-            HPAndAPData hpAndApData1 = UserInfo.GetBattlePoints(playerInfo.BuildingID, playerInfo, player2Info, player2Info.Incognito)[0];
+            HPAndAPData hpAndApData1 = UserInfo.GetBattlePoints(playerInfo.BuildingID, playerInfo, player2Info, player2Info != null && player2Info.Incognito)[0];
 
             player1_battleCard.HpAndApData = hpAndApData1;
             player1_battleCard.SetHp(hpAndApData1.HP);
@@ -129,7 +129,7 @@ public class GUI_GuildWar_AttackPopup : GUI_Base
         yield return base.Show();
 
         player1_battleCard.RenderVehicle();
-        player2_battleCard.RenderVehicle();
+        if (player2Info != null) player2_battleCard.RenderVehicle();
 
 
         // Each handler is removed before it is added. Showing the popup again then never leaves a
@@ -380,11 +380,11 @@ public class GUI_GuildWar_AttackPopup : GUI_Base
     private void RefreshEstimate()
     {
         // Incognito opponents never show the winning-chance block or the estimates.
-        go_estiamte_winning_change.SetActive(!player2Info.Incognito);
+        go_estiamte_winning_change.SetActive(player2Info != null && !player2Info.Incognito);
 
         // Question marks are shown until an estimate has been bought for the current cards, and
         // always for an incognito opponent.
-        if(!isEstimateOk || player2Info.Incognito)
+        if(!isEstimateOk || player2Info == null || player2Info.Incognito)
         {
             lbl_estimate_building_damage.SetText("? - ?");
             lbl_estimate_warpoints.SetText("? - ?");
