@@ -80,6 +80,7 @@ public class GUI_GuildWar_BattleScreen : MonoBehaviour
 	private Guild guild_B;
 
 	private bool inputEnabled;
+	private bool fightStarting;
 
 	private GuildWar_PlayerInfo.StartParams params_A;
 	private GuildWar_PlayerInfo.StartParams params_B;
@@ -255,8 +256,9 @@ public class GUI_GuildWar_BattleScreen : MonoBehaviour
 
 		// The check keeps a repeated tap from replaying the hide and state change once the
 		// cinematic is already running.
-		if (GameLogic.Instance.State != GameLogic.eState.guildcinematic)
+		if (!fightStarting && GameLogic.Instance.State != GameLogic.eState.guildcinematic)
 		{
+			fightStarting = true;
 			SoundManager.Instance.Play2D (SoundManager.eSoundClip2D.GUI_Button_01);
 
 			battleCard_A.SetInfoEnabled (false);
@@ -271,6 +273,7 @@ public class GUI_GuildWar_BattleScreen : MonoBehaviour
 			
 			go_guildInfo.SetActive (false);
 			GameLogic.Instance.ChangeState (GameLogic.eState.guildcinematic);
+			fightStarting = false;
 
 			btn_speedUp.gameObject.SetActive (true);
 		}
