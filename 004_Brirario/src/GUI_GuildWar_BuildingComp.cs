@@ -122,11 +122,11 @@ public class GUI_GuildWar_BuildingComp : MonoBehaviour
             // Revive is turned off and then on so it restarts if it was already active.
             if (progress <= 0)
             {
+                RefresBuildingInfo(buildingInfo);
                 go_timer.SetActive(false);
                 go_animWait.SetActive(false);
                 go_animRevive.SetActive(false);
                 go_animRevive.SetActive(true);
-                RefresBuildingInfo(buildingInfo);
             }
         }
 
@@ -199,6 +199,12 @@ public class GUI_GuildWar_BuildingComp : MonoBehaviour
         return false;
     }
     
+    private void OnDisable()
+    {
+        // Unity stops this object's coroutines on disable, so the handle is cleared with them.
+        cr_damage = null;
+    }
+
     private void OnDestroy()
     {
         GuildWarManager.Instance.OnBuildingInfoArrived -= OnBuildingInfoArrived;
@@ -494,6 +500,11 @@ public class GUI_GuildWar_BuildingComp : MonoBehaviour
         MeshRenderer mr = zz_building.GetComponent<MeshRenderer>();
         if (mr == null)
         {
+            pb_hitpoints.SetProgress(_HP);
+            pb_damageBar.SetProgress(_HP);
+            // Waits a frame so the handle stored by the caller is the one cleared here.
+            yield return null;
+            cr_damage = null;
             yield break;
         }
 
