@@ -80,10 +80,10 @@ public class GUI_GuildWar_Building_VFX : MonoBehaviour
 
 
     /// <summary>
-    /// This flag is static and shared by every instance, so only the first instance that calls Init
-    /// fills its lists; the lists on any other instance stay null.
+    /// This flag belongs to each instance, so every instance fills its own lists the first time
+    /// it calls Init.
     /// </summary>
-    static bool inited = false;
+    private bool inited = false;
 
     private void Init()
     {
