@@ -196,6 +196,8 @@ public class GUI_GuildWar_Finished : GUI_Base
             // reader.
             User.Me.guildData.members.Sort((UserInfo m1, UserInfo m2) =>
                 {
+                    if (m1 == null || m2 == null)
+                        return (m1 == null ? 1 : 0) - (m2 == null ? 1 : 0);
                     tmp = m2.Inventory.Get(eItemID.prestigePoint).CompareTo(m1.Inventory.Get(eItemID.prestigePoint));
                     return (tmp == 0) ? m1.GuildRank.CompareTo(m2.GuildRank) : tmp;
                 });
