@@ -109,7 +109,7 @@ public class GUI_GuildWar_Map : GUI_Base
         // guild mode and this event's vehicle and weapon restrictions.
         GuildManager.gameMode = new GMGuild(eTier.gm_guild); // Forcing the next gamemode to be GMGuild.
 
-        if (GuildWarEventManager.Instance.actualGuildWarEvent.Data != null)
+        if ((GuildWarEventManager.Instance.actualGuildWarEvent != null) && (GuildWarEventManager.Instance.actualGuildWarEvent.Data != null))
         {
             GuildManager.gameMode.SetAvailableCarTier(GuildWarEventManager.Instance.actualGuildWarEvent.Data.VehicleRestriction);
             GuildManager.gameMode.SetAvailableWeaponCollection(GuildWarEventManager.Instance.actualGuildWarEvent.Data.WeaponRestriction);
@@ -534,7 +534,7 @@ public class GUI_GuildWar_Map : GUI_Base
                                         // slot holding an item of equal value is chosen.
                                         if (itemData != null && data.Value == itemData.Value)
                                         {
-                                            return itemSlots[g * 3 + i].transform;
+                                            return itemSlots[g * 3 + Mathf.Min(i, 2)].transform;
                                         }
                                     }
                                 }
@@ -612,7 +612,7 @@ public class GUI_GuildWar_Map : GUI_Base
                     {
                         value1 += (float)buildingInfos[i].HitPoints / (float)buildingInfos[i].MaxHitPoints;
                     }
-                    else if (buildingInfos[i].GuildID == guildInfos[1].GuildID)
+                    else if ((guildInfos.Count > 1) && (buildingInfos[i].GuildID == guildInfos[1].GuildID))
                     {
                         value2 += (float)buildingInfos[i].HitPoints / (float)buildingInfos[i].MaxHitPoints;
                     }
