@@ -152,6 +152,8 @@ public class GUI_GuildWar_WarPage : GUI_TabPage
             // ranks 2 and 1 gives rank 1 first.
             User.Me.guildData.members.Sort((m1, m2) =>
             {
+                if (m1 == null || m2 == null)
+                    return m1 == null ? (m2 == null ? 0 : 1) : -1;
                 cmp = m2.Inventory.Get(eItemID.prestigePoint).CompareTo(m1.Inventory.Get(eItemID.prestigePoint));
                 return cmp == 0 ? m1.GuildRank.CompareTo(m2.GuildRank) : cmp;
             }
