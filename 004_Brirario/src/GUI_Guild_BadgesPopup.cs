@@ -172,9 +172,9 @@ public class GUI_Guild_BadgesPopup : GUI_Base
 
         pGuildBadgesSlot.gameObject.SetActive(false);
 
-        // Scroll range covers the rows past the visible area; 35 badges give 3 full rows, 300 -
-        // 560 is negative, so the minimum wins.
-        scrollList.maxContainerPos = Mathf.Max(scrollList.minContainerPos, (float)(itemIni / 10) * ROW_HEIGHT - 560);
+        // Scroll range covers the rows past the visible area; 35 badges give 4 rows (the last
+        // partial), 400 - 560 is negative, so the minimum wins.
+        scrollList.maxContainerPos = Mathf.Max(scrollList.minContainerPos, (float)((itemIni + 9) / 10) * ROW_HEIGHT - 560);
 		scrollList.SetScrollPositionY(0);
     }
 
