@@ -69,9 +69,6 @@ public class GUI_Guild_CreatePage : GUI_TabPage
         lbl_guildNameLength.SetText(string.Format("({0}-{1} characters)", 3, 16));
         lbl_guildTagLength.SetText(string.Format("({0} characters)", 3));
         lbl_guildNoticeLength.SetText(string.Format("({0}-{1} characters)", 0, 300));
-        // Overwrites the label set a few lines above with "0" even when _minPrestige holds a
-        // larger value from an earlier visit.
-        lbl_minPrestige.SetText("0");
 
         countrySelector.Init(OnRegionSelected, 768);
         RefreshRegion();
