@@ -62,6 +62,7 @@ public class GUI_Guild_InfoPopup : GUI_Base
 
 	private Vector3 v_original_badges_pos;
 	private Vector3 v_original_members_pos;
+	private bool    b_original_pos_saved;
 
 	#endregion VARS
 
@@ -85,10 +86,14 @@ public class GUI_Guild_InfoPopup : GUI_Base
         btn_join.gameObject.SetActive(false);
         btn_revoke.gameObject.SetActive(false);
 
-		// Originals are captured each Show so RefreshContent can undo the earlier shift of the
+		// Originals are captured on the first Show so RefreshContent can undo the earlier shift of the
 		// member table.
-		v_original_badges_pos  = go_badges.transform.localPosition;
-		v_original_members_pos = tr_members.localPosition;
+		if (!b_original_pos_saved)
+		{
+			v_original_badges_pos  = go_badges.transform.localPosition;
+			v_original_members_pos = tr_members.localPosition;
+			b_original_pos_saved   = true;
+		}
 
 		if (values.Length > 0)
 		{
