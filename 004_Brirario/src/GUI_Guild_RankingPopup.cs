@@ -24,6 +24,7 @@ public class GUI_Guild_RankingPopup : GUI_Base
     private bool hasMore;
     private bool _myGuild;
     private bool isSearchStarted;
+    private bool _staleReply;
     private List<GUI_GuildInfoRow> guildInfos = new List<GUI_GuildInfoRow>();
     private int count;
     /// <summary>
@@ -77,7 +78,7 @@ public class GUI_Guild_RankingPopup : GUI_Base
                     _count = ROW_COUNT;
                     Clear();
                     hasMore = false;
-                    isSearchStarted = false;
+                    _staleReply = isSearchStarted;
                     Search();
                 }
             }
@@ -94,7 +95,7 @@ public class GUI_Guild_RankingPopup : GUI_Base
                     _count = 9;
                     Clear();
                     hasMore = false;
-                    isSearchStarted = false;
+                    _staleReply = isSearchStarted;
                     Search();
                 }
             }
@@ -143,6 +144,13 @@ public class GUI_Guild_RankingPopup : GUI_Base
 
     private void OnSearchGuildFinished()
     {
+        if (_staleReply)
+        {
+            _staleReply = false;
+            isSearchStarted = false;
+            Search();
+            return;
+        }
         if (GuildManager.searchGuilds != null)
         {
             for (int i = 0; i < GuildManager.searchGuilds.Count; i++)
