@@ -179,6 +179,7 @@ public class GUI_Guild_SearchPage : GUI_TabPage
     private void OnDisable()
     {
         GuildManager.SearchGuildFinishedCallback -= OnSearchGuildFinished;
+        isSearchStarted = false;
     }
 
     private void OnSearchGuildFinished()
