@@ -268,6 +268,8 @@ public class GUI_HUD : MonoBehaviour
 
     private bool _isHidedControlComponents;
 
+    private bool _isAvatarPositionSet;
+
     private bool needWeaponTutorial;
 
     private bool needBeastModeTutorial;
@@ -1274,12 +1276,13 @@ public class GUI_HUD : MonoBehaviour
 
     /// <summary>
     /// In modes other than level and turret, the avatar and pause button are moved up 100 units.
-    /// Resume calls this again, so it shifts again each time.
+    /// Resume calls this again, but the shift is applied only once.
     /// </summary>
     private void SetAvatarPosition()
     {
-        if (GameLogic.Instance.gameMode.LevelMode != eLevelMode.level && GameLogic.Instance.gameMode.LevelMode != eLevelMode.turret)
+        if (!this._isAvatarPositionSet && GameLogic.Instance.gameMode.LevelMode != eLevelMode.level && GameLogic.Instance.gameMode.LevelMode != eLevelMode.turret)
         {
+            this._isAvatarPositionSet = true;
             Vector3 position = this.go_avatar.transform.position;
             position.y += 100f;
             this.go_avatar.transform.position = position;
