@@ -693,9 +693,9 @@ public class GUI_MainMenu : GUI_Base {
                 for (int i = 0; i < specialofferPics.Count; i++) {
                     specialofferPics[i].gameObject.SetActive(false);
                 }
-                // The special-offer vehicle image also goes to OnHotSaleCarArrived, which draws it
-                // on msh_hotSaleCar.
-                GUI_2D.Instance.StartCoroutine(VehicleImageLoader.Load(itemCar.SpecialID, specialBundle.GetParts(itemCar.SpecialID), 400, VehicleImageLoader.eVehicleSource.Bundle, OnHotSaleCarArrived, VehicleImageLoader.eCacheMode.OnlyDisk));
+                // The special-offer vehicle image goes to OnSpecialCarArrived, which draws it
+                // on mshSpecialCar.
+                GUI_2D.Instance.StartCoroutine(VehicleImageLoader.Load(itemCar.SpecialID, specialBundle.GetParts(itemCar.SpecialID), 400, VehicleImageLoader.eVehicleSource.Bundle, OnSpecialCarArrived, VehicleImageLoader.eCacheMode.OnlyDisk));
             } else {
                 goSpecialCar.SetActive(false);
                 for (int i = 0; i < specialofferPics.Count; i++) {
@@ -704,6 +704,11 @@ public class GUI_MainMenu : GUI_Base {
                 }
             }
         }
+    }
+
+    private void OnSpecialCarArrived(Sprite sp) {
+        mshSpecialCar.material.shader = Shader.Find("DorleVio/GUI/cgTransparentAlphablended");
+        mshSpecialCar.material.mainTexture = sp.GetTextureRGB();
     }
 
     void OnApplicationPause(bool pauseStatus) {
@@ -1094,7 +1099,7 @@ public class GUI_MainMenu : GUI_Base {
         string savedData = PlayerPrefs.GetString("zz_juf", string.Empty);
         if (savedData != string.Empty) {
             Hashtable jsonHolder = (Hashtable)MiniJSON.JsonDecode(savedData);
-            if (jsonHolder != null) {
+            if (jsonHolder != null && jsonHolder.ContainsKey("item")) {
                 Hashtable jsonItem = jsonHolder["item"] as Hashtable;
 
                 // Only one item is saved and loaded. A key the saved data lacks makes the indexing
