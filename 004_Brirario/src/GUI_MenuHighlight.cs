@@ -74,10 +74,10 @@ public class GUI_MenuHighlight : GUI_Base
 		
 		if (values.Length > 4)
 		{
-			bool.TryParse(values[4].ToString(), out absoluteGoPos);
+			bool parsedGoPos = bool.TryParse(values[4].ToString(), out absoluteGoPos);
 			// A string that is not "true" or "false" fails to parse, so values[4] is then read as
 			// the arrow offset.
-			if (!absoluteGoPos) relativeArrowPosition = (Vector3)values[4];
+			if (!parsedGoPos) relativeArrowPosition = (Vector3)values[4];
 		}
 
 		Color c = rend_background.material.color;
