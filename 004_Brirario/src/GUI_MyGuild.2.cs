@@ -184,14 +184,19 @@ public class GUI_MyGuild_InfoPage : GUI_TabPage
     private Vector3 v_original_members_pos;
     private Vector3 v_original_badges_pos;
     private Vector3 v_original_event_pos;
+    private bool b_original_pos_stored;
     #endregion
 
     public override IEnumerator Show(params object[] values)
     {
-        v_original_event_pos = go_guildevents.transform.localPosition;
-        v_original_buttons_pos = go_buttons.transform.localPosition;
-        v_original_members_pos = go_members.transform.localPosition;
-        v_original_badges_pos = go_badges.transform.localPosition;
+        if (!b_original_pos_stored)
+        {
+            v_original_event_pos = go_guildevents.transform.localPosition;
+            v_original_buttons_pos = go_buttons.transform.localPosition;
+            v_original_members_pos = go_members.transform.localPosition;
+            v_original_badges_pos = go_badges.transform.localPosition;
+            b_original_pos_stored = true;
+        }
 
         GuildManager.GetUsersGuild(true, true, true, true, false, GuildInfoArrived);
         GuildWarEventManager.Instance.GuildWarEvent_GetActualEventInfo();
