@@ -289,9 +289,8 @@ public class GUI_MyGuild_ChangeLogoPopup : GUI_Base
 	void OnBorderTapped(int idx, Vector3 pos)
 	{
 		selectedBorder = (byte)idx;
-		// Places the highlight by list position, using the chosen value as the index into
-		// flagProps.
-		tr_selection.transform.position = flagProps[selectedBorder].transform.position + Z_STEP;
+		// Places the highlight on the tapped card's position.
+		tr_selection.transform.position = pos + Z_STEP;
 
 		UpdateFlag();
 	}
