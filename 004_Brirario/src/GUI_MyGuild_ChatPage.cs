@@ -203,6 +203,8 @@ public class GUI_MyGuild_ChatPage : GUI_TabPage {
             }
             messages.Clear();
         }
+        lastShownMessageId = -1;
+        posY = 230.0f;
         if (HasNewTokenRequestMessage())
             CheckTokenRquests();
         else
