@@ -106,6 +106,12 @@ public class GUI_OutOfBattleEnergy_Popup : GUI_Base
 
 	private void InitItems()
 	{
+		for (int j = 0; j < guiItems.Count; j++)
+		{
+			Destroy(guiItems[j].gameObject);
+		}
+		guiItems.Clear();
+		SelectedItem = null;
 		List<UserGuildWarEnergyItemDatas> datas = ItemDatas.GetDatas<UserGuildWarEnergyItemDatas>();
 		if (datas != null)
 		{
