@@ -101,8 +101,8 @@ public class GUI_PVP_ArenaInfo_Race : MonoBehaviour
             goPlaceUp.SetActive(gameMode.tournamentData.UserCurrentPosition < gameMode.tournamentData.LastPosition && gameMode.tournamentData.LastPosition > 0);
 			
 			// Both differences are computed. Only the label whose arrow is active is visible.
-			int up = gameMode.tournamentData.UserCurrentPosition - gameMode.tournamentData.LastPosition;
-			int down = gameMode.tournamentData.LastPosition - gameMode.tournamentData.UserCurrentPosition;
+			int up = gameMode.tournamentData.LastPosition - gameMode.tournamentData.UserCurrentPosition;
+			int down = gameMode.tournamentData.UserCurrentPosition - gameMode.tournamentData.LastPosition;
 
             lblPlaceUp.SetText((up > 0 ? "+" : string.Empty) + Util.FormatCash(up, false));
             lblPlaceDown.SetText((down > 0 ? "+" : string.Empty) + Util.FormatCash(down, false));
