@@ -133,8 +133,8 @@ public class GUI_PVP_ArenaInfo_RacePage : GUI_TabPage {
             // Going from place 8 to 5 gives digit -3 and diffDown 3.
             int digit = this.gameMode.tournamentData.UserCurrentPosition - this.gameMode.tournamentData.LastPosition;
             int diffDown = this.gameMode.tournamentData.LastPosition - this.gameMode.tournamentData.UserCurrentPosition;
-            TextExtensions.SetText(this.lblPlaceUp, ((digit <= 0) ? string.Empty : "+") + Util.FormatCash(digit, false), eFont.Font1, true, true);
-            TextExtensions.SetText(this.lblPlaceDown, ((diffDown <= 0) ? string.Empty : "+") + Util.FormatCash(diffDown, false), eFont.Font1, true, true);
+            TextExtensions.SetText(this.lblPlaceUp, ((diffDown <= 0) ? string.Empty : "+") + Util.FormatCash(diffDown, false), eFont.Font1, true, true);
+            TextExtensions.SetText(this.lblPlaceDown, ((digit <= 0) ? string.Empty : "+") + Util.FormatCash(digit, false), eFont.Font1, true, true);
         }
     }
 
