@@ -67,10 +67,12 @@ public class GUI_PVP_ArenaInfo_TopPlayersPage : GUI_TabPage {
         // create the objects
         int playerCount = Mathf.Max(10, gameMode.tournamentData.Rewards.Count);
         // The first four panels are placed in the scene; clones continue below the fourth one.
-        panels.Add(panel1);
-        panels.Add(panel2);
-        panels.Add(panel3);
-        panels.Add(panel);
+        if (panels.Count == 0) {
+            panels.Add(panel1);
+            panels.Add(panel2);
+            panels.Add(panel3);
+            panels.Add(panel);
+        }
         for (int i = panels.Count; i < playerCount; i++) {
             GUI_PVP_AreneInfo_TopPlayersPage_Panel obj = Instantiate<GUI_PVP_AreneInfo_TopPlayersPage_Panel>(panel, scrollList.container);
             Vector3 lp = panel.transform.localPosition;
@@ -141,7 +143,7 @@ public class GUI_PVP_ArenaInfo_TopPlayersPage : GUI_TabPage {
             if (gameMode.tournamentData.UserCurrentPosition > 0 && gameMode.tournamentData.UserCurrentPosition <= gameMode.tournamentData.Rewards.Count) {
                 float pos = (gameMode.tournamentData.UserCurrentPosition - 1.5f) * PANEL_HEIGHT - scrollList.GetComponent<BoxCollider2D>().size.y * 0.5f;
                 pos = Mathf.Clamp(pos, scrollList.minContainerPos, scrollList.maxContainerPos);
-                scrollList.SetScrollPositionY(0f);
+                scrollList.SetScrollPositionY(pos);
             }
         }
     }
