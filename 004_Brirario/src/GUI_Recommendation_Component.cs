@@ -71,9 +71,9 @@ public class GUI_Recommendation_Component : MonoBehaviour
     IEnumerator OnSelect()
     {
         SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
-        // Weapon is checked first here, while Init prefers the vehicle. If both are set, the label
-        // and the tap can refer to different items.
-        if (weaponData != null)
+        // Weapon is handled only when no vehicle is set, matching the vehicle priority in Init, so
+        // the label and the tap refer to the same item.
+        if (weaponData != null && vehicleData == null)
         {
             GUI_Weapons.isFirstVisit = false;
             User.Me.SelectedWeapon = weaponData.partID;
