@@ -388,6 +388,7 @@ public class GUI_Results : GUI_Base
                 {
                     GUI_2D.Instance.StartCoroutine(OnRestart());
                 }
+                inputEnabled = false;
 
             }
             if (GUI_2D.Instance.tappedObject == btnLoginToGC)

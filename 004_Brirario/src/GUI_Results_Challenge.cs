@@ -194,6 +194,7 @@ public class GUI_Results_Challenge : GUI_Base {
 
 	public IEnumerator OnRestart() {
 		if(inputEnabled) {
+			inputEnabled = false;
 			SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
 			GUI_2D.Instance.guiNotification.CloseNotification();
 			yield return GUI_CrossFader.Show();

@@ -304,6 +304,7 @@ public class GUI_Results_Endurance : GUI_Base {
             if (isRefreshing) {
                 yield break;
             }
+            inputEnabled = false;
 
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
             GUI_2D.Instance.guiNotification.CloseNotification();
