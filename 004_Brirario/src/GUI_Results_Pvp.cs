@@ -342,6 +342,7 @@ public class GUI_Results_Pvp : GUI_Base
     {
         if(inputEnabled)
         {
+            inputEnabled = false;
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
 
             // animate notification
