@@ -111,6 +111,7 @@ public class GUI_ServerConnection: GUI_Base
 	{
 		gameObject.SetActive (true);
 		instantShow = true;
+		isShown2 = true;
 
 		goLoading.SetActive (true);
 		goLoaded.SetActive (false);
