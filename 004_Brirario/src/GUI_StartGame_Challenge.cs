@@ -175,6 +175,7 @@ public class GUI_StartGame_Challenge : GUI_TabPage
 		// isStarted blocks a second start while the coroutine is still running across yields.
 		if (inputEnabled && !this.isStarted)
 		{
+			isStarted = true;
 			SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_TimerTicket_Use_01);
 
 			if (GUI_2D.Instance.NeedToCheckConnection())
@@ -227,6 +228,7 @@ public class GUI_StartGame_Challenge : GUI_TabPage
 				// Not enough energy opens the out-of-energy popup and leaves input enabled, so the
 				// player can try again.
 				yield return GUI_2D.Instance.ShowIE<GUI_OutOfEnergy_Popup>(_gm, User.Energy_Challenge);
+				isStarted = false;
 				yield break;
 			}
 

@@ -372,6 +372,7 @@ public class GUI_StartGame_Story : GUI_Base
 				yield return GUI_2D.Instance.ShowIE<GUI_InfoPopup>(RC4.Localize("WEAPONS_buy_ammo"), RC4.Localize("WEAPONS_buy_ammo_desc"));
 				yield break;
 			}
+			isStarted = true;
 
 			SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_TimerTicket_Use_01);
 
@@ -408,6 +409,7 @@ public class GUI_StartGame_Story : GUI_Base
 			{
 				// The popup receives the stage so it can show what the stage costs.
 				yield return GUI_2D.Instance.ShowIE<GUI_OutOfEnergy_Popup>(_gm, User.Energy_Story);
+				isStarted = false;
 				yield break;
 			}
 			MenuTutorial.Complete(MenuTutorial.eID.welcome, true);
