@@ -197,6 +197,7 @@ public class GUI_StartGame_Turret : GUI_TabPage
         // the match twice.
         if (!isStarted && inputEnabled)
         {
+            inputEnabled = false;
             SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_TimerTicket_Use_01);
 
             if (GUI_2D.Instance.NeedToCheckConnection())
@@ -242,6 +243,7 @@ public class GUI_StartGame_Turret : GUI_TabPage
             {
                 // Without enough energy the out-of-energy popup is shown and the match never
                 // starts.
+                inputEnabled = true;
                 yield return GUI_2D.Instance.ShowIE<GUI_OutOfEnergy_Popup>(_gm, User.Energy_Turret);
                 yield break;
             }
@@ -257,6 +259,7 @@ public class GUI_StartGame_Turret : GUI_TabPage
             {
                 QuestSystem.OnEvent(Mission.eType.Play, 1);
             }
+            isStarted = true;
             yield return GUI_2D.Instance.StartGame(_gm);
             isStarted = true;
         }
