@@ -129,6 +129,7 @@ public class GUI_Story_CarChaptersPage : GUI_TabPage
 			}
 			
 			var storyTier	= Instantiate( pStoryTier, scrollList.container );
+			storyTier.gameObject.SetActive(true);
 			// Every second card sits 4 units nearer in z; with CARD_DIST 260, card 0 is at x 130
 			// and card 2 at x 650.
 			storyTier.transform.localPosition = new Vector3( FIRST_CARD_POS + count*CARD_DIST, -80, -4*(count%2) );
