@@ -135,7 +135,7 @@ public class GUI_Story_Tier_Panel : MonoBehaviour
             msh_car.material.shader = Shader.Find("DorleVio/GUI/cgTransparentAlphablended");
             msh_car.material.mainTexture = sp.GetTextureRGB();
             // Locked series show the car in greyscale.
-            if (go_locked.activeSelf)
+            if (go_locked != null && go_locked.activeSelf)
             {
                 msh_car.material.shader = Shader.Find("GardeMex/Greyscale_AlphaBlended_NoSplit");
                 msh_car.material.SetFloat(ShProperties._Contrast, 0.7f);
