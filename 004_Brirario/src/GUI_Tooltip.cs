@@ -174,8 +174,8 @@ public class GUI_Tooltip : GUI_Base
         else
         {
             // This runs as a separate coroutine on GUI_2D, so the close outlives this Show
-            // coroutine. inputEnabled is false here, so OnOk's guard skips the close and only the
-            // coroutine ends.
+            // coroutine. inputEnabled is set first, so OnOk's guard lets the close run.
+            inputEnabled = true;
             GUI_2D.Instance.StartCoroutine(OnOk());
             yield break;
         }
@@ -200,6 +200,9 @@ public class GUI_Tooltip : GUI_Base
         battleCardHPTooltip.go.SetActive(false);
         battleCardAPTooltip.go.SetActive(false);
         UserActivityTooltip.go.SetActive(false);
+        warBadgeTooltip.go.SetActive(false);
+        carLevelTooltip.go.SetActive(false);
+        gunLevelTooltip.go.SetActive(false);
 
         // The odds button is hidden by default and turned back on only for mystery-box items.
         btn_chances.gameObject.SetActive(false);
