@@ -39,6 +39,7 @@ public class GUI_Turret : GUI_TabPage
 
         // The first just-unlocked item picks the target level; otherwise the turret tutorial step
         // points at the current level.
+        justUnlockedLevelID = 0;
         if(itemToScroll!=null)
         {
             justUnlockedLevelID = itemToScroll.SpecialID;
