@@ -45,6 +45,7 @@ public class GUI_TutorialIngame : GUI_Base
 
     IngameTutorial _ingameTutorial;   
     public float lastFixedDeltaTime;
+    Coroutine _scaleDownRoutine;
 
     public override IEnumerator Show(params object[] values)
     {
@@ -177,7 +178,7 @@ public class GUI_TutorialIngame : GUI_Base
         // that slows down never takes the instant-stop branch.
         if (_ingameTutorial.SlowDownTimeScale)
         {
-            StartCoroutine(ScaleDown());
+            _scaleDownRoutine = StartCoroutine(ScaleDown());
         }
         else if (_ingameTutorial.NeedToStopGame)
         {
@@ -360,6 +361,12 @@ public class GUI_TutorialIngame : GUI_Base
 
         // Slowed tutorials speed back up gradually; any other tutorial, stopped or not, jumps
         // straight to normal speed.
+        if (_scaleDownRoutine != null)
+        {
+            StopCoroutine(_scaleDownRoutine);
+            _scaleDownRoutine = null;
+        }
+
         if (_ingameTutorial != null && _ingameTutorial.SlowDownTimeScale)
         {
             yield return ScaleUp();
