@@ -100,9 +100,9 @@ public class GUI_TutorialStory : GUI_Base
 				skipActualStory = false;
 				lbl_text.transform.localScale = new Vector3(1, 1, 1);
                 lbl_text.SetText(_story.Description[i]);
-                // Shot length matches this line's total time: 1 s fade in (approx.), hold, fade
-                // out, 1 s pause. A 50-character line gives 1 + 2 + 1.25 + 1 = 5.25 s.
-                StartCinematic.Instance.InitMissionCamera(i, 1f + lbl_text.text.Length / 25f + 1.25f + 1f);
+                // Shot length matches this line's total time: 2 s fade in, hold, 2 s fade
+                // out, 1 s pause. A 50-character line gives 2 + 3 + 2 + 1 = 8 s.
+                StartCinematic.Instance.InitMissionCamera(i, 2f + (1f + lbl_text.text.Length / 25f) + 2f + 1f);
 				// FADE ON
 				float t = 0;
 				while(t < 1f && !skipActualStory) {
@@ -199,9 +199,10 @@ public class GUI_TutorialStory : GUI_Base
             if (needToContinue)
             {
                 isOnOk = true;
-				// Stops the story and the repeating camera coroutine on this object; HideGUI runs
+				// Stops the story and the repeating camera call on this object; HideGUI runs
 				// on GUI_2D so it is not cut off.
 				StopAllCoroutines();
+				CancelInvoke("StartNewCameraAnim");
 				GUI_2D.Instance.StartCoroutine(HideGUI());
 				ZZPostEffect.instance.Enable_RadialBlur = true;
             }
