@@ -310,6 +310,7 @@ public class GUI_UpgradePanel : GUI_Base {
    }
 
    private eOpenType openType;
+   private bool buying;
 
    public override IEnumerator Show(params object[] values) {
       gameObject.SetActive(true);
@@ -448,8 +449,11 @@ public class GUI_UpgradePanel : GUI_Base {
          token_value = required.Get(token_gold);
          spr_token_req.Set(CGame.Instance.storage.GetRewardIcon(token_type));
       } else {
-         // go_Token is only ever turned off in this method.
+         // go_Token is hidden when no token tier is required.
          go_Token.SetActive(false);
+      }
+      if (token_type != RewardType.none) {
+         go_Token.SetActive(true);
       }
       lbl_tokenHave_bronze.SetText(Util.FormatCash(User.Params[token_bronze]));
       lbl_tokenHave_silver.SetText(Util.FormatCash(User.Params[token_silver]));
@@ -523,7 +527,8 @@ public class GUI_UpgradePanel : GUI_Base {
    protected override void Update() {
       base.Update();
       // Each tap starts its coroutine without waiting and without turning input off. A second tap
-      // before the first close finishes can start the same action again.
+      // before the first close finishes can start the same action again, except buy, which OnBuy
+      // ignores while one is still running.
       if (GUI_2D.Instance.tappedObject != null) {
          if (GUI_2D.Instance.tappedObject == btn_close) {
             GUI_2D.Instance.StartCoroutine(OnClose());
@@ -572,6 +577,9 @@ public class GUI_UpgradePanel : GUI_Base {
    }
 
    public IEnumerator OnBuy() {
+      if (buying)
+         yield break;
+      buying = true;
       SoundManager.Instance.Play2D(SoundManager.eSoundClip2D.GUI_Button_01);
       yield return GUI_2D.Instance.StartCoroutine(GUI_2D.Instance.CloseIE<GUI_MenuHighlight>());
 
@@ -583,6 +591,7 @@ public class GUI_UpgradePanel : GUI_Base {
       } else if (openType == eOpenType.parts) {
          yield return GUI_2D.Instance.StartCoroutine(compPart.Buy());
       }
+      buying = false;
    }
    #endregion
 
