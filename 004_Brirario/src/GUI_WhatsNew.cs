@@ -132,11 +132,11 @@ public class GUI_WhatsNew : GUI_Base
 		rightPos = new Vector3(MAX_POSX * animX.Evaluate(1f), animY.Evaluate(1f), animZ.Evaluate(1f));
 		rightSize = new Vector3(animSize.Evaluate(1f), animSize.Evaluate(1f), 1);
 
-		// Destroying every entry also destroys the shared goEnd and the pooled card objects, not
-		// just the instantiated cards.
+		// Only the instantiated cards are destroyed; the shared goEnd and the pooled card objects
+		// are kept for reuse.
 		if(listElements.Count > 0) {
 			for(int i = 0; i < listElements.Count; i++) {
-				if(listElements[i] != null)
+				if(listElements[i] != null && listElements[i] != goEnd.transform && !goNewsObjects.Contains(listElements[i].gameObject))
 					Destroy(listElements[i].gameObject);
 			}
 			listElements.Clear();
@@ -299,6 +299,11 @@ public class GUI_WhatsNew : GUI_Base
 			listElements[0].localPosition = centerPos;
 			
 			currentIdx = 0;
+			containerPos = 0;
+			_lastIdx = -1;
+			_lastDotIdx = 0;
+			isSnapping = false;
+			scrMomentum = 0;
 			
 			// The extra -1 lets the final snap position be reached without being clamped away.
 			minContainerPos = -(listElements.Count - 1) * halfScreenWidth - 1f;
