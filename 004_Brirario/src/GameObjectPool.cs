@@ -64,6 +64,7 @@ public class GameObjectPool
             if (maxCount > count || forceCreate)
             {
                 CreateNewObject();
+                count++;
             }
         }
 
