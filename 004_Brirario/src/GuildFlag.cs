@@ -69,7 +69,7 @@ public class GuildFlag : MonoBehaviour
 			return null;
 		}
 		cam.gameObject.SetActive(true);
-		// A new render target is allocated on every capture and is not released here.
+		// A new render target is allocated on every capture and destroyed once the pixels are read.
 		RenderTexture rt = new RenderTexture(128, 256, 16, RenderTextureFormat.ARGB32);
 		cam.targetTexture = rt;
 		cam.Render();
@@ -87,6 +87,8 @@ public class GuildFlag : MonoBehaviour
 		// the screen again.
 		cam.targetTexture = null;
 		RenderTexture.active = null;
+		rt.Release();
+		Destroy(rt);
 		cam.gameObject.SetActive(false);
 		return newTex;
 
