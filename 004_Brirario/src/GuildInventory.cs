@@ -238,6 +238,11 @@ public class GuildInventory
 
                     if (localProcessType == 0) { localProcessType = 2; }
                 }
+                else
+                {
+                    Items.RemoveItem(item.Key, item.Value);
+                    if (localProcessType == 0) { localProcessType = 2; }
+                }
             }
             if (itemListStr != string.Empty)
             {
