@@ -1028,6 +1028,7 @@ public class GuildWarEventManager
                     {
                         OnDeclareWarFailed(Util.Int_TryParse(data["error"].ToString()));
                     }
+                    return;
                 }
 
                 if (data["actual"] != null)
@@ -1119,6 +1120,7 @@ public class GuildWarEventManager
                     {
                         OnCancelDeclareWarFailed(Util.Int_TryParse(data["error"].ToString()));
                     }
+                    return;
                 }
                 ok = true;
                 if (data["actual"] != null)
