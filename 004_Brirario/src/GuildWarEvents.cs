@@ -268,7 +268,7 @@ public class GuildWar_Notification
                         // new 0.2, so hpChange becomes 25. hp of 0 or less gives null.
                         if (notification.hp > 0 && notification.maxHp > 0)
                         {
-                            float oldHp = (float)(notification.hp - notification.hpChange) / (float)notification.maxHp;
+                            float oldHp = (float)(notification.hp + notification.hpChange) / (float)notification.maxHp;
                             float newHp = (float)notification.hp / (float)notification.maxHp;
                             if (newHp < 0.1f && oldHp >= 0.1f)
                                 notification.hpChange = 10;
