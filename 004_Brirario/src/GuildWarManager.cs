@@ -187,9 +187,10 @@ public class GuildWarManager
 		bool updated = false;
 		for (i = 0; i < actualGuildWar_playerInfos.Count; i++)
 		{
-			// Players are matched on ID alone. The loop does not break, so every entry with that
-			// ID is replaced by the same new object.
-			if (actualGuildWar_playerInfos[i].ID == pli.ID)
+			// Players are matched on ID and building ID, so a user's central and regular building
+			// entries stay separate. The loop does not break, so every matching entry is replaced
+			// by the same new object.
+			if (actualGuildWar_playerInfos[i].ID == pli.ID && actualGuildWar_playerInfos[i].BuildingID == pli.BuildingID)
 			{
 				actualGuildWar_playerInfos[i] = pli;
 				updated = true;
