@@ -196,7 +196,7 @@ public class GuildWar_PlayerInfo : UserInfo
                 // Each item needs four comma-separated fields: item ID, two values, then the
                 // amount passed to AddItem.
                 string[] item = i.Split(',');
-                if (item != null)
+                if (item != null && item.Length > 3)
                     Inventory.Items.AddItem(new DItem((eItemID)Util.Int_TryParse(item[0].ToString()),
                         Util.Int_TryParse(item[1].ToString()), Util.Int_TryParse(item[2].ToString())), Util.Int_TryParse(item[3].ToString()));
             }
