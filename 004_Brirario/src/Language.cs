@@ -42,9 +42,9 @@ public class Language
 		{
 			if (language != Localization.Instance.defaultLanguageId)
 			{
-				return Localization.Instance.defaultLanguage.GetWord(key);
+				return string.Empty + dict_fast[key].Replace("\\n", "\n");
 			}
-			// Only the default language reaches this line; the sheet's literal backslash-n pairs
+			// The sheet's literal backslash-n pairs
 			// become real line breaks here.
 			return string.Empty + dict_fast[key].Replace("\\n", "\n");
 		}
