@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Timed live-ops entries grouped by type; only rows flagged available and active at load time are
@@ -25,8 +26,8 @@ public class LiveOpsDatas
     public LiveOpsDatas() { }
 
     /// <summary>
-    /// Throws on a null string. A row with 2 to 8 fields throws IndexOutOfRange because nine fields
-    /// are read without a guard, and no catch surrounds the loop.
+    /// Throws on a null string. A row with fewer than nine fields is skipped, and no catch surrounds
+    /// the loop.
     /// </summary>
     public static bool LoadBalance(string balanceString, DateTime serverTimeNow)
     {
@@ -38,7 +39,7 @@ public class LiveOpsDatas
             foreach (string a in strArray)
             {
                 string[] strArray1 = a.Trim().Split('#');
-                if (strArray1 != null && strArray1.Length > 1)
+                if (strArray1 != null && strArray1.Length > 8)
                 {
                     int num = 0;
                     LiveOpsDatas data = new LiveOpsDatas();
@@ -51,13 +52,13 @@ public class LiveOpsDatas
 
                     string dateTime = strArray1[num++];
                     // "0" means no date, so that bound stays DateTime.MinValue; Convert.ToDateTime
-                    // parses with the current culture.
+                    // parses with the invariant culture.
                     if (dateTime != null && dateTime != "0")
-                        data.StartDate = Convert.ToDateTime(dateTime);
+                        data.StartDate = Convert.ToDateTime(dateTime, CultureInfo.InvariantCulture);
 
                     dateTime = strArray1[num++];
                     if (dateTime != null && dateTime != "0")
-                        data.EndDate = Convert.ToDateTime(dateTime);
+                        data.EndDate = Convert.ToDateTime(dateTime, CultureInfo.InvariantCulture);
 
                     data.IsAvailable = (Util_Server.Int_TryParse(strArray1[num++]) > 0);
 
