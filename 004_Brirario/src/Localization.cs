@@ -203,6 +203,8 @@ public class Localization : MonoBehaviour
 				num = 7;
 				break;
 			case SystemLanguage.Chinese:
+			case SystemLanguage.ChineseSimplified:
+			case SystemLanguage.ChineseTraditional:
 				num = 8;
 				break;
 			case SystemLanguage.Japanese:
