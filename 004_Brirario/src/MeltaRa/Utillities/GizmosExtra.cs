@@ -11,7 +11,8 @@ namespace MeltaRa.Utillities
         /// </summary>
         public static void GizmosDrawCircle(Vector3 position, Vector3 up, float size, int divisions)
         {
-            Vector3 _perp = Quaternion.Euler(90, 0, 0) * (up * size); //know gizmos are 3D so this is valid since we're assuming up will be one of the 3 axis
+            Quaternion _tilt = (Mathf.Abs(up.x) > Mathf.Abs(up.y) && Mathf.Abs(up.x) > Mathf.Abs(up.z)) ? Quaternion.Euler(0, 0, 90) : Quaternion.Euler(90, 0, 0);
+            Vector3 _perp = _tilt * (up * size); //know gizmos are 3D so this is valid since we're assuming up will be one of the 3 axis
             Vector3 _rot;
             for (int x = 0; x < divisions; x++)
             {
