@@ -758,9 +758,9 @@ public class MenuTutorial {
 					}
 				}else if(idx == 1){
 					if(GUI_2D.Instance.Get<GUI_Endurance>() != null){
-						MenuTutorial.freezescrollers = true;
 						GUI_Endurance_Panel content = GUI_2D.Instance.Get<GUI_Endurance>().GetEndurancePanel();
 						if(content != null){
+							MenuTutorial.freezescrollers = true;
 							return GUI_2D.Instance.ShowIE<GUI_MenuHighlight>(new object[]{
 								"Select the first daily showdown.",
 								new List<GameObject>(){content.gameObject},
@@ -1047,7 +1047,7 @@ public class MenuTutorial {
 						});
 					}
 				}else if(idx == 7){
-					if(GUI_2D.Instance.Get<GUI_Inventory_ItemsPage>() != null){
+					if(GUI_2D.Instance.Get<GUI_Inventory_ItemsPage>() != null && GUI_2D.Instance.Get<GUI_Inventory_ForgePage>() != null){
 						return GUI_2D.Instance.ShowIE<GUI_MenuHighlight>(new object[]{
 							string.Format("Forging has completed! Get your new item now.", Util.Colorize(Localization.Localize("TUTORIAL_menu_customization_0_param_1"), 2), Util.Colorize(Localization.Localize("TUTORIAL_menu_customization_0_param_2"), 2)),
 							new List<GameObject>(){GUI_2D.Instance.Get<GUI_Inventory_ForgePage>().slots[0].btnClaim.gameObject},
