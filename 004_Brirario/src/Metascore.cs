@@ -52,7 +52,7 @@ public class Metascore
 			{
 				if (s != null)
 				{
-					float d = float.Parse(s);
+					float d = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
 					metascoreRewards.Add((eMetascore)i, d);
 					++i;
