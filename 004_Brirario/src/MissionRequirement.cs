@@ -186,8 +186,10 @@ public class MissionRequirement
                     WeaponDatas wdSelected = WeaponDatas.GetDatas(User.Me.SelectedWeapon);
                     if (wd != null && wdSelected != null && wd.collection == wdSelected.collection)
                         return false;
-                    // Reached also when either lookup returned null, so wd can be null at this
-                    // point.
+                    // With no data for the required weapon there is nothing to show or select.
+                    if (wd == null)
+                        return false;
+                    // Reached also when the selected weapon lookup returned null.
                     txt_need = wd.Name();
                     OnBtn = delegate ()
                     {
