@@ -107,9 +107,8 @@ public class PVPTournamentData
 
 	public int GetSortValue()
 	{
-		// Casting the ticks to int keeps only the low 32 bits, so the order does not follow start
-		// time across large gaps.
-		return (int)StartTime.Ticks + ID;
+		// Start time in whole minutes fits in an int, so the order follows start time.
+		return (int)(StartTime.Ticks / TimeSpan.TicksPerMinute) + ID;
 	}
 
 	public void ResetTournamentScores()
