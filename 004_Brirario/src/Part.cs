@@ -201,7 +201,9 @@ public class Part: MonoBehaviour {
         if(resourceData.PartPlacement == ePartPlacement.Body)
         {
             Logger.Log(name);
-            material.mainTexture = tex;
+            if(material != null) {
+                material.mainTexture = tex;
+            }
         }
     }
 
