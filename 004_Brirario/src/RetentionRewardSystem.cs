@@ -168,6 +168,11 @@ public class RetentionRewardSystem
 	private void Save()
 	{
 		User.RetentionPoints = _points;
-		User.RetentionLevel = ActualLevel;
+		int level = ActualLevel;
+		if (_levels[level].IsClaimed)
+		{
+			level++;
+		}
+		User.RetentionLevel = level;
 	}
 }
