@@ -357,6 +357,7 @@ public class RoadObjectGenerator : MonoBehaviour
     public void Init()
     {
         teleport = 0;
+        spawnedPVPEndGate = false;
 
         if (DEBUG_Game.DisableRoadObjects)
         {
@@ -975,7 +976,7 @@ public class RoadObjectGenerator : MonoBehaviour
                                 CreateMarkers(r);
                             }
 
-                            if (element is RoadObjectPatternElement_Spawner)
+                            if (element is RoadObjectPatternElement_Spawner && r != null)
                             {
                                 RoadObjectPatternElement_Spawner pr = (RoadObjectPatternElement_Spawner)element;
                                 RoadObject_Spawner spawner = (RoadObject_Spawner)r;
@@ -983,7 +984,7 @@ public class RoadObjectGenerator : MonoBehaviour
                             }
 
                             // In PvP nothing is spawned after the finish gate.
-                            if (GameLogic.Instance.gameMode.LevelMode == eLevelMode.pvp && r.type == RoadObject.eRoadObjectType.challenge_finish)
+                            if (GameLogic.Instance.gameMode.LevelMode == eLevelMode.pvp && r != null && r.type == RoadObject.eRoadObjectType.challenge_finish)
                             {
                                 break;
                             }
