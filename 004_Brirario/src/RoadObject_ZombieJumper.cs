@@ -186,10 +186,13 @@ public class RoadObject_ZombieJumper : RoadObject_ZombieNormal
 			// counts as a scrape-off.
 			if (dest != null)
 			{
-				MissionSystem.OnEvent(Mission.eType.ScrapeOffZombies, 1.0f, true);
-				GameLogic.Instance.AddAchievementProgress(eAchievement.ScrapeOffGrabber_Level1, 1.0f);
-				GameLogic.Instance.AddAchievementProgress(eAchievement.ScrapeOffGrabber_Level2, 1.0f);
-				GameLogic.Instance.AddAchievementProgress(eAchievement.ScrapeOffGrabber_Level3, 1.0f);
+				if (oType != eCollisionObject.explosion_force || state != 2)
+				{
+					MissionSystem.OnEvent(Mission.eType.ScrapeOffZombies, 1.0f, true);
+					GameLogic.Instance.AddAchievementProgress(eAchievement.ScrapeOffGrabber_Level1, 1.0f);
+					GameLogic.Instance.AddAchievementProgress(eAchievement.ScrapeOffGrabber_Level2, 1.0f);
+					GameLogic.Instance.AddAchievementProgress(eAchievement.ScrapeOffGrabber_Level3, 1.0f);
+				}
 				
 				RemoveJumperFromVehicle();
 				
