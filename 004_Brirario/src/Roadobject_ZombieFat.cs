@@ -794,15 +794,17 @@ public class RoadObject_ZombieFat : RoadObject {
         hasRagDollMode = enable;
         ragdollMode = enable;
         actor.enabled = enable == false;
-        // Mode 1 is the saw slice. The slice-animation path in OnHit also reports SawZombies and
-        // the saw achievements, so that path counts them twice.
+        // Mode 1 is the saw slice. The slice-animation path in OnHit reports SawZombies and the
+        // saw achievements itself, so they are counted here only outside that path.
         if (enable && mode == 1) {
             randomizer.SliceHorizontal();
             ScoreManager.Instance.OnZombieSliced();
-            MissionSystem.OnEvent(Mission.eType.SawZombies, 1);
-            GameLogic.Instance.AddAchievementProgress(eAchievement.Saw_Zombie_Level1, 1);
-            GameLogic.Instance.AddAchievementProgress(eAchievement.Saw_Zombie_Level2, 1);
-            GameLogic.Instance.AddAchievementProgress(eAchievement.Saw_Zombie_Level3, 1);
+            if (!die_animation) {
+                MissionSystem.OnEvent(Mission.eType.SawZombies, 1);
+                GameLogic.Instance.AddAchievementProgress(eAchievement.Saw_Zombie_Level1, 1);
+                GameLogic.Instance.AddAchievementProgress(eAchievement.Saw_Zombie_Level2, 1);
+                GameLogic.Instance.AddAchievementProgress(eAchievement.Saw_Zombie_Level3, 1);
+            }
         }
         if (enable && mode == 2) {
             randomizer.RandomHit();
