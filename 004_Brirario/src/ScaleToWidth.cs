@@ -42,9 +42,9 @@ public class ScaleToWidth : MonoBehaviour
 	private void Start()
 	{
 		float x = target.localScale.x;
-		// The y scale is set to 0 here, which flattens the top and bottom pieces.
-		top.localScale = new Vector3(baseScaleTop * x, 0f, 1f);
-		bottom.localScale = new Vector3(baseScaleBottom * x, 0f, 1f);
+		// The y scale is kept as authored, so the top and bottom pieces keep their thickness.
+		top.localScale = new Vector3(baseScaleTop * x, top.localScale.y, 1f);
+		bottom.localScale = new Vector3(baseScaleBottom * x, bottom.localScale.y, 1f);
 		// Side pieces are moved instead of scaled, so the edges keep their thickness; with x 2 a
 		// side at 1 moves to 2.
 		left.localPosition = new Vector3(basePosLeft * x, 0f, -0.5f);
