@@ -108,7 +108,12 @@ public class ScavengeDatas
             ExploreDiaryEntry entry;
             if (timerSaveData.isSuccessful)
             {
-                entry = DiaryTexts_foundLoot[UnityEngine.Random.Range(0, DiaryTexts_foundLoot.Count)];
+                List<ExploreDiaryEntry> lootEntries = DiaryTexts_foundLoot.FindAll(loot => loot.LevelIDs.Contains(levelID));
+                if (lootEntries.Count == 0)
+                {
+                    lootEntries = DiaryTexts_foundLoot;
+                }
+                entry = lootEntries[UnityEngine.Random.Range(0, lootEntries.Count)];
             }
             else
             {
