@@ -37,6 +37,8 @@ public class ServerMessage_PVPEnded : ServerMessage
 		else
 		{
 			// Without tournament data no screen is shown and the message is only marked read.
+			PvPManager.OnPVPEndSuccess -= OnPVPEndSuccess;
+			PvPManager.OnPVPEndFailed -= OnPVPEndFailed;
 			yield return Read();
 		}
 	}
