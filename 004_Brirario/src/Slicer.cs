@@ -110,11 +110,11 @@ public class Slicer : MonoBehaviour
 			transform2 = (zombie as RoadObject_ZombieJumper).bip0;
 		}
 		// Force is applied just after the slicing clip ends, flinging the ragdoll bodies up and
-		// forward.
-		Util.CallWithDelay(animation.GetClip("zombieslicing2").length + 0.01f, delegate
+		// forward. A zombie that is not RoadObject_ZombieNormal has no animation here.
+		Util.CallWithDelay((animation != null) ? (animation.GetClip("zombieslicing2").length + 0.01f) : 0f, delegate
 		{
-			// The direct cast throws for a zombie that is not RoadObject_ZombieNormal.
-			RoadObject_ZombieNormal roadObject_ZombieNormal = (RoadObject_ZombieNormal)zombie;
+			// A zombie that is not RoadObject_ZombieNormal yields null here and gets no force.
+			RoadObject_ZombieNormal roadObject_ZombieNormal = zombie as RoadObject_ZombieNormal;
 			if (roadObject_ZombieNormal != null && roadObject_ZombieNormal.rd_bodies != null)
 			{
 				Rigidbody[] array = roadObject_ZombieNormal.rd_bodies;
@@ -132,7 +132,8 @@ public class Slicer : MonoBehaviour
 		zombie.transform.parent = transform;
 		zombie.transform.localPosition = Vector3.zero;
 		zombie.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
-		transform2.localRotation = Quaternion.identity;
+		if (transform2 != null)
+			transform2.localRotation = Quaternion.identity;
 		return true;
 	}
 }
