@@ -231,9 +231,8 @@ public class SoundManager : MonoBehaviour
 
                 foreach(AudioSource a in sources3D)
                 {
-                    // Compares clones against the template object itself, so this matches only if
-                    // the template was added to sources3D.
-                    if (a == adr)
+                    // Matches a live clone that is playing the same clip as this enum's template.
+                    if (adr != null && a.isPlaying && a.clip == adr.clip)
                         return null;
                 }
             }
