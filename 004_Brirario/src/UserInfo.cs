@@ -907,8 +907,11 @@ public class UserInfo
             if(isMyPlayerInCentralBuilding)
                 except.Add(CentralDefensiveVehicleID);
 
-            AttackingVehicleID = GuildManager.gameMode.GetFirstAvailableCar(except);
-            refreshCardInfo = true;
+            if (GuildManager.gameMode != null)
+            {
+                AttackingVehicleID = GuildManager.gameMode.GetFirstAvailableCar(except);
+                refreshCardInfo = true;
+            }
         }
 
         WeaponDatas wd = WeaponDatas.GetDatas(AttackingWeaponID);
@@ -922,8 +925,11 @@ public class UserInfo
             if (isMyPlayerInCentralBuilding)
                 except.Add(CentralDefensiveWeaponID);
 
-            AttackingWeaponID = GuildManager.gameMode.GetFirstAvailableWeapon(except);
-            refreshCardInfo = true;
+            if (GuildManager.gameMode != null)
+            {
+                AttackingWeaponID = GuildManager.gameMode.GetFirstAvailableWeapon(except);
+                refreshCardInfo = true;
+            }
         }
 
         if (refreshCardInfo || forceCardInfo)
@@ -1402,6 +1408,10 @@ public class UserInfo
             {
                 PlayCount = Util.Int_TryParse(ht["s9"].ToString());
             }
+            if (ht["s10"] != null)
+            {
+                PlayCountInTurret = Util.Int_TryParse(ht["s10"].ToString());
+            }
             if (ht["gid"] != null)
             {
                 GuildID = Util.Int_TryParse(ht["gid"].ToString());
@@ -1636,6 +1646,8 @@ public class UserInfo
             // This goes through the property setter, so a value different from the current one
             // queues the whole vehicle-selection group for upload.
             AttackingVehicleID = ht["avid"] != null ? Util.Int_TryParse(ht["avid"].ToString()) : -1;
+            DefensiveVehicleID = ht["dvid"] != null ? Util.Int_TryParse(ht["dvid"].ToString()) : -1;
+            CentralDefensiveVehicleID = ht["cdvid"] != null ? Util.Int_TryParse(ht["cdvid"].ToString()) : -1;
 
             if (ht["llv"] != null)
             {
