@@ -71,7 +71,7 @@ public static class Util
         {
             compressed[i] = zip[i];
         }
-        string result = Encoding.UTF8.GetString(compressed);
+        string result = Convert.ToBase64String(compressed);
         return result;
     }
 
@@ -1276,7 +1276,7 @@ public static class Util
         Vector2 result;
         result = new Vector2();
 
-        result.y = 0.6f * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
+        result.y = 2f * distance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
         result.x = cam.aspect * result.y;
 
         return result;
