@@ -239,7 +239,7 @@ public class VehicleAnimation : MonoBehaviour
         if (weapon != null)
         {
             // The weapon is disabled when there is no GameLogic or the mode is guild.
-            if (GameLogic.Instance == null || GameLogic.Instance.gameMode.LevelMode == eLevelMode.guild)
+            if (GameLogic.Instance == null || (GameLogic.Instance.gameMode != null && GameLogic.Instance.gameMode.LevelMode == eLevelMode.guild))
             {
                 weapon.enabled = false;
             }
@@ -501,7 +501,14 @@ public class VehicleAnimation : MonoBehaviour
     {
         if (follower != null)
         {
-            Destroy(follower);
+            if (Application.isPlaying)
+            {
+                Destroy(follower);
+            }
+            else
+            {
+                DestroyImmediate(follower);
+            }
         }
     }
 }
