@@ -438,15 +438,15 @@ public class VehicleEffects : MonoBehaviour
 			return;
 		}
 		VehicleResourceData resourceData = VehicleResourceData.GetVehicleResourceDataByVehicleID(vehicle.vehicleID);
-		// A vehicle with no asset bundle gets its fire from Resources under its vehicleID folder
-		// and has no parent. Otherwise the fire is loaded from the bundle and placed under
+		// A vehicle with no asset bundle gets its fire from Resources under its vehicleID folder.
+		// Otherwise the fire is loaded from the bundle. Either way it is placed under
 		// carFireParent.
 		if (resourceData.AssetBundleName == null || resourceData.AssetBundleName == string.Empty)
 		{
 			// Random.Range with int bounds excludes the upper one, so the variant is _01, _02 or
 			// _03.
 			string path = "FireFXs/" + vehicle.vehicleID + "/zfx_FireCarAfterDeath_0" + Random.Range(1, 4);
-			carFire = Object.Instantiate(Resources.Load<ParticleSystem>(path));
+			carFire = Object.Instantiate(Resources.Load<ParticleSystem>(path), carFireParent);
 		}
 		else
 		{
@@ -456,8 +456,7 @@ public class VehicleEffects : MonoBehaviour
 		}
 		if (!(carFire == null))
 		{
-			// Without a parent, this local position is a world position, so a Resources fire shows
-			// up at the world origin.
+			// The fire sits at the origin of carFireParent.
 			carFire.transform.localPosition = V3.zero;
 		}
 	}
