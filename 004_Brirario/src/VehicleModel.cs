@@ -274,8 +274,10 @@ public class VehicleModel : MonoBehaviour {
 				}
 			}
 
-			// This throws if weaponCount is 0, because parts is then empty.
-			vehicle.addedParts.Add(parts[0]);
+			// Nothing is listed if weaponCount is 0, because parts is then empty.
+			if (parts.Count > 0) {
+				vehicle.addedParts.Add(parts[0]);
+			}
 
 			RefreshCar();
 		} else if (resourceData.PartPlacement != ePartPlacement.Wheel) {
@@ -348,7 +350,9 @@ public class VehicleModel : MonoBehaviour {
 				}
 			}
 
-			vehicle.addedParts.Add(parts[0]);
+			if (parts.Count > 0) {
+				vehicle.addedParts.Add(parts[0]);
+			}
 
 
 			DPart usedDPart = GetUsedVehiclePart(dpart);
