@@ -113,7 +113,7 @@ public class VehicleSoftShadow : MonoBehaviour
         float alpha = 1 - Mathf.Min(Mathf.Abs(groundAngleX) / 5f, 1);
         // Fully transparent at a height of 1 or more; at 0.4 above ground the alpha is scaled by
         // 0.6. A negative distance makes the factor exceed 1.
-        alpha *= (1 - Mathf.Min(distFromGround, 2));
+        alpha *= (1 - Mathf.Min(distFromGround, 1));
 
 
         for (int i = 0; i < renderers.Count; i++)
