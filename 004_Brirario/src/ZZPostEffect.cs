@@ -309,6 +309,7 @@ public class ZZPostEffect : PostEffectsBase
         // composite pass 3 is skipped.
         bool isPostEffectNotNeeded = true;
         material.mainTexture = source;
+        RenderTexture RT_Blur = null;
 
         //Blur---------------------------------------------------
         if (Permit_Blur && Enable_Blur && Blur_Intensity != 0) {
@@ -316,12 +317,11 @@ public class ZZPostEffect : PostEffectsBase
             material.EnableKeyword("ZZ_BLUR");
             // Size divisor is 3 - Quality*0.5, so Quality 0 gives a third and Quality 4 gives full
             // size; 1920 wide at Quality 2 gives 960.
-            RenderTexture RT_Blur = RenderTexture.GetTemporary((int)(source.width/(3- Blur_Quality*0.5f)), (int)(source.height/(3- Blur_Quality * 0.5f)), source.depth);
+            RT_Blur = RenderTexture.GetTemporary((int)(source.width/(3- Blur_Quality*0.5f)), (int)(source.height/(3- Blur_Quality * 0.5f)), source.depth);
             RT_Blur.filterMode = FilterMode.Bilinear;
             material.SetFloat("_Blur_Intensity", Blur_Intensity);
             Graphics.Blit (source, RT_Blur, material, 0);      //Required: Pass_0: Render Blur to temporary
             material.SetTexture("_Blur_Tex", RT_Blur); //Set Blur temporary to shader
-            RenderTexture.ReleaseTemporary (RT_Blur);
 
         } else
             material.DisableKeyword("ZZ_BLUR");
@@ -460,6 +460,10 @@ public class ZZPostEffect : PostEffectsBase
             Graphics.Blit(source, destination);
         }
 
+        if (RT_Blur != null) {
+            RenderTexture.ReleaseTemporary(RT_Blur);
+        }
+
         // bloomResult is released only after the composite, because pass 3 samples it as
         // _Bloom_Tex.
         if (bloomResult != null) {
@@ -490,6 +494,7 @@ public class ZZPostEffect : PostEffectsBase
         // Rebinds because CheckResources only binds textures on enable.
         material.SetTexture("_SimpleOverlay_Tex", SimpleOverlay); 
         if (!fade) {
+            isShow = show;
             Enable_SimpleOverlay = show;
             SimpleOverlay_Intensity = show ? 1f : 0f;
         } else {
@@ -534,6 +539,8 @@ public class ZZPostEffect : PostEffectsBase
         // Zero duration swaps the LUT and contribution without blending.
         if (duration == 0) {
             //Instant change
+            interruptChangeLUT = true;
+            ColorCorrection_Blend_Factor = 0;
             ColorCorrection_LUT = newTex;
             material.SetTexture("_ColorCorrection_LUT", newTex);
             ColorCorrection_Contribution = newContribution;
