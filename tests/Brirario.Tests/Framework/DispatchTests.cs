@@ -1,3 +1,4 @@
+using System.Linq;
 using DradeLio;
 using Xunit;
 
@@ -25,6 +26,20 @@ namespace Brirario.Tests.Framework
             d2.AddListener((s, i) => got = s + i);
             d2.Raise("x", 1);
             Assert.Equal("x1", got);
+        }
+
+        [Fact]
+        public void AListenerRemovingItselfSkipsNoOther()
+        {
+            string heard = "";
+            var d = new Dispatch();
+            System.Action once = null;
+            once = () => { heard += "a"; d.RemoveListener(once); };
+            d.AddListener(once);
+            d.AddListener(() => heard += "b");
+            d.AddListener(() => heard += "c");
+            d.Raise();
+            Assert.Equal("abc", string.Concat(heard.OrderBy(c => c)));
         }
 
         [Fact]

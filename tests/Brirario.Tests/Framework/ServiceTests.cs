@@ -55,6 +55,13 @@ namespace Brirario.Tests.Framework
             public void IntervalUpdate(float dt) { Log += "i"; Interval = dt; Scheduler.UnscheduleInterval(this); }
         }
 
+        class Remover : IUpdatable
+        {
+            public Scheduler Scheduler;
+            public IUpdatable Next;
+            public void Update(float dt) { Scheduler.Unschedule(Next); }
+        }
+
         static void Tick(Scheduler scheduler)
         {
             typeof(Scheduler).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scheduler, new object[] { 0.033f });
@@ -95,6 +102,24 @@ namespace Brirario.Tests.Framework
             // After Flush the scheduler is disposed; late unschedules do nothing.
             ServiceLocator.Flush();
             scheduler.Unschedule(ticker);
+        }
+
+        [Fact]
+        public void AnUpdateThatUnschedulesTheNextSkipsItButNoOther()
+        {
+            ServiceLocator.Flush();
+            ServiceLocator.Bind<Scheduler>(BindType.Immediate);
+            var scheduler = ServiceLocator.Find<Scheduler>();
+            var removed = new Ticker();
+            var last = new Ticker();
+            var remover = new Remover { Scheduler = scheduler, Next = removed };
+            scheduler.Schedule(remover);
+            scheduler.Schedule(removed);
+            scheduler.Schedule(last);
+            Tick(scheduler);
+            Assert.Equal("", removed.Log);
+            Assert.Equal("u", last.Log);
+            ServiceLocator.Flush();
         }
     }
 }

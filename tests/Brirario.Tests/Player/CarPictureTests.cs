@@ -25,7 +25,7 @@ namespace Brirario.Tests.Player
             DateTime written = File.GetLastWriteTimeUtc(kept);
 
             // The player's card (car 2) chooses its car; change car lists the cards again, car 1's first, its picture taken
-            // from the disk (a picture after one taken from the disk waits out the loader's timeout).
+            // from the disk.
             const string garage = "GUI_2D/GUI_Inventory2/GUI_Garage(Clone)/";
             Func<Texture> first = () => Cards().Select(Picture).FirstOrDefault();
             ModeStartTests.Tap(() => first() != null && first() != shots[0],
