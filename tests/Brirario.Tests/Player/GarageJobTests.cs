@@ -468,5 +468,16 @@ namespace Brirario.Tests.Player
             Server.ServerJobTests.Connected(User.Me.ID);
             Assert.True(Inventory.HasPart(car, part.partID));
         }
+
+        [Fact]
+        public void TheGaragesFullscreenCarViewIsLeftByItsBackButton()
+        {
+            ProgressJobTests.NewPlayer();
+            GarageBuyTests.Garage(GUI_TopBar.eIndex.garage);
+            const string garage = "GUI_2D/GUI_Inventory2/GUI_Garage(Clone)/";
+            ModeStartTests.Tap(() => GUI_2D.Instance.Get<GUI_Garage>() != null && !GUI_2D.Instance.Get<GUI_Garage>().go_gui.activeSelf,
+                "GUI_2D/GUI_NewMenuTutorial/btnClose", garage + "btn_view_car");
+            ModeStartTests.Tap(() => GUI_2D.Instance.Get<GUI_Garage>().go_gui.activeSelf, garage + "btn_view_car_back");
+        }
     }
 }
