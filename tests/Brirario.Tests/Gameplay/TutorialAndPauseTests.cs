@@ -113,6 +113,24 @@ namespace Brirario.Tests.Gameplay
             Assert.True(TestWorld.StepUntil(() => GameLogic.Instance == null, 120));
             Assert.Equal(1f, Time.timeScale);
         }
+        [Fact]
+        public void ResumingAnEnduranceRunLeavesThePauseButtonWhereTheRunPutIt()
+        {
+            RunTests.Connect();
+            GMEndurance gm = (GMEndurance)MissionSystem.GetLevel(eTier.gm_endurance, GMEndurance.LEVELID_OFFSET + 1);
+            GameLogic run = RunTests.Start(GUI_2D.Instance.ShowIE<GUI_Endurance_Info>(gm), () => GUI_2D.Instance.Get<GUI_Endurance_Info>().OnStart(true));
+            Assert.True(TestWorld.StepUntil(() => run.hud.gameObject.activeInHierarchy, 300));
+            TestWorld.Step(30);
+            Vector3 button = run.hud.go_pause.transform.position;
+
+            run.hud.OnPause();
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Pause>() != null, 60));
+            TestWorld.Step(10);
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_Pause>().btn_resume);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_Pause>() == null && run.State == GameLogic.eState.inprogress, 60));
+            Assert.Equal(button, run.hud.go_pause.transform.position);
+        }
+
         // A story run whose tank is emptied: the car stops and the revive screen offers its options.
         static GameLogic RunOutOfFuel()
         {

@@ -250,6 +250,27 @@ namespace Brirario.Tests.Guild
         }
 
         [Fact]
+        public void ABuildingsHitPointBarsFollowEachHit()
+        {
+            GuildTests.LogIn();
+            // A building as the war map spawns it from the storage, then two hits, their infos a second apart.
+            GUI_GuildWar_BuildingComp building = GUI_GuildWar_BuildingComp.Spawn(GUI_2D.Instance.transform);
+            building.Init(Building(1000));
+            foreach (int hp in new[] { 750, 500 })
+            {
+                TestWorld.Step(30);
+                building.RefresBuildingInfo(Building(hp));
+                Assert.True(TestWorld.StepUntil(() => building.pb_hitpoints.transform.localScale.x == hp / 1000f
+                    && building.pb_damageBar.transform.localScale.x == hp / 1000f, 300));
+            }
+        }
+
+        static GuildWar_BuildingInfo Building(int hp)
+        {
+            return new GuildWar_BuildingInfo(new System.Collections.Hashtable { { "gid", 1 }, { "bid", 1 }, { "hp", hp }, { "mhp", 1000 } });
+        }
+
+        [Fact]
         public void GuildWarChannelOpensWhenTheMapListens()
         {
             GuildTests.LogIn();
