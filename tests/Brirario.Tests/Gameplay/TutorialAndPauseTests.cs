@@ -53,6 +53,20 @@ namespace Brirario.Tests.Gameplay
         }
 
         [Fact]
+        public void ControlsTutorialTappedWhileSlowingDownLeavesTheRunAtFullSpeed()
+        {
+            RunTests.Connect();
+            User.Me.RemoveTutorial(MenuTutorial.eID.controls);
+            RunTests.Start(GUI_2D.Instance.ShowIE<GUI_StartGame_Story>(eTier.tier1, 1), () => GUI_2D.Instance.Get<GUI_StartGame_Story>().OnStart());
+
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_TutorialIngame>() != null && Time.timeScale < 1f, 400));
+            TestWorld.Tap(GUI_2D.Instance.Get<GUI_TutorialIngame>().btn_ok);
+            Assert.True(TestWorld.StepUntil(() => GUI_2D.Instance.Get<GUI_TutorialIngame>() == null, 200));
+            TestWorld.Step(200);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
         public void CarSeriesListsTheSeriesOfItsCarAndStartsItsLevel()
         {
             RunTests.Connect();
