@@ -20,19 +20,8 @@ namespace Brirario.Tests.Gui
             Assert.True(news >= 4);
             Assert.Equal(news, WhatsNewManager.GetNewsCount(false));
 
-            // The screen as the scene held it: its page dot and the arena card (the other kinds have no card here).
-            GameObject go = new GameObject("GUI_WhatsNew");
-            go.transform.SetParent(gui.transform);
-            GUI_WhatsNew whatsNew = go.AddComponent<GUI_WhatsNew>();
-            whatsNew.goDot.AddComponent<MeshRenderer>();
-            GameObject arena = new GameObject("arena", typeof(GUI_WhatsNew_NewPvP));
-            arena.transform.SetParent(go.transform);
-            arena.SetActive(false);
-            whatsNew.goNewsObjects = new List<GameObject> { null, null, arena, null, null, null };
-            go.SetActive(false);
-
-            gui.StartCoroutine(gui.ShowIE<GUI_WhatsNew>());
-            Assert.True(TestWorld.StepUntil(() => whatsNew.inputEnabled));
+            GameObject arena;
+            GUI_WhatsNew whatsNew = Show(gui, out arena);
             Assert.True(arena.activeSelf);
             // News with no card to show are set aside as seen.
             Assert.Equal(1, WhatsNewManager.GetNewsCount(false));
@@ -46,6 +35,42 @@ namespace Brirario.Tests.Gui
             Assert.Equal(0, WhatsNewManager.GetNewsCount(false));
             Assert.Equal(news, WhatsNewManager.GetNewsCount(true));
             Assert.Empty(TestWorld.Exceptions);
+        }
+
+        [Fact]
+        public void TheNewsButtonShowsTheOpenScreensCardsAgain()
+        {
+            GUI_2D gui = ProfileTests.NewPlayer();
+            WhatsNewManager.datas.Clear();
+            CGame.Instance.StartCoroutine(ServerCommunication.Instance.GetBalance());
+            Assert.True(TestWorld.StepUntil(() => WhatsNewManager.datas.Count > 0));
+            GameObject arena;
+            GUI_WhatsNew whatsNew = Show(gui, out arena);
+
+            // The top bar's news button shows the open screen again with the news already seen: the same cards.
+            gui.StartCoroutine(gui.ShowIE<GUI_WhatsNew>(true));
+            TestWorld.Step(30);
+            Assert.True(arena != null && arena.activeSelf);
+            Assert.True(whatsNew.goEnd != null && whatsNew.goEnd.activeSelf);
+            Assert.Empty(TestWorld.Exceptions);
+        }
+
+        // The screen as the scene held it: its page dot and the arena card (the other kinds have no card here).
+        static GUI_WhatsNew Show(GUI_2D gui, out GameObject arena)
+        {
+            GameObject go = new GameObject("GUI_WhatsNew");
+            go.transform.SetParent(gui.transform);
+            GUI_WhatsNew whatsNew = go.AddComponent<GUI_WhatsNew>();
+            whatsNew.goDot.AddComponent<MeshRenderer>();
+            arena = new GameObject("arena", typeof(GUI_WhatsNew_NewPvP));
+            arena.transform.SetParent(go.transform);
+            arena.SetActive(false);
+            whatsNew.goNewsObjects = new List<GameObject> { null, null, arena, null, null, null };
+            go.SetActive(false);
+
+            gui.StartCoroutine(gui.ShowIE<GUI_WhatsNew>());
+            Assert.True(TestWorld.StepUntil(() => whatsNew.inputEnabled));
+            return whatsNew;
         }
     }
 }
