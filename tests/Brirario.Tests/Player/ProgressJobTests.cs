@@ -61,6 +61,26 @@ namespace Brirario.Tests.Player
         }
 
         [Fact]
+        public void TheWarsDefendingCarsAndTheTurretPlayCountComeBackWithTheNextLogin()
+        {
+            NewPlayer();
+            int id = User.Me.ID;
+
+            // The guild war's defending cars as the car choice keeps them and a turret run played, sent with the full
+            // upload: the same player's next login brings them back.
+            User.Me.DefensiveVehicleID = 1;
+            User.Me.CentralDefensiveVehicleID = 2;
+            User.Me.PlayCountInTurret = 1;
+            int uploads = TestWorld.Replies.FindAll(r => r == "GAME_UpdateUser").Count;
+            User.Me.SendMyOldFullInfo();
+            Assert.True(TestWorld.StepUntil(() => TestWorld.Replies.FindAll(r => r == "GAME_UpdateUser").Count == uploads + 1));
+            Server.ServerJobTests.Connected(id);
+            Assert.Equal(1, User.Me.DefensiveVehicleID);
+            Assert.Equal(2, User.Me.CentralDefensiveVehicleID);
+            Assert.Equal(1, User.Me.PlayCountInTurret);
+        }
+
+        [Fact]
         public void TheDailyBonusIsClaimedOnceADay()
         {
             NewPlayer();
