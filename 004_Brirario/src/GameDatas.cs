@@ -52,7 +52,7 @@ public static partial class GameDatas
 	public static bool GUILD_WAR_ENABLED = true; // chosen: on
 	public static bool GUILD_WAR_USE_ATTACKER_PENALTY = true; // chosen: on
 	public static bool GUILD_WAR_IS_SUDDEN_ATTACK_CONSUMES_ENERGY = true; // chosen: on
-	public static bool FACEBOOK_LIKE_ENABLED = true; // chosen: on, the main menu offers the like (G39)
+	public static bool FACEBOOK_LIKE_ENABLED = true; // chosen: on, the main menu offers the like
 
 	// Story level (tier, level id) at which a feature unlocks.
 	public static sUnlockTier BEASTMODE_UNLOCKLEVEL = new sUnlockTier { tier = eTier.tier1, levelID = 2 }; // chosen: unlock level

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Data
 {
-    // D1: load the balance tables from the server's balance text.
+    // Load the balance tables from the server's balance text.
     [Collection("Data")]
     public class BalanceTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Brirario.Tests.Data
 {
-    // D4: forging tokens; D5: mystery boxes.
+    // Forging tokens; mystery boxes.
     [Collection("Data")]
     public class ForgeAndMysteryBoxTests
     {

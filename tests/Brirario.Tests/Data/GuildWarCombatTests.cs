@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Brirario.Tests.Data
 {
-    // D8: guild-war combat (HP/AP layers, battle, chance, war points).
+    // Guild-war combat (HP/AP layers, battle, chance, war points).
     [Collection("Data")]
     public class GuildWarCombatTests
     {

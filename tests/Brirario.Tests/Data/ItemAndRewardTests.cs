@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Data
 {
-    // D2: item data and equality; D3: reward arithmetic.
+    // Item data and equality; reward arithmetic.
     [Collection("Data")]
     public class ItemAndRewardTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Data
 {
-    // D6: bundles, special offers, IAP data; D7: live-ops events.
+    // Bundles, special offers, IAP data; live-ops events.
     [Collection("Data")]
     public class StoreAndLiveOpsTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Data
 {
-    // D9: server utilities (formatting, parsing).
+    // Server utilities (formatting, parsing).
     public class UtilServerTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F6: developer commands and properties, typed into the command console.
+    // Developer commands and properties, typed into the command console.
     public class ConsoleTests
     {
         static int _level;

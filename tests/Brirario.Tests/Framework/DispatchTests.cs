@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F5: events through Dispatch and its variants.
+    // Events through Dispatch and its variants.
     public class DispatchTests
     {
         [Fact]

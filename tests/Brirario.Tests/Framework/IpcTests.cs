@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F10: messages between the IPC host and a client over a Unix socket.
+    // Messages between the IPC host and a client over a Unix socket.
     public class IpcTests
     {
         public class Echo : IPCBehaviour

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F7: JSON read and written through JsonParser and the JValue tree.
+    // JSON read and written through JsonParser and the JValue tree.
     public class JsonTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F8 (logging through configured appenders) and F9 (diagnostic contexts and timers).
+    // Logging through configured appenders, diagnostic contexts and timers.
     public class LoggingTests
     {
         internal const string Config =

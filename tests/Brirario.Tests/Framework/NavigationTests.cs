@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F14: A* search and the grid that uses it.
+    // A* search and the grid that uses it.
     public class NavigationTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F2 (start the framework from its config) and F1 (run the loop until terminated), in the order
+    // Start the framework from its config and run the loop until terminated, in the order
     // the start does them: the framework starts once per process.
     public class RunnerTests
     {

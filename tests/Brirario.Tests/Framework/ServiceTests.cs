@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F3 (services) and F4 (scheduling).
+    // Services and scheduling.
     public class ServiceTests
     {
         public interface ICounter : IService { }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F13 (state machine) and F15 (step sequences).
+    // The state machine and step sequences.
     public class StateAndStepTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F11 (the UI panel stack) and F12 (assets).
+    // The UI panel stack and assets.
     public class UiTests
     {
         public class ShopPanel : UIPanel { }

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Brirario.Tests.Framework
 {
-    // F16: the utilities and the HTTP body parser.
+    // The utilities and the HTTP body parser.
     public class UtilsTests
     {
         class Request : IRequest

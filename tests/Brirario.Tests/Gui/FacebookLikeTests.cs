@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G39: the main menu's like button opens the game's Facebook page, which takes the app to the background; back in
+    // The main menu's like button opens the game's Facebook page, which takes the app to the background; back in
     // the game the like is rewarded once.
     public class FacebookLikeTests
     {

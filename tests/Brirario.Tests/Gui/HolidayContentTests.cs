@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G52: the live-ops rows of the server's balance switch the screens' holiday and sale parts on and off.
+    // The live-ops rows of the server's balance switch the screens' holiday and sale parts on and off.
     public class HolidayContentTests
     {
         static GUI_HolidayContent Part(Transform parent, string name, bool active, bool turnOn, GameDatas.HolidayContent which)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G37: the login fetches the player's inbox; the inbox popup lists the unread messages, and tapping one reads it
+    // The login fetches the player's inbox; the inbox popup lists the unread messages, and tapping one reads it
     // on the server, which pays its rewards and takes it out of the inbox.
     public class InboxTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G51 (with G2): replaying the intro from the settings covers the switch with the loading screen and its hint,
+    // Replaying the intro from the settings covers the switch with the loading screen and its hint,
     // then loads the intro scene.
     public class LoadingTests
     {

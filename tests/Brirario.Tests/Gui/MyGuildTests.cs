@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G43-G47: the player's guild screen as the garage scene holds it, opened from the main menu: its first page shows
+    // The player's guild screen as the garage scene holds it, opened from the main menu: its first page shows
     // the guild and its members.
     public class MyGuildTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G40: the profile page, opened as the main menu opens it.
+    // The profile page, opened as the main menu opens it.
     public class ProfileTests
     {
         /// <summary>A fresh player connected to the stand-in on the scene's GUI root (its screens as the start's scenes hold

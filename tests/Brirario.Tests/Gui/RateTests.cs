@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G39: after a run the game asks an unrated player to rate it; rating is kept, and a rated player is not asked again.
+    // After a run the game asks an unrated player to rate it; rating is kept, and a rated player is not asked again.
     public class RateTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G41: the settings screen's options, kept in PlayerPrefs when the page closes.
+    // The settings screen's options, kept in PlayerPrefs when the page closes.
     public class SettingsTests
     {
         /// <summary>A connected player on the start's GUI root, whose settings screen has its tabs and pages.</summary>

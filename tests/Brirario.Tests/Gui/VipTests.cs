@@ -4,7 +4,7 @@ using static Brirario.Tests.Player.GarageJobTests;
 
 namespace Brirario.Tests.Gui
 {
-    // G33: a VIP level reached shows its level-up popup; the profile's VIP page has a button per VIP level, each opening
+    // A VIP level reached shows its level-up popup; the profile's VIP page has a button per VIP level, each opening
     // that level's benefits.
     public class VipTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Brirario.Tests.Gui
 {
-    // G38: the news of the server's balance, shown once on the what's-new screen; the back key steps through the cards
+    // The news of the server's balance, shown once on the what's-new screen; the back key steps through the cards
     // and past the last one closes it.
     public class WhatsNewTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Brirario.Tests.Guild
 {
-    // G48, G43: the guild screen's war-status poll (5002) and a guild's wars in its info.
+    // The guild screen's war-status poll (5002) and a guild's wars in its info.
     public class WarStatusTests
     {
         [Fact]

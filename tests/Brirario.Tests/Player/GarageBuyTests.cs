@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Brirario.Tests.Player
 {
-    // G13 from the garage's car list, in the start's garage scene with its touchscreen: a car not owned is chosen by a
+    // A car bought from the garage's car list, in the start's garage scene with its touchscreen: a car not owned is chosen by a
     // tap on its card and bought with its buy menu's button, paid on the server, and arrives when its timer runs out.
     public class GarageBuyTests
     {

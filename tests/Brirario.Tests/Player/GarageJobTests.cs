@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Brirario.Tests.Player
 {
-    // G12-G20, G28-G29 as far as the player's inventory and prices go: what a screen's button runs, paid from the
+    // The garage and weapon screens as far as the player's inventory and prices go: what a screen's button runs, paid from the
     // player's own amounts, refused when they fall short, and kept by the server.
     public class GarageJobTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Brirario.Tests.Player
 {
-    // G30-G36 and the player's save: each job computes from the player's own data, through the game's code, against
+    // The player's progress and save: each job computes from the player's own data, through the game's code, against
     // the game-server stand-in where the code asks the server.
     public class ProgressJobTests
     {
