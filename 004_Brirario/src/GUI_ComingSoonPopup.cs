@@ -41,12 +41,12 @@ public class GUI_ComingSoonPopup : GUI_Base {
         int slot = 0;
         // The search starts one level above the current one.
         int level = User.ActualMissionLevel[tier] + 1;
-        int xxx = 0;
+        int levelsSearched = 0;
         // Stops once both slots are filled, or after 100 levels so that a tier with few unlocks
         // cannot loop forever.
-        while (slot < 2 && xxx < 100)
+        while (slot < 2 && levelsSearched < 100)
         {
-            xxx++;
+            levelsSearched++;
             List<eVehicle> vehicles = GetVehicles(tier, level);
             List<ePartType> weapons = GetWeapons(tier, level);
             List<int> gameModes = GetGameMode(tier, level);

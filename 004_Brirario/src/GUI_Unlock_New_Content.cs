@@ -117,10 +117,10 @@ public class GUI_Unlock_New_Content : GUI_Base
 
                 // This flag is always true, so a challenge always gets the generic new-mode title
                 // with an empty description.
-                var mmmm = true;
+                var useNewModeTitle = true;
                 GameMode challengerMode = MissionSystem.GetLevel(eTier.gm_challenge, value);
 
-                if (mmmm)
+                if (useNewModeTitle)
                 {
                     needToAdd = true;
                     lbl_title.SetText(string.Format(Localization.Localize("NEWCONTENT_newmode_title"), 
