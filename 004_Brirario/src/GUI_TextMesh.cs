@@ -82,16 +82,16 @@ public class GUI_TextMesh : MonoBehaviour
 		textMesh = GetComponent<TextMesh>();
 		// The shared material is read, not a per-object copy, so outline and shadow children
 		// render with the same material as the main text.
-		textMeshMaterial = ((Renderer)((Component)textMesh).GetComponent<MeshRenderer>()).sharedMaterial;
-		Transform val = ((Component)this).transform.Find("Shadow");
-		if ((Object)val != (Object)null)
+		textMeshMaterial = textMesh.GetComponent<MeshRenderer>().sharedMaterial;
+		Transform child = transform.Find("Shadow");
+		if (child != null)
 		{
-			shadow = ((Component)val).gameObject;
+			shadow = child.gameObject;
 		}
-		val = ((Component)this).transform.Find("Outline");
-		if ((Object)val != (Object)null)
+		child = transform.Find("Outline");
+		if (child != null)
 		{
-			outline = ((Component)val).gameObject;
+			outline = child.gameObject;
 		}
 		// The width is scaled once in Awake, so calling Awake again or changing scaleWidth later
 		// does not rescale it.
@@ -103,7 +103,7 @@ public class GUI_TextMesh : MonoBehaviour
 
 	public void Start()
 	{
-		if ((Object)textMesh != (Object)null && LocalizationId != string.Empty)
+		if (textMesh != null && LocalizationId != string.Empty)
 		{
 			textMesh.SetText(Localization.Localize(LocalizationId), font, true, true);
 		}
@@ -126,15 +126,15 @@ public class GUI_TextMesh : MonoBehaviour
 		// In the editor the child is always looked up again by name, because the cached reference
 		// is not kept across reloads. Without this lookup, a second outline would be built next to
 		// the saved one.
-		if (!Application.isPlaying || (needOutline && (Object)outline == (Object)null))
+		if (!Application.isPlaying || (needOutline && outline == null))
 		{
-			Transform val = ((Component)this).transform.Find("Outline");
-			if ((Object)val != (Object)null)
+			Transform child = transform.Find("Outline");
+			if (child != null)
 			{
-				outline = ((Component)val).gameObject;
+				outline = child.gameObject;
 			}
 		}
-		if ((Object)outline != (Object)null || !needOutline)
+		if (outline != null || !needOutline)
 		{
 			return;
 		}
@@ -142,7 +142,7 @@ public class GUI_TextMesh : MonoBehaviour
 		// them from the new children.
 		DestroyOutlines2();
 		outline = new GameObject("Outline");
-		outline.transform.parent = ((Component)this).transform;
+		outline.transform.parent = transform;
 		outline.transform.localPosition = V3.zero;
 		outline.transform.localScale = V3.one;
 		outline.transform.localRotation = V4.identity;
@@ -152,30 +152,30 @@ public class GUI_TextMesh : MonoBehaviour
 		for (int i = 0; i < 4; i++)
 		{
 			GameObject go = new GameObject();
-			TextMesh val2 = go.AddComponent<TextMesh>();
-			((Component)val2).gameObject.layer = ((Component)this).gameObject.layer;
-			((Component)val2).transform.parent = outline.transform;
-			((Component)val2).transform.localRotation = V4.identity;
-			((Component)val2).transform.localScale = V3.one;
-			MeshRenderer component = ((Component)val2).GetComponent<MeshRenderer>();
-			((Renderer)component).shadowCastingMode = ShadowCastingMode.Off;
-			((Renderer)component).receiveShadows = false;
-			((Renderer)component).lightProbeUsage = LightProbeUsage.Off;
-			((Renderer)component).reflectionProbeUsage = ReflectionProbeUsage.Off;
-			outlines[i] = val2;
+			TextMesh outlineText = go.AddComponent<TextMesh>();
+			outlineText.gameObject.layer = gameObject.layer;
+			outlineText.transform.parent = outline.transform;
+			outlineText.transform.localRotation = V4.identity;
+			outlineText.transform.localScale = V3.one;
+			MeshRenderer meshRenderer = outlineText.GetComponent<MeshRenderer>();
+			meshRenderer.shadowCastingMode = ShadowCastingMode.Off;
+			meshRenderer.receiveShadows = false;
+			meshRenderer.lightProbeUsage = LightProbeUsage.Off;
+			meshRenderer.reflectionProbeUsage = ReflectionProbeUsage.Off;
+			outlines[i] = outlineText;
 			switch (i)
 			{
 			case 0:
-				((Component)val2).transform.localPosition = new Vector3(outlineWidth, 0f - outlineWidth, 0.025f);
+				outlineText.transform.localPosition = new Vector3(outlineWidth, 0f - outlineWidth, 0.025f);
 				break;
 			case 1:
-				((Component)val2).transform.localPosition = new Vector3(outlineWidth, outlineWidth, 0.025f);
+				outlineText.transform.localPosition = new Vector3(outlineWidth, outlineWidth, 0.025f);
 				break;
 			case 2:
-				((Component)val2).transform.localPosition = new Vector3(0f - outlineWidth, outlineWidth, 0.025f);
+				outlineText.transform.localPosition = new Vector3(0f - outlineWidth, outlineWidth, 0.025f);
 				break;
 			case 3:
-				((Component)val2).transform.localPosition = new Vector3(0f - outlineWidth, 0f - outlineWidth, 0.025f);
+				outlineText.transform.localPosition = new Vector3(0f - outlineWidth, 0f - outlineWidth, 0.025f);
 				break;
 			}
 		}
@@ -186,15 +186,15 @@ public class GUI_TextMesh : MonoBehaviour
 		if (needOutline)
 		{
 			CreateOutlines();
-			if ((Object)outline != (Object)null)
+			if (outline != null)
 			{
 				outline.transform.localScale = V3.one;
 				outline.transform.localRotation = V4.identity;
-				if ((Object)textMesh == (Object)null)
+				if (textMesh == null)
 				{
 					textMesh = GetComponent<TextMesh>();
 				}
-				textMeshMaterial = ((Renderer)((Component)textMesh).GetComponent<MeshRenderer>()).sharedMaterial;
+				textMeshMaterial = textMesh.GetComponent<MeshRenderer>().sharedMaterial;
 				Color color = outlineColor;
 				// The outline fades with the text. For example, outline alpha 1 on text alpha 0.5
 				// gives 0.5.
@@ -203,23 +203,23 @@ public class GUI_TextMesh : MonoBehaviour
 				// than four children under "Outline" would overrun it.
 				for (int i = 0; i < outline.transform.childCount; i++)
 				{
-					if ((Object)outlines[i] == (Object)null)
+					if (outlines[i] == null)
 					{
-						outlines[i] = ((Component)outline.transform.GetChild(i)).GetComponent<TextMesh>();
+						outlines[i] = outline.transform.GetChild(i).GetComponent<TextMesh>();
 					}
-					TextMesh val = outlines[i];
-					val.anchor = textMesh.anchor;
-					val.alignment = textMesh.alignment;
-					((Renderer)((Component)val).GetComponent<MeshRenderer>()).material = textMeshMaterial;
-					val.color = color;
-					val.font = textMesh.font;
-					val.characterSize = textMesh.characterSize;
-					val.fontStyle = textMesh.fontStyle;
-					val.lineSpacing = textMesh.lineSpacing;
-					val.richText = textMesh.richText;
+					TextMesh outlineText = outlines[i];
+					outlineText.anchor = textMesh.anchor;
+					outlineText.alignment = textMesh.alignment;
+					outlineText.GetComponent<MeshRenderer>().material = textMeshMaterial;
+					outlineText.color = color;
+					outlineText.font = textMesh.font;
+					outlineText.characterSize = textMesh.characterSize;
+					outlineText.fontStyle = textMesh.fontStyle;
+					outlineText.lineSpacing = textMesh.lineSpacing;
+					outlineText.richText = textMesh.richText;
 					// The copies show pureText, which may differ from the text shown by the main
 					// mesh.
-					val.text = pureText;
+					outlineText.text = pureText;
 				}
 			}
 		}
@@ -241,12 +241,12 @@ public class GUI_TextMesh : MonoBehaviour
 
 	private void DestroyOutlines2()
 	{
-		if ((Object)outline == (Object)null && !Application.isPlaying)
+		if (outline == null && !Application.isPlaying)
 		{
-			Transform val = ((Component)this).transform.Find("Outline");
-			if ((Object)val != (Object)null)
+			Transform child = transform.Find("Outline");
+			if (child != null)
 			{
-				outline = ((Component)val).gameObject;
+				outline = child.gameObject;
 			}
 		}
 		if (outlines != null)
@@ -256,7 +256,7 @@ public class GUI_TextMesh : MonoBehaviour
 				outlines[i] = null;
 			}
 		}
-		if ((Object)outline != (Object)null)
+		if (outline != null)
 		{
 			// DestroyImmediate with allowDestroyingAssets true is used so this also works in edit
 			// mode, where Destroy is not allowed.
@@ -266,32 +266,32 @@ public class GUI_TextMesh : MonoBehaviour
 
 	public void CreateShadow()
 	{
-		if (!Application.isPlaying || (needShadow && (Object)shadow == (Object)null))
+		if (!Application.isPlaying || (needShadow && shadow == null))
 		{
-			Transform val = ((Component)this).transform.Find("Shadow");
-			if ((Object)val != (Object)null)
+			Transform child = transform.Find("Shadow");
+			if (child != null)
 			{
-				shadow = ((Component)val).gameObject;
+				shadow = child.gameObject;
 			}
 		}
 		// A shadow is created only when none exists yet, so its offset comes from shadowDirection
 		// at creation time. Changing the direction later does not move an existing shadow.
-		if (!((Object)shadow != (Object)null) && needShadow)
+		if (!(shadow != null) && needShadow)
 		{
 			DestroyShadow2();
 			shadow = new GameObject("Shadow");
-			shadow.transform.parent = ((Component)this).transform;
+			shadow.transform.parent = transform;
 			shadow.transform.localScale = V3.one;
-			TextMesh val2 = shadow.AddComponent<TextMesh>();
-			((Component)val2).gameObject.layer = ((Component)this).gameObject.layer;
-			((Component)val2).transform.localRotation = V4.identity;
-			((Component)val2).transform.localScale = V3.one;
-			((Component)val2).transform.localPosition = new Vector3(shadowDirection.x, shadowDirection.y, 0.04f);
-			MeshRenderer component = shadow.GetComponent<MeshRenderer>();
-			((Renderer)component).shadowCastingMode = ShadowCastingMode.Off;
-			((Renderer)component).receiveShadows = false;
-			((Renderer)component).lightProbeUsage = LightProbeUsage.Off;
-			((Renderer)component).reflectionProbeUsage = ReflectionProbeUsage.Off;
+			TextMesh shadowText = shadow.AddComponent<TextMesh>();
+			shadowText.gameObject.layer = gameObject.layer;
+			shadowText.transform.localRotation = V4.identity;
+			shadowText.transform.localScale = V3.one;
+			shadowText.transform.localPosition = new Vector3(shadowDirection.x, shadowDirection.y, 0.04f);
+			MeshRenderer meshRenderer = shadow.GetComponent<MeshRenderer>();
+			meshRenderer.shadowCastingMode = ShadowCastingMode.Off;
+			meshRenderer.receiveShadows = false;
+			meshRenderer.lightProbeUsage = LightProbeUsage.Off;
+			meshRenderer.reflectionProbeUsage = ReflectionProbeUsage.Off;
 		}
 	}
 
@@ -300,22 +300,22 @@ public class GUI_TextMesh : MonoBehaviour
 		if (needShadow)
 		{
 			CreateShadow();
-			if ((Object)shadow != (Object)null)
+			if (shadow != null)
 			{
-				if ((Object)textMesh == (Object)null)
+				if (textMesh == null)
 				{
 					textMesh = GetComponent<TextMesh>();
 				}
-				textMeshMaterial = ((Renderer)((Component)textMesh).GetComponent<MeshRenderer>()).sharedMaterial;
-				if ((Object)shadowTM == (Object)null)
+				textMeshMaterial = textMesh.GetComponent<MeshRenderer>().sharedMaterial;
+				if (shadowTM == null)
 				{
 					shadowTM = shadow.GetComponent<TextMesh>();
 				}
-				((Component)shadowTM).transform.localScale = V3.one;
-				((Component)shadowTM).transform.localRotation = V4.identity;
+				shadowTM.transform.localScale = V3.one;
+				shadowTM.transform.localRotation = V4.identity;
 				shadowTM.anchor = textMesh.anchor;
 				shadowTM.alignment = textMesh.alignment;
-				((Renderer)((Component)shadowTM).GetComponent<MeshRenderer>()).material = textMeshMaterial;
+				shadowTM.GetComponent<MeshRenderer>().material = textMeshMaterial;
 				Color color = shadowColor;
 				// As with the outline, the shadow alpha is multiplied by the text alpha.
 				color.a *= textMesh.color.a;
@@ -345,15 +345,15 @@ public class GUI_TextMesh : MonoBehaviour
 
 	private void DestroyShadow2()
 	{
-		if ((Object)shadow == (Object)null && !Application.isPlaying)
+		if (shadow == null && !Application.isPlaying)
 		{
-			Transform val = ((Component)this).transform.Find("Shadow");
-			if ((Object)val != (Object)null)
+			Transform child = transform.Find("Shadow");
+			if (child != null)
 			{
-				shadow = ((Component)val).gameObject;
+				shadow = child.gameObject;
 			}
 		}
-		if ((Object)shadow != (Object)null)
+		if (shadow != null)
 		{
 			Object.DestroyImmediate(shadow, true);
 			shadow = null;
@@ -370,20 +370,20 @@ public class GUI_TextMesh : MonoBehaviour
 			{
 				useTexture = false;
 			}
-			Material sharedMaterial = ((Renderer)((Component)this).GetComponent<MeshRenderer>()).sharedMaterial;
+			Material sharedMaterial = GetComponent<MeshRenderer>().sharedMaterial;
 			// The font atlas texture is carried over into the new material so the glyphs still
 			// render.
 			Texture mainTexture = sharedMaterial.mainTexture;
 			// Each call allocates a new material instance and discards the previous one.
-			Material val = new Material((!useCenterGradientColor) ? Shader.Find("Custom/Custom Text Gradient") : Shader.Find("Custom/Custom Text TripleGradient"));
+			Material material = new Material((!useCenterGradientColor) ? Shader.Find("Custom/Custom Text Gradient") : Shader.Find("Custom/Custom Text TripleGradient"));
 			if (useCenterGradientColor)
 			{
-				val.SetColor("_CenterGradientColor", gradientCenterColor);
+				material.SetColor("_CenterGradientColor", gradientCenterColor);
 			}
-			val.SetColor("_TopGradientColor", gradientTopColor);
-			val.SetColor("_BottomGradientColor", gradientBottomColor);
-			val.mainTexture = mainTexture;
-			((Renderer)((Component)this).GetComponent<MeshRenderer>()).material = val;
+			material.SetColor("_TopGradientColor", gradientTopColor);
+			material.SetColor("_BottomGradientColor", gradientBottomColor);
+			material.mainTexture = mainTexture;
+			GetComponent<MeshRenderer>().material = material;
 		}
 	}
 
@@ -391,13 +391,13 @@ public class GUI_TextMesh : MonoBehaviour
 	{
 		if (useTexture)
 		{
-			Material sharedMaterial = ((Renderer)((Component)this).GetComponent<MeshRenderer>()).sharedMaterial;
+			Material sharedMaterial = GetComponent<MeshRenderer>().sharedMaterial;
 			Texture mainTexture = sharedMaterial.mainTexture;
-			Material val = new Material(Shader.Find("Custom/Custom Text Textured"));
-			val.mainTexture = mainTexture;
-			val.SetTexture("_Wallpaper", texture);
-			val.SetVector("_WallpaperTiling", new Vector4(textureTiling.x, textureTiling.y, 0f, 0f));
-			((Renderer)((Component)this).GetComponent<MeshRenderer>()).material = val;
+			Material material = new Material(Shader.Find("Custom/Custom Text Textured"));
+			material.mainTexture = mainTexture;
+			material.SetTexture("_Wallpaper", texture);
+			material.SetVector("_WallpaperTiling", new Vector4(textureTiling.x, textureTiling.y, 0f, 0f));
+			GetComponent<MeshRenderer>().material = material;
 		}
 	}
 

@@ -14,7 +14,7 @@ public class GUI_Wiggler : MonoBehaviour
 
 	private void Awake()
 	{
-		pos = ((Component)this).transform.position;
+		pos = transform.position;
 		// The interval between jumps is 1/fps, so 20 fps gives 0.05 s. An fps of 0 gives an
 		// infinite interval.
 		invfps = 1f / fps;
@@ -28,9 +28,9 @@ public class GUI_Wiggler : MonoBehaviour
 		{
 			time = invfps;
 			// The current z is kept, so only x and y jitter around the position captured in Awake.
-			pos.z = ((Component)this).transform.position.z;
-			Vector2 val = Random.insideUnitCircle * amount;
-			((Component)this).transform.position = pos + new Vector3(val.x, val.y, 0f);
+			pos.z = transform.position.z;
+			Vector2 offset = Random.insideUnitCircle * amount;
+			transform.position = pos + new Vector3(offset.x, offset.y, 0f);
 		}
 	}
 }

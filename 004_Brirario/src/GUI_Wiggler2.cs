@@ -20,7 +20,7 @@ public class GUI_Wiggler2 : MonoBehaviour
 
 	private void Awake()
 	{
-		center = ((Component)this).transform.position;
+		center = transform.position;
 	}
 
 	private void FixedUpdate()
@@ -39,6 +39,6 @@ public class GUI_Wiggler2 : MonoBehaviour
 				destination.z = center.z;
 			}
 		}
-		((Component)this).transform.position = Vector3.SmoothDamp(((Component)this).transform.position, destination, ref vel, smooth);
+		transform.position = Vector3.SmoothDamp(transform.position, destination, ref vel, smooth);
 	}
 }
