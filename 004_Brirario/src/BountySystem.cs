@@ -23,62 +23,62 @@ public class BountySystem : MonoBehaviour
 	/// </summary>
 	public static bool LoadBountyBalances(string balanceString)
 	{
-		string[] array = balanceString.Trim().Split(new char[]
+		string[] entries = balanceString.Trim().Split(new char[]
 		{
 			';'
 		});
-		if (array != null)
+		if (entries != null)
 		{
 			if (BountySystem.bounties == null)
 			{
 				BountySystem.bounties = new List<DBounty>();
 			}
 			BountySystem.bounties.Clear();
-			foreach (string text in array)
+			foreach (string entry in entries)
 			{
-				string[] array3 = text.Trim().Split(new char[]
+				string[] fields = entry.Trim().Split(new char[]
 				{
 					'#'
 				});
-				if (array3 != null && array3.Length > 1)
+				if (fields != null && fields.Length > 1)
 				{
-					if (array3.Length != 9)
+					if (fields.Length != 9)
 					{
 						return false;
 					}
-					int num = 0;
-					// Field order is ID, display order, weight, skull-1 reward, skull-2 reward,
-					// price item, price item parameter, price count, cooldown flag.
-					int num2 = Util.Int_TryParse(array3[num++]);
-					int num3 = Util.Int_TryParse(array3[num++]);
-					int num4 = Util.Int_TryParse(array3[num++]);
-					int num5 = Util.Int_TryParse(array3[num++]);
-					int num6 = Util.Int_TryParse(array3[num++]);
-					eItemID eItemID = (eItemID)Util.Int_TryParse(array3[num++]);
-					int num7 = Util.Int_TryParse(array3[num++]);
-					int num8 = Util.Int_TryParse(array3[num++]);
-					bool inCooldown = Util.Int_TryParse(array3[num++]) == 1;
+					int field = 0;
+					// Field order is ID, display order, weight, skull-1 price, skull-2 price,
+					// reward item, reward item parameter, reward count, cooldown flag.
+					int id = Util.Int_TryParse(fields[field++]);
+					int displayOrder = Util.Int_TryParse(fields[field++]);
+					int weight = Util.Int_TryParse(fields[field++]);
+					int skull1Price = Util.Int_TryParse(fields[field++]);
+					int skull2Price = Util.Int_TryParse(fields[field++]);
+					eItemID rewardItemID = (eItemID)Util.Int_TryParse(fields[field++]);
+					int rewardSpecialID = Util.Int_TryParse(fields[field++]);
+					int rewardCount = Util.Int_TryParse(fields[field++]);
+					bool inCooldown = Util.Int_TryParse(fields[field++]) == 1;
 					DItem key = null;
-					DReward reward = new DReward();
+					DReward price = new DReward();
 					// Skull 1 takes precedence; if both counts are positive the skull 2 amount is
-					// ignored, and if neither is, the reward is empty.
-					if (num5 > 0)
+					// ignored, and if neither is, the price is empty.
+					if (skull1Price > 0)
 					{
 						key = new DItem(eItemID.bounty_skull_1, 0);
-						Dictionary<DItem, int> dictionary = new Dictionary<DItem, int>();
-						dictionary.Add(key, num5);
-						reward = new DReward(dictionary);
+						Dictionary<DItem, int> skulls = new Dictionary<DItem, int>();
+						skulls.Add(key, skull1Price);
+						price = new DReward(skulls);
 					}
-					else if (num6 > 0)
+					else if (skull2Price > 0)
 					{
 						key = new DItem(eItemID.bounty_skull_2, 0);
-						Dictionary<DItem, int> dictionary2 = new Dictionary<DItem, int>();
-						dictionary2.Add(key, num6);
-						reward = new DReward(dictionary2);
+						Dictionary<DItem, int> skulls = new Dictionary<DItem, int>();
+						skulls.Add(key, skull2Price);
+						price = new DReward(skulls);
 					}
-					DReward price = new DReward();
-					price.AddItem(new DItem(eItemID, num7), num8);
-					BountySystem.bounties.Add(new DBounty(num2, num3, num4, reward, price, inCooldown));
+					DReward reward = new DReward();
+					reward.AddItem(new DItem(rewardItemID, rewardSpecialID), rewardCount);
+					BountySystem.bounties.Add(new DBounty(id, displayOrder, weight, price, reward, inCooldown));
 				}
 			}
 		}
