@@ -135,8 +135,8 @@ public class GUI_Store_MysteryBox_Pack : MonoBehaviour
         if (this.isItemsInited)
             return;
         this.isItemsInited = true;
-        Dictionary<DItem, Vector2> dictionary = new Dictionary<DItem, Vector2>();
-        bool flag = false;
+        Dictionary<DItem, Vector2> amountRanges = new Dictionary<DItem, Vector2>();
+        bool changed = false;
         using (List<DMysteryItem>.Enumerator enumerator = this.mysteryBox.Items.GetEnumerator())
         {
             while (enumerator.MoveNext())
@@ -144,39 +144,39 @@ public class GUI_Store_MysteryBox_Pack : MonoBehaviour
                 DMysteryItem current = enumerator.Current;
                 if (current.Amount > 0)
                 {
-                    if (dictionary.ContainsKey(current.Item))
+                    if (amountRanges.ContainsKey(current.Item))
                     {
-                        flag = false;
-                        Vector2 zero = dictionary[current.Item];
-                        if ((double)current.Amount < (double)zero.x)
+                        changed = false;
+                        Vector2 range = amountRanges[current.Item];
+                        if ((double)current.Amount < (double)range.x)
                         {
-                            zero.x = (float)current.Amount;
-                            flag = true;
+                            range.x = (float)current.Amount;
+                            changed = true;
                         }
-                        if ((double)current.Amount > (double)zero.y)
+                        if ((double)current.Amount > (double)range.y)
                         {
-                            zero.y = (float)current.Amount;
-                            flag = true;
+                            range.y = (float)current.Amount;
+                            changed = true;
                         }
-                        if (flag)
-                            dictionary[current.Item] = zero;
+                        if (changed)
+                            amountRanges[current.Item] = range;
                     }
                     else
-                        dictionary.Add(current.Item, new Vector2((float)current.Amount, (float)current.Amount));
+                        amountRanges.Add(current.Item, new Vector2((float)current.Amount, (float)current.Amount));
                 }
             }
         }
         Vector3 localPosition = this.itemSlot.transform.localPosition;
         int index = 0;
-        List<DItem> list = new List<DItem>((IEnumerable<DItem>)dictionary.Keys);
-        list.Sort((System.Comparison<DItem>)((a, b) => b.GetItemPriority().CompareTo(a.GetItemPriority())));
+        List<DItem> list = new List<DItem>(amountRanges.Keys);
+        list.Sort((a, b) => b.GetItemPriority().CompareTo(a.GetItemPriority()));
         foreach (DItem key in list)
         {
             if (key != (DItem)null && key.ItemID != eItemID.none)
             {
                 GUI_ItemDisplaySlot itemDisplaySlot = Object.Instantiate<GUI_ItemDisplaySlot>(this.itemSlot, this.scrollList.container);
-                Vector2 vector2 = dictionary[key];
-                itemDisplaySlot.SetItem(key, (int)vector2.x, false, true, false, true);
+                Vector2 range = amountRanges[key];
+                itemDisplaySlot.SetItem(key, (int)range.x, false, true, false, true);
                 itemDisplaySlot.transform.localPosition = localPosition + new Vector3(100f * (float)(index % 3 - 1), 105f * (float)-(index / 3), 0.0f);
                 ++index;
             }
@@ -187,8 +187,8 @@ public class GUI_Store_MysteryBox_Pack : MonoBehaviour
     public void Refresh()
     {
         this.liveOpsData = LiveOpsDatas.Get(LiveOpsDatas.eType.lootbox, this.mysteryBox.SpecialID);
-        bool flag = LiveOpsDatas.IsActiveNow(this.liveOpsData, ServerCommunication.Instance.GetServerTime());
-        this.lbl_duration.gameObject.SetActive(flag);
+        bool isActive = LiveOpsDatas.IsActiveNow(this.liveOpsData, ServerCommunication.Instance.GetServerTime());
+        this.lbl_duration.gameObject.SetActive(isActive);
         this.lbl_duration.SetText(LiveOpsDatas.GetDuration(this.liveOpsData, ServerCommunication.Instance.GetServerTime()), eFont.Font1, true, true);
         int boxCount = User.Me.Inventory.GetMysteryBoxCount(this.mysteryBox.SpecialID);
         this.lblFreeBoxCount.SetText(Util.Colorize(RC4.Localize("LBL_you_have") + " " + Util.FormatCash(boxCount, false), boxCount <= 0 ? 6 : 3), eFont.Font1, true, true);
