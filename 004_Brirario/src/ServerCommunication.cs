@@ -735,7 +735,7 @@ public class ServerCommunication
             (int)Mathf.Min( (float)stopWatch.ElapsedMilliseconds,  (float)(CGame.healthyLatency + 500))  
         );
 
-        _errorCode = string.Concat((int)command, string.Empty, (int)0);
+        _errorCode = string.Concat((int)command, string.Empty, 0);
         string www_text = string.Empty;
 
         if (www.error == null)
@@ -759,7 +759,7 @@ public class ServerCommunication
                         throw new Exception("exactly 28 bytes");
                     }
 
-                    _errorCode = string.Concat((int)command, string.Empty, (int)2);
+                    _errorCode = string.Concat((int)command, string.Empty, 2);
                     if (CLIENT_VERSION >= 3)
                     {
                         www_text = Util.DecompressBytes(www.bytes);
@@ -784,7 +784,7 @@ public class ServerCommunication
 
                             if (response["stime"] != null)
                             {
-                                _errorCode = string.Concat((int)command, string.Empty, (int)3);
+                                _errorCode = string.Concat((int)command, string.Empty, 3);
                                 int seconds = int.Parse(response["stime"].ToString());
                                 if (seconds != 0)
                                 {
@@ -795,7 +795,7 @@ public class ServerCommunication
 
                             if (response["errorCode"] != null)
                             {
-                                _errorCode = string.Concat((int)command, string.Empty, (int)4);
+                                _errorCode = string.Concat((int)command, string.Empty, 4);
                                 ErrorCode = (eErrorCodes)int.Parse(response["errorCode"].ToString());
                             }
 
@@ -804,7 +804,7 @@ public class ServerCommunication
                                 int sVersion = int.Parse(response["sVersion"].ToString());
                                 if (sVersion > CLIENT_VERSION)
                                 {
-                                    _errorCode = string.Concat((int)command, string.Empty, (int)5);
+                                    _errorCode = string.Concat((int)command, string.Empty, 5);
                                     ErrorCode = eErrorCodes.ERROR_HasNewVersion;
                                 }
                             }
@@ -826,7 +826,7 @@ public class ServerCommunication
                             }
                             else if (response["userID"] != null && req != null)
                             {
-                                _errorCode = string.Concat((int)command, string.Empty, (int)6);
+                                _errorCode = string.Concat((int)command, string.Empty, 6);
                                 req(new ResponseMsg(int.Parse(response["userID"].ToString()), response["data"], eErrorCodes.None, 0, onSuccess, onFailed, retParams));
                                 if (_paramsForCache != null)
                                 {
@@ -836,7 +836,7 @@ public class ServerCommunication
                         }
                         else
                         {
-                            _errorCode = string.Concat((int)command, string.Empty, (int)7);
+                            _errorCode = string.Concat((int)command, string.Empty, 7);
                             if (www.text != null)
                             {
                                 Debug.LogError("www = " + www.text);
@@ -847,7 +847,7 @@ public class ServerCommunication
                     }
                     else
                     {
-                        _errorCode = string.Concat((int)command, string.Empty, (int)8);
+                        _errorCode = string.Concat((int)command, string.Empty, 8);
                         if (www.text != null)
                         {
                             Debug.LogError("www = " + www.text);

@@ -33,12 +33,12 @@ public class SpecialOfferManager
     /// </summary>
     private bool IsOfferShowed(int flags, eIAP iap)
     {
-        return ((flags & (((int)1) << ((int)iap))) != 0);
+        return ((flags & (1 << (int)iap)) != 0);
     }
 
     private int SetOfferShowed(int flags, eIAP iap)
     {
-        return (flags | (((int)1) << ((int)iap)));
+        return (flags | (1 << (int)iap));
     }
 
     public bool CheckOffer()
