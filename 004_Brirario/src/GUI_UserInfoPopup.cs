@@ -378,15 +378,15 @@ public class GUI_UserInfoPopup : GUI_Base
 
 	private void Promote()
 	{
-		if (userInfo != null && userInfo.GuildRank > 0)
+		if (userInfo != null && userInfo.GuildRank > (int)eGuildRank.Leader)
 		{
 			// Lower numbers are higher ranks (0 leader, 1 officer, 2 member), so promotion
 			// subtracts one. The guard above keeps a leader from being promoted, and Clamp holds
 			// the result in 0..2.
-			var rank = Mathf.Clamp((userInfo.GuildRank - 1), 0, 2);
+			var rank = Mathf.Clamp(userInfo.GuildRank - 1, (int)eGuildRank.Leader, (int)eGuildRank.Member);
 			// rangaufstieg
-			GuildManager.PromoteGuildMember((int)rank, User.Me.guildData.id, userInfo.ID, userInfo.GuildRank, userInfo.Name);
-			userInfo.GuildRank = (int)rank;
+			GuildManager.PromoteGuildMember(rank, User.Me.guildData.id, userInfo.ID, userInfo.GuildRank, userInfo.Name);
+			userInfo.GuildRank = rank;
 			this.RefreshRank();
 			this.RefreshRankManagement();
 		}
@@ -404,14 +404,14 @@ public class GUI_UserInfoPopup : GUI_Base
 
 	private void Demote()
 	{
-		if (userInfo != null && userInfo.GuildRank < 2)
+		if (userInfo != null && userInfo.GuildRank < (int)eGuildRank.Member)
 		{
 			// Demotion adds one rank step. The guard keeps a member (rank 2) from going lower, and
 			// Clamp holds the result in 0..2.
-			var rank = Mathf.Clamp((userInfo.GuildRank + 1), 0, 2);
+			var rank = Mathf.Clamp(userInfo.GuildRank + 1, (int)eGuildRank.Leader, (int)eGuildRank.Member);
 			// rank der person wird erhöht
-			GuildManager.PromoteGuildMember((int)rank, User.Me.guildData.id, userInfo.ID, userInfo.GuildRank, userInfo.Name);
-			userInfo.GuildRank = (int)rank;
+			GuildManager.PromoteGuildMember(rank, User.Me.guildData.id, userInfo.ID, userInfo.GuildRank, userInfo.Name);
+			userInfo.GuildRank = rank;
 			this.RefreshRank();
 			this.RefreshRankManagement();
 		}

@@ -76,7 +76,7 @@ public class Level : GameMode
                         // the car ID; for example, car 5 becomes 206.
                         if (bTier == 0 && carID != -1)
                         {
-                            bTier = (eTier)(201 + carID);
+                            bTier = eTier.vehicle + carID;
                         }
                         if (!dic_level.ContainsKey(bTier))
                         {
@@ -290,28 +290,28 @@ public class Level : GameMode
                 {
                     if (rew.GetItem(eItemID.gameMode_challenge).Value == 0)
                     {
-                        rew.AddItem(new DItem(eItemID.gameMode_challenge, (int)gm.levelID), gm.levelID);
+                        rew.AddItem(new DItem(eItemID.gameMode_challenge, gm.levelID), gm.levelID);
                     }
                 }
                 if (gm.LevelMode == eLevelMode.endurance && gm.RequiredLevel == localLevelID && gm.RequiredTier == this.tier && gm.IsAvailable())
                 {
                     if (rew.GetItem(eItemID.gameMode_endurance).Value == 0)
                     {
-                        rew.AddItem(new DItem(eItemID.gameMode_endurance, (int)gm.levelID), gm.levelID);
+                        rew.AddItem(new DItem(eItemID.gameMode_endurance, gm.levelID), gm.levelID);
                     }
                 }
                 if (gm.LevelMode == eLevelMode.explore && gm.RequiredLevel == localLevelID && gm.RequiredTier == this.tier && gm.IsAvailable())
                 {
                     if (rew.GetItem(eItemID.gameMode_explore).Value == 0)
                     {
-                        rew.AddItem(new DItem(eItemID.gameMode_explore, (int)gm.levelID), gm.levelID);
+                        rew.AddItem(new DItem(eItemID.gameMode_explore, gm.levelID), gm.levelID);
                     }
                 }
                 if (gm.LevelMode == eLevelMode.turret && gm.RequiredLevel == localLevelID && gm.RequiredTier == this.tier && gm.IsAvailable())
                 {
                     if (rew.GetItem(eItemID.gameMode_turret).Value == 0)
                     {
-                        rew.AddItem(new DItem(eItemID.gameMode_turret, (int)gm.levelID), gm.levelID);
+                        rew.AddItem(new DItem(eItemID.gameMode_turret, gm.levelID), gm.levelID);
                     }
                 }
             }

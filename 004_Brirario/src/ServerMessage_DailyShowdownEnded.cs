@@ -20,7 +20,7 @@ public class ServerMessage_DailyShowdownEnded : ServerMessage
 		if (ht != null)
 		{
 			// Offset added to the sent level, e.g. p1 = 3 gives LevelID 20003.
-			LevelID = (ht["p1"] != null ? (ht["p1"].ToString()).Int_TryParse() : 0) + 20000;
+			LevelID = (ht["p1"] != null ? (ht["p1"].ToString()).Int_TryParse() : 0) + GMEndurance.LEVELID_OFFSET;
 			OldLeagueID = ht["p2"] != null ? (ht["p2"].ToString()).Int_TryParse() : 0;
 			NewLeagueID = ht["p3"] != null ? (ht["p3"].ToString()).Int_TryParse() : 0;
 			Position = ht["p4"] != null ? (ht["p4"].ToString()).Int_TryParse() : 0;
