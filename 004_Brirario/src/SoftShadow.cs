@@ -109,20 +109,20 @@ public class SoftShadow : MonoBehaviour
 		center.localEulerAngles = V3.zero;
 		// Whichever of the forward or up axis has the longer ground projection sets the shadow's
 		// heading, so a tipped-over body still gives a yaw.
-		Vector3 vector = center.position + center.forward * 3f;
-		Vector3 vector2 = center.position + center.up * 3f;
+		Vector3 forwardPoint = center.position + center.forward * 3f;
+		Vector3 upPoint = center.position + center.up * 3f;
 		center.rotation = V4.identity;
-		vector.y = center.position.y;
-		vector2.y = center.position.y;
-		float num = Vector2.Distance(new Vector2(vector.x, vector.z), new Vector2(center.position.x, center.position.z));
-		float num2 = Vector2.Distance(new Vector2(vector2.x, vector2.z), new Vector2(center.position.x, center.position.z));
-		if (num > num2)
+		forwardPoint.y = center.position.y;
+		upPoint.y = center.position.y;
+		float forwardLength = Vector2.Distance(new Vector2(forwardPoint.x, forwardPoint.z), new Vector2(center.position.x, center.position.z));
+		float upLength = Vector2.Distance(new Vector2(upPoint.x, upPoint.z), new Vector2(center.position.x, center.position.z));
+		if (forwardLength > upLength)
 		{
-			center.LookAt(vector, V3.up);
+			center.LookAt(forwardPoint, V3.up);
 		}
 		else
 		{
-			center.LookAt(vector2, V3.up);
+			center.LookAt(upPoint, V3.up);
 		}
 		tr.position = new Vector3(center.position.x, 0.1f, center.position.z);
 		// Halfway blending each step smooths sudden rotation changes.
@@ -131,8 +131,8 @@ public class SoftShadow : MonoBehaviour
 		{
 			// Opacity peaks at height 1.2 and is 0 at 1.2 plus or minus 2; for example y 2.2 gives
 			// 0.5. Alpha is also capped at 0.5.
-			float num3 = Mathf.Clamp01(1f - Mathf.Abs(center.position.y - 1.2f) / 2f);
-			if (num3 == 0f)
+			float alpha = Mathf.Clamp01(1f - Mathf.Abs(center.position.y - 1.2f) / 2f);
+			if (alpha == 0f)
 			{
 				// Fully faded shadows go back to the shared material instead of the per-renderer
 				// copy.
@@ -140,7 +140,7 @@ public class SoftShadow : MonoBehaviour
 			}
 			else
 			{
-				meshRenderer.material.color = new Color(0f, 0f, 0f, Mathf.Clamp(num3, 0f, 0.5f));
+				meshRenderer.material.color = new Color(0f, 0f, 0f, Mathf.Clamp(alpha, 0f, 0.5f));
 			}
 		}
 	}
