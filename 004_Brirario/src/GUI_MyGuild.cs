@@ -179,7 +179,7 @@ public class GUI_MyGuild : GUI_TabBase
 					// data itself, other member changes only refresh the page.
 					if(chats[i] != null && chats[i].id > _LastChatMessageID)
 					{
-						switch((eChatMessageType)chats[i].type)
+						switch(chats[i].type)
 						{
 						case eChatMessageType.memberJoin:
 						{
