@@ -89,7 +89,7 @@ public class GUI_StartGame_Story : GUI_Base
 		// Tiers from eTier201 up are vehicle series, so tier minus 201 is the vehicle index; tier
 		// 203 shows vehicle 2's series name.
 		if (_gm.tier >= eTier.eTier201) {
-			VehicleDatas data = VehicleDatas.GetVehicleDatas((int)_gm.tier - 201);
+			VehicleDatas data = VehicleDatas.GetVehicleDatas(_gm.tier - eTier.eTier201);
 			if (data != null) {
 				lblNavigation.SetText(string.Format("{0} series", data.Name()), eFont.Font1);
 			}

@@ -119,7 +119,7 @@ public class GUI_Story_CarChaptersPage : GUI_TabPage
 		{
 			// A vehicle's tier enum value is 201 plus its vehicleID, so the tier enum must keep
 			// that offset.
-			var tier	= (eTier)(201+i.vehicleID);
+			var tier	= eTier.vehicle + i.vehicleID;
 			var gm		= MissionSystem.GetLevel( tier, 2);
 			// Vehicles with no level 2 in their tier get no card, and count is not advanced, so no
 			// gap is left.

@@ -35,7 +35,7 @@ public class GUI_Story_Tier_Panel : MonoBehaviour
         if (tier >= eTier.veh_1)
         {
             // Vehicle series tiers are offset by 201 from the vehicle index.
-            int vehicleIndex = (int)tier - 201;
+            int vehicleIndex = tier - eTier.vehicle;
             //vehicle
             VehicleDatas vehicle = VehicleDatas.GetVehicleDatas(vehicleIndex);
             if (vehicle != null)
@@ -122,7 +122,7 @@ public class GUI_Story_Tier_Panel : MonoBehaviour
     {
         if (tier >= eTier.veh_1)
         {
-            int vehicleID = (int)tier - 201;
+            int vehicleID = tier - eTier.vehicle;
             DVehicle cardata = new DVehicle(vehicleID, 0, 0, 0, new Dictionary<int, DSocketable>());
             yield return GUI_2D.Instance.ShowIE<GUI_NeedCarForCarSeriesPopup>(cardata);
         }
