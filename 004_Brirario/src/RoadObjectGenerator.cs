@@ -118,7 +118,7 @@ public class RoadObjectGenerator : MonoBehaviour
 
             // Tiers numbered 201 and up may borrow another tier's road patterns. This only happens
             // when both an override tier and a positive override level are set.
-            if ((int)gameMode.tier >= 201 && gameMode.roadPatternTierID != eTier.None && gameMode.roadPatternLevelID > 0)
+            if (gameMode.tier >= eTier.vehicle && gameMode.roadPatternTierID != eTier.None && gameMode.roadPatternLevelID > 0)
             {
                 t = gameMode.roadPatternTierID;
                 lvl = gameMode.roadPatternLevelID;
@@ -277,7 +277,7 @@ public class RoadObjectGenerator : MonoBehaviour
         }
     }
 
-    float zzz;
+    float vehicleZ;
     float timeUpdateObjects = 0;
     #region Mono
 
@@ -293,7 +293,7 @@ public class RoadObjectGenerator : MonoBehaviour
         {
             if (GameLogic.Instance.vehicle != null)
             {
-                zzz = GameLogic.Instance.GetVehiclPosition().z;
+                vehicleZ = GameLogic.Instance.GetVehiclPosition().z;
 
                 int n = active_roadobjects.Count;
                 for (int i = 0; i < n; i++)
@@ -307,7 +307,7 @@ public class RoadObjectGenerator : MonoBehaviour
                     }
                     else
                     {
-                        if (Mathf.Abs(zzz - roadobject.transform.position.z) < roadobject.spotDistance)
+                        if (Mathf.Abs(vehicleZ - roadobject.transform.position.z) < roadobject.spotDistance)
                         {
                             roadobject.OnSpotted();
                         }

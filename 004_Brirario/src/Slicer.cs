@@ -39,15 +39,14 @@ public class Slicer : MonoBehaviour
 			return;
 		}
 		timer -= UnityEngine.Time.deltaTime;
-		float num = 1f;
-		Transform[] array = wheels;
+		float direction = 1f;
 		// The sign flips per wheel, so neighbouring wheels spin in opposite directions.
-		foreach (Transform transform in array)
+		foreach (Transform wheel in wheels)
 		{
-			num *= -1f;
+			direction *= -1f;
 			// The new local angle is built from the world yaw, so this only spins correctly while
 			// the parent has no yaw of its own.
-			transform.transform.localEulerAngles = new Vector3(0f, transform.transform.eulerAngles.y + wheelSpeed * UnityEngine.Time.deltaTime * num, 0f);
+			wheel.localEulerAngles = new Vector3(0f, wheel.eulerAngles.y + wheelSpeed * UnityEngine.Time.deltaTime * direction, 0f);
 		}
 	}
 
@@ -63,17 +62,17 @@ public class Slicer : MonoBehaviour
 		}
 		// The next grab is allowed 4 to 10 seconds later.
 		timer = UnityEngine.Random.Range(4f, 10f);
-		float num = Vector3.Distance(zombie.transform.position, ZombieDummies[0].position);
-		float num2 = Vector3.Distance(zombie.transform.position, ZombieDummies[1].position);
+		float distance0 = Vector3.Distance(zombie.transform.position, ZombieDummies[0].position);
+		float distance1 = Vector3.Distance(zombie.transform.position, ZombieDummies[1].position);
 		// The zombie is pinned to the nearer of the two dummies, and the particle side matches
 		// that choice.
-		Transform transform = ((num < num2) ? ZombieDummies[0] : ZombieDummies[1]);
-		if (num < num2)
+		Transform dummy = ((distance0 < distance1) ? ZombieDummies[0] : ZombieDummies[1]);
+		if (distance0 < distance1)
 		{
-			ZParticle zParticle = ParticleManager.Instance.CreateParticle(eParticle.ZombieSawing_left, transform.position, Quaternion.identity);
+			ZParticle zParticle = ParticleManager.Instance.CreateParticle(eParticle.ZombieSawing_left, dummy.position, Quaternion.identity);
 			if (zParticle != null)
 			{
-				zParticle.transform.parent = transform;
+				zParticle.transform.parent = dummy;
 				// Stop then Play restarts a pooled particle from its first frame.
 				zParticle.pSystem.Stop();
 				zParticle.pSystem.Play();
@@ -81,10 +80,10 @@ public class Slicer : MonoBehaviour
 		}
 		else
 		{
-			ZParticle zParticle2 = ParticleManager.Instance.CreateParticle(eParticle.ZombieSawing_right, transform.position, Quaternion.identity);
+			ZParticle zParticle2 = ParticleManager.Instance.CreateParticle(eParticle.ZombieSawing_right, dummy.position, Quaternion.identity);
 			if (zParticle2 != null)
 			{
-				zParticle2.transform.parent = transform;
+				zParticle2.transform.parent = dummy;
 				zParticle2.pSystem.Stop();
 				zParticle2.pSystem.Play();
 			}
@@ -98,16 +97,16 @@ public class Slicer : MonoBehaviour
 			audioSource.transform.parent = GameLogic.Instance.vehicle.transform;
 		}
 		Animation animation = null;
-		Transform transform2 = null;
+		Transform rootBone = null;
 		if (zombie is RoadObject_ZombieNormal)
 		{
 			animation = (zombie as RoadObject_ZombieNormal).actor;
-			transform2 = (zombie as RoadObject_ZombieNormal).bip0;
+			rootBone = (zombie as RoadObject_ZombieNormal).bip0;
 		}
 		if (zombie is RoadObject_ZombieJumper)
 		{
 			animation = (zombie as RoadObject_ZombieJumper).actor;
-			transform2 = (zombie as RoadObject_ZombieJumper).bip0;
+			rootBone = (zombie as RoadObject_ZombieJumper).bip0;
 		}
 		// Force is applied just after the slicing clip ends, flinging the ragdoll bodies up and
 		// forward. A zombie that is not RoadObject_ZombieNormal has no animation here.
@@ -129,11 +128,11 @@ public class Slicer : MonoBehaviour
 		});
 		// Snap the zombie onto the dummy facing backwards and reset its root bone so the slicing
 		// pose lines up.
-		zombie.transform.parent = transform;
+		zombie.transform.parent = dummy;
 		zombie.transform.localPosition = Vector3.zero;
 		zombie.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
-		if (transform2 != null)
-			transform2.localRotation = Quaternion.identity;
+		if (rootBone != null)
+			rootBone.localRotation = Quaternion.identity;
 		return true;
 	}
 }
