@@ -64,28 +64,27 @@ namespace Brirario.Game.ResourceManaging
         /// </summary>
         public static void LoadDatas(string str_data, string assetBundleName = null)
         {
-            string[] array = str_data.Split(new char[]
+            string[] lines = str_data.Split(new char[]
             {
                 '\n'
             });
-            for (int i = array.Length, j = 1; j < i; j++)
+            for (int i = lines.Length, j = 1; j < i; j++)
             {
-                string[] array2 = array[j].Split(new char[]
+                string[] fields = lines[j].Split(new char[]
                 {
                     ';'
                 });
-                int num = array2.Length;
-                if (num >= 6)
+                if (fields.Length >= 6)
                 {
-                    int partID = int.Parse(array2[0]);
-                    ePartPlacement partPlacement = (ePartPlacement)Enum.Parse(typeof(ePartPlacement), array2[1]);
-                    int vehicleID = int.Parse(array2[2]);
+                    int partID = int.Parse(fields[0]);
+                    ePartPlacement partPlacement = (ePartPlacement)Enum.Parse(typeof(ePartPlacement), fields[1]);
+                    int vehicleID = int.Parse(fields[2]);
                     // The literal text "null" in a field becomes a real null reference.
-                    string prefabName = (!(array2[3] == "null")) ? array2[3] : null;
-                    string particleName = (!(array2[4] == "null")) ? array2[4] : null;
+                    string prefabName = (!(fields[3] == "null")) ? fields[3] : null;
+                    string particleName = (!(fields[4] == "null")) ? fields[4] : null;
                     // Only the last field keeps the "\r" of CRLF line endings, so only it is
                     // stripped.
-                    string textureName = (!(array2[5].Replace("\r", string.Empty) == "null")) ? array2[5].Replace("\r", string.Empty) : null;
+                    string textureName = (!(fields[5].Replace("\r", string.Empty) == "null")) ? fields[5].Replace("\r", string.Empty) : null;
                     // This goes through Datas rather than _datas, so loading a pack first still
                     // pulls in the local table. Duplicate part IDs are kept, and lookups return
                     // the earliest one.

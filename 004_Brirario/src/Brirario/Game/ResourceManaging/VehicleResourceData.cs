@@ -52,23 +52,22 @@ namespace Brirario.Game.ResourceManaging
         /// </summary>
         public static void LoadDatas(string str_data, string assetBundleName = null)
         {
-            string[] array = str_data.Split(new char[]
+            string[] lines = str_data.Split(new char[]
             {
                 '\n'
             });
-            for (int i = array.Length, j = 1; j < i; j++)
+            for (int i = lines.Length, j = 1; j < i; j++)
             {
-                string[] array2 = array[j].Split(new char[]
+                string[] fields = lines[j].Split(new char[]
                 {
                     ';'
                 });
-                int num = array2.Length;
-                if (num >= 2)
+                if (fields.Length >= 2)
                 {
-                    int vehicleID = int.Parse(array2[0]);
+                    int vehicleID = int.Parse(fields[0]);
                     // The "\r" left by CRLF endings is stripped here because this is the last
                     // field used.
-                    string prefabName = (!(array2[1].Replace("\r", string.Empty) == "null")) ? array2[1].Replace("\r", string.Empty) : null;
+                    string prefabName = (!(fields[1].Replace("\r", string.Empty) == "null")) ? fields[1].Replace("\r", string.Empty) : null;
                     VehicleResourceData.Datas.Add(new VehicleResourceData(assetBundleName, prefabName, vehicleID));
                 }
             }
