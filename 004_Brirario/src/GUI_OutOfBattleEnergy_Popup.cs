@@ -145,16 +145,15 @@ public class GUI_OutOfBattleEnergy_Popup : GUI_Base
 		for (int count = guiItems.Count; i < count; i++)
 		{
 			DItem item = guiItems[i].Item;
-			int num = User.Me.Inventory.Get(item);
-			guiItems[i].Set(item, num);
-			guiItems[i].Select((guiItems[i] == SelectedItem) ? true : false);
+			guiItems[i].Set(item, User.Me.Inventory.Get(item));
+			guiItems[i].Select(guiItems[i] == SelectedItem);
 		}
 		// Nothing is selected at first, so the refill button and its disabled overlay both show
 		// until a slot is tapped.
-		int num2 = (!(SelectedItem != null)) ? 0 : User.Me.Inventory.Get(SelectedItem.Item);
-		goRefill.SetActive(SelectedItem == null || num2 > 0);
-		goGetMore.SetActive(SelectedItem != null && num2 <= 0);
-		goRefillDisabled.SetActive(SelectedItem == null || num2 <= 0);
+		int selectedCount = (!(SelectedItem != null)) ? 0 : User.Me.Inventory.Get(SelectedItem.Item);
+		goRefill.SetActive(SelectedItem == null || selectedCount > 0);
+		goGetMore.SetActive(SelectedItem != null && selectedCount <= 0);
+		goRefillDisabled.SetActive(SelectedItem == null || selectedCount <= 0);
 	}
 
 	private void OnItemSelected(params object[] p)

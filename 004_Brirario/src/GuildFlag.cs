@@ -13,12 +13,12 @@ public class GuildFlag : MonoBehaviour
 		// Byte order follows BitConverter, which is little-endian on the usual platforms, so d[0]
 		// is the lowest byte; this must match PackDatasToLong.
 		byte[] d = BitConverter.GetBytes(data);
-		byte bgColor =(byte) d[0];
-		byte pattern = (byte)d[1];
-		byte border = (byte)d[2];
-		byte borderColor = (byte)d[3];
-		byte logo = (byte)d[4];
-		byte logoColor = (byte)d[5];
+		byte bgColor = d[0];
+		byte pattern = d[1];
+		byte border = d[2];
+		byte borderColor = d[3];
+		byte logo = d[4];
+		byte logoColor = d[5];
 		// Accessing .material creates a per-renderer copy, so each flag can carry its own colours
 		// without changing the shared material.
 		Material mat = GetComponent<MeshRenderer>().material;

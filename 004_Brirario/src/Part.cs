@@ -39,23 +39,23 @@ public class Part: MonoBehaviour {
         return vhcLevel >= vehicleLevelRequired;
     }
 
-    float oszto = 0;
-    float x = 0;
+    float requirementCount = 0;
+    float progressSum = 0;
 
     public float GetProgress() {
-        oszto = 0;
-        x = 0;
+        requirementCount = 0;
+        progressSum = 0;
 
         if(Requirement != null) {
-            foreach(var var in Requirement.Items) {
-                if(var.Value > 0) {
-                    x += Mathf.Clamp01((float) User.Me.Inventory.Get(var.Key) / (float) var.Value);
-                    oszto++;
+            foreach(var requirement in Requirement.Items) {
+                if(requirement.Value > 0) {
+                    progressSum += Mathf.Clamp01((float) User.Me.Inventory.Get(requirement.Key) / (float) requirement.Value);
+                    requirementCount++;
                 }
             }
         }
 
-        return oszto == 0 ? 0 : x / oszto;
+        return requirementCount == 0 ? 0 : progressSum / requirementCount;
     }
 
     public bool IsProgressCompleted() {
