@@ -185,7 +185,7 @@ public class GUI_GuildWar_Map : GUI_Base
             // The player's own guild is labelled "Your Guild" and uses the player's own logo
             // instead of the server copy.
             lbl_guildName.SetText((User.Me.GuildID == guildInfo.GuildID) ? "Your Guild" : guildInfo.GuildName);
-            lbl_warPoints.SetText(Util.FormatCash((long)guildInfo.WarPoints));
+            lbl_warPoints.SetText(Util.FormatCash(guildInfo.WarPoints));
 
             guildFlag.gameObject.SetActive(true);
             guildFlag.SetFlag((User.Me.GuildID == guildInfo.GuildID) ? User.Me.GuildLogo : guildInfo.GuildLogo);
@@ -262,7 +262,7 @@ public class GUI_GuildWar_Map : GUI_Base
         if (guildInfo != null)
         {
             lbl_guildName2.SetText((User.Me.GuildID == guildInfo.GuildID) ? "Your Guild" : guildInfo.GuildName);
-            lbl_warPoints2.SetText(Util.FormatCash((long)guildInfo.WarPoints));
+            lbl_warPoints2.SetText(Util.FormatCash(guildInfo.WarPoints));
 
             guildFlag2.gameObject.SetActive(true);
             guildFlag2.SetFlag((User.Me.GuildID == guildInfo.GuildID) ? User.Me.GuildLogo : guildInfo.GuildLogo);

@@ -424,41 +424,41 @@ public class ItemDatas
 
                         case eItemCategory.userGuildWarItem:
                             {
-                                int parameter_float = Util_Server.Int_TryParse(parameter);
+                                int parameter_int = Util_Server.Int_TryParse(parameter);
 
                                 DReward DReward = new DReward { Items = new Dictionary<DItem, int> { { new DItem(eItemID.coin), coin_value } } };
 
-                                itemDatas = new UserGuildWarItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_float);
+                                itemDatas = new UserGuildWarItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_int);
                                 break;
                             }
 
                         case eItemCategory.userGuildWarBuildingActiveItem:
                             {
-                                int parameter_float = Util_Server.Int_TryParse(parameter);
+                                int parameter_int = Util_Server.Int_TryParse(parameter);
 
                                 DReward DReward = new DReward { Items = new Dictionary<DItem, int> { { new DItem(eItemID.coin), coin_value } } };
 
-                                itemDatas = new UserGuildWarBuildingActiveItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_float);
+                                itemDatas = new UserGuildWarBuildingActiveItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_int);
                                 break;
                             }
 
                         case eItemCategory.userGuildWarBuildingRepairItem:
                             {
-                                int parameter_float = Util_Server.Int_TryParse(parameter);
+                                int parameter_int = Util_Server.Int_TryParse(parameter);
 
                                 DReward DReward = new DReward { Items = new Dictionary<DItem, int> { { new DItem(eItemID.coin), coin_value } } };
 
-                                itemDatas = new UserGuildWarBuildingRepairItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_float);
+                                itemDatas = new UserGuildWarBuildingRepairItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_int);
                                 break;
                             }
 							
                         case eItemCategory.userGuildWarEnergyItem:
                             {
-                                int parameter_float = Util_Server.Int_TryParse(parameter);
+                                int parameter_int = Util_Server.Int_TryParse(parameter);
 
                                 DReward DReward = new DReward { Items = new Dictionary<DItem, int> { { new DItem(eItemID.coin), coin_value } } };
 
-                                itemDatas = new UserGuildWarEnergyItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_float);
+                                itemDatas = new UserGuildWarEnergyItemDatas(eItemID, specialID, DReward, isAvailable, (float)parameter_int);
                                 break;
                             }
 
@@ -514,14 +514,14 @@ public class ItemDatas
 
                         case eItemCategory.guildWarBuildingActiveItem:
                             {
-                                int parameter_float = Util_Server.Int_TryParse(parameter);
+                                int parameter_int = Util_Server.Int_TryParse(parameter);
                                 int price_token = Util_Server.Int_TryParse(parameter3);
 
                                 DReward DReward = new DReward { Items = new Dictionary<DItem, int> { { new DItem(eItemID.coin), coin_value } } };
                                 DReward buySell = new DReward();
                                 buySell.AddItem(new DItem(eItemID.coin), price_token);
 
-                                itemDatas = new GuildWarBuildingActiveItemDatas(eItemID, specialID, DReward, buySell, isAvailable, (float)parameter_float);
+                                itemDatas = new GuildWarBuildingActiveItemDatas(eItemID, specialID, DReward, buySell, isAvailable, (float)parameter_int);
                                 break;
                             }
                         case eItemCategory.guildBadge:
