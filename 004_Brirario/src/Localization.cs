@@ -83,16 +83,16 @@ public class Localization : MonoBehaviour
 		}
 		// Rows split on '\n' only. Trim() drops a trailing '\r' from the non-English cells, but
 		// English cells lose only their quotes.
-		string[] array = txt.text.Split(new char[1]
+		string[] rows = txt.text.Split(new char[1]
 		{
 			"\n"[0]
 		});
-		foreach (string text in array)
+		foreach (string row in rows)
 		{
-			string[] array2 = text.Split('\t');
+			string[] cells = row.Split('\t');
 			// Blank lines and rows with an empty first cell, the key, are skipped. Column 1 is
 			// never read.
-			if (array2[0] == null || !(array2[0] != string.Empty))
+			if (cells[0] == null || !(cells[0] != string.Empty))
 			{
 				continue;
 			}
@@ -102,64 +102,64 @@ public class Localization : MonoBehaviour
 			};
 			// English comes from column 3, or from column 2 when column 3 is missing or empty. A
 			// row with fewer than 3 cells adds no English.
-			if (array2.Length > 3 && array2[3].Trim(trimChars) != string.Empty)
+			if (cells.Length > 3 && cells[3].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.USA).AddWord(array2[0], array2[3].Trim(trimChars));
+				GetLanguage(Language.eLanguage.USA).AddWord(cells[0], cells[3].Trim(trimChars));
 			}
-			else if (array2.Length > 2)
+			else if (cells.Length > 2)
 			{
-				GetLanguage(Language.eLanguage.USA).AddWord(array2[0], array2[2].Trim(trimChars));
+				GetLanguage(Language.eLanguage.USA).AddWord(cells[0], cells[2].Trim(trimChars));
 			}
 			// Column order: 4 German, 5 Spanish, 6 Italian, 7 French, 8 Russian, 9 Portugal, 10
 			// Thai, 11 Vietnamese, 12 Korean, 13 Japanese, 14 Chinese, 15 Hungarian. Empty cells
 			// add nothing, so GetWord falls back to the default language.
-			if (array2.Length > 4 && array2[4].Trim(trimChars) != string.Empty)
+			if (cells.Length > 4 && cells[4].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.German).AddWord(array2[0], array2[4].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.German).AddWord(cells[0], cells[4].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 5 && array2[5].Trim(trimChars) != string.Empty)
+			if (cells.Length > 5 && cells[5].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Spanish).AddWord(array2[0], array2[5].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Spanish).AddWord(cells[0], cells[5].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 6 && array2[6].Trim(trimChars) != string.Empty)
+			if (cells.Length > 6 && cells[6].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Italian).AddWord(array2[0], array2[6].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Italian).AddWord(cells[0], cells[6].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 7 && array2[7].Trim(trimChars) != string.Empty)
+			if (cells.Length > 7 && cells[7].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.French).AddWord(array2[0], array2[7].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.French).AddWord(cells[0], cells[7].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 8 && array2[8].Trim(trimChars) != string.Empty)
+			if (cells.Length > 8 && cells[8].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Russian).AddWord(array2[0], array2[8].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Russian).AddWord(cells[0], cells[8].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 9 && array2[9].Trim(trimChars) != string.Empty)
+			if (cells.Length > 9 && cells[9].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Portugal).AddWord(array2[0], array2[9].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Portugal).AddWord(cells[0], cells[9].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 10 && array2[10].Trim(trimChars) != string.Empty)
+			if (cells.Length > 10 && cells[10].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Thai).AddWord(array2[0], array2[10].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Thai).AddWord(cells[0], cells[10].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 11 && array2[11].Trim(trimChars) != string.Empty)
+			if (cells.Length > 11 && cells[11].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Vietnamese).AddWord(array2[0], array2[11].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Vietnamese).AddWord(cells[0], cells[11].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 12 && array2[12].Trim(trimChars) != string.Empty)
+			if (cells.Length > 12 && cells[12].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Korean).AddWord(array2[0], array2[12].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Korean).AddWord(cells[0], cells[12].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 13 && array2[13].Trim(trimChars) != string.Empty)
+			if (cells.Length > 13 && cells[13].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Japanese).AddWord(array2[0], array2[13].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Japanese).AddWord(cells[0], cells[13].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 14 && array2[14].Trim(trimChars) != string.Empty)
+			if (cells.Length > 14 && cells[14].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Chinese).AddWord(array2[0], array2[14].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Chinese).AddWord(cells[0], cells[14].Trim(trimChars).Trim());
 			}
-			if (array2.Length > 15 && array2[15].Trim(trimChars) != string.Empty)
+			if (cells.Length > 15 && cells[15].Trim(trimChars) != string.Empty)
 			{
-				GetLanguage(Language.eLanguage.Hungarian).AddWord(array2[0], array2[15].Trim(trimChars).Trim());
+				GetLanguage(Language.eLanguage.Hungarian).AddWord(cells[0], cells[15].Trim(trimChars).Trim());
 			}
 		}
 	}
@@ -171,71 +171,71 @@ public class Localization : MonoBehaviour
 	public void SetAutomatic()
 	{
 		LoadTSV(sourceCSV);
-		int num = PlayerPrefs.GetInt("Lang", -1);
+		int languageId = PlayerPrefs.GetInt("Lang", -1);
 		// -1 means nothing is saved yet. The numbers follow eLanguage order, e.g. Thai is 13;
 		// unlisted device languages get 0 (USA).
-		if (num == -1)
+		if (languageId == -1)
 		{
 			switch (Application.systemLanguage)
 			{
 			case SystemLanguage.English:
-				num = 0;
+				languageId = 0;
 				break;
 			case SystemLanguage.French:
-				num = 1;
+				languageId = 1;
 				break;
 			case SystemLanguage.Italian:
-				num = 2;
+				languageId = 2;
 				break;
 			case SystemLanguage.German:
-				num = 3;
+				languageId = 3;
 				break;
 			case SystemLanguage.Spanish:
-				num = 4;
+				languageId = 4;
 				break;
 			case SystemLanguage.Portuguese:
-				num = 5;
+				languageId = 5;
 				break;
 			case SystemLanguage.Russian:
-				num = 6;
+				languageId = 6;
 				break;
 			case SystemLanguage.Korean:
-				num = 7;
+				languageId = 7;
 				break;
 			case SystemLanguage.Chinese:
 			case SystemLanguage.ChineseSimplified:
 			case SystemLanguage.ChineseTraditional:
-				num = 8;
+				languageId = 8;
 				break;
 			case SystemLanguage.Japanese:
-				num = 9;
+				languageId = 9;
 				break;
 			case SystemLanguage.Hungarian:
-				num = 10;
+				languageId = 10;
 				break;
 			case SystemLanguage.Thai:
-				num = 13;
+				languageId = 13;
 				break;
 			case SystemLanguage.Vietnamese:
-				num = 14;
+				languageId = 14;
 				break;
 			default:
-				num = 0;
+				languageId = 0;
 				break;
 			}
 		}
-		Debug.Log("Lang1 = " + (Language.eLanguage)num);
-		if (!GetLanguage((Language.eLanguage)num).Enabled)
+		Debug.Log("Lang1 = " + (Language.eLanguage)languageId);
+		if (!GetLanguage((Language.eLanguage)languageId).Enabled)
 		{
 			// Starting at -1 makes ChangeNextLanguage try 0 (USA) first and then walk forward to
 			// the first enabled language.
 			currentLanguageId = (Language.eLanguage)(-1);
 			ChangeNextLanguage();
-			num = (int)currentLanguageId;
+			languageId = (int)currentLanguageId;
 		}
-		Debug.Log("Lang2 = " + (Language.eLanguage)num);
-		PlayerPrefs.SetInt("Lang", num);
-		SetLanguage((Language.eLanguage)num);
+		Debug.Log("Lang2 = " + (Language.eLanguage)languageId);
+		PlayerPrefs.SetInt("Lang", languageId);
+		SetLanguage((Language.eLanguage)languageId);
 		// Language.GetWord uses this for every fallback. It is assigned last, after LoadTSV has
 		// filled the tables.
 		defaultLanguage = GetLanguage(defaultLanguageId);
