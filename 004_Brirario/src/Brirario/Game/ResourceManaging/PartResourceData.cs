@@ -84,7 +84,8 @@ namespace Brirario.Game.ResourceManaging
                     string particleName = (!(fields[4] == "null")) ? fields[4] : null;
                     // Only the last field keeps the "\r" of CRLF line endings, so only it is
                     // stripped.
-                    string textureName = (!(fields[5].Replace("\r", string.Empty) == "null")) ? fields[5].Replace("\r", string.Empty) : null;
+                    string lastField = fields[5].Replace("\r", string.Empty);
+                    string textureName = (!(lastField == "null")) ? lastField : null;
                     // This goes through Datas rather than _datas, so loading a pack first still
                     // pulls in the local table. Duplicate part IDs are kept, and lookups return
                     // the earliest one.

@@ -67,7 +67,8 @@ namespace Brirario.Game.ResourceManaging
                     int vehicleID = int.Parse(fields[0]);
                     // The "\r" left by CRLF endings is stripped here because this is the last
                     // field used.
-                    string prefabName = (!(fields[1].Replace("\r", string.Empty) == "null")) ? fields[1].Replace("\r", string.Empty) : null;
+                    string lastField = fields[1].Replace("\r", string.Empty);
+                    string prefabName = (!(lastField == "null")) ? lastField : null;
                     VehicleResourceData.Datas.Add(new VehicleResourceData(assetBundleName, prefabName, vehicleID));
                 }
             }
