@@ -169,8 +169,8 @@ public class GW_Manager
         float[] oppModifiers = null;
 
         //abilities
-        useModifiers = GW_Manager.GetItemModifiers(items_attacker, vehicleDatas[1], weaponDatas[1]);
-        oppModifiers = GW_Manager.GetItemModifiers(items_defender, vehicleDatas[0], weaponDatas[0]);
+        useModifiers = GW_Manager.GetItemModifiers(items_attacker, vehicleDatas[1], weaponDatas[1], balance);
+        oppModifiers = GW_Manager.GetItemModifiers(items_defender, vehicleDatas[0], weaponDatas[0], balance);
 
         hpDatas[0].AbilityHPAdd = (int)useModifiers[0];
         hpDatas[0].AbilityAPAdd = (int)useModifiers[1];
@@ -191,8 +191,8 @@ public class GW_Manager
         hpDatas[1].AP = (int)((float)hpDatas[1].AP * hpDatas[1].AbilityAPMul) + hpDatas[1].AbilityAPAdd;
 
         //sockets
-        useModifiers = GW_Manager.GetItemModifiers(items_attacker_sockets, vehicleDatas[1], weaponDatas[1]);
-        oppModifiers = GW_Manager.GetItemModifiers(items_defender_sockets, vehicleDatas[0], weaponDatas[0]);
+        useModifiers = GW_Manager.GetItemModifiers(items_attacker_sockets, vehicleDatas[1], weaponDatas[1], balance);
+        oppModifiers = GW_Manager.GetItemModifiers(items_defender_sockets, vehicleDatas[0], weaponDatas[0], balance);
 
         hpDatas[0].SocketHPAdd = (int)useModifiers[0];
         hpDatas[0].SocketAPAdd = (int)useModifiers[1];
@@ -217,8 +217,8 @@ public class GW_Manager
         hpDatas[1].AP = (int)((float)hpDatas[1].AP * hpDatas[1].CentralBuildingAPMul);
 
         //guild
-        useModifiers = GW_Manager.GetItemModifiers(items_attacker_guildwar, vehicleDatas[1], weaponDatas[1]);
-        oppModifiers = GW_Manager.GetItemModifiers(items_defender_guildwar, vehicleDatas[0], weaponDatas[0]);
+        useModifiers = GW_Manager.GetItemModifiers(items_attacker_guildwar, vehicleDatas[1], weaponDatas[1], balance);
+        oppModifiers = GW_Manager.GetItemModifiers(items_defender_guildwar, vehicleDatas[0], weaponDatas[0], balance);
 
         hpDatas[0].GuildHPAdd = (int)useModifiers[0];
         hpDatas[0].GuildAPAdd = (int)useModifiers[1];
@@ -237,8 +237,8 @@ public class GW_Manager
         hpDatas[1].AP = (int)((float)hpDatas[1].AP * hpDatas[1].GuildAPMul) + hpDatas[1].GuildAPAdd;
 
         //building
-        useModifiers = GW_Manager.GetItemModifiers(items_attacker_building, vehicleDatas[1], weaponDatas[1]);
-        oppModifiers = GW_Manager.GetItemModifiers(items_defender_building,  vehicleDatas[0], weaponDatas[0]);
+        useModifiers = GW_Manager.GetItemModifiers(items_attacker_building, vehicleDatas[1], weaponDatas[1], balance);
+        oppModifiers = GW_Manager.GetItemModifiers(items_defender_building,  vehicleDatas[0], weaponDatas[0], balance);
 
         hpDatas[0].BuildingHPAdd = (int)useModifiers[0];
         hpDatas[0].BuildingAPAdd = (int)useModifiers[1];
@@ -257,8 +257,8 @@ public class GW_Manager
         hpDatas[1].AP = (int)((float)hpDatas[1].AP * hpDatas[1].BuildingAPMul) + hpDatas[1].BuildingAPAdd;
 
         //player
-        useModifiers = GW_Manager.GetItemModifiers(items_attacker_player, vehicleDatas[1], weaponDatas[1]);
-        oppModifiers = GW_Manager.GetItemModifiers(items_defender_player, vehicleDatas[0], weaponDatas[0]);
+        useModifiers = GW_Manager.GetItemModifiers(items_attacker_player, vehicleDatas[1], weaponDatas[1], balance);
+        oppModifiers = GW_Manager.GetItemModifiers(items_defender_player, vehicleDatas[0], weaponDatas[0], balance);
 
         hpDatas[0].PlayerHPAdd = (int)useModifiers[0];
         hpDatas[0].PlayerAPAdd = (int)useModifiers[1];
@@ -284,7 +284,7 @@ public class GW_Manager
     /// multiplier, AP multiplier}. With null or empty input, or no matching items, it returns {0,
     /// 0, 1, 1}, which leaves stats unchanged.
     /// </summary>
-    public static float[] GetItemModifiers(string items, VehicleDatas vd_opponent, WeaponDatas wd_oppponent)
+    public static float[] GetItemModifiers(string items, VehicleDatas vd_opponent, WeaponDatas wd_oppponent, Balance balance = null)
     {
         float addHP = 0.0f;
         float addAP = 0.0f;
@@ -314,9 +314,9 @@ public class GW_Manager
                         int specialID = Util_Server.Int_TryParse(splitItem[1]);
                         int amount = Util_Server.Int_TryParse(splitItem[2]);
 
-                        // This lookup passes no Balance, so items always resolve from the static
-                        // ItemDatas tables here.
-                        ItemDatas itemDatas = GetItemDatas(itemID, specialID);
+                        // With a Balance, items resolve from its tables; without one, from the static
+                        // ItemDatas tables.
+                        ItemDatas itemDatas = GetItemDatas(itemID, specialID, balance);
                         if (itemDatas != null)
                         {
                             switch (itemDatas.ItemID)
@@ -970,9 +970,9 @@ public class Fighter
                             case (int)DradeLix.Enums.eItemID.modifier_boss_attackCounterChancePercentageSet:
                                 this.CounterAttackChanceIncrease += value0; break;
                             case (int)DradeLix.Enums.eItemID.modifier_self_attackCriticalChancePercentageAdd:
-                                this.IncreaseDodgeChance(value0); break;
-                            case (int)DradeLix.Enums.eItemID.modifier_self_attackDodgeChancePercentageAdd:
                                 this.IncreaseCriticalChance(value0); break;
+                            case (int)DradeLix.Enums.eItemID.modifier_self_attackDodgeChancePercentageAdd:
+                                this.IncreaseDodgeChance(value0); break;
                             case (int)DradeLix.Enums.eItemID.modifier_self_attackCounterChancePercentageAdd:
                                 this.IncreaseCounterChance(value0); break;
                             // After-event items accumulate amounts applied when the dodge or crit
