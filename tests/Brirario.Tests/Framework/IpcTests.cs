@@ -22,6 +22,13 @@ namespace Brirario.Tests.Framework
                     Messages.Add(data);
                 Send(data);
             }
+
+            public static int Closed;
+
+            public override void OnClose()
+            {
+                Interlocked.Increment(ref Closed);
+            }
         }
 
         [Fact]
@@ -51,6 +58,19 @@ namespace Brirario.Tests.Framework
                 }
                 lock (Echo.Messages)
                     Assert.Equal(new[] { "hello\n", "world\n" }, Echo.Messages);
+
+                // A client that leaves the echo unread and goes resets the connection: the host closes it, as it
+                // closed the first.
+                using (var client = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified))
+                {
+                    client.Connect(new UnixDomainSocketEndPoint(path));
+                    client.Send(Encoding.ASCII.GetBytes("bye\n"));
+                    for (int i = 0; i < 100 && client.Available == 0; i++)
+                        Thread.Sleep(20);
+                }
+                for (int i = 0; i < 100 && Echo.Closed < 2; i++)
+                    Thread.Sleep(20);
+                Assert.Equal(2, Echo.Closed);
             }
             finally
             {

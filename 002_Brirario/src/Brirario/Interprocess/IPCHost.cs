@@ -182,7 +182,16 @@ namespace Brirario.Interprocess
 			StateObject state = ar.AsyncState as StateObject;
 			Socket socket = state.Socket;
 			// Read data from the client socket.
-			int bytesRead = socket.EndReceive(ar);
+			int bytesRead;
+			try
+			{
+				bytesRead = socket.EndReceive(ar);
+			}
+			catch (SocketException)
+			{
+				// A peer that died or reset the connection is closed as one that closed it.
+				bytesRead = 0;
+			}
 			// Zero bytes read means the peer closed the connection.
 			if (bytesRead > 0)
 			{
