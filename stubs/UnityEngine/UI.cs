@@ -98,6 +98,7 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject(int pointerId) { return false; }
     }
     public class BaseRaycaster : UIBehaviour { }
+    public class StandaloneInputModule : UIBehaviour { }
 }
 
 namespace UnityEngine.UI

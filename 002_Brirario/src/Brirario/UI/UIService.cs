@@ -41,6 +41,8 @@ namespace Brirario.UI {
             _esGameObject = new GameObject("EventSystem");
             UnityEngine.Object.DontDestroyOnLoad(_esGameObject);
             _eventSystem = _esGameObject.AddComponent<EventSystem>();
+            // The input module turns pointer and keyboard input into the events the UI receives.
+            _esGameObject.AddComponent<StandaloneInputModule>();
 
             // Layers are created in this order and the later ones are siblings drawn above the
             // earlier ones, so hud is lowest and debug is topmost.
