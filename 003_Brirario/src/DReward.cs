@@ -576,9 +576,8 @@ public class DReward
         {
             foreach (KeyValuePair<DItem, int> item in reward.Items)
             {
-                // Dictionary.Add throws if the key is already present, so this only works for
-                // items not yet in this reward.
-                Items.Add(item.Key, -item.Value);
+                // An item already in this reward has the amount taken from it.
+                AddToItemList(item.Key, -item.Value);
             }
         }
     }

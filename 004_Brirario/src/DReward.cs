@@ -476,9 +476,8 @@ public class DReward {
 	public void AddNegativeReward(DReward reward) {
 		if (reward != null) {
 			foreach (KeyValuePair<DItem, int> item in reward.Items) {
-				// Dictionary.Add throws if the key is already in this bundle, so the rewards
-				// passed here must share no items with it.
-				Items.Add(item.Key, -item.Value);
+				// An item already in this bundle has the amount taken from it.
+				AddToItemList(item.Key, -item.Value);
 			}
 		}
 	}

@@ -58,6 +58,9 @@ namespace Brirario.Tests.Data
             Assert.Empty((r1 * 0).Items);
             Assert.True(r1.Contains(R((eItemID.coin, 30))));
             Assert.Equal(100, (r1 + null).GetItemAmount(eItemID.coin));
+            r1.AddNegativeReward(r2);
+            Assert.Equal(70, r1.GetItemAmount(eItemID.coin));
+            Assert.Equal(-2, r1.GetItemAmount(eItemID.token_vehicle_bronze));
 
             var socketed = new DReward();
             socketed.AddItem(new DItem(eItemID.coin), 50);
