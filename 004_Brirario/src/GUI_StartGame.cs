@@ -103,9 +103,8 @@ public class GUI_StartGame : GUI_Base
         goChallenge.SetActive(false);
         goTurret.SetActive(false);
 
-        // Inside this branch LevelMode is always level, so the turret panel is always switched
-        // off here and the mission panel always on.
-        if(_gm.LevelMode == eLevelMode.level)
+        // A level shows the mission panel, a turret level the turret panel.
+        if(_gm.LevelMode == eLevelMode.level || _gm.IsTurretMode)
         {
             goTurret.SetActive(_gm.LevelMode == eLevelMode.turret);
             goMission.SetActive(_gm.LevelMode != eLevelMode.turret);
@@ -216,9 +215,6 @@ public class GUI_StartGame : GUI_Base
         }
 
         inputEnabled = true;
-
-        // The mission starts on its own once the screen is open, without waiting for btn_start.
-        StartCoroutine(OnStart());
     }
 
     public override void OnReactivate ()
