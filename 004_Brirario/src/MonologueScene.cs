@@ -43,7 +43,12 @@ public class MonologueScene : MonoBehaviour
 			{
 				if (item.type == type)
 				{
-					item.Init();
+					// The objects that Init turned on are turned off again.
+					foreach (var obj in item.objects)
+					{
+						if (obj != null)
+							obj.SetActive(false);
+					}
 				}
 			}
 			// Reverses the opening steps: the GUI listener is removed before the main camera gets
