@@ -46,14 +46,14 @@ public class QualitySetting : MonoBehaviour
         {
             case eQuality.max: QualitySettings.SetQualityLevel(4, true); break;
             case eQuality.ultra:
-                // On low-memory devices ultra first halves texture resolution (masterTextureLimit
-                // 1) before the expensive level switch is applied.
+                QualitySettings.SetQualityLevel(3, true);
+                // On low-memory devices ultra then halves texture resolution (masterTextureLimit
+                // 1), after the level switch that would reset it.
                 if (Benchmark.IsLowMemory())
                 {
                     QualitySettings.SetQualityLevel(3, false);
                     QualitySettings.masterTextureLimit = 1;
                 }
-                QualitySettings.SetQualityLevel(3, true);
                 break;
             case eQuality.high: QualitySettings.SetQualityLevel(2, true); break;
             case eQuality.medium: QualitySettings.SetQualityLevel(1, true); break;
