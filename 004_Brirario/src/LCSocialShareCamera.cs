@@ -43,12 +43,11 @@ public class LCSocialShareCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Throws if no screenshot is held; CheckKeepScreenshot destroys the texture and sets it to
-	/// null.
+	/// The kept screenshot as CheckKeepScreenshot wrote it; throws if no screenshot file is held.
 	/// </summary>
 	public byte[] GetScreenShot()
 	{
-		return KeepScreenshot.EncodeToJPG(95);
+		return File.ReadAllBytes(ScreenshotFilePath);
 	}
 
 	public void CaptureScreenshot()
@@ -118,7 +117,7 @@ public class LCSocialShareCamera : MonoBehaviour
 		RenderTexture.active = oldActiveRenderTexture;
 
 		string path = ScreenshotFilePath;
-		// Encoded at quality 85, while GetScreenShot uses 95.
+		// Encoded at quality 85; GetScreenShot returns this file.
 		File.WriteAllBytes(path, KeepScreenshot.EncodeToJPG(85));
 
         Destroy (KeepScreenshot);
