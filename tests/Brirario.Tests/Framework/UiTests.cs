@@ -17,6 +17,8 @@ namespace Brirario.Tests.Framework
 
         public class TopHud : UIHUD { }
 
+        public class BlockingHud : UIHUD { public BlockingHud() { _isBlocking = true; } }
+
         static void Frame(Scheduler scheduler)
         {
             typeof(Scheduler).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(scheduler, new object[] { 0.033f });
@@ -60,6 +62,18 @@ namespace Brirario.Tests.Framework
             Assert.True(shop == null);
             ui.PopPanel();
             Frame(scheduler);
+
+            // A HUD popped from over a blocking HUD shows that one again, but not the HUD it hides.
+            Resources.Load<GameObject>("Huds/Blocking").AddComponent<BlockingHud>();
+            TopHud below = null;
+            BlockingHud blocking = null;
+            ui.PushHUD<TopHud>("Huds/Top", h => below = h);
+            ui.PushHUD<BlockingHud>("Huds/Blocking", h => blocking = h);
+            ui.PushHUD<TopHud>("Huds/Top");
+            ui.PopHUD();
+            Frame(scheduler);
+            Assert.True(blocking.transform.parent.gameObject.activeSelf);
+            Assert.False(below.gameObject.activeSelf);
             ServiceLocator.Flush();
         }
 
