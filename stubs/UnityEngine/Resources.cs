@@ -114,8 +114,13 @@ namespace UnityEngine
         public bool Contains(string name) { return true; }
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-        /// <summary>A pack holds no text; its other assets are the host's, by name, as Resources.Load makes them.</summary>
-        public Object LoadAsset(string name, Type type) { return type == typeof(TextAsset) ? null : Resources.Load(name, type); }
+        /// <summary>A pack holds no text; its other assets are the host's, by name, as Resources.Load makes them. An unloaded
+        /// pack loads nothing more: as in the engine, asking it throws.</summary>
+        public Object LoadAsset(string name, Type type)
+        {
+            if (destroyed) throw new NullReferenceException("The AssetBundle '" + this.name + "' has been unloaded.");
+            return type == typeof(TextAsset) ? null : Resources.Load(name, type);
+        }
         public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest { assetRef = LoadAsset(name) }; }
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest { assetRef = LoadAsset<T>(name) }; }
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { assetRef = LoadAsset(name, type) }; }

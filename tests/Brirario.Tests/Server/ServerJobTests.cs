@@ -1,4 +1,5 @@
 using System.Collections;
+using Brirario.Game.ResourceManaging;
 using UnityEngine;
 using Xunit;
 
@@ -143,6 +144,17 @@ namespace Brirario.Tests.Server
             Inventory.DonateToGuild(77, Of(eItemID.coin, coins), e => failed = e, null);
             Assert.True(TestWorld.StepUntil(() => failed != null));
             Assert.Equal(coins - 10, Inventory.Get(eItemID.coin));
+        }
+
+        [Fact]
+        public void APackTheConnectLoadedGivesItsAssetsAgainAfterALoadFromIt()
+        {
+            Connected();
+            Texture2D first = null, second = null;
+
+            CGame.Instance.StartCoroutine(Then(AssetBundleManager.LoadResourceAsync<Texture2D>("basic", "world", t => first = t),
+                () => CGame.Instance.StartCoroutine(AssetBundleManager.LoadResourceAsync<Texture2D>("basic", "world", t => second = t))));
+            Assert.True(TestWorld.StepUntil(() => first != null && second != null, 30));
         }
 
         static IEnumerator Empty()

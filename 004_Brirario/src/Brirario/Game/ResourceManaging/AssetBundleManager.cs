@@ -222,7 +222,7 @@ namespace Brirario.Game.ResourceManaging
             return _loadingObjects.ContainsKey(assetBundleName) && _loadingObjects[assetBundleName].Contains(name);
         }
 
-        public static IEnumerator LoadResourceAsync<T>(string name, string assetBundleName, Action<T> onResourceLoaded, bool unloadAssetBundle = true) where T : UnityEngine.Object
+        public static IEnumerator LoadResourceAsync<T>(string name, string assetBundleName, Action<T> onResourceLoaded, bool unloadAssetBundle = false) where T : UnityEngine.Object
         {
             if (assetBundleName == null || assetBundleName == string.Empty)
             {
