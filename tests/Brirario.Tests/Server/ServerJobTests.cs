@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using Brirario.Game.ResourceManaging;
 using UnityEngine;
 using Xunit;
@@ -155,6 +156,18 @@ namespace Brirario.Tests.Server
             CGame.Instance.StartCoroutine(Then(AssetBundleManager.LoadResourceAsync<Texture2D>("basic", "world", t => first = t),
                 () => CGame.Instance.StartCoroutine(AssetBundleManager.LoadResourceAsync<Texture2D>("basic", "world", t => second = t))));
             Assert.True(TestWorld.StepUntil(() => first != null && second != null, 30));
+        }
+
+        [Fact]
+        public void ALoadFromAPackTheConnectDidNotLoadFailsEachTimeItIsAsked()
+        {
+            Connected();
+
+            CGame.Instance.StartCoroutine(AssetBundleManager.LoadResourceAsync<Vehicle>("hotrod", "hotrod_parts", null));
+            CGame.Instance.StartCoroutine(AssetBundleManager.LoadResourceAsync<Vehicle>("hotrod", "hotrod_parts", null));
+            TestWorld.Step(30);
+            Assert.Equal(2, TestWorld.Exceptions.Count(e => e.Contains("hotrod_parts")));
+            Assert.False(AssetBundleManager.IsAssetLoading("hotrod_parts", "hotrod"));
         }
 
         static IEnumerator Empty()

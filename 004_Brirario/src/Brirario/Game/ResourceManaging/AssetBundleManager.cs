@@ -238,13 +238,13 @@ namespace Brirario.Game.ResourceManaging
             {
                 yield return 1;
             }
+            AssetBundle assetBundle = _assetBundles[assetBundleName];
             if (!_loadingObjects.ContainsKey(assetBundleName))
             {
                 _loadingObjects.Add(assetBundleName, new List<string>());
             }
             _loadingObjects[assetBundleName].Add(name);
 
-            AssetBundle assetBundle = _assetBundles[assetBundleName];
             {
                 if (typeof(T) == typeof(Vehicle))
                 {
