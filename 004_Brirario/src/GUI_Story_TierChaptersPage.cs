@@ -25,12 +25,12 @@ public class GUI_Story_TierChaptersPage : GUI_TabPage
 		RefreshStoryTiers();
 		yield return base.Show(values);
 		
-		// Input stays off while the tutorials are shown, so taps cannot trigger actions under
-		// them.
+		// Input stays off until the tutorials are shown, so taps cannot trigger actions under
+		// them; the tier a highlight points at is then tapped on this page.
 		inputEnabled = false;
 		
-		MenuTutorial.Show(MenuTutorial.eID.welcome,2,false);
-		MenuTutorial.Show(MenuTutorial.eID.tierUnlock);
+		yield return MenuTutorial.ShowIE(MenuTutorial.eID.welcome,2,false);
+		yield return MenuTutorial.ShowIE(MenuTutorial.eID.tierUnlock,0);
 		
 		inputEnabled = true;
 	}

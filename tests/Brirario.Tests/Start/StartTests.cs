@@ -98,5 +98,31 @@ namespace Brirario.Tests.Start
             Assert.Equal(GameLogic.eState.inprogress, GameLogic.Instance.State);
             Assert.True(GameLogic.Instance.hud.gameObject.activeSelf);
         }
+
+        // Back on the main menu the welcome's pointer leads to the story page, whose close is tapped as the page opens:
+        // the page takes no tap until the pointer at the first tier shows, and then that tier opens.
+        [Fact]
+        public void TheStoryPageTakesNoTapUntilTheWelcomesPointerShows()
+        {
+            const string page = "GUI_2D/GUI_Story/GUI_Story_TierChaptersPage(Clone)/";
+            string[] taps = { "GUI_2D/GUI_MainMenu/btnStory/btn", page + "tier1/btnBgr",
+                "GUI_2D/GUI_Story_Tier/scrollList/container/pStoryLevel(Clone)/btnBgr", "GUI_2D/GUI_CarSelect_Popup/btnContinueBig",
+                "GUI_2D/GUI_WeaponSelect_Popup/btnBuyWeapon",
+                "GUI_2D/GUI_Inventory2/GUI_Weapons(Clone)/btn_back", "GUI_2D/GUI_Inventory2/GUI_Weapons(Clone)/btn_back",
+                "GUI_2D/GUI_MainMenu/btnStory/btn", page + "tier1/btnBgr" };
+            bool closeTapped = false;
+            Run(ToMainMenu.Concat(taps).ToArray(), f =>
+            {
+                if (!closeTapped && GUI_2D.Instance != null && GUI_2D.Instance.Get<GUI_Story>() != null && GUI_2D.Instance.GetActualGUI() is GUI_MenuHighlight)
+                {
+                    EngineHost.Tap(page + "btnClose");
+                    closeTapped = true;
+                }
+                return closeTapped && (GUI_2D.Instance.Get<GUI_Story>() == null || GUI_2D.Instance.Get<GUI_Story_Tier>() != null);
+            }, 3000);
+
+            Assert.True(closeTapped);
+            Assert.NotNull(GUI_2D.Instance.Get<GUI_Story_Tier>());
+        }
     }
 }
