@@ -376,8 +376,9 @@ namespace UnityEngine
         static int level = 2;
         public static string[] names { get; set; } = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
         public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index) { level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+        // Each level's texture quality is full resolution, which a level switch applies.
+        public static void SetQualityLevel(int index) { level = index; masterTextureLimit = 0; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; masterTextureLimit = 0; }
         public static float shadowDistance { get; set; } = 40f;
         public static ShadowResolution shadowResolution { get; set; } = ShadowResolution.Medium;
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;

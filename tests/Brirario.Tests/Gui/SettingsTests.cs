@@ -41,6 +41,24 @@ namespace Brirario.Tests.Gui
             Assert.Equal(1, PlayerPrefs.GetInt("IsMusicEnabled", 0));
             Assert.Equal((int)eQuality.low, PlayerPrefs.GetInt("Quality", -1));
             Assert.Empty(TestWorld.Exceptions);
+
+            // Ultra on a low-memory device keeps textures at half resolution.
+            SystemInfo.systemMemorySize = 1024;
+            try
+            {
+                gui.StartCoroutine(gui.ShowIE<GUI_Settings>());
+                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Settings_OptionsPage>() != null && gui.Get<GUI_Settings_OptionsPage>().inputEnabled));
+                TestWorld.Tap(gui.Get<GUI_Settings_OptionsPage>().btn_quality_ultra);
+                TestWorld.Step(2);
+                TestWorld.Tap(gui.Get<GUI_Settings>().btnClose);
+                Assert.True(TestWorld.StepUntil(() => gui.Get<GUI_Settings>() == null));
+                Assert.Equal(eQuality.ultra, User.Quality);
+                Assert.Equal(1, QualitySettings.masterTextureLimit);
+            }
+            finally
+            {
+                SystemInfo.systemMemorySize = 4096;
+            }
         }
 
         [Fact]
