@@ -51,7 +51,6 @@ public class QualitySetting : MonoBehaviour
                 // 1), after the level switch that would reset it.
                 if (Benchmark.IsLowMemory())
                 {
-                    QualitySettings.SetQualityLevel(3, false);
                     QualitySettings.masterTextureLimit = 1;
                 }
                 break;
